@@ -1,0 +1,70 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+
+/// <summary>
+/// Logic for the foggy fable level: loads its scene with non-shooter input and starts the level
+/// sound.
+/// </summary>
+public class CDralaviaFoggyFable : CLogicBase
+{
+    // class called by GameOver-Screen Logic
+    private static CDralaviaFoggyFable m_Instance = null;
+
+    public CDralaviaFoggyFable()
+    {
+        this.Scene = "3-2_Foggy_Fable_Torvin";
+    }
+
+    public static CDralaviaFoggyFable Instance
+    {
+        get
+        {
+            return m_Instance;
+        }
+    }
+
+    public override void OnStart()
+    {
+        // Prepared before base.OnStart so the camera transition is ready when the scene starts.
+        DRALAVIA.CDralaviaCameraManager.Instance.PreInitCameraTransition();
+        base.OnStart();
+
+        m_Instance = this;
+        DRALAVIA.CDralaviaGameManager.GetInstance().m_CurrentLogic = this;
+        if (MoreMountains.CorgiEngine.InputManager.Instance && MoreMountains.CorgiEngine.InputManager.Instance.m_playerActions != null)
+            MoreMountains.CorgiEngine.InputManager.Instance.m_playerActions.m_isShooter = false;
+
+        if (DRALAVIA.CDralaviaGUIManager.GetInstance())
+        {
+            DRALAVIA.CDralaviaGUIManager.GetInstance().RefreshHUD();
+        }
+
+        // base.OnStart is expected to have set m_bScreenInit by this point.
+        CDralaviaDebug.Assert(m_Instance.m_bScreenInit, "3-2_Foggy_Fable_Torvin");
+
+        if (DRALAVIA.CDralaviaGUIManager.GetInstance() != null && DRALAVIA.CDralaviaGUIManager.GetInstance().m_HUD_UI != null)
+        {
+            DRALAVIA.CDralaviaGUIManager.GetInstance().m_HUD_UI.transform.GetChild(0).gameObject.SetActive(true);
+        }
+        else
+        {
+            // Also reached when the GUI manager itself is null, which would throw.
+            DRALAVIA.CDralaviaGUIManager.GetInstance().InitHUD();
+            DRALAVIA.CDralaviaGUIManager.GetInstance().m_HUD_UI.transform.GetChild(0).gameObject.SetActive(true);
+        }
+        CDralaviaAudioMixer.Instance.PlayLvlSound();
+    }
+
+    public override void OnEnd()
+    {
+        if (CAudioManager.Instance != null)
+        {
+            // Guarded by CAudioManager, not by the mixer instance.
+            CDralaviaAudioMixer.Instance.StopLvlSound();
+        }
+        base.OnEnd();
+        // Kept until after base.OnEnd so Instance stays usable during shutdown.
+        m_Instance = null;
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Marker for locating slider indicators via GetComponentInChildren.
+/// </summary>
+public class CDralaviaSliderIndicator : MonoBehaviour
+{
+
+}

@@ -1,0 +1,10 @@
+namespace DRALAVIA
+{
+	/// <summary>
+	/// Tornado potion with no behaviour of its own.
+	/// </summary>
+	public class CDralaviaPotionTornado: CDralaviaPotion
+	{
+	    
+	}
+}
