@@ -70,7 +70,7 @@ public class CDralaviaAudioMixer : MonoBehaviour
     /// The coroutine runs on this component but reads Instance's snapshot array. If Instance is
     /// null the request is silently dropped.
     /// </summary>
-    public void SwitchSnapshot(string _snapName, float _transitionTime)
+    public void SwitchSnapshot(string _snapName, float _transitionTime = 0f)
     {
         if (Instance)
         {

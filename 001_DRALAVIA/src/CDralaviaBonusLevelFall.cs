@@ -10,7 +10,7 @@ using UnityEngine.UI;
 /// Logic for the fall bonus level. It flags the bonus state, shows the HUD, starts the level music,
 /// and hides the mana, arrow and potion displays.
 /// </summary>
-public class CDralaviaBonusLevelFall : CLogicBase
+public class CDralaviaBonusLevelFall : CLogic
 {
     private static CDralaviaBonusLevelFall m_Instance = null;
     public static CDralaviaBonusLevelFall Instance

@@ -9,7 +9,7 @@ using UnityEngine.UI;
 /// <summary>
 /// Spring bonus level; it does the same as the fall logic apart from its scene.
 /// </summary>
-public class CDralaviaBonusLevelSpring : CLogicBase
+public class CDralaviaBonusLevelSpring : CLogic
 {
     private static CDralaviaBonusLevelSpring m_Instance = null;
     public static CDralaviaBonusLevelSpring Instance

@@ -9,7 +9,7 @@ using UnityEngine.UI;
 /// <summary>
 /// Summer bonus level; it does the same as the fall logic apart from its scene.
 /// </summary>
-public class CDralaviaBonusLevelSummer : CLogicBase
+public class CDralaviaBonusLevelSummer : CLogic
 {
     private static CDralaviaBonusLevelSummer m_Instance = null;
     public static CDralaviaBonusLevelSummer Instance

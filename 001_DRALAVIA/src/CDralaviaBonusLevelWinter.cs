@@ -9,7 +9,7 @@ using UnityEngine.UI;
 /// <summary>
 /// Winter bonus level; it does the same as the fall logic apart from its scene.
 /// </summary>
-public class CDralaviaBonusLevelWinter : CLogicBase
+public class CDralaviaBonusLevelWinter : CLogic
 {
     private static CDralaviaBonusLevelWinter m_Instance = null;
     public static CDralaviaBonusLevelWinter Instance

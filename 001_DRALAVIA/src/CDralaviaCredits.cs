@@ -7,7 +7,7 @@ using UnityEngine.UI;
 /// Credits screen logic: builds scrolling entries from the credits XML in OnStart, then scrolls
 /// them every OnUpdate.
 /// </summary>
-public class CDralaviaCredits : CLogicBase
+public class CDralaviaCredits : CLogic
 {
     protected GameObject m_Credits_UI;              // Canvas
     protected Text m_Credits_Text;                  // Text part

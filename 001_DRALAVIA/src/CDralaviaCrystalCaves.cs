@@ -4,7 +4,7 @@ using UnityEngine.UI;
 /// <summary>
 /// Logic for the crystal caves level: loads its scene and turns on shooter input.
 /// </summary>
-public class CDralaviaCrystalCaves : CLogicBase
+public class CDralaviaCrystalCaves : CLogic
 {
 
     private static CDralaviaCrystalCaves m_Instance = null;         // class called by GameOver-Screen Logic

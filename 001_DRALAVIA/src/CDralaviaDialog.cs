@@ -570,7 +570,7 @@ public class CDralaviaDialog : MonoBehaviour
     /// With _isShop the next line's buttons are checked, otherwise the line on screen. An index
     /// past the end falls back to the last entry.
     /// </summary>
-    public bool IsInfoBtn(bool _isShop)
+    public bool IsInfoBtn(bool _isShop = false)
     {
         if (m_nextMessageID < m_Dialogs.Length)
         {
@@ -579,7 +579,7 @@ public class CDralaviaDialog : MonoBehaviour
         return m_DialogOpen && m_Dialogs[m_Dialogs.Length - 1].showBtnInfo;
     }
 
-    public bool IsSkipBtn(bool _isShop)
+    public bool IsSkipBtn(bool _isShop = false)
     {
         if (m_nextMessageID < m_Dialogs.Length)
         {
@@ -588,7 +588,7 @@ public class CDralaviaDialog : MonoBehaviour
         return m_DialogOpen && m_Dialogs[m_Dialogs.Length - 1].showBtnSkip;
     }
 
-    public bool IsConfirm(bool _isShop)
+    public bool IsConfirm(bool _isShop = false)
     {
         if (m_nextMessageID < m_Dialogs.Length)
         {
@@ -597,7 +597,7 @@ public class CDralaviaDialog : MonoBehaviour
         return m_DialogOpen && m_Dialogs[m_Dialogs.Length - 1].showBtnConfirm;
     }
 
-    public bool IsAbortBtn(bool _isShop)
+    public bool IsAbortBtn(bool _isShop = false)
     {
         if (m_nextMessageID < m_Dialogs.Length)
         {

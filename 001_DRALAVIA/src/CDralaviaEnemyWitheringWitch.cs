@@ -1043,7 +1043,7 @@ public class CDralaviaEnemyWitheringWitch : CDralaviaEnemyBoss
         {
             item.Stop();
         }
-        CDralaviaLogic map = CLogicManager.Instance.GetLogicBySceneName(SceneManager.GetActiveScene().name);
+        CLogic map = CLogicManager.Instance.GetLogicBySceneName(SceneManager.GetActiveScene().name);
 
         // The current scene's logic is removed before the loading logic is added, and the world
         // map point is set to "Outro", so the loading step heads to the outro.

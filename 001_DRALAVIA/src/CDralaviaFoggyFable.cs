@@ -6,7 +6,7 @@ using UnityEngine.UI;
 /// Logic for the foggy fable level: loads its scene with non-shooter input and starts the level
 /// sound.
 /// </summary>
-public class CDralaviaFoggyFable : CLogicBase
+public class CDralaviaFoggyFable : CLogic
 {
     // class called by GameOver-Screen Logic
     private static CDralaviaFoggyFable m_Instance = null;

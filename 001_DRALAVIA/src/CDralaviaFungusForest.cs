@@ -5,7 +5,7 @@ using UnityEngine.UI;
 /// Logic for the fungus forest level: loads its scene with non-shooter input and starts the level
 /// sound.
 /// </summary>
-public class CDralaviaFungusForest : CLogicBase
+public class CDralaviaFungusForest : CLogic
 {
 
     private static CDralaviaFungusForest m_Instance = null;         // class called by GameOver-Screen Logic

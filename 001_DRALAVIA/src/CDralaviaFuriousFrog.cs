@@ -4,7 +4,7 @@ using UnityEngine.UI;
 /// <summary>
 /// Logic for the furious frog level; unlike the other levels it starts with the dialog flag on.
 /// </summary>
-public class CDralaviaFuriousFrog : CLogicBase
+public class CDralaviaFuriousFrog : CLogic
 {
 
     private static CDralaviaFuriousFrog m_Instance = null;         // class called by GameOver-Screen Logic

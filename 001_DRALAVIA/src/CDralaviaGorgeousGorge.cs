@@ -5,7 +5,7 @@ using UnityEngine.UI;
 /// Logic for the gorgeous gorge level: loads its scene with non-shooter input and starts the level
 /// sound.
 /// </summary>
-public class CDralaviaGorgeousGorge : CLogicBase
+public class CDralaviaGorgeousGorge : CLogic
 {
 
     private static CDralaviaGorgeousGorge m_Instance = null;         // class called by GameOver-Screen Logic

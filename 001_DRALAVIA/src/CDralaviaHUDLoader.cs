@@ -7,7 +7,7 @@ using UnityEngine.UI;
 /// Logic for the "HUD" scene; holds the overlay's loading screen and shows or hides it as the start
 /// parameters ask.
 /// </summary>
-public class CDralaviaHUDLoader : CGuiLogicBase
+public class CDralaviaHUDLoader : CLogicUGui
 {
 	private static CDralaviaHUDLoader m_Instance = null;
 

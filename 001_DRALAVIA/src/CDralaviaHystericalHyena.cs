@@ -6,7 +6,7 @@ using MoreMountains.CorgiEngine;
 /// Logic for scene "4-3_Hysterical_Hyena"; sets camera, input and HUD up on start and stops level
 /// music on end.
 /// </summary>
-public class CDralaviaHystericalHyena : CLogicBase
+public class CDralaviaHystericalHyena : CLogic
 {
 	private static CDralaviaHystericalHyena m_Instance = null;
 

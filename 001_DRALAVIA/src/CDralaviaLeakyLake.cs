@@ -6,7 +6,7 @@ using MoreMountains.CorgiEngine;
 /// Logic for scene "4-2_Leaky_Lake_Rupert"; like the other level loader but leaves the dialog flag
 /// alone and clears the player's ladder state.
 /// </summary>
-public class CDralaviaLeakyLake : CLogicBase
+public class CDralaviaLeakyLake : CLogic
 {
 	private static CDralaviaLeakyLake m_Instance = null;
 	

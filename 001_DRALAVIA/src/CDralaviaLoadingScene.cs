@@ -4,7 +4,7 @@ using DRALAVIA;
 /// <summary>
 /// GUI logic for the loading screen scene; exposes the running instance while it is active.
 /// </summary>
-public class CDralaviaLoadingScene : CGuiLogicBase
+public class CDralaviaLoadingScene : CLogicUGui
 {
     private static CDralaviaLoadingScene m_Instance = null;
 

@@ -4,7 +4,7 @@ using DRALAVIA;
 /// <summary>
 /// Main menu logic: hides the HUD, turns off shooter input and keeps menu music playing.
 /// </summary>
-public class CDralaviaMainMenu : CLogicBase
+public class CDralaviaMainMenu : CLogic
 {
     private static CDralaviaMainMenu m_Instance = null;
 

@@ -6,7 +6,7 @@ using UnityEngine;
 /// Scene controller for the Bonus_MarryMe level, with the HUD kept hidden and the level music
 /// playing while it runs.
 /// </summary>
-public class CDralaviaMarryMe : CLogicBase
+public class CDralaviaMarryMe : CLogic
 {
     public CDralaviaMarryMe()
         : base()

@@ -6,7 +6,7 @@ using UnityEngine.UI;
 /// Save slot menu: starts or resumes a game from a slot, reloads itself, or goes back to the main
 /// menu through the loading scene.
 /// </summary>
-public class CDralaviaPlayMenu : CLogicBase
+public class CDralaviaPlayMenu : CLogic
 {
     public CDralaviaPlayMenu()
         : base()

@@ -5,7 +5,7 @@ using UnityEngine;
 /// <summary>
 /// Level 1-1 controller: player input in non-shooter mode, HUD panel shown, level music.
 /// </summary>
-public class CDralaviaRevolvingRiver : CLogicBase
+public class CDralaviaRevolvingRiver : CLogic
 {
     public CDralaviaRevolvingRiver()
         : base()

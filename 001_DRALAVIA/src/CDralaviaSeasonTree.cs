@@ -6,7 +6,7 @@ using UnityEngine;
 /// Level 0-2 controller: hub-area input with the dialog open, and the HUD shown only after the
 /// story has begun.
 /// </summary>
-public class CDralaviaSeasonTree : CLogicBase
+public class CDralaviaSeasonTree : CLogic
 {
     public CDralaviaSeasonTree()
         : base()

@@ -5,7 +5,7 @@ using UnityEngine;
 /// <summary>
 /// Level 3-3 controller: dialog input on, non-shooter input, HUD panel shown.
 /// </summary>
-public class CDralaviaSpitefulSpider : CLogicBase
+public class CDralaviaSpitefulSpider : CLogic
 {
     public CDralaviaSpitefulSpider()
         : base()

@@ -4,7 +4,7 @@ using UnityEngine;
 /// <summary>
 /// Story intro scene. Finishing it leads to level 0-2 through the loading scene.
 /// </summary>
-public class CDralaviaStoryIntro : CLogicBase
+public class CDralaviaStoryIntro : CLogic
 {
     public CDralaviaStoryIntro()
         : base()

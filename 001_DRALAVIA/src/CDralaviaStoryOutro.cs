@@ -4,7 +4,7 @@ using UnityEngine;
 /// <summary>
 /// Story outro scene, with the HUD and its buttons off. It leads to the outro credits.
 /// </summary>
-public class CDralaviaStoryOutro : CLogicBase
+public class CDralaviaStoryOutro : CLogic
 {
     public CDralaviaStoryOutro()
         : base()

@@ -6,7 +6,7 @@ using UnityEngine;
 /// Level 2-2 controller: the only level here that sets shooter input to true. The loading screen is
 /// hidden one second after start.
 /// </summary>
-public class CDralaviaTrickyTreetops : CLogicBase
+public class CDralaviaTrickyTreetops : CLogic
 {
     public CDralaviaTrickyTreetops()
         : base()

@@ -5,7 +5,7 @@ using UnityEngine;
 /// <summary>
 /// Level 2-3 controller: dialog input on, non-shooter input, HUD panel shown, level music.
 /// </summary>
-public class CDralaviaWildWasp : CLogicBase
+public class CDralaviaWildWasp : CLogic
 {
     public CDralaviaWildWasp()
         : base()

@@ -29,7 +29,7 @@ public class CDralaviaWildWaspPathMovement : DRALAVIA.CDralaviaPathMovement
 		int currentIndex = this._currentIndex;
 		// The next waypoint wraps around the path. With Up it is index+1 (the last index goes to
 		// 0), otherwise index-1 (0 goes to Count-1).
-		if (this.InitialMovementDirection == DRALAVIA.CDralaviaPathMovement.EInitialMovementDirection.Up)
+		if (this.InitialMovementDirection == MovementDirections.Forward)
 		{
 			currentIndex = this._currentIndex + 1;
 			if (currentIndex > this.Path.Count - 1)

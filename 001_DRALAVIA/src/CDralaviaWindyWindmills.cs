@@ -7,7 +7,7 @@ using UnityEngine;
 /// Level 3-1 controller. Besides the usual setup, it kills the player on leaving the playable
 /// horizontal band.
 /// </summary>
-public class CDralaviaWindyWindmills : CLogicBase
+public class CDralaviaWindyWindmills : CLogic
 {
     public CDralaviaWindyWindmills()
         : base()

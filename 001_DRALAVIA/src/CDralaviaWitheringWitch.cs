@@ -5,7 +5,7 @@ using UnityEngine;
 /// <summary>
 /// Level 0-3 controller: dialog mode and the witch fight flag stay on while the level is active.
 /// </summary>
-public class CDralaviaWitheringWitch : CLogicBase
+public class CDralaviaWitheringWitch : CLogic
 {
     public CDralaviaWitheringWitch()
         : base()

@@ -5,7 +5,7 @@ using DRALAVIA;
 /// Logic for the world-map scene; registers itself as the game manager's current logic on start and
 /// owns the map music for the scene's lifetime.
 /// </summary>
-public class CDralaviaWorldMap : CLogicBase
+public class CDralaviaWorldMap : CLogic
 {
     private static CDralaviaWorldMap m_Instance = null;
     public static CDralaviaWorldMap Instance

@@ -16,7 +16,7 @@ public class CDralaviaSettingsUIParams : CLogicParams
     }
 }
 
-public class CDralaviaSettingsMenu : CGuiLogicBase
+public class CDralaviaSettingsMenu : CLogicUGui
 {
     public CDralaviaSettingsMenu()
         : base()

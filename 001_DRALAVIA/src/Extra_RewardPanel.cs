@@ -24,7 +24,7 @@ public class CDralaviaRewardPanelParams : CLogicParams
     }
 }
 
-public class CDralaviaRewardPanel : CGuiLogicBase
+public class CDralaviaRewardPanel : CLogicUGui
 {
     private CDralaviaRewardPanelParams m_params = null;
     private CDralaviaReward m_rewardPanel = null;

@@ -9,7 +9,7 @@ public class HUBAreaParams : CLogicParams
 /// Hub logic; it sets the hub input flag while active and, unlike the levels, shows the HUD object
 /// itself, not its first child.
 /// </summary>
-class CDralaviaHUBScreen : CLogicBase
+class CDralaviaHUBScreen : CLogic
 {
     public HUBAreaParams Params;
     private static CDralaviaHUBScreen m_Instance = null;         // class called by GameOver-Screen Logic

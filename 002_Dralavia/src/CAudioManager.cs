@@ -220,7 +220,7 @@ public class CAudioManager : CDralaviaManagerBase
     /// Tries a single named prefab first, then a random container of the same name. The fade starts
     /// from silence and needs the sound already playing, since Fade returns early otherwise.
     /// </summary>
-    public CCategorizedAudio PlayAndFadeIn(string _Name, PlayType _PlayType, float _FadeDuration)
+    public CCategorizedAudio PlayAndFadeIn(string _Name, PlayType _PlayType = PlayType.Once, float _FadeDuration = 0f)
     {
         CCategorizedAudio l_CategorizedAudio = null;
         GameObject l_GameObject = GetGameObject(_Name);

@@ -9,7 +9,12 @@ public class CAutoDestruct : MonoBehaviour
 	{
 		Destroy = 0,
 		Deactivate,
-		Hide
+		Hide,
+		// Older spellings: the bubble goes once its animation is over, the sparkles are shown
+		// again by SetActive, the season effects stay under their parent and Unhide again.
+		EDDT_Animation = Destroy,
+		ParticleCheck = Deactivate,
+		EDDT_Parent = Hide
 	}
 
 	[SerializeField]

@@ -1033,7 +1033,7 @@ public class CFixedDragAndDropList<T> : CGuiElement where T : CGuiElement
         ResetListPosition();
         foreach (T element in m_Elements)
         {
-            element.SetParent(null);
+            element.SetParent((CGuiElement)null);
             GameObject.Destroy(element.gameObject);
         }
         m_Elements.Clear();

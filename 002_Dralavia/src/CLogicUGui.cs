@@ -401,6 +401,9 @@ public class CLogicUGui : CLogic, IGuiCallbackReceiver
 
     public string GuiScene { get { return Scene; } set { Scene = value; } }
 
+    // Set by the game logics for screens shown on top of others.
+    public bool IsPopup { get; set; }
+
     // Child GUI screens
     public List<CUGuiScreen> GuiScreens
     {

@@ -1,5 +1,6 @@
 using UnityEngine;
 using MoreMountains.Tools;
+using MoreMountains.CorgiEngine;
 
 namespace DRALAVIA
 {

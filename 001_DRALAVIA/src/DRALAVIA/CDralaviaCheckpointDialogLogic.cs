@@ -17,7 +17,7 @@ namespace DRALAVIA
 /// Dialog that offers to buy a checkpoint for points. The price is looked up by the current level
 /// and by the checkpoint's position in the LevelManager's list.
 /// </summary>
-public class CDralaviaCheckpointDialogLogic : CGuiLogicBase
+public class CDralaviaCheckpointDialogLogic : CLogicUGui
 {
     //Param
     DRALAVIA.CDralaviaCheckPoint          m_Checkpoint;

@@ -150,7 +150,7 @@ namespace DRALAVIA
 		{
 			// turn on attack mode (vulnerable => platform to platform switch overrule )
 		    if ( m_animator != null ) {
-		        m_animator.SetTrigger( DRALAVIA.CDralaviaAnimationStrings.AttackHash );
+		        m_animator.SetTrigger( CDralaviaAnimationStrings.AttackHash );
                 CAudioManager.Instance.PlayAndFadeIn( "sfx_eny_treestump_appear_00", PlayType.sfx, 0 );
             }
 

@@ -587,7 +587,7 @@ namespace DRALAVIA
             }
         }
 
-        public void DisableButton(bool _abort, bool _confirm, bool _info, bool _skip)
+        public void DisableButton(bool _abort, bool _confirm = false, bool _info = false, bool _skip = false)
         {
             if (_confirm)
             {

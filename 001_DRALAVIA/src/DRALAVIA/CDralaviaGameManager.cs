@@ -15,7 +15,7 @@ namespace DRALAVIA
         , IStateSerializer
     {
     //------------------------------------------------------------------------
-        public CLogicBase   m_CurrentLogic = null;
+        public CLogic   m_CurrentLogic = null;
         [HideInInspector]
         public string       m_currentWorldMapPoint = "1-1";
 

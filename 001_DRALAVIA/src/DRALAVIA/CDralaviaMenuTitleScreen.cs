@@ -8,7 +8,7 @@ namespace DRALAVIA
     /// <summary>
     /// Title screen logic: starts the title music once the splash screen ends and quits on Escape.
     /// </summary>
-    internal class CDralaviaMenuTitleScreen : CGuiLogicBase
+    internal class CDralaviaMenuTitleScreen : CLogicUGui
     {
         public CDralaviaMenuTitleScreen()
         {

@@ -169,7 +169,7 @@ namespace DRALAVIA {
             // Move Object
             if (MoveCauseCollisionSeason != CDralaviaSeasonManager.Season.A)
             {
-                CMainPlayable player = CDralaviaGameManager.GetInstance().Player;
+                CharacterBehavior player = CDralaviaGameManager.GetInstance().Player;
                 float xDif = player.transform.position.x - transform.position.x;
                 // Shifts the player so that the player's x ends at this object's x plus the
                 // offset. For example, with an offset x of 2 and a player 0.5 to the right, the

@@ -1,5 +1,6 @@
 using UnityEngine;
 using MoreMountains.CorgiEngine;
+using MoreMountains.Tools;
 
 namespace DRALAVIA
 {

@@ -1,9 +1,68 @@
 using System;
+using System.Collections.Generic;
 
 using System.Reflection;
 
 namespace Dralavia.VSL
 {
+    /// <summary>
+    /// A contact of a node: an input or an output, joined to other nodes' contacts by links.
+    /// </summary>
+    public class CNodeContact
+    {
+        /// <summary>
+        /// Direction of a contact.
+        /// </summary>
+        public enum ContactTypeEnum
+        {
+            Input,
+            Output
+        }
+
+        /// <summary>
+        /// Gets or sets the name of the contact, unique per direction on its node.
+        /// </summary>
+        public string Name { get; set; }
+
+        /// <summary>
+        /// Gets whether this contact is an input or an output.
+        /// </summary>
+        public ContactTypeEnum ContactType { get; private set; }
+
+        /// <summary>
+        /// Gets the node owning this contact.
+        /// </summary>
+        public CNode Parent { get; private set; }
+
+        private List<CNodeLink> m_Connections = new List<CNodeLink>();
+
+        /// <summary>
+        /// Gets the links of this contact.
+        /// </summary>
+        public List<CNodeLink> Connections
+        {
+            get { return m_Connections; }
+        }
+
+        /// <summary>
+        /// Gets a value indicating whether an input keeps more than one link; a new link to an
+        /// input that does not replaces its old one. Outputs always fan out.
+        /// </summary>
+        public virtual bool AllowsMultipleLinks
+        {
+            get { return false; }
+        }
+
+        /// <summary>
+        /// Attaches the contact to its node.
+        /// </summary>
+        public void Initialize(CNode parent, ContactTypeEnum contactType)
+        {
+            Parent = parent;
+            ContactType = contactType;
+        }
+    }
+
     /// <summary>
     /// The node contact attribute.
     /// </summary>

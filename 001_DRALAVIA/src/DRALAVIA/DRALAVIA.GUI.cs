@@ -1,0 +1,4 @@
+// Namespace the shop files import; nothing from it is used.
+namespace DRALAVIA.GUI
+{
+}

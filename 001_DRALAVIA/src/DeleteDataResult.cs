@@ -1,0 +1,9 @@
+/// <summary>
+/// Outcome of deleting a save.
+/// </summary>
+public enum DeleteDataResult
+{
+	NoError,
+	AccessError,
+	NoSpaceError
+}

@@ -1,0 +1,68 @@
+using UnityEngine;
+
+/// <summary>
+/// Root of a uGUI canvas in a logic's scene. On Start it registers with the CLogicUGui that owns
+/// its scene, which marks that logic's screens as initialised; events received through
+/// CGuiCallbackReceiver then go to that logic.
+/// </summary>
+public class CUGuiScreen : CGuiCallbackReceiver
+{
+    // Multiplies the canvas scale on small screen devices (CLogicUGui.OnSmallScreenDevice).
+    [SerializeField]
+    private float m_SmallScreenAdjustFactor = 1.0f;
+
+    private CLogicUGui m_ParentLogic = null;
+
+    private void Start()
+    {
+        if (m_ParentLogic == null && CLogicManager.Instance != null)
+        {
+            CLogicUGui logic = CLogicManager.Instance.GetLogicBySceneName(gameObject.scene.name) as CLogicUGui;
+            if (logic != null)
+            {
+                RegisterToLogic(logic);
+            }
+        }
+    }
+
+    public void RegisterToLogic(CLogicUGui _Logic)
+    {
+        _Logic.AddScreen(this);
+        _Logic.m_bScreenInit = true;
+    }
+
+    /// <summary>
+    /// Only drops the link; the logic keeps the screen in its list (it caches that list).
+    /// </summary>
+    public void UnregisterFromLogic()
+    {
+        ParentLogic = null;
+    }
+
+    /// <summary>
+    /// Called by the logic's OnEnd for each of its screens.
+    /// </summary>
+    public virtual void OnEnd()
+    {
+    }
+
+    public CLogicUGui ParentLogic
+    {
+        get { return m_ParentLogic; }
+        set
+        {
+            m_ParentLogic = value;
+            GuiCallbackReceiver = value;
+        }
+    }
+
+    public Canvas Canvas
+    {
+        get { return GetComponent<Canvas>(); }
+    }
+
+    public float SmallScreenAdjustFactor
+    {
+        get { return m_SmallScreenAdjustFactor; }
+    }
+}

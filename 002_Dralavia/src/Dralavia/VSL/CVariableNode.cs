@@ -1,0 +1,29 @@
+using System;
+
+using Dralavia.Xml;
+
+namespace Dralavia.VSL
+{
+    /// <summary>
+    /// Base class of variable nodes: a value that get-set nodes read and write.
+    /// </summary>
+    public abstract class CVariableNode : CVSLNode
+    {
+        /// <summary>
+        /// Whether the value is kept in the savegame; read from the "serializeToSaveGame"
+        /// attribute.
+        /// </summary>
+        public bool SerializeToSaveGame;
+
+        /// <summary>
+        /// Gets the type of the variable.
+        /// </summary>
+        public abstract Type VariableType { get; }
+
+        public override void DeSerialize(XmlNode myNode)
+        {
+            base.DeSerialize(myNode);
+            XmlHelper.ParseBool(myNode, "serializeToSaveGame", out SerializeToSaveGame);
+        }
+    }
+}

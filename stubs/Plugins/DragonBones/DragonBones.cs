@@ -1,0 +1,4 @@
+// Stand-in for DragonBones (outside asset): the game only imports the namespace.
+namespace DragonBones
+{
+}

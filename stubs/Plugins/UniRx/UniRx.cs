@@ -1,0 +1,4 @@
+// Stand-in for UniRx (outside library): the game only imports the namespace.
+namespace UniRx
+{
+}

@@ -1,0 +1,77 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using DRALAVIA;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Issue 2: the start boots the managers, reaches the title logic and quits on Escape.</summary>
+public class BootTests : GameTest
+{
+    static readonly string[] ManagerOrder =
+    {
+        "SteamManager", "LogicManager", "GuiManager", "LanguageManager", "SaveDataManager", "GameDataManager",
+        "AudioManager", "AchievementManager", "SteamAchievementManager", "StaticDataManager", "SettingsManager"
+    };
+
+    [Fact]
+    public void BootAddsTheManagersInOrderSetsTheFrameRateAndQueuesTheTitle()
+    {
+        Program.CreateBootScene();
+        StandInEngine.Step(3);
+
+        int at = -1;
+        foreach (string name in ManagerOrder)
+        {
+            int next = Log.IndexOf("AddManager: " + name, StringComparison.Ordinal);
+            Assert.True(next > at, name + " added out of order or not at all");
+            at = next;
+        }
+        Assert.Equal(CStaticDataManager.Instance.GetInt("TargetFrameRate"), Application.targetFrameRate);
+        Assert.True(Application.targetFrameRate > 0);
+        Assert.NotNull(CLogicManager.Instance.GetLogic<CDralaviaMenuTitleScreen>());
+        Assert.NotNull(CDralaviaMenuTitleScreen.Instance);
+    }
+
+    [Fact]
+    public void TitlePlaysTheTitleMusicOnceTheSplashIsOver()
+    {
+        Program.CreateBootScene();
+        StandInEngine.Step(5);
+
+        Assert.True(CAudioManager.Instance.IsPlaying("Title"));
+        Assert.False(CAudioManager.Instance.IsPlaying("lvl_Boss_Final_theme"));
+    }
+
+    [Fact]
+    public void TitlePlaysTheFinalBossThemeWithTheMelodyCheat()
+    {
+        Program.CreateBootScene();
+        CDralaviaGameManager.GetInstance().m_melodieCheat = true;
+        StandInEngine.Step(5);
+
+        Assert.True(CAudioManager.Instance.IsPlaying("lvl_Boss_Final_theme"));
+        Assert.False(CAudioManager.Instance.IsPlaying("Title"));
+    }
+
+    [Fact]
+    public void EscapeOnTheTitleQuitsTheProgram()
+    {
+        string host = Path.Combine(AppContext.BaseDirectory, "DralaviaHost.dll");
+        var info = new ProcessStartInfo("dotnet", "\"" + host + "\"")
+        {
+            WorkingDirectory = Root, RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false
+        };
+        using (Process p = Process.Start(info))
+        {
+            string line, log = string.Empty;
+            while ((line = p.StandardOutput.ReadLine()) != null && !line.Contains("StartLogic: DRALAVIA.CDralaviaMenuTitleScreen")) log += line + "\n";
+            Assert.NotNull(line);
+            p.StandardInput.WriteLine("Escape");
+            log += p.StandardOutput.ReadToEnd();
+            Assert.True(p.WaitForExit(30000), "the program did not end");
+            Assert.Contains("OnApplicationQuit: removing 11 managers", log);
+            Assert.DoesNotContain("ran ", log);
+        }
+    }
+}

@@ -1,0 +1,33 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Each test starts from a fresh stand-in world, run from the repository root, with its log captured.</summary>
+public abstract class GameTest : IDisposable
+{
+    protected static readonly string Root = FindRoot();
+    readonly StringWriter m_Log = new StringWriter();
+    readonly TextWriter m_Console = Console.Out;
+
+    protected GameTest()
+    {
+        Directory.SetCurrentDirectory(Root);
+        StandInEngine.SetPersistentDataPath(Path.Combine(Path.GetTempPath(), "DralaviaTests", Environment.ProcessId.ToString()));
+        Console.SetOut(m_Log);
+        StandInEngine.Reset();
+    }
+
+    protected string Log { get { return m_Log.ToString(); } }
+
+    public void Dispose() { Console.SetOut(m_Console); }
+
+    static string FindRoot()
+    {
+        for (DirectoryInfo d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
+            if (File.Exists(Path.Combine(d.FullName, "Dralavia.csproj"))) return d.FullName;
+        throw new InvalidOperationException("repository root not found");
+    }
+}
