@@ -47,7 +47,7 @@ public static class Program
         SceneManager.sceneLoaded += AddGuiCanvas;
         new GameObject("GameManager").AddComponent<CDralaviaGameManager>();
         new GameObject("InputManager").AddComponent<InputManager>();
-        new GameObject("AudioMixer").AddComponent<CDralaviaAudioMixer>();
+        new GameObject("AudioMixer", typeof(CDontDestroyOnLoad)).AddComponent<CDralaviaAudioMixer>();
 
         var init = new GameObject("GameInit");
         init.SetActive(false);

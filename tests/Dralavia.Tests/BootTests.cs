@@ -39,7 +39,9 @@ public class BootTests : GameTest
         Program.CreateBootScene();
         StandInEngine.Step(5);
 
-        Assert.True(CAudioManager.Instance.IsPlaying("Title"));
+        Assert.True(CAudioManager.Instance.IsPlaying("lvl_main_theme"));
+        Assert.True(CDralaviaAudioMixer.Instance);
+        Assert.Equal("Title", CDralaviaAudioMixer.Instance.m_CurrentPlaySound);
         Assert.False(CAudioManager.Instance.IsPlaying("lvl_Boss_Final_theme"));
     }
 
@@ -51,7 +53,7 @@ public class BootTests : GameTest
         StandInEngine.Step(5);
 
         Assert.True(CAudioManager.Instance.IsPlaying("lvl_Boss_Final_theme"));
-        Assert.False(CAudioManager.Instance.IsPlaying("Title"));
+        Assert.False(CAudioManager.Instance.IsPlaying("lvl_main_theme"));
     }
 
     [Fact]

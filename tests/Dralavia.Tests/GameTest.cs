@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
 
@@ -24,9 +25,9 @@ public abstract class GameTest : IDisposable
 
     public void Dispose() { Console.SetOut(m_Console); }
 
-    static string FindRoot()
+    static string FindRoot([CallerFilePath] string source = "")
     {
-        for (DirectoryInfo d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
+        for (DirectoryInfo d = new DirectoryInfo(Path.GetDirectoryName(source)); d != null; d = d.Parent)
             if (File.Exists(Path.Combine(d.FullName, "Dralavia.csproj"))) return d.FullName;
         throw new InvalidOperationException("repository root not found");
     }

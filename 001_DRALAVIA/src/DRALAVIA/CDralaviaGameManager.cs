@@ -136,7 +136,7 @@ namespace DRALAVIA
 //------------------------------------------------------------------------
         public void LoadSaveGames()
         {
-            for (int i = 0; i < 5; i++)
+            for (int i = 0; i < SaveGames.Length; i++)
             {
                 SaveGameData _data = new SaveGameData();
                 CSaveDataManager.Instance.ReadDataFromSlot("User", i, _data, OnSaveGameLoaded);
@@ -155,7 +155,7 @@ namespace DRALAVIA
             SlotsLoaded = LoadData;
             SaveGames = new SaveGameData[4];
 
-            for (int i = 0; i < 5; i++)
+            for (int i = 0; i < SaveGames.Length; i++)
             {
                 SaveGameData _data = new SaveGameData();
                 CSaveDataManager.Instance.ReadDataFromSlot("User", i, _data, OnSaveGameLoaded);

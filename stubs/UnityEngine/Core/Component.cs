@@ -11,7 +11,7 @@ namespace UnityEngine
         internal bool m_Awoken;
         internal bool m_Started;
 
-        internal override bool IsAlive { get { return !m_Destroyed && !ReferenceEquals(m_GameObject, null); } }
+        internal override bool IsAlive { get { return !m_Destroyed && !ReferenceEquals(m_GameObject, null) && !m_GameObject.m_Destroyed; } }
         internal override string GetNameInternal() { return ReferenceEquals(m_GameObject, null) ? base.GetNameInternal() : m_GameObject.name; }
         internal override void SetNameInternal(string value) { if (ReferenceEquals(m_GameObject, null)) base.SetNameInternal(value); else m_GameObject.name = value; }
 

@@ -162,8 +162,9 @@ namespace UnityEngine
 
         static void ResetGameStatics()
         {
-            Assembly game = AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(a => a.GetName().Name == "Assembly-CSharp");
-            if (game == null) return;
+            Assembly game;
+            try { game = Assembly.Load("Assembly-CSharp"); }
+            catch (IOException) { return; }
             if (s_StaticSnapshot == null)
             {
                 s_StaticSnapshot = new Dictionary<FieldInfo, object>();
