@@ -155,16 +155,19 @@ namespace UnityEngine
             Resources.ClearCache();
             if (Directory.Exists(Application.s_PersistentDataPath)) Directory.Delete(Application.s_PersistentDataPath, true);
             SceneManager.Reset(firstScene);
-            foreach (Type t in typeof(StandInEngine).Assembly.GetTypes())
-                t.GetMethod("ResetInternal", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public, null, Type.EmptyTypes, null)?.Invoke(null, null);
-            ResetGameStatics();
+            Assembly game = ResetGameStatics();
+            foreach (Assembly a in new[] { typeof(StandInEngine).Assembly, game })
+                foreach (Type t in a == null ? new Type[0] : SafeTypes(a))
+                    if (!t.ContainsGenericParameters)
+                        t.GetMethod("ResetInternal", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null)?.Invoke(null, null);
         }
 
-        static void ResetGameStatics()
+        /// <summary>The stand-in's own statics and the plug-ins' reset through a static ResetInternal().</summary>
+        static Assembly ResetGameStatics()
         {
             Assembly game;
             try { game = Assembly.Load("Assembly-CSharp"); }
-            catch (IOException) { return; }
+            catch (IOException) { return null; }
             if (s_StaticSnapshot == null)
             {
                 s_StaticSnapshot = new Dictionary<FieldInfo, object>();
@@ -175,7 +178,7 @@ namespace UnityEngine
                     foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                         if (!f.IsLiteral && !f.IsInitOnly) s_StaticSnapshot[f] = Snapshot(f.GetValue(null));
                 }
-                return;
+                return game;
             }
             foreach (var pair in s_StaticSnapshot)
             {
@@ -184,6 +187,7 @@ namespace UnityEngine
                 else if (first is DictSnapshot ds) { ds.Dict.Clear(); foreach (DictionaryEntry e in ds.Items) ds.Dict[e.Key] = e.Value; first = ds.Dict; }
                 pair.Key.SetValue(null, first);
             }
+            return game;
         }
 
         sealed class ListSnapshot { public IList List; public object[] Items; }

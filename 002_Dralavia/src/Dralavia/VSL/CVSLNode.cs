@@ -29,7 +29,7 @@ namespace Dralavia.VSL
         /// <summary>
         /// Nodes updated in the current pass; the container clears it before each pass.
         /// </summary>
-        public static HashSet<CVSLNode> UpdatedList = new HashSet<CVSLNode>();
+        public static List<CVSLNode> UpdatedList = new List<CVSLNode>();
 
         private bool m_IsTriggerNode;
 
@@ -159,12 +159,6 @@ namespace Dralavia.VSL
         /// </summary>
         public virtual void DeSerializeFromSaveGame(IVSLSerializable serialized)
         {
-        }
-
-        internal static void ResetInternal()
-        {
-            DoRecursiveUpdate = false;
-            UpdatedList.Clear();
         }
     }
 }
