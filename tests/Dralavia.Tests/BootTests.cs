@@ -20,17 +20,34 @@ public class BootTests : GameTest
         Program.CreateBootScene();
         StandInEngine.Step(3);
 
+        AssertAddedInOrder(ManagerOrder);
+        Assert.DoesNotContain("PS4", Log);
+        Assert.Equal(CStaticDataManager.Instance.GetInt("TargetFrameRate"), Application.targetFrameRate);
+        Assert.True(Application.targetFrameRate > 0);
+        Assert.NotNull(CLogicManager.Instance.GetLogic<CDralaviaMenuTitleScreen>());
+        Assert.NotNull(CDralaviaMenuTitleScreen.Instance);
+    }
+
+    [Fact]
+    public void BootOnPS4AddsTheStorageProviderAndTheTrophyManagerInTheirPlaces()
+    {
+        StandInEngine.SetPlatform(RuntimePlatform.PS4);
+        Program.CreateBootScene();
+        StandInEngine.Step(3);
+
+        AssertAddedInOrder("LanguageManager", "PS4 Storage Provider", "SaveDataManager",
+            "SteamAchievementManager", "PS4TrophyManager", "StaticDataManager");
+    }
+
+    void AssertAddedInOrder(params string[] names)
+    {
         int at = -1;
-        foreach (string name in ManagerOrder)
+        foreach (string name in names)
         {
             int next = Log.IndexOf("AddManager: " + name, StringComparison.Ordinal);
             Assert.True(next > at, name + " added out of order or not at all");
             at = next;
         }
-        Assert.Equal(CStaticDataManager.Instance.GetInt("TargetFrameRate"), Application.targetFrameRate);
-        Assert.True(Application.targetFrameRate > 0);
-        Assert.NotNull(CLogicManager.Instance.GetLogic<CDralaviaMenuTitleScreen>());
-        Assert.NotNull(CDralaviaMenuTitleScreen.Instance);
     }
 
     [Fact]
