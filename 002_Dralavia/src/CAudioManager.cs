@@ -452,6 +452,7 @@ public class CAudioManager : CDralaviaManagerBase
             GameObject l_GameObject = GameObject.Instantiate(l_PrefabGameObject);
             l_GameObject.name = _Name;
             l_GameObject.transform.parent = m_AudioPrefabsContainer.transform;
+            l_GameObject.GetComponent<CCategorizedAudio>().Init();
             m_CategorizedAudios.Add(_Name, l_GameObject.GetComponent<CCategorizedAudio>());
             return l_GameObject;
         }
@@ -508,7 +509,7 @@ public class CAudioManager : CDralaviaManagerBase
 
         foreach (CCategorizedAudio audio in m_CategorizedAudios.Values)
         {
-            if (audio.m_Prio > ca.m_Prio || (stopAudio != null && audio.m_Prio > stopAudio.m_Prio))
+            if (audio.IsPlaying() && audio.m_Prio > ca.m_Prio && (stopAudio == null || audio.m_Prio > stopAudio.m_Prio))
             {
                 stopAudio = audio;
             }

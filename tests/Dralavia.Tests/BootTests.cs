@@ -37,6 +37,7 @@ public class BootTests : GameTest
 
         AssertAddedInOrder("LanguageManager", "PS4 Storage Provider", "SaveDataManager",
             "SteamAchievementManager", "PS4TrophyManager", "StaticDataManager");
+        CDralaviaMasterManager.Instance.OnApplicationQuit();
     }
 
     void AssertAddedInOrder(params string[] names)
