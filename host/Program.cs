@@ -47,7 +47,9 @@ public static class Program
         SceneManager.sceneLoaded += AddGuiCanvas;
         new GameObject("GameManager").AddComponent<CDralaviaGameManager>();
         new GameObject("InputManager").AddComponent<InputManager>();
-        new GameObject("AudioMixer", typeof(CDontDestroyOnLoad)).AddComponent<CDralaviaAudioMixer>();
+        CDralaviaAudioMixer mixer = new GameObject("AudioMixer", typeof(CDontDestroyOnLoad)).AddComponent<CDralaviaAudioMixer>();
+        mixer.m_audioSnapshots = Array.ConvertAll(new[] { "ingame", "season_active", "patty_whistle", "death", "boss_death" },
+            n => new UnityEngine.Audio.AudioMixerSnapshot { name = n });
 
         var init = new GameObject("GameInit");
         init.SetActive(false);

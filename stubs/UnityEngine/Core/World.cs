@@ -27,7 +27,7 @@ namespace UnityEngine
                 return s_Objects.Where(g => g.IsAlive && g.activeInHierarchy).Cast<Object>().ToList();
             return s_Objects.Where(g => g.IsAlive && g.activeInHierarchy)
                 .SelectMany(g => g.m_Components)
-                .Where(c => c.IsAlive && type.IsInstanceOfType(c) && (!(c is Behaviour b) || b.m_Enabled))
+                .Where(c => c.IsAlive && type.IsInstanceOfType(c))
                 .Cast<Object>().ToList();
         }
 
