@@ -7,28 +7,9 @@ namespace MoreMountains.Tools
 	/// Singleton that survives scene loads. The first instance stays; later copies destroy their
 	/// object.
 	/// </summary>
-	public partial class PersistentSingleton<T> : MonoBehaviour where T : Component
+	public partial class PersistentSingleton<T> : Singleton<T> where T : Component
 	{
-		protected static T _instance;
-
-		public static T Instance
-		{
-			get
-			{
-				if (_instance == null)
-				{
-					_instance = FindObjectOfType<T>();
-					if (_instance == null)
-					{
-						GameObject obj = new GameObject(typeof(T).Name);
-						_instance = obj.AddComponent<T>();
-					}
-				}
-				return _instance;
-			}
-		}
-
-		protected virtual void Awake()
+		protected override void Awake()
 		{
 			if (_instance == null)
 			{
