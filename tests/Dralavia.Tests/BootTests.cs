@@ -84,12 +84,19 @@ public class BootTests : GameTest
         };
         using (Process p = Process.Start(info))
         {
-            string line, log = string.Empty;
-            while ((line = p.StandardOutput.ReadLine()) != null && !line.Contains("StartLogic: DRALAVIA.CDralaviaMenuTitleScreen")) log += line + "\n";
-            Assert.NotNull(line);
-            p.StandardInput.WriteLine("Escape");
-            log += p.StandardOutput.ReadToEnd();
-            Assert.True(p.WaitForExit(30000), "the program did not end");
+            var reading = System.Threading.Tasks.Task.Run(() =>
+            {
+                string line, log = string.Empty;
+                while ((line = p.StandardOutput.ReadLine()) != null && !line.Contains("StartLogic: DRALAVIA.CDralaviaMenuTitleScreen")) log += line + "\n";
+                Assert.NotNull(line);
+                p.StandardInput.WriteLine("Escape");
+                return log + p.StandardOutput.ReadToEnd();
+            });
+            bool ended;
+            try { ended = reading.Wait(60000) && p.WaitForExit(30000); }
+            finally { if (!p.HasExited) p.Kill(); }
+            Assert.True(ended, "the program did not end");
+            string log = reading.Result;
             Assert.Contains("OnApplicationQuit: removing 11 managers", log);
             Assert.DoesNotContain("ran ", log);
         }
