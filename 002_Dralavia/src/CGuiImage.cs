@@ -79,7 +79,7 @@ public class CGuiImage : CGuiElement
 
 	/// <summary>
 	/// Uniform scale by target/current width. For example, 200 over a measured width of 100 scales
-	/// the sprite by 2. Only Size.x is updated. A zero measured width divides by zero.
+	/// the sprite by 2, and Size with it. A zero measured width divides by zero.
 	/// </summary>
 	public void ScaleToHSize(float _fSizeH)
 	{
@@ -87,7 +87,7 @@ public class CGuiImage : CGuiElement
 		float num = _fSizeH / m_vSize.x;
 		m_Sprite.scale *= num;
 		Vector3 size = Size;
-		size.x *= num;
+		size *= num;
 		Size = size;
 	}
 
@@ -97,7 +97,7 @@ public class CGuiImage : CGuiElement
 		float num = _fSizeV / m_vSize.y;
 		m_Sprite.scale *= num;
 		Vector3 size = Size;
-		size.y *= num;
+		size *= num;
 		Size = size;
 	}
 

@@ -80,6 +80,7 @@ namespace UnityEngine
         public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
         public static Resolution[] resolutions { get { return new[] { currentResolution }; } }
         public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
+        internal static void ResetInternal() { width = 1280; height = 720; fullScreen = false; }
     }
 
     public enum CursorLockMode { None = 0, Locked = 1, Confined = 2 }

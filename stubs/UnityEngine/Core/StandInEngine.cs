@@ -93,6 +93,7 @@ namespace UnityEngine
             Invokes.Run();
             Coroutines.Resume("update");
             Broadcast("LateUpdate");
+            Camera.RenderFrame();
             Coroutines.Resume("end");
             World.ProcessDestroys(true);
 

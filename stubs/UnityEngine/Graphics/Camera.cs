@@ -48,7 +48,7 @@ namespace UnityEngine
         public static Camera[] allCameras { get { return FindObjectsOfType<Camera>().Where(c => c.enabled).ToArray(); } }
         public static int allCamerasCount { get { return allCameras.Length; } }
 
-        public void Render() { }
+        public void Render() { RenderInternal(); }
 
         public Matrix4x4 projectionMatrix
         {

@@ -1,0 +1,346 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Issue 12, jobs 1 to 5: the framework's GUI as a caller of the library starts it.</summary>
+public class FrameworkGuiTests : GameTest
+{
+    /// <summary>The GUI manager as CDralaviaGameInit adds it.</summary>
+    static CGuiManager GuiManager()
+    {
+        CGuiManager.PreventGuiScalingOnResolutionChange = true;
+        CGuiManager gui = CDralaviaMasterManager.Instance.AddManager<CGuiManager>("GuiManager");
+        gui.RecalcDelayFrames = 30;
+        return gui;
+    }
+
+    /// <summary>A GUI screen from CGuiCreator, its camera rendered by the camera combiner, and its root element.</summary>
+    static CGuiElement GuiRoot()
+    {
+        GameObject screen = CGuiCreator.CreateGuiScreen(null);
+        CameraCombinerHandler.RegisterCamera(screen.GetComponent<Camera>());
+        return screen.transform.Find("GuiNull").GetComponent<CGuiElement>();
+    }
+
+    /// <summary>An element of that kind under the parent, at a local position, as a scene holds one.</summary>
+    static T Element<T>(Component parent, string name, Vector3 local, Vector2 size) where T : CGuiElement
+    {
+        GameObject go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        go.transform.localPosition = local;
+        T element = go.AddComponent<T>();
+        element.m_vSize = size;
+        return element;
+    }
+
+    // ---- Job 1: fit to screen ----
+
+    [Fact]
+    public void AfterAScreenSizeChangeTheGuiKeepsEdgeDistancesTellsListenersAndDoesItAgainLater()
+    {
+        CGuiManager gui = GuiManager();
+        CGuiElement root = GuiRoot();
+        CGuiElement corner = Element<CGuiElement>(root, "TopRight", new Vector3(600f, 300f, 0f), new Vector2(40f, 40f));
+        corner.gameObject.AddComponent<CGuiPositionAdjComponent>();
+        CGuiElement centre = Element<CGuiElement>(root, "Centre", new Vector3(0f, 0f, 0f), new Vector2(40f, 40f));
+        centre.gameObject.AddComponent<CGuiPositionAdjComponent>();
+        int changes = 0;
+        gui.OnResolutionChanged += () => changes++;
+        StandInEngine.Step(3);
+        Assert.Equal(new Vector3(600f, 300f, 10f), corner.transform.position);
+
+        Screen.SetResolution(2560, 1080, true);
+        StandInEngine.Step(2);
+        // 2560x1080 is 1.5 times the first height: the virtual half size is 1280x540, and 40 units stay to each edge.
+        Assert.Equal(1240f, corner.transform.position.x, 3);
+        Assert.Equal(480f, corner.transform.position.y, 3);
+        Assert.Equal(Vector3.zero, (Vector3)(Vector2)centre.transform.position);
+        Assert.Equal(1, changes);
+
+        StandInEngine.Step(29);
+        Assert.Equal(1, changes);
+        StandInEngine.Step(1);
+        Assert.Equal(2, changes);
+        Assert.Equal(1240f, corner.transform.position.x, 3);
+    }
+
+    // ---- Job 2: element tree and buttons ----
+
+    /// <summary>Gets the GUI events that bubble up to the object it is set on.</summary>
+    sealed class Receiver : IGuiCallbackReceiver
+    {
+        public readonly List<string> Events = new List<string>();
+        public void OnGuiEvent(string _EventName, bool _bEventStart) { Events.Add(_EventName); }
+        public void OnGuiButtonEvent(CGuiButton _Button, CStateObjects.EState _eState, string _EventIdentifier) { Events.Add(_EventIdentifier + " " + _eState); }
+        public void OnUGuiEvent(UnityEngine.EventSystems.EventTriggerType _EventType, UnityEngine.UI.Selectable _Selectable) { }
+    }
+
+    /// <summary>The pointer on the screen pixel that the GUI camera shows at that world point.</summary>
+    static void PointAt(CGuiElement element, Vector3 world)
+    {
+        StandInEngine.SetMousePosition(element.GetCamera().WorldToScreenPoint(world));
+    }
+
+    /// <summary>A button with a child element with a renderer for each state, as a prefab holds it.</summary>
+    static CGuiButton Button(Component parent, string name, Vector3 local)
+    {
+        CGuiButton button = Element<CGuiButton>(parent, name, local, new Vector2(100f, 40f));
+        button.EventIdentifier = name;
+        foreach (CStateObjects.EState state in new[] { CStateObjects.EState.STATE_NORMAL, CStateObjects.EState.STATE_OVER, CStateObjects.EState.STATE_PRESSED })
+        {
+            CGuiElement look = Element<CGuiElement>(button, state.ToString(), Vector3.zero, Vector2.zero);
+            look.gameObject.AddComponent<SpriteRenderer>();
+            button.m_StateObjects[state] = look.gameObject;
+        }
+        return button;
+    }
+
+    static bool Shown(CGuiButton button, CStateObjects.EState state)
+    {
+        return button.m_StateObjects[state].GetComponent<Renderer>().enabled;
+    }
+
+    [Fact]
+    public void AButtonUnderThePointerGoesOverPressedAndOverWithItsSoundLookAndEventsToTheReceiver()
+    {
+        CAudioManager audio = CDralaviaMasterManager.Instance.AddManager<CAudioManager>("AudioManager");
+        CGuiElement root = GuiRoot();
+        var receiver = new Receiver();
+        root.GetScreen().GuiCallbackReceiver = receiver;
+        CGuiButton ok = Button(root, "Ok", new Vector3(100f, 50f, 0f));
+        ok.SfxPress = "sfx_ui_checkpoint_00";
+        ok.m_bUseStateScales = true;
+
+        PointAt(root, new Vector3(140f, 60f, 10f));
+        StandInEngine.Step(2);
+        Assert.Equal(CStateObjects.EState.STATE_OVER, ok.State);
+        Assert.True(Shown(ok, CStateObjects.EState.STATE_OVER) && !Shown(ok, CStateObjects.EState.STATE_NORMAL));
+        StandInEngine.PressButton("Fire1");
+        StandInEngine.Step();
+        Assert.Equal(CStateObjects.EState.STATE_PRESSED, ok.State);
+        Assert.True(audio.IsPlaying("sfx_ui_checkpoint_00"));
+        StandInEngine.Step(7);
+        Assert.True(Shown(ok, CStateObjects.EState.STATE_PRESSED) && !Shown(ok, CStateObjects.EState.STATE_OVER));
+        Assert.Equal(new Vector3(1.15f, 1.15f, 1f), ok.transform.localScale);
+        StandInEngine.ReleaseButton("Fire1");
+        StandInEngine.Step();
+
+        // The first over came while the button was still locked from its showing up.
+        Assert.Equal(new[] { "Ok STATE_PRESSED", "Ok STATE_OVER" }, receiver.Events);
+        PointAt(root, new Vector3(-300f, 60f, 10f));
+        StandInEngine.Step(2);
+        Assert.Equal(CStateObjects.EState.STATE_NORMAL, ok.State);
+        Assert.Equal("Ok STATE_NORMAL", receiver.Events.Last());
+    }
+
+    /// <summary>A caller's filter: it keeps the named button from changing state.</summary>
+    sealed class Refuse : IGuiButtonFilter
+    {
+        readonly string m_Name;
+        public Refuse(string name) { m_Name = name; }
+        public bool ButtonAllowed(CGuiButton _Button, CStateObjects.EState _TargetState) { return _Button.name != m_Name; }
+    }
+
+    [Fact]
+    public void OfOverlappingButtonsTheOneOfHigherPriorityTakesThePressUnlessAFilterRefusesIt()
+    {
+        CGuiManager gui = GuiManager();
+        CGuiElement root = GuiRoot();
+        CGuiButton low = Button(root, "Low", new Vector3(0f, 0f, 0f));
+        CGuiButton high = Button(root, "High", new Vector3(20f, 0f, 0f));
+        high.Priority = 1f;
+        PointAt(root, new Vector3(10f, 0f, 10f));
+        StandInEngine.Step(2);
+        StandInEngine.PressButton("Fire1");
+        StandInEngine.Step();
+        Assert.Equal(CStateObjects.EState.STATE_PRESSED, high.State);
+        Assert.Equal(CStateObjects.EState.STATE_OVER, low.State);
+        Assert.True(gui.IsAnyButtonPressed() && gui.IsAnyButtonOver());
+
+        StandInEngine.ReleaseButton("Fire1");
+        StandInEngine.Step();
+        var refuse = new Refuse("High");
+        CGuiButton.AddButtonFilter(refuse, 1);
+        StandInEngine.PressButton("Fire1");
+        StandInEngine.Step();
+        Assert.Equal(CStateObjects.EState.STATE_OVER, high.State);
+        Assert.Equal(CStateObjects.EState.STATE_PRESSED, low.State);
+        Assert.True(CGuiButton.RemoveButtonFilter(refuse));
+        Assert.False(CGuiButton.RemoveButtonFilter(refuse));
+    }
+
+    /// <summary>A caller's group callback, set on the buttons.</summary>
+    sealed class Selections : CGuiButtonGroupCallback
+    {
+        public readonly List<string> Calls = new List<string>();
+        public override void OnSelection(CGuiButton _Button, bool _bSelected) { Calls.Add(_Button.name + " " + _bSelected); }
+    }
+
+    static void Click(CGuiElement root, Vector3 world)
+    {
+        PointAt(root, world);
+        StandInEngine.Step(2);
+        StandInEngine.PressButton("Fire1");
+        StandInEngine.Step();
+        StandInEngine.ReleaseButton("Fire1");
+        StandInEngine.Step();
+    }
+
+    [Fact]
+    public void AGroupKeepsOneOfItsButtonsSelectedAndACheckButtonTogglesWithEachPress()
+    {
+        CGuiElement root = GuiRoot();
+        CGuiButtonGroup group = Element<CGuiButtonGroup>(root, "Group", Vector3.zero, Vector2.zero);
+        var selections = new Selections();
+        CGuiButton left = Button(group, "Left", new Vector3(-100f, 0f, 0f));
+        CGuiButton right = Button(group, "Right", new Vector3(100f, 0f, 0f));
+        foreach (CGuiButton b in new[] { left, right }) { b.IsGroupButton = true; b.GroupCallback = selections; }
+        CGuiButton check = Button(root, "Check", new Vector3(0f, 200f, 0f));
+        check.CheckButton = true;
+        check.SelectedObject = Element<CGuiElement>(check, "Tick", Vector3.zero, Vector2.zero).gameObject;
+        check.SelectedObject.AddComponent<SpriteRenderer>();
+        StandInEngine.Step();
+        Assert.Equal(new[] { left, right }, group.Buttons);
+
+        Click(root, new Vector3(-100f, 0f, 10f));
+        Click(root, new Vector3(100f, 0f, 10f));
+        Assert.Equal(new[] { "Left True", "Left False", "Right True" }, selections.Calls);
+        Assert.Same(right, group.GetSelected());
+        Assert.False(left.Selected);
+
+        Click(root, new Vector3(0f, 200f, 10f));
+        Assert.True(check.Selected);
+        Assert.True(check.SelectedObject.GetComponent<Renderer>().enabled);
+        Click(root, new Vector3(0f, 200f, 10f));
+        StandInEngine.Step();
+        Assert.False(check.Selected);
+        Assert.False(check.SelectedObject.GetComponent<Renderer>().enabled);
+    }
+
+    [Fact]
+    public void RenderAndEnableFlagsPassDownTheTreeAndAHiddenOrDisabledButtonIgnoresThePointer()
+    {
+        CGuiElement root = GuiRoot();
+        CGuiElement panel = Element<CGuiElement>(root, "Panel", Vector3.zero, new Vector2(400f, 400f));
+        CGuiElement picture = Element<CGuiElement>(panel, "Picture", Vector3.zero, Vector2.zero);
+        picture.gameObject.AddComponent<SpriteRenderer>();
+        CGuiButton ok = Button(panel, "Ok", Vector3.zero);
+        PointAt(root, new Vector3(0f, 0f, 10f));
+
+        panel.RenderActive = false;
+        StandInEngine.Step(2);
+        Assert.False(picture.RenderActive || picture.GetComponent<Renderer>().enabled);
+        Assert.Equal(CStateObjects.EState.STATE_NORMAL, ok.State);
+        panel.RenderActive = true;
+        panel.Enabled = false;
+        StandInEngine.Step(2);
+        Assert.True(picture.GetComponent<Renderer>().enabled);
+        Assert.False(ok.Enabled);
+        Assert.Equal(CStateObjects.EState.STATE_NORMAL, ok.State);
+        panel.Enabled = true;
+        StandInEngine.Step(2);
+        Assert.Equal(CStateObjects.EState.STATE_OVER, ok.State);
+
+        // An inactive element leaves its parent's list and comes back when active again.
+        picture.gameObject.SetActive(false);
+        Assert.Null(picture.GetParent());
+        picture.gameObject.SetActive(true);
+        Assert.Same(panel, picture.GetParent());
+    }
+
+    [Fact]
+    public void HitTestsTakeTheAlignedRectangleThroughTheScreenCameraAndChildrenCount()
+    {
+        CGuiElement root = GuiRoot();
+        CGuiElement label = Element<CGuiElement>(root, "Label", new Vector3(100f, 100f, 0f), new Vector2(100f, 40f));
+        label.AlignH = CGuiElement.EAlignH.Left;
+        label.AlignV = CGuiElement.EAlignV.Top;
+        CGuiElement badge = Element<CGuiElement>(label, "Badge", new Vector3(-50f, 0f, 0f), new Vector2(20f, 20f));
+        Camera camera = root.GetCamera();
+        System.Func<float, float, Vector3> at = (x, y) => camera.WorldToScreenPoint(new Vector3(x, y, 10f));
+
+        Assert.Same(root.GetScreen().GuiCamera, camera);
+        Assert.True(label.HitTest(at(190f, 70f)));
+        Assert.False(label.HitTest(at(90f, 70f)));
+        Assert.False(label.HitTest(at(150f, 110f)));
+        Assert.False(label.HitTest(at(45f, 100f)));
+        Assert.True(label.HitTestSelfAndChilds(at(45f, 100f)));
+        Assert.False(Element<CGuiElement>(new GameObject("Loose").transform, "Off", Vector3.zero, Vector2.one).HitTest(at(0f, 0f)));
+    }
+
+    [Fact]
+    public void ABackButtonSendsItsEventWhenTheBackKeyIsReleased()
+    {
+        CDralaviaMasterManager.Instance.AddManager<CInputManager>("InputManager");
+        CGuiElement root = GuiRoot();
+        var receiver = new Receiver();
+        root.GetScreen().GuiCallbackReceiver = receiver;
+        CGuiBackButton back = Element<CGuiBackButton>(root, "Back", new Vector3(500f, 300f, 0f), new Vector2(50f, 50f));
+        back.EventIdentifier = "Back";
+        StandInEngine.Step(2);
+        Assert.Empty(receiver.Events);
+
+        StandInEngine.TapKey(KeyCode.Escape);
+        Assert.Equal(new[] { "Back STATE_OVER" }, receiver.Events);
+    }
+
+    [Fact]
+    public void AnImageTakesItsSizeFromItsSpriteAndScalingKeepsItsProportions()
+    {
+        CGuiElement root = GuiRoot();
+        var atlas = new GameObject("Atlas").AddComponent<tk2dSpriteCollectionData>();
+        atlas.spriteDefinitions = new[] { new tk2dSpriteDefinition { positions = new[] { new Vector3(-50f, -25f, 0f), new Vector3(50f, -25f, 0f), new Vector3(50f, 25f, 0f), new Vector3(-50f, 25f, 0f) } } };
+        CGuiImage image = CGuiCreator.CreateGuiImage(root.gameObject).GetComponent<CGuiImage>();
+        CGuiImage sliced = CGuiCreator.CreateGuiImageSliced(root.gameObject).GetComponent<CGuiImage>();
+        StandInEngine.Step();
+        image.Sprite.collection = atlas;
+
+        image.RecalculateSize();
+        Assert.Equal(new Vector2(100f, 50f), image.Size);
+        image.ScaleToHSize(200f);
+        Assert.Equal(new Vector3(2f, 2f, 2f), image.Sprite.scale);
+        Assert.Equal(new Vector2(200f, 100f), image.Size);
+        image.ScaleToVSize(50f);
+        Assert.Equal(new Vector2(100f, 50f), image.Size);
+        image.ScaleToSize(50f, 50f);
+        Assert.Equal(new Vector2(50f, 50f), image.Size);
+        Assert.Equal(new Vector3(0.5f, 1f, 1f), image.Sprite.scale);
+        image.AlignH = CGuiElement.EAlignH.Left;
+        Assert.Equal(new Vector3(50f, 0f, 0f), image.Sprite.AnchorOffset);
+
+        sliced.GetComponent<tk2dSlicedSprite>().dimensions = new Vector2(30f, 60f);
+        sliced.RecalculateSize();
+        Assert.Equal(new Vector2(30f, 60f), sliced.Size);
+    }
+
+    [Fact]
+    public void TheCreatorBuildsAGuiScreenCameraAndNamedElementsUnderTheirParent()
+    {
+        GameObject screen = CGuiCreator.CreateGuiScreen(null);
+        Camera camera = screen.GetComponent<Camera>();
+        Assert.True(camera.orthographic);
+        Assert.Equal(384f, camera.orthographicSize);
+        Assert.Equal(20f, camera.depth);
+        Assert.Equal(768f, screen.GetComponent<tk2dPixelPerfectHelper>().targetResolutionHeight);
+        CGuiElement root = screen.transform.Find("GuiNull").GetComponent<CGuiElement>();
+        Assert.Equal(Vector2.zero, root.Size);
+        Assert.Equal(new Vector3(0f, 0f, 10f), root.transform.localPosition);
+        Assert.Same(screen.GetComponent<CGuiScreen>(), root.GetScreen());
+
+        GameObject parent = root.gameObject;
+        CGuiCreator.CreateGuiElement(parent);
+        CGuiCreator.CreateGuiButton(parent);
+        CGuiCreator.CreateGuiProductButton(parent);
+        CGuiCreator.CreateGuiBackButton(parent);
+        CGuiCreator.CreateGuiButtonGroup(parent);
+        CGuiCreator.CreateGuiScreenDarkener(parent);
+        CGuiTextBox text = CGuiCreator.CreateGuiTextBox(parent).GetComponent<CGuiTextBox>();
+        text.Text = "Hello";
+        Assert.Equal("Hello", text.m_TextMesh.text);
+        Assert.Equal(new[] { "GuiElement CGuiElement", "GuiButton CGuiButton", "GuiProductButton CGuiProductButton", "GuiBackButton CGuiBackButton",
+                             "GuiButtonGroup CGuiButtonGroup", "GuiScreenDarkener CGuiScreenDarkener", "GuiTextBox CGuiTextBox" },
+            parent.transform.Cast<Transform>().Select(t => t.name + " " + t.GetComponent<CGuiElement>().GetType().Name));
+        Assert.All(parent.transform.Cast<Transform>(), t => Assert.Same(root, t.GetComponent<CGuiElement>().GetParent()));
+    }
+}
