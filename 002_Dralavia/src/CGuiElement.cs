@@ -486,16 +486,16 @@ public class CGuiElement : CGuiCallbackReceiver
 
 	/// <summary>
 	/// Local-space test with inclusive edges. For size 100x40 centred at the pivot, x in [-50, 50]
-	/// and y in [-20, 20] hit. This uses Size, not _size.
+	/// and y in [-20, 20] hit.
 	/// </summary>
 	public bool HitTestWorldCoords(Vector3 _vWorldPos, Vector2 _size)
 	{
 		_vWorldPos = base.transform.InverseTransformPoint(_vWorldPos);
 		Vector3 relativeAnchor = GetRelativeAnchor();
-		float num = relativeAnchor.x - Size.x * 0.5f;
-		float num2 = relativeAnchor.x + Size.x * 0.5f;
-		float num3 = relativeAnchor.y - Size.y * 0.5f;
-		float num4 = relativeAnchor.y + Size.y * 0.5f;
+		float num = relativeAnchor.x - _size.x * 0.5f;
+		float num2 = relativeAnchor.x + _size.x * 0.5f;
+		float num3 = relativeAnchor.y - _size.y * 0.5f;
+		float num4 = relativeAnchor.y + _size.y * 0.5f;
 		if (_vWorldPos.x >= num && _vWorldPos.x <= num2 && _vWorldPos.y >= num3 && _vWorldPos.y <= num4)
 		{
 			return true;

@@ -343,4 +343,204 @@ public class FrameworkGuiTests : GameTest
             parent.transform.Cast<Transform>().Select(t => t.name + " " + t.GetComponent<CGuiElement>().GetType().Name));
         Assert.All(parent.transform.Cast<Transform>(), t => Assert.Same(root, t.GetComponent<CGuiElement>().GetParent()));
     }
+
+    // ---- Job 3: paged drag-and-drop list ----
+
+    /// <summary>The caller's list, closing the generic type as a component must be.</summary>
+    sealed class ItemList : CFixedDragAndDropList<CGuiElement> { }
+
+    sealed class ClippedItemList : CClippedList<CGuiElement> { }
+
+    /// <summary>The caller's logic: a press released on an arrow goes to the list.</summary>
+    sealed class ListPager : IGuiCallbackReceiver
+    {
+        public ItemList List;
+        public void OnGuiEvent(string _EventName, bool _bEventStart) { }
+        public void OnUGuiEvent(UnityEngine.EventSystems.EventTriggerType _EventType, UnityEngine.UI.Selectable _Selectable) { }
+        public void OnGuiButtonEvent(CGuiButton _Button, CStateObjects.EState _eState, string _EventIdentifier)
+        {
+            if (_eState == CStateObjects.EState.STATE_OVER && _Button.State == CStateObjects.EState.STATE_PRESSED) List.OnGuiButtonReleased(_Button, _EventIdentifier);
+        }
+    }
+
+    /// <summary>A 200x200 list of 100x100 elements, two a row and four a page, under the GUI root.</summary>
+    static L List<L>(CGuiElement root, int count) where L : CFixedDragAndDropList<CGuiElement>
+    {
+        L list = Element<L>(root, "List", Vector3.zero, new Vector2(200f, 200f));
+        list.NumElementsHorizontal = 2;
+        list.NumElementsPerPage = 4;
+        list.SwipeEnabled = false;
+        AddItems(list, count, "tk2d/BlendVertexColor");
+        return list;
+    }
+
+    static void AddItems(CFixedDragAndDropList<CGuiElement> list, int count, string shader)
+    {
+        for (int i = list.Elements.Count; count-- > 0; i++)
+        {
+            CGuiElement item = new GameObject("Item" + i).AddComponent<CGuiElement>();
+            item.m_vSize = new Vector2(100f, 100f);
+            item.gameObject.AddComponent<SpriteRenderer>().sharedMaterial = new Material(Shader.Find(shader));
+            list.AppendElement(item, true);
+        }
+    }
+
+    static string Layout(CFixedDragAndDropList<CGuiElement> list)
+    {
+        return string.Join(" ", list.Elements.Select(e => e.name + (Vector2)e.transform.localPosition + (e.Enabled ? "" : "-")));
+    }
+
+    [Fact]
+    public void APagedListLaysItsElementsInRowsAndPagesAndTurnsPagesByItsArrowsWithPageDots()
+    {
+        CGuiElement root = GuiRoot();
+        ItemList list = List<ItemList>(root, 6);
+        list.ButtonArrowLeft = Button(root, "Left", new Vector3(-200f, 0f, 0f));
+        list.ButtonArrowRight = Button(root, "Right", new Vector3(200f, 0f, 0f));
+        root.GetScreen().GuiCallbackReceiver = new ListPager { List = list };
+        GameObject dot = new GameObject("Dot");
+        dot.AddComponent<tk2dSprite>();
+        dot.AddComponent<CGuiImage>();
+        list.CurPagePrefab = dot;
+        list.CurPageRoot = Element<CGuiElement>(root, "Dots", new Vector3(0f, -150f, 0f), Vector2.zero);
+        list.CurPageOffset = 20f;
+        var updated = new List<int>();
+        list.ElementUpdated += (e, i) => updated.Add(i);
+        StandInEngine.Step(2);
+
+        Assert.Equal("Item0(-50.0, 50.0) Item1(50.0, 50.0) Item2(-50.0, -50.0) Item3(50.0, -50.0) Item4(150.0, 50.0)- Item5(250.0, 50.0)-", Layout(list));
+        Assert.Equal(new[] { 0, 1, 2, 3, 4, 5 }, updated);
+        Assert.False(list.ButtonArrowLeft.RenderActive);
+        Assert.True(list.ButtonArrowRight.RenderActive);
+        Transform dots = list.CurPageRoot.transform;
+        Assert.Equal(new[] { "-20 1", "0 0.5" }, dots.Cast<Transform>().Select(d => d.localPosition.x + " " + d.GetComponent<tk2dSprite>().color.a));
+
+        Click(root, new Vector3(200f, 0f, 10f));
+        StandInEngine.Step(30);
+        Assert.Equal(1, list.CurrentPage);
+        Assert.InRange(list.Elements.Last().transform.localPosition.x, 51f, 249f);
+        StandInEngine.Step(40);
+        Assert.Equal("Item0(-250.0, 50.0)- Item1(-150.0, 50.0)- Item2(-250.0, -50.0)- Item3(-150.0, -50.0)- Item4(-50.0, 50.0) Item5(50.0, 50.0)", Layout(list));
+        Assert.True(list.ButtonArrowLeft.RenderActive);
+        Assert.False(list.ButtonArrowRight.RenderActive);
+        Assert.Equal(new[] { 0.5f, 1f }, dots.Cast<Transform>().Select(d => d.GetComponent<tk2dSprite>().color.a));
+
+        Click(root, new Vector3(-200f, 0f, 10f));
+        Assert.Equal(0, list.CurrentPage);
+    }
+
+    [Fact]
+    public void ADraggedElementDroppedOnAnotherTakesItsPlaceAndOneHeldOverAnArrowTurnsThePage()
+    {
+        CGuiElement root = GuiRoot();
+        ItemList list = List<ItemList>(root, 6);
+        list.ButtonArrowRight = Button(root, "Right", new Vector3(200f, 0f, 0f));
+        list.DragPageButtonTime = 0.5f;
+        var events = new List<string>();
+        list.AddElementStartDragging(e => events.Add("start " + e.name));
+        list.AddElementStopDragging((e, on) => events.Add("stop " + e.name + " on " + (on == null ? "none" : on.name)));
+        StandInEngine.Step(2);
+
+        PointAt(root, new Vector3(50f, 50f, 10f));
+        StandInEngine.PressButton("Fire1");
+        StandInEngine.Step();
+        PointAt(root, new Vector3(50f, -50f, 10f));
+        StandInEngine.Step(2);
+        Assert.Equal("Item3", list.CurrentHoveringElement.name);
+        StandInEngine.ReleaseButton("Fire1");
+        StandInEngine.Step(2);
+        Assert.Equal(new[] { "start Item1", "stop Item1 on Item3" }, events);
+        Assert.Equal("Item0(-50.0, 50.0) Item2(50.0, 50.0) Item1(-50.0, -50.0) Item3(50.0, -50.0) Item4(150.0, 50.0)- Item5(250.0, 50.0)-", Layout(list));
+
+        PointAt(root, new Vector3(-50f, 50f, 10f));
+        StandInEngine.PressButton("Fire1");
+        StandInEngine.Step();
+        PointAt(root, new Vector3(200f, 0f, 10f));
+        StandInEngine.Step(20);
+        Assert.Equal(0, list.CurrentPage);
+        StandInEngine.Step(20);
+        Assert.Equal(1, list.CurrentPage);
+        StandInEngine.Step(70);
+        StandInEngine.ReleaseButton("Fire1");
+        StandInEngine.Step();
+        Assert.Equal(1, list.CurrentPage);
+        Assert.Equal("stop Item0 on none", events.Last());
+    }
+
+    [Fact]
+    public void ASwipeScrollsTheListWithMomentumWithinItsRangeAndHoldsOffScrollingMeanwhile()
+    {
+        CInputManager input = CDralaviaMasterManager.Instance.AddManager<CInputManager>("InputManager");
+        input.EnableScrolling = true;
+        CGuiElement root = GuiRoot();
+        ItemList list = List<ItemList>(root, 6);
+        list.SwipeEnabled = true;
+        list.DragDropEnabled = false;
+        list.SwipeSizeEnabled = true;
+        list.SwipeSize = new Vector2(600f, 200f);
+        StandInEngine.Step(2);
+        Assert.Equal("Item0(-50.0, 50.0) Item1(50.0, 50.0) Item2(-50.0, -50.0) Item3(50.0, -50.0) Item4(150.0, 50.0) Item5(250.0, 50.0)", Layout(list));
+
+        Vector3 at = new Vector3(640f, 360f, 0f);
+        StandInEngine.SetMousePosition(at);
+        StandInEngine.PressButton("Fire1");
+        for (int i = 0; i < 4; i++)
+        {
+            StandInEngine.Step();
+            StandInEngine.SetMousePosition(at -= new Vector3(4f, 0f, 0f));
+        }
+        StandInEngine.Step();
+        Assert.Equal(-16f, list.ListPosition);
+        StandInEngine.ReleaseButton("Fire1");
+        StandInEngine.Step();
+        Assert.Equal(CFixedDragAndDropList<CGuiElement>.eSwipeState.PostSwipe, list.SwipeState);
+        Assert.True(input.EnableScrolling);
+        StandInEngine.Step(40);
+        Assert.Equal(CFixedDragAndDropList<CGuiElement>.eSwipeState.NotSwiping, list.SwipeState);
+        Assert.InRange(list.ListPosition, -199f, -30f);
+        Assert.Equal(-50f + list.ListPosition, list.Elements.First().transform.localPosition.x, 3);
+
+        // The swipe area reaches out of the list.
+        PointAt(root, new Vector3(250f, 0f, 10f));
+        at = Input.mousePosition;
+        StandInEngine.PressButton("Fire1");
+        StandInEngine.Step();
+        StandInEngine.SetMousePosition(at -= new Vector3(10f, 0f, 0f));
+        StandInEngine.Step();
+        Assert.Equal(CFixedDragAndDropList<CGuiElement>.eSwipeState.Swiping, list.SwipeState);
+        Assert.False(input.EnableScrolling);
+        StandInEngine.SetMousePosition(at -= new Vector3(400f, 0f, 0f));
+        StandInEngine.Step(2);
+        Assert.Equal(-200f, list.ListPosition);
+    }
+
+    static string F(Vector4 v) { return string.Format("{0:F4} {1:F4} {2:F4} {3:F4}", v.x, v.y, v.z, v.w); }
+
+    [Fact]
+    public void AClippedListClipsItsElementsToItsPaddedRectAndAgainAfterAResolutionChange()
+    {
+        GuiManager();
+        CGuiElement root = GuiRoot();
+        ClippedItemList list = List<ClippedItemList>(root, 0);
+        list.VisiblePaddingLeft = 10f;
+        list.VisiblePaddingright = 20f;
+        list.VisiblePaddingTop = 30f;
+        list.VisiblePaddingBottom = 40f;
+        StandInEngine.Step();
+        AddItems(list, 2, "tk2d/BlendVertexColor");
+        AddItems(list, 1, "Sprites/Default");
+        Renderer clipped = list.Elements.First().GetComponent<Renderer>();
+        Renderer plain = list.Elements.Last().GetComponent<Renderer>();
+
+        Assert.Equal("dralavia/ScissoredBlendVertexColor", clipped.material.shader.name);
+        Assert.Equal(F(new Vector4(-110f / 640f, 120f / 640f, -140f / 360f, 130f / 360f)), F(clipped.material.GetVector("_ScissorRect")));
+        Assert.Equal("Sprites/Default", plain.sharedMaterial.shader.name);
+
+        Screen.SetResolution(2560, 1080, true);
+        StandInEngine.Step(3);
+        // The GUI is scaled by 1.5 and widened by 2.37 / 1.78.
+        Vector4 rect = clipped.material.GetVector("_ScissorRect");
+        Assert.Equal(-110f / 640f * 0.75f, rect.x, 5);
+        Assert.Equal(130f / 540f, rect.w, 5);
+    }
 }
