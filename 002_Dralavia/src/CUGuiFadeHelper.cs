@@ -175,9 +175,11 @@ public class CUGuiFadeHelper : MonoBehaviour
         // (1) gives 0.4.
         m_CurrentAlpha = target_alpha * target_alpha1 * target_alpha2 * target_alpha3;
 
-        // Moves a Speed fraction toward the target per call: at 0.1 from 0 to 1 that is 0.1, then
-        // 0.19. Values within 0.05 of 0 or 1 snap, so a fade ends after finitely many steps.
-        m_CurrentAlpha = Mathf.Lerp(oldAlpha, m_CurrentAlpha, Speed);
+        // Outside immediate mode it moves a Speed fraction toward the target per call: at 0.1 from
+        // 0 to 1 that is 0.1, then 0.19. Values within 0.05 of 0 or 1 snap, so a fade ends after
+        // finitely many steps.
+        if (!m_ImmediateMode)
+            m_CurrentAlpha = Mathf.Lerp(oldAlpha, m_CurrentAlpha, Speed);
         if (m_CurrentAlpha >= 0.95f)
             m_CurrentAlpha = 1.0f;
         if (m_CurrentAlpha <= 0.05f)

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>Issue 12, jobs 1 to 5: the framework's GUI as a caller of the library starts it.</summary>
@@ -542,5 +543,221 @@ public class FrameworkGuiTests : GameTest
         Vector4 rect = clipped.material.GetVector("_ScissorRect");
         Assert.Equal(-110f / 640f * 0.75f, rect.x, 5);
         Assert.Equal(130f / 540f, rect.w, 5);
+    }
+
+    // ---- Job 4: uGUI helpers ----
+
+    /// <summary>A uGUI object under the parent with a RectTransform, as a canvas holds it.</summary>
+    static GameObject Ui(string name, Transform parent, Vector3 position)
+    {
+        GameObject go = new GameObject(name);
+        go.AddComponent<RectTransform>();
+        go.transform.SetParent(parent, false);
+        go.transform.position = position;
+        return go;
+    }
+
+    static Image Picture(string name, Transform parent)
+    {
+        return Ui(name, parent, parent.position).AddComponent<Image>();
+    }
+
+    static void Fields(object target, params object[] nameValues)
+    {
+        for (int i = 0; i < nameValues.Length; i += 2)
+        {
+            System.Reflection.FieldInfo f = null;
+            for (System.Type t = target.GetType(); f == null; t = t.BaseType)
+                f = t.GetField((string)nameValues[i], System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public);
+            f.SetValue(target, nameValues[i + 1]);
+        }
+    }
+
+    [Fact]
+    public void AFadeHelperEasesItsGraphicsToTheProductOfItsChannelsAndLetsRaycastsThroughOnlyWhenOpaque()
+    {
+        GameObject menu = Ui("Menu", null, Vector3.zero);
+        menu.AddComponent<Canvas>();
+        menu.SetActive(false);
+        CUGuiFadeHelper fade = menu.AddComponent<CUGuiFadeHelper>();
+        Fields(fade, "m_AdjustRaycast", true);
+        Image title = Picture("Title", menu.transform);
+        Image play = Picture("Play", menu.transform);
+        play.gameObject.AddComponent<Button>();
+        Image logo = Picture("Logo", menu.transform);
+        logo.color = new Color(1f, 1f, 1f, 0.3f);
+        logo.gameObject.AddComponent<CUGuiIgnoredByFadeHelper>();
+        Image inner = Picture("Inner", menu.transform);
+        CUGuiFadeHelper innerFade = inner.gameObject.AddComponent<CUGuiFadeHelper>();
+        Fields(innerFade, "m_Usage0", CUGuiFadeHelper.EUsage.DERIVE, "m_Usage1", CUGuiFadeHelper.EUsage.REVERSED, "m_Alpha1", 0.2f);
+        Image deep = Picture("Deep", inner.transform);
+        menu.SetActive(true);
+
+        StandInEngine.Step();
+        Assert.Equal(0f, title.color.a);
+        StandInEngine.Step(27);
+        Assert.True(title.color.a > 0.9f && title.color.a < 1f);
+        StandInEngine.Step(32);
+        Assert.Equal(new[] { 1f, 1f, 0.3f }, new[] { title, play, logo }.Select(g => g.color.a));
+        Assert.True(play.GetComponent<CIgnoreRaycast>().IsRaycastLocationValid(Vector2.zero, null));
+        Assert.Equal(0.8f, deep.color.a, 2);
+        Assert.Contains(CUGuiFadeHelper.FadeHelpers, h => ReferenceEquals(h, innerFade));
+
+        fade.Alpha0 = 0f;
+        StandInEngine.Step(3);
+        Assert.InRange(play.color.a, 0.5f, 0.9f);
+        Assert.False(play.GetComponent<CIgnoreRaycast>().RaycastEnabled);
+        StandInEngine.Step(60);
+        Assert.Equal(0f, title.color.a);
+        Assert.Equal(0f, deep.color.a, 2);
+        Object.Destroy(inner.gameObject);
+        StandInEngine.Step();
+        Assert.DoesNotContain(CUGuiFadeHelper.FadeHelpers, h => ReferenceEquals(h, innerFade));
+    }
+
+    [Fact]
+    public void InImmediateModeAFadeHelperShowsASetAlphaAtOnce()
+    {
+        GameObject panel = Ui("Panel", null, Vector3.zero);
+        Image picture = Picture("Picture", panel.transform);
+        CUGuiFadeHelper fade = panel.AddComponent<CUGuiFadeHelper>();
+        fade.ImmediateMode = true;
+        fade.Usage1 = CUGuiFadeHelper.EUsage.IGNORE;
+        fade.Alpha1 = 0f;
+        fade.Alpha0 = 0.5f;
+        Assert.Equal(0.5f, picture.color.a);
+        fade.SetAlpha(0, 1f);
+        StandInEngine.Step();
+        Assert.Equal(1f, picture.color.a);
+        fade.Usage0 = CUGuiFadeHelper.EUsage.REVERSED;
+        fade.SetAlpha(0, 0.7f);
+        Assert.Equal(0.3f, picture.color.a, 4);
+    }
+
+    [Fact]
+    public void AClippingMaskGivesItsGraphicsTheirOwnScissoredMaterialsAndReappliesWhenToldOrAfterAResolutionChange()
+    {
+        GuiManager();
+        CameraCombinerHandler.RegisterCamera(new GameObject("View").AddComponent<Camera>());
+        GameObject canvas = Ui("Canvas", null, new Vector3(640f, 360f, 0f));
+        canvas.AddComponent<Canvas>().scaleFactor = 2f;
+        GameObject maskObject = Ui("Mask", canvas.transform, new Vector3(400f, 300f, 0f));
+        ((RectTransform)maskObject.transform).sizeDelta = new Vector2(100f, 50f);
+        Image shown = Picture("Shown", maskObject.transform);
+        Image hidden = Picture("Hidden", maskObject.transform);
+        hidden.gameObject.SetActive(false);
+        Material shared = shown.material;
+        CUGuiClippingMask mask = maskObject.AddComponent<CUGuiClippingMask>();
+
+        // The rect 200x100 around (400, 300) on a 1280x720 screen, from -1 to 1.
+        string expected = F(new Vector4(300f / 640f - 1f, 500f / 640f - 1f, 250f / 360f - 1f, 350f / 360f - 1f));
+        Assert.Equal(expected, F(shown.material.GetVector("_ScissorRect")));
+        Assert.Equal(expected, F(hidden.material.GetVector("_ScissorRect")));
+        Assert.StartsWith("scis", shown.material.name);
+        Assert.NotSame(shared, shown.material);
+        Assert.Equal(F(new Vector4(0f, 0f, 0f, 0f)), F(shared.GetVector("_ScissorRect")));
+
+        Image added = Picture("Added", maskObject.transform);
+        added.gameObject.AddComponent<CUGuiClippingMaskSetter>();
+        Assert.True(mask.NeedsApply);
+        StandInEngine.Step();
+        Assert.False(mask.NeedsApply);
+        Assert.Equal(expected, F(added.material.GetVector("_ScissorRect")));
+
+        Screen.SetResolution(2560, 1080, true);
+        StandInEngine.Step(3);
+        Assert.Equal(F(new Vector4(300f / 1280f - 1f, 500f / 1280f - 1f, 250f / 540f - 1f, 350f / 540f - 1f)), F(shown.material.GetVector("_ScissorRect")));
+    }
+
+    [Fact]
+    public void RaycastFiltersPassOnlyWhenEnabledAndTheRectOneOnlyInsideItsCanvasScaledRect()
+    {
+        GameObject canvas = Ui("Canvas", null, Vector3.zero);
+        canvas.AddComponent<Canvas>().scaleFactor = 2f;
+        GameObject button = Ui("Button", canvas.transform, new Vector3(100f, 100f, 0f));
+        CIgnoreRaycast plain = button.AddComponent<CIgnoreRaycast>();
+        CIgnoreRaycastRect rect = button.AddComponent<CIgnoreRaycastRect>();
+        rect.RectTransform = (RectTransform)button.transform;
+        Assert.False(plain.IsRaycastLocationValid(new Vector2(100f, 100f), null));
+        plain.RaycastEnabled = true;
+        Assert.True(plain.IsRaycastLocationValid(new Vector2(-999f, 0f), null));
+
+        Assert.False(rect.IsRaycastLocationValid(new Vector2(100f, 100f), null));
+        rect.RaycastEnabled = true;
+        Assert.True(rect.IsRaycastLocationValid(new Vector2(190f, 10f), null));
+        Assert.False(rect.IsRaycastLocationValid(new Vector2(210f, 100f), null));
+        rect.OverrideRectTest = true;
+        Assert.True(rect.IsRaycastLocationValid(new Vector2(210f, 100f), null));
+
+        CIgnoreRaycastRect manual = Ui("Free", canvas.transform, Vector3.zero).AddComponent<CIgnoreRaycastRect>();
+        manual.Rect = new Rect(0f, 0f, 10f, 10f);
+        manual.RaycastEnabled = true;
+        Assert.True(manual.IsRaycastLocationValid(new Vector2(5f, 5f), null));
+        Assert.False(manual.IsRaycastLocationValid(new Vector2(15f, 5f), null));
+    }
+
+    [Fact]
+    public void AVisibleComponentReportsWhenItsRendererComesIntoAndLeavesACamerasView()
+    {
+        Camera camera = new GameObject("Camera").AddComponent<Camera>();
+        camera.orthographic = true;
+        camera.transform.position = new Vector3(0f, 0f, -10f);
+        GameObject sprite = new GameObject("Sprite");
+        sprite.transform.position = new Vector3(100f, 0f, 0f);
+        sprite.AddComponent<SpriteRenderer>();
+        var seen = new List<bool>();
+        sprite.AddComponent<CVisible>().AddListener(v => seen.Add(v));
+        StandInEngine.Step(2);
+        Assert.Empty(seen);
+
+        sprite.transform.position = new Vector3(1f, 1f, 0f);
+        StandInEngine.Step(2);
+        Assert.Equal(new[] { true }, seen);
+        sprite.GetComponent<SpriteRenderer>().enabled = false;
+        StandInEngine.Step();
+        Assert.Equal(new[] { true, false }, seen);
+    }
+
+    [Fact]
+    public void FadeInComponentsEaseAlphaAndPositionTowardTheirTarget()
+    {
+        GuiManager();
+        GameObject badge = new GameObject("Badge");
+        Renderer look = badge.AddComponent<SpriteRenderer>();
+        CFadeInComponentAlpha alpha = badge.AddComponent<CFadeInComponentAlpha>();
+        alpha.m_fFadeSpeed = 2f;
+        GameObject parent = new GameObject("Panel");
+        parent.transform.position = new Vector3(0f, 100f, 0f);
+        GameObject banner = new GameObject("Banner");
+        banner.transform.SetParent(parent.transform, false);
+        banner.AddComponent<CGuiPositionAdjComponent>().m_bAdjustVertically = false;
+        CFadeInComponentPosition slide = banner.AddComponent<CFadeInComponentPosition>();
+        slide.m_vStartPos = new Vector3(-600f, 0f, 0f);
+        slide.m_vEndPos = new Vector3(-400f, 0f, 0f);
+        StandInEngine.Step();
+
+        alpha.FadeTo(1f);
+        StandInEngine.Step(15);
+        Assert.True(alpha.IsFading() && !alpha.IsFadedIn());
+        Assert.Equal(0.5f, look.material.GetColor("_Color").a, 3);
+        Assert.Equal(0.5f, look.material.GetColor("_ColorFactor").a, 3);
+        StandInEngine.Step(16);
+        Assert.True(alpha.IsFadedIn());
+        Assert.Equal(1f, look.material.GetColor("_Color").a);
+        alpha.FadeTo(0f, true);
+        Assert.True(alpha.IsFadedOut());
+        Assert.Equal(0f, look.material.GetColor("_Color").a);
+
+        // On a 2560x1080 screen a left-side position moves 640 units further out.
+        CameraCombinerHandler.RegisterCamera(new GameObject("View").AddComponent<Camera>());
+        Screen.SetResolution(2560, 1080, true);
+        StandInEngine.Step(3);
+        slide.FadeTo(1f);
+        StandInEngine.Step(30);
+        Assert.True(slide.IsFading());
+        Assert.Equal(-1140f, banner.transform.position.x, 2);
+        Assert.Equal(100f, banner.transform.position.y, 3);
+        StandInEngine.Step(31);
+        Assert.Equal(-1040f, banner.transform.position.x, 2);
     }
 }
