@@ -87,7 +87,11 @@ public class CLogicUGui : CLogic, IGuiCallbackReceiver
 
     public override void OnLoad()
     {
-        // Nothing special.
+        // Screens cached under the kept GuiScene are registered again in OnStart, so their logic
+        // may start without waiting for a canvas to register.
+        if (!SceneAutoRemove && ms_CachedScenes.ContainsKey(GuiScene))
+            m_bScreenInit = true;
+
         base.OnLoad();
     }
 

@@ -1,4 +1,7 @@
+using System;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 /// <summary>
 /// Root of a uGUI canvas in a logic's scene. On Start it registers with the CLogicUGui that owns
@@ -11,16 +14,51 @@ public class CUGuiScreen : CGuiCallbackReceiver
     [SerializeField]
     private float m_SmallScreenAdjustFactor = 1.0f;
 
+    // The events of the canvas' Selectables handed on through OnUGuiEvent; an event's flag is
+    // 1 << (int)EventTriggerType.
+    [SerializeField]
+    private EUGuiEvents m_UGuiEvents = EUGuiEvents.PointerDown | EUGuiEvents.PointerClick;
+
     private CLogicUGui m_ParentLogic = null;
 
     private void Start()
     {
+        ListenToSelectables();
+
         if (m_ParentLogic == null && CLogicManager.Instance != null)
         {
             CLogicUGui logic = CLogicManager.Instance.GetLogicBySceneName(gameObject.scene.name) as CLogicUGui;
             if (logic != null)
             {
                 RegisterToLogic(logic);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Gives every Selectable under the canvas, inactive ones included, EventTrigger entries for the
+    /// chosen events, which call OnUGuiEvent with the event type and the Selectable.
+    /// </summary>
+    private void ListenToSelectables()
+    {
+        foreach (Selectable selectable in GetComponentsInChildren<Selectable>(true))
+        {
+            EventTrigger trigger = selectable.GetComponent<EventTrigger>();
+            if (trigger == null)
+            {
+                trigger = selectable.gameObject.AddComponent<EventTrigger>();
+            }
+            foreach (EventTriggerType type in Enum.GetValues(typeof(EventTriggerType)))
+            {
+                if ((m_UGuiEvents & (EUGuiEvents)(1 << (int)type)) != 0)
+                {
+                    Selectable source = selectable;
+                    EventTriggerType eventType = type;
+                    EventTrigger.Entry entry = new EventTrigger.Entry();
+                    entry.eventID = eventType;
+                    entry.callback.AddListener(data => OnUGuiEvent(eventType, source));
+                    trigger.triggers.Add(entry);
+                }
             }
         }
     }

@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -74,7 +76,7 @@ public class FrameworkGuiTests : GameTest
         public readonly List<string> Events = new List<string>();
         public void OnGuiEvent(string _EventName, bool _bEventStart) { Events.Add(_EventName); }
         public void OnGuiButtonEvent(CGuiButton _Button, CStateObjects.EState _eState, string _EventIdentifier) { Events.Add(_EventIdentifier + " " + _eState); }
-        public void OnUGuiEvent(UnityEngine.EventSystems.EventTriggerType _EventType, UnityEngine.UI.Selectable _Selectable) { }
+        public void OnUGuiEvent(EventTriggerType _EventType, Selectable _Selectable) { }
     }
 
     /// <summary>The pointer on the screen pixel that the GUI camera shows at that world point.</summary>
@@ -357,7 +359,7 @@ public class FrameworkGuiTests : GameTest
     {
         public ItemList List;
         public void OnGuiEvent(string _EventName, bool _bEventStart) { }
-        public void OnUGuiEvent(UnityEngine.EventSystems.EventTriggerType _EventType, UnityEngine.UI.Selectable _Selectable) { }
+        public void OnUGuiEvent(EventTriggerType _EventType, Selectable _Selectable) { }
         public void OnGuiButtonEvent(CGuiButton _Button, CStateObjects.EState _eState, string _EventIdentifier)
         {
             if (_eState == CStateObjects.EState.STATE_OVER && _Button.State == CStateObjects.EState.STATE_PRESSED) List.OnGuiButtonReleased(_Button, _EventIdentifier);
@@ -759,5 +761,120 @@ public class FrameworkGuiTests : GameTest
         Assert.Equal(100f, banner.transform.position.y, 3);
         StandInEngine.Step(31);
         Assert.Equal(-1040f, banner.transform.position.x, 2);
+    }
+
+    // ---- Job 5: uGUI events to a logic ----
+
+    /// <summary>A caller's screen logic: it notes what its hooks hear.</summary>
+    class MenuLogic : CLogicUGui
+    {
+        public readonly List<string> Heard = new List<string>();
+        public MenuLogic() { Scene = "Menu"; }
+        public override void OnUGuiButtonPressed(Selectable _Button, string _EventIdentifier) { Heard.Add("pressed " + _EventIdentifier); }
+        public override void OnUGuiButtonReleased(Selectable _Button, string _EventIdentifier) { Heard.Add("released " + _EventIdentifier); }
+        public override void OnUGuiGlobalButtonReleased(Selectable _Button, string _EventIdentifier) { Heard.Add("global " + _EventIdentifier); }
+    }
+
+    sealed class OverlayLogic : MenuLogic { public OverlayLogic() { Scene = "Overlay"; } }
+
+    sealed class PauseLogic : MenuLogic { public PauseLogic() { Scene = "Pause"; SceneAutoRemove = false; } }
+
+    /// <summary>What the named scene holds when it loads: a canvas root with these buttons.</summary>
+    static void SceneHoldsCanvas(string sceneName, params string[] buttons)
+    {
+        SceneManager.sceneLoaded += (scene, mode) =>
+        {
+            if (scene.name != sceneName) return;
+            GameObject canvas = new GameObject("Canvas", typeof(Canvas));
+            SceneManager.MoveGameObjectToScene(canvas, scene);
+            foreach (string name in buttons) Picture(name, canvas.transform).gameObject.AddComponent<Button>();
+            canvas.AddComponent<CUGuiScreen>();
+        };
+    }
+
+    static void Pointer(CLogicUGui logic, string button, EventTriggerType type)
+    {
+        EventTrigger trigger = logic.FindElement<Button>(button).GetComponent<EventTrigger>();
+        var data = new PointerEventData(EventSystem.current);
+        if (type == EventTriggerType.PointerDown) trigger.OnPointerDown(data);
+        else trigger.OnPointerClick(data);
+    }
+
+    [Fact]
+    public void PressesAndClicksOnACanvasReachItsLogicAndOtherListeningLogicsAndAClickDelayBlocksTheNextClick()
+    {
+        CDralaviaMasterManager.Instance.AddManager<CLogicManager>("LogicManager");
+        CDralaviaMasterManager.Instance.AddManager<CInputManager>("InputManager");
+        CAudioManager audio = CDralaviaMasterManager.Instance.AddManager<CAudioManager>("AudioManager");
+        SceneHoldsCanvas("Menu", "Play", "Quit");
+        SceneHoldsCanvas("Overlay", "Close");
+        MenuLogic menu = CLogicManager.Instance.AddLogic<MenuLogic>();
+        StandInEngine.Step(2);
+        OverlayLogic overlay = CLogicManager.Instance.AddLogic<OverlayLogic>();
+        StandInEngine.Step(2);
+        Assert.True(menu.m_bStarted && overlay.m_bStarted);
+        overlay.RegisterToGlobalButtonReleasedRecieverList();
+        CUGuiButtonData play = menu.FindElement<Button>("Play").gameObject.AddComponent<CUGuiButtonData>();
+        play.m_ButtonIdentifier = "play";
+        play.m_SfxPress = "sfx_ui_checkpoint_00";
+
+        Pointer(menu, "Play", EventTriggerType.PointerDown);
+        Pointer(menu, "Play", EventTriggerType.PointerClick);
+        Assert.True(audio.IsPlaying("sfx_ui_checkpoint_00"));
+        Pointer(menu, "Quit", EventTriggerType.PointerClick);
+        Assert.Contains("BLOCK BUTTONCLICK RELEASED ON: Quit", Log);
+        StandInEngine.Step(4);
+        Pointer(menu, "Quit", EventTriggerType.PointerClick);
+        StandInEngine.Step(4);
+        Pointer(overlay, "Close", EventTriggerType.PointerClick);
+
+        Assert.Equal(new[] { "pressed play", "released play", "released Quit" }, menu.Heard);
+        Assert.Equal(new[] { "global play", "global Quit", "global Quit", "released Close" }, overlay.Heard);
+    }
+
+    [Fact]
+    public void ALogicFindsItsCanvasObjectsByName()
+    {
+        CDralaviaMasterManager.Instance.AddManager<CLogicManager>("LogicManager");
+        SceneHoldsCanvas("Menu", "Play", "Quit");
+        MenuLogic menu = CLogicManager.Instance.AddLogic<MenuLogic>();
+        StandInEngine.Step(2);
+
+        Assert.IsType<Image>(menu.FindElement("Play"));
+        Assert.Equal("Quit", menu.FindElement<Button>("Quit", true).name);
+        Assert.Equal("Canvas", menu.FindTransform("Canvas").name);
+        Assert.Equal(new[] { "Play", "Quit" }, menu.FindElements<Button>().Select(b => b.name));
+        Assert.Null(menu.FindElement("Options"));
+        Assert.Empty(StandInEngine.Errors);
+        Assert.Null(menu.FindTransform("Options", true));
+        Assert.Contains(StandInEngine.Errors, e => e.Contains("GameObject 'Options' is missing"));
+    }
+
+    [Fact]
+    public void ALogicThatKeepsItsSceneCachesItsScreensForTheNextLogicOfThatSceneUntilTheCacheIsDestroyed()
+    {
+        CDralaviaMasterManager.Instance.AddManager<CLogicManager>("LogicManager");
+        SceneHoldsCanvas("Pause", "Resume");
+        PauseLogic first = CLogicManager.Instance.AddLogic<PauseLogic>();
+        StandInEngine.Step(2);
+        CUGuiScreen canvas = first.GuiScreens.Single();
+        CLogicManager.Instance.RemoveLogic(first);
+        StandInEngine.Step();
+        Assert.False(canvas.gameObject.activeSelf);
+        Assert.True(SceneManager.GetSceneByName("Pause").isLoaded);
+
+        PauseLogic second = CLogicManager.Instance.AddLogic<PauseLogic>();
+        StandInEngine.Step(2);
+        Assert.True(second.m_bStarted);
+        Assert.Same(canvas, second.GuiScreens.Single());
+        Assert.True(canvas.gameObject.activeSelf);
+        Pointer(second, "Resume", EventTriggerType.PointerDown);
+        Assert.Equal(new[] { "pressed Resume" }, second.Heard);
+        Assert.Empty(first.Heard);
+
+        CLogicManager.Instance.RemoveLogic(second);
+        StandInEngine.Step();
+        CLogicUGui.DestroyCachedScenes();
+        Assert.False(SceneManager.GetSceneByName("Pause").IsValid());
     }
 }
