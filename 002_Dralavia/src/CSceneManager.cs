@@ -215,7 +215,7 @@ public class CSceneManager : CDralaviaManagerBase
 	{
 		// Maps the index to an emission multiplier, with a floor for each priority: 0 for low,
 		// 0.33 for normal and 0.5 for high. Above the reference the multiplier is 1. In between it
-		// rises linearly from the floor, for example 0.5 + (0.5 / (Ref - Min)) * index for high.
+		// rises linearly from the floor, for example 0.5 + (0.5 / (Ref - Min)) * (index - Min) for high.
 		float qualityValue = 1.0f;
 		switch (_prioLevel) {
 		case ScenePrioLevel.Low:
@@ -225,7 +225,7 @@ public class CSceneManager : CDralaviaManagerBase
 				if (_performanceIndex > CGameGlobals.PerformanceIndexRef)
 					qualityValue = 1.0f;
 				else {
-					qualityValue = ((1.0f - 0.0f) / (CGameGlobals.PerformanceIndexRef - CGameGlobals.PerformanceIndexMin)) * _performanceIndex + 0.0f;
+					qualityValue = ((1.0f - 0.0f) / (CGameGlobals.PerformanceIndexRef - CGameGlobals.PerformanceIndexMin)) * (_performanceIndex - CGameGlobals.PerformanceIndexMin) + 0.0f;
 				}
 			}
 			break;
@@ -236,7 +236,7 @@ public class CSceneManager : CDralaviaManagerBase
 				if (_performanceIndex > CGameGlobals.PerformanceIndexRef)
 					qualityValue = 1.0f;
 				else {
-					qualityValue = ((1.0f - 0.33F) / (CGameGlobals.PerformanceIndexRef - CGameGlobals.PerformanceIndexMin)) * _performanceIndex + 0.33F;
+					qualityValue = ((1.0f - 0.33F) / (CGameGlobals.PerformanceIndexRef - CGameGlobals.PerformanceIndexMin)) * (_performanceIndex - CGameGlobals.PerformanceIndexMin) + 0.33F;
 				}
 			}
 			break;
@@ -247,7 +247,7 @@ public class CSceneManager : CDralaviaManagerBase
 				if (_performanceIndex > CGameGlobals.PerformanceIndexRef)
 					qualityValue = 1.0f;
 				else {
-					qualityValue = ((1.0f - 0.5f) / (CGameGlobals.PerformanceIndexRef - CGameGlobals.PerformanceIndexMin)) * _performanceIndex + 0.5f;
+					qualityValue = ((1.0f - 0.5f) / (CGameGlobals.PerformanceIndexRef - CGameGlobals.PerformanceIndexMin)) * (_performanceIndex - CGameGlobals.PerformanceIndexMin) + 0.5f;
 				}
 			}
 			break;

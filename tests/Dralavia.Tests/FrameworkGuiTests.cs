@@ -517,7 +517,7 @@ public class FrameworkGuiTests : GameTest
         Assert.Equal(-200f, list.ListPosition);
     }
 
-    static string F(Vector4 v) { return string.Format("{0:F4} {1:F4} {2:F4} {3:F4}", v.x, v.y, v.z, v.w); }
+    static string F(Vector4 v) { return string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:F4} {1:F4} {2:F4} {3:F4}", v.x, v.y, v.z, v.w); }
 
     [Fact]
     public void AClippedListClipsItsElementsToItsPaddedRectAndAgainAfterAResolutionChange()

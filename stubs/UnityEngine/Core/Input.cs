@@ -22,6 +22,9 @@ namespace UnityEngine
         internal static readonly HashSet<string> s_Buttons = new HashSet<string>();
         internal static readonly HashSet<string> s_ButtonsNow = new HashSet<string>();
         internal static readonly HashSet<string> s_ButtonsLast = new HashSet<string>();
+        internal static float s_Scroll, s_ScrollNow;
+        internal static Vector3 s_MouseLast, s_MouseNow;
+        internal static string s_Typed = string.Empty;
 
         public static Vector3 mousePosition { get; internal set; }
         public static bool touchSupported { get { return false; } }
@@ -50,6 +53,10 @@ namespace UnityEngine
 
         public static float GetAxisRaw(string axisName)
         {
+            // The mouse axes: the pointer's move since the last frame at the default sensitivity of 0.1, and the wheel.
+            if (axisName == "Mouse X") return (s_MouseNow.x - s_MouseLast.x) * 0.1f;
+            if (axisName == "Mouse Y") return (s_MouseNow.y - s_MouseLast.y) * 0.1f;
+            if (axisName == "Mouse ScrollWheel") return s_ScrollNow;
             if (axisName.EndsWith("Horizontal")) return (GetKey(KeyCode.RightArrow) ? 1f : 0f) - (GetKey(KeyCode.LeftArrow) ? 1f : 0f);
             if (axisName.EndsWith("Vertical")) return (GetKey(KeyCode.UpArrow) ? 1f : 0f) - (GetKey(KeyCode.DownArrow) ? 1f : 0f);
             return 0f;
@@ -70,6 +77,9 @@ namespace UnityEngine
             s_Now.Clear(); s_Now.UnionWith(s_Held);
             s_ButtonsLast.Clear(); s_ButtonsLast.UnionWith(s_ButtonsNow);
             s_ButtonsNow.Clear(); s_ButtonsNow.UnionWith(s_Buttons);
+            s_ScrollNow = s_Scroll; s_Scroll = 0f;
+            s_MouseLast = s_MouseNow; s_MouseNow = mousePosition;
+            inputString = s_Typed; s_Typed = string.Empty;
         }
 
         internal static void Reset()
@@ -78,6 +88,9 @@ namespace UnityEngine
             s_Buttons.Clear(); s_ButtonsNow.Clear(); s_ButtonsLast.Clear();
             mousePosition = Vector3.zero;
             inputString = string.Empty;
+            s_Scroll = s_ScrollNow = 0f;
+            s_MouseLast = s_MouseNow = Vector3.zero;
+            s_Typed = string.Empty;
         }
     }
 }

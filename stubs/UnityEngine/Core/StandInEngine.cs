@@ -37,6 +37,10 @@ namespace UnityEngine
         public static void PressButton(string name) { Input.s_Buttons.Add(name); }
         public static void ReleaseButton(string name) { Input.s_Buttons.Remove(name); }
         public static void SetMousePosition(Vector3 position) { Input.mousePosition = position; }
+        /// <summary>Turns the mouse wheel by that much (the "Mouse ScrollWheel" axis) in the next frame.</summary>
+        public static void ScrollMouse(float delta) { Input.s_Scroll += delta; }
+        /// <summary>Types the text in the next frame (Input.inputString; "\b" is a backspace).</summary>
+        public static void TypeText(string text) { Input.s_Typed += text; }
 
         /// <summary>Presses the key for one frame and releases it for the next: GetKeyDown, then GetKeyUp.</summary>
         public static void TapKey(KeyCode key)
