@@ -265,4 +265,98 @@ public class FrameworkTests : GameTest
         Assert.Equal(level, QualitySettings.GetQualityLevel());
         Assert.Contains("Quality Setting: " + shown, Log);
     }
+
+    // ---- Job 8: screens, timers, dev overlay ----
+
+    [Fact]
+    public void TheScreenManagerRunsItsScreensThroughOneGuiLogicOnceAFrame()
+    {
+        CScreenManager screens = Manager<CScreenManager>("ScreenManager");
+        GameObject screen = CGuiCreator.CreateGuiScreen(null);
+        GameObject button = new GameObject("Ok");
+        button.transform.SetParent(screen.transform.Find("GuiNull"), false);
+        CGuiButton ok = button.AddComponent<CGuiButton>();
+        ok.m_bUseStateScales = true;
+        screens.AddScreen(screen.GetComponent<CGuiScreen>());
+        CLogicGui logic = screen.GetComponent<CGuiScreen>().ParentLogic;
+        Assert.Same(logic, screen.GetComponent<CGuiScreen>().GuiCallbackReceiver);
+
+        StandInEngine.SetMousePosition(new Vector3(640f, 360f, 0f));
+        StandInEngine.Step(2);
+        Assert.Equal(CStateObjects.EState.STATE_OVER, ok.State);
+        // The scale eases toward 1.1 in a tenth of a second, one step a frame.
+        StandInEngine.Step(3);
+        Assert.InRange(button.transform.localScale.x, 1.03f, 1.07f);
+
+        GameObject second = CGuiCreator.CreateGuiScreen(null);
+        screens.AddScreen(second.GetComponent<CGuiScreen>());
+        Assert.Same(logic, second.GetComponent<CGuiScreen>().ParentLogic);
+        Assert.Equal(2, logic.GuiScreens.Count);
+        Object.Destroy(second);
+        StandInEngine.Step(2);
+        Assert.Single(logic.GuiScreens);
+        Assert.Empty(StandInEngine.Errors);
+    }
+
+    [Fact]
+    public void TimersFireAfterTheirUpdatesOrTimeAndRepeatWhenTheirCallbackSaysSo()
+    {
+        CTimerManager timers = Manager<CTimerManager>("TimerManager");
+        var fired = new List<string>();
+        int repeats = 0;
+        timers.AddWaitForUpdates("three", 3, t => fired.Add(t.m_Identifier + "@" + Time.frameCount));
+        timers.AddWaitForUpdates("again", 2, t => { fired.Add(t.m_Identifier + "@" + Time.frameCount); if (++repeats < 3) t.RepeatAfterUpdates(2); });
+        timers.AddTimer("past", new System.DateTime(2000, 1, 1), t => fired.Add(t.m_Identifier + "@" + Time.frameCount));
+        CTimerManager.STimer later = timers.AddTimer("later", 3600f, t => fired.Add(t.m_Identifier));
+        CTimerManager.STimer hourly = timers.AddTimer("hourly", System.TimeSpan.FromSeconds(-1), t => { fired.Add(t.m_Identifier); t.RepeatAfterSeconds(3600f); });
+        StandInEngine.Step(8);
+        Assert.Equal(new[] { "past@1", "hourly", "again@2", "three@3", "again@4", "again@6" }, fired);
+
+        later.SetCompleted();
+        StandInEngine.Step();
+        Assert.Equal("later", fired.Last());
+        Assert.True(timers.RemoveTimer(hourly));
+        Assert.False(timers.RemoveTimer(later));
+        timers.AddWaitForUpdates("cleared", 1, t => fired.Add(t.m_Identifier));
+        timers.Clear();
+        StandInEngine.Step(2);
+        Assert.Equal(7, fired.Count);
+    }
+
+    [Fact]
+    public void TheDevOverlayShowsTheAverageFpsWithItsInfoInTheFontOfItsNameOnTheTopScreensLayer()
+    {
+        GameObject font = new GameObject("RionSans_24");
+        font.AddComponent<tk2dFontData>().material = new Material(Shader.Find("tk2d/BlendVertexColor"));
+        GameObject screen = CGuiCreator.CreateGuiScreen(null);
+        screen.layer = 9;
+        CDevManager dev = Manager<CDevManager>("DevManager");
+        dev.EnableFpsText = true;
+        dev.InfoText = "build 7";
+        StandInEngine.Step(60);
+
+        CGuiTextBox fps = GameObject.Find("FpsText").GetComponent<CGuiTextBox>();
+        Assert.Equal("60.0 build 7", fps.Text);
+        Assert.Same(font.GetComponent<tk2dFontData>(), fps.m_TextMesh.font);
+        Assert.Equal(TextAnchor.UpperRight, fps.m_TextMesh.anchor);
+        Assert.Equal(9, fps.gameObject.layer);
+        dev.ShowOutputText("Half Res");
+        Assert.Equal("Half Res", GameObject.Find("OutputText").GetComponent<GUIText>().text);
+        dev.GUIActive = false;
+        Assert.False(GameObject.Find("OutputText").GetComponent<GUIText>().enabled);
+    }
+
+    [Fact]
+    public void WhileScrollingTheDevOverlayRunsTheDeviceQualityTest()
+    {
+        CInputManager input = Manager<CInputManager>("InputManager");
+        input.EnableScrolling = true;
+        CSceneManager scenes = Manager<CSceneManager>("SceneManager");
+        Manager<CDevManager>("DevManager");
+        StandInEngine.SetFrameStep(1f / 15f);
+        Hold("Fire1", 2);
+        StandInEngine.ReleaseButton("Fire1");
+        StandInEngine.Step(80);
+        Assert.Equal(0.5f, scenes.CustomPerformanceIndex, 3);
+    }
 }

@@ -1,7 +1,8 @@
 // Stand-in for 2D Toolkit's text mesh and font data (outside asset): the text mesh keeps the state
-// the code sets; nothing is drawn.
+// the code sets and, as in the asset, comes with its MeshRenderer; nothing is drawn.
 using UnityEngine;
 
+[RequireComponent(typeof(MeshRenderer))]
 public partial class tk2dTextMesh : MonoBehaviour
 {
 	public tk2dFontData font;
