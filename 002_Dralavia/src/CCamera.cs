@@ -646,9 +646,12 @@ public class CCamera : MonoBehaviour {
 				
 			}
 
-			// ensure that position does not go outside bounds
+			// ensure that position does not go outside bounds; y follows the ground line only
+			// under the y fix (without it fixYPos is not a position)
 			Vector3 zoomPosition = CamPos;
-			zoomPosition.y = fixYPos;
+			if(m_bCameraYFix) {
+				zoomPosition.y = fixYPos;
+			}
 			SetDirectCamPos(zoomPosition, true);
 		}
 	}

@@ -164,8 +164,10 @@ public class CCamera2D : MonoBehaviour
 		}
 		if (!m_bInputBlocked && CInputManager.Instance.ActivatedScrolling)
 		{
-			// Screen pixels to world units: the view is twice the ortho size high.
-			Vector2 _positionDiff = CInputManager.Instance.CurrentScrollDeltaPosition * (2f * m_instanceUnityCamera.orthographicSize / Screen.height);
+			// Screen units (0..1 across the screen) to world units: the view is twice the ortho size
+			// high and the screen aspect times that wide.
+			Vector2 _positionDiff = CInputManager.Instance.CurrentScrollDeltaPosition * (2f * m_instanceUnityCamera.orthographicSize);
+			_positionDiff.x *= (float)Screen.width / Screen.height;
 			if (m_bScrollingFreezeYActive)
 			{
 				_positionDiff.y = 0f;
@@ -206,14 +208,14 @@ public class CCamera2D : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The largest ortho size shows the whole arena along the camera's fixed axis; a vertical
-	/// camera fills the arena width and does not zoom.
+	/// The largest ortho size keeps the view inside the arena on both axes; only that end is
+	/// limited, so a smaller size (as CCamera2DSmooth eases to inside its border band) is kept.
 	/// </summary>
 	protected void CalcOrthoSizeLimits(Vector2 _arenaSize, out float _minOrthoSize, out float _maxOrthoSize)
 	{
 		float aspect = (float)Screen.width / Screen.height;
 		_maxOrthoSize = Mathf.Min(_arenaSize.x / (2f * aspect), _arenaSize.y * 0.5f);
-		_minOrthoSize = _maxOrthoSize;
+		_minOrthoSize = 0f;
 	}
 
 	/// <summary>

@@ -359,4 +359,194 @@ public class FrameworkTests : GameTest
         StandInEngine.Step(80);
         Assert.Equal(0.5f, scenes.CustomPerformanceIndex, 3);
     }
+
+    // ---- Job 9: cameras ----
+
+    static CSceneControl.CSceneLayer Layer(string name, float relation)
+    {
+        GameObject layer = new GameObject(name);
+        layer.transform.position = new Vector3(0f, 0f, 100f);
+        return new CSceneControl.CSceneLayer { LayerObject = layer, ParallaxRelation = relation };
+    }
+
+    /// <summary>The legacy camera in a level 800x400 units with two parallax layers, and the managers it reads.</summary>
+    static CCamera LegacyCamera(out CSceneControl scene)
+    {
+        CInputManager input = Manager<CInputManager>("InputManager");
+        input.EnableScrolling = true;
+        input.EnableZoom = true;
+        Manager<CSceneManager>("SceneManager");
+        GameObject control = new GameObject("SceneControl");
+        control.SetActive(false);
+        scene = control.AddComponent<CSceneControl>();
+        scene.SceneLayers = new[] { Layer("Hills", 0.5f), Layer("Clouds", -0.5f) };
+        control.SetActive(true);
+        CCamera camera = new GameObject("GameCamera", typeof(Camera)).AddComponent<CCamera>();
+        camera.SetManualBorderPositions(new Vector2(-400f, -200f), new Vector2(400f, 200f));
+        return camera;
+    }
+
+    [Fact]
+    public void TheLegacyCameraScrollsWithADragWithinTheArenaZoomsWithTheWheelAndMovesItsParallaxLayers()
+    {
+        CSceneControl scene;
+        CCamera camera = LegacyCamera(out scene);
+        Camera view = camera.GetComponent<Camera>();
+        StandInEngine.Step(40);
+        // Fully zoomed out for 16:9, and drawn by the combiner rather than on its own.
+        float max = 9f / 16f * 1928.5f * (80f / 900f) - 12f;
+        Assert.Equal(max, view.orthographicSize, 3);
+        Assert.False(view.enabled);
+        Assert.Equal(new Vector3(0f, 0f, -500f), camera.transform.position);
+
+        StandInEngine.SetMousePosition(new Vector3(640f, 360f, 0f));
+        Hold("Fire1", 1);
+        StandInEngine.SetMousePosition(new Vector3(320f, 360f, 0f));
+        StandInEngine.Step(2);
+        // A quarter of the screen, times 84.42 / 64.
+        float moved = 0.25f * max / 64f;
+        Assert.Equal(moved, camera.transform.position.x, 3);
+        Assert.Equal(-moved * 0.5f, scene.SceneLayers[0].LayerObject.transform.position.x, 3);
+        Assert.Equal(moved * 0.5f, scene.SceneLayers[1].LayerObject.transform.position.x, 3);
+        StandInEngine.ReleaseButton("Fire1");
+        StandInEngine.Step();
+
+        camera.SetDirectCamPos(new Vector2(1000f, -500f), true);
+        Assert.Equal(400f - max * 16f / 9f, camera.CamPos.x, 1);
+        Assert.Equal(-200f + max, camera.CamPos.y, 1);
+        camera.SetDirectCamPos(Vector2.zero, false);
+        StandInEngine.Step(60);
+
+        StandInEngine.ScrollMouse(0.1f);
+        StandInEngine.Step();
+        Assert.Equal(64f, camera.OrthoSize);
+        StandInEngine.Step(10);
+        Assert.Equal(64f, view.orthographicSize);
+        Assert.Equal(0f, camera.transform.position.y, 3);
+        // Layers of a negative relation shrink as the view narrows.
+        Assert.Equal(1f - (1f - 64f / max) * 0.5f, scene.SceneLayers[1].LayerObject.transform.localScale.x, 3);
+        Assert.Equal(1f, scene.SceneLayers[0].LayerObject.transform.localScale.x);
+    }
+
+    [Fact]
+    public void AScreenShakeSwingsTheZoomLessEachStepAndATrackingShotTravelsToItsEnd()
+    {
+        CSceneControl scene;
+        CCamera camera = LegacyCamera(out scene);
+        StandInEngine.Step(40);
+        float max = camera.OrthoSize;
+        camera.StartScreenShake(0.1f, 4, 2f);
+        var sizes = new List<float> { camera.OrthoSize };
+        for (int i = 0; i < 60 && camera.ActiveScreenShakeUpdate; i++)
+        {
+            StandInEngine.Step();
+            if (camera.OrthoSize != sizes.Last()) sizes.Add(camera.OrthoSize);
+        }
+        Assert.False(camera.ActiveScreenShakeUpdate);
+        Assert.Equal(new[] { max - 2f, max, max - 1f, max }, sizes);
+
+        camera.StartTrackingShot(new Vector2(100f, 50f), 1f);
+        Assert.True(camera.ActiveTrackingShot);
+        StandInEngine.Step(10);
+        Assert.True(camera.ActiveTrackingShot);
+        Assert.InRange(camera.transform.position.x, 1f, 99f);
+        StandInEngine.Step(300);
+        Assert.False(camera.ActiveTrackingShot);
+        Assert.Equal(new Vector2(100f, 50f), (Vector2)camera.CamPos);
+        Assert.Equal(new Vector2(100f, 50f), (Vector2)camera.transform.position);
+    }
+
+    [Fact]
+    public void TheCombinerRendersTheRegisteredCamerasOfTheVisibleSideOfTheFadeInDepthOrder()
+    {
+        Manager<CInputManager>("InputManager");
+        var rendered = new List<string>();
+        System.Func<string, int, float, Camera> camera = (name, mask, depth) =>
+        {
+            Camera c = new GameObject(name).AddComponent<Camera>();
+            c.cullingMask = mask;
+            c.depth = depth;
+            c.gameObject.AddComponent<DRALAVIA.CCameraEvents>().OnPreRenderEvent += () => rendered.Add(name);
+            CameraCombinerHandler.RegisterCamera(c);
+            return c;
+        };
+        Camera front = camera("Front", 1, 2f);
+        camera("Back", 1, 1f);
+        camera("Summer", 1 << 9, 0f);
+        camera("Skipped", 1 << 8, 3f);
+        StandInEngine.Step();
+        Assert.False(front.enabled);
+        Assert.Equal(new[] { "Summer", "Back", "Front" }, rendered);
+
+        CameraCombinerHandler.SetFadeValue(1f);
+        rendered.Clear();
+        StandInEngine.Step();
+        Assert.Equal(new[] { "Summer" }, rendered);
+        CameraCombinerHandler.SetFadeValue(0f);
+        rendered.Clear();
+        StandInEngine.Step();
+        Assert.Equal(new[] { "Back", "Front" }, rendered);
+
+        CameraCombinerHandler.EnableRendering(false);
+        rendered.Clear();
+        StandInEngine.Step();
+        Assert.Empty(rendered);
+        CameraCombinerHandler.EnableRendering(true);
+        CameraCombinerHandler.DeregisterCamera(front);
+        StandInEngine.Step();
+        Assert.Equal(new[] { "Back" }, rendered);
+        Assert.Single(Object.FindObjectsOfType<CCameraCombiner>());
+        Assert.Equal("MainCamera", Object.FindObjectOfType<CCameraCombiner>().tag);
+    }
+
+    [Fact]
+    public void AFlippedLegacyCameraIsMirroredWhenTheCombinerRendersIt()
+    {
+        CSceneControl scene;
+        CCamera camera = LegacyCamera(out scene);
+        CCamera.MainCamera = camera.GetComponent<Camera>();
+        camera.ActivateCamera(64f, true, -1f);
+        StandInEngine.Step();
+        Assert.True(camera.FlippedCamera);
+        Assert.True(camera.GetComponent<Camera>().projectionMatrix.m00 < 0f);
+    }
+
+    [Fact]
+    public void TheSmoothCameraGlidesOnAfterADragAndEasesBackOutOfItsBorderBand()
+    {
+        CInputManager input = Manager<CInputManager>("InputManager");
+        input.EnableScrolling = true;
+        CCamera2DSmooth camera = CCamera2DSmooth.Instance;
+        camera.Activate(new Vector2(-358f, -200f), new Vector2(358f, 200f), CameraType.Vertical, 300f);
+        camera.SmoothScrollingEnabled = true;
+        camera.ScrollStiffness = 20f;
+        Camera view = camera.GetComponent<Camera>();
+        Assert.Equal(200f, view.orthographicSize);
+        StandInEngine.Step(120);
+        // The zoom eases back inside the 10 units wide band: the view is 380 high.
+        Assert.Equal(190f, view.orthographicSize, 1);
+        float limit = 358f - 190f * 16f / 9f;
+
+        Vector3 at = new Vector3(640f, 360f, 0f);
+        StandInEngine.SetMousePosition(at);
+        Hold("Fire1", 1);
+        float x0 = camera.PositionTargetValue.x;
+        StandInEngine.SetMousePosition(at + new Vector3(-6.4f, 0f, 0f));
+        StandInEngine.Step();
+        // A two-hundredth of the screen dragged is a two-hundredth of the 675.6 wide view.
+        float step = 0.01f * 190f * 16f / 9f;
+        Assert.Equal(x0 + step, camera.PositionTargetValue.x, 2);
+        Assert.InRange(camera.PositionTargetValue.y, -1f, 1f);
+        StandInEngine.ReleaseButton("Fire1");
+        StandInEngine.Step();
+        Assert.True(camera.SmoothScrollingActive);
+        StandInEngine.Step(30);
+        Assert.False(camera.SmoothScrollingActive);
+        Assert.InRange(camera.PositionTargetValue.x, x0 + 3f * step, limit);
+
+        camera.SetCameraPosition(new Vector2(5000f, 0f));
+        Assert.Equal(limit, camera.PositionTargetValue.x, 2);
+        StandInEngine.Step(600);
+        Assert.InRange(camera.Position.x, limit - 10f, limit - 9f);
+    }
 }
