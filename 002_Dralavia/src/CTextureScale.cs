@@ -47,19 +47,39 @@ public class CTextureScale
     }
 
     /// <summary>
-    /// Both Point and Bilinear take this same path, which copies mip level 1 into the resized level
-    /// 0; the worker methods below are not used by it.
+    /// Both Point and Bilinear take this path: the worker scales the level 0 pixels into the new
+    /// size, which then replaces them.
     /// </summary>
     private static void ThreadedScale(Texture2D tex, int newWidth, int newHeight, bool useBilinear)
     {
         CDralaviaDebug.LogWarning("ThreadedScale Pre GetPixels");
-        Color[] texColors = tex.GetPixels(mipLevel: 1);
-        
+        Color[] texColors = tex.GetPixels();
+        Color[] newColors = new Color[newWidth * newHeight];
+        // Bilinear spreads the new pixels from the first to the last source pixel, since each one
+        // also samples its right and upper neighbour.
+        m_RatioX = useBilinear ? (tex.width - 1) / (float)newWidth : tex.width / (float)newWidth;
+        m_RatioY = useBilinear ? (tex.height - 1) / (float)newHeight : tex.height / (float)newHeight;
+        m_W = tex.width;
+        m_W2 = newWidth;
+        m_FinishCount = 0;
+        if (m_Mutex == null)
+        {
+            m_Mutex = new Mutex(false);
+        }
+        ThreadData threadData = new ThreadData(0, newHeight, texColors, newColors);
+        if (useBilinear)
+        {
+            BilinearScale(threadData);
+        }
+        else
+        {
+            PointScale(threadData);
+        }
 
         CDralaviaDebug.LogWarning("ThreadedScale pre Resize ");
         tex.Resize(newWidth, newHeight);
         CDralaviaDebug.LogWarning("ThreadedScale pre SetPixels ");
-        tex.SetPixels(texColors, mipLevel: 0);
+        tex.SetPixels(newColors, mipLevel: 0);
         CDralaviaDebug.LogWarning("ThreadedScale pre Apply ");
         tex.Apply();
     }

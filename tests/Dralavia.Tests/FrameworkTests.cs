@@ -549,4 +549,124 @@ public class FrameworkTests : GameTest
         StandInEngine.Step(600);
         Assert.InRange(camera.Position.x, limit - 10f, limit - 9f);
     }
+
+    // ---- Job 10: meshes and textures ----
+
+    /// <summary>The caller's per-object combiner settings, handed to CMeshCombiner.UpdateMeshes by type.</summary>
+    sealed class RockGroup : MonoBehaviour, IMeshCombinerParams
+    {
+        public int Group;
+        public int GetCombinerGroup() { return Group; }
+    }
+
+    static readonly Mesh Quad = new Mesh { name = "Quad", vertices = new[] { new Vector3(0f, 0f, 0f), new Vector3(1f, 0f, 0f), new Vector3(1f, 1f, 0f), new Vector3(0f, 1f, 0f) }, triangles = new[] { 0, 1, 2, 0, 2, 3 } };
+
+    static GameObject Rock(Transform parent, string name, Vector3 position, int group, Material material)
+    {
+        GameObject rock = new GameObject(name);
+        rock.transform.SetParent(parent, false);
+        rock.transform.localPosition = position;
+        rock.AddComponent<MeshFilter>().sharedMesh = Quad;
+        rock.AddComponent<MeshRenderer>().sharedMaterial = material;
+        rock.AddComponent<RockGroup>().Group = group;
+        return rock;
+    }
+
+    static Dictionary<int, Mesh> Combined(CMeshCombiner combiner)
+    {
+        var groups = (System.Collections.IDictionary)typeof(CMeshCombiner).GetField("m_GroupedMeshs", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(combiner);
+        var meshes = new Dictionary<int, Mesh>();
+        foreach (System.Collections.DictionaryEntry e in groups)
+            meshes[(int)e.Key] = (Mesh)e.Value.GetType().GetField("m_Mesh", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(e.Value);
+        return meshes;
+    }
+
+    [Fact]
+    public void TheMeshCombinerMergesTheActiveChildMeshesOfEachGroupInWorldSpaceAndHidesThem()
+    {
+        Material stone = new Material(Shader.Find("Diffuse")) { name = "Stone" };
+        CMeshCombiner combiner = new GameObject("Rocks").AddComponent<CMeshCombiner>();
+        combiner.transform.position = new Vector3(100f, 0f, 0f);
+        GameObject a = Rock(combiner.transform, "A", new Vector3(0f, 0f, 0f), 1, stone);
+        Rock(combiner.transform, "B", new Vector3(10f, 0f, 0f), 1, stone);
+        GameObject c = Rock(combiner.transform, "C", new Vector3(0f, 10f, 0f), 2, stone);
+        Rock(combiner.transform, "Loose1", new Vector3(0f, 20f, 0f), -1, stone);
+        Rock(combiner.transform, "Loose2", new Vector3(0f, 30f, 0f), -1, stone);
+        GameObject off = Rock(combiner.transform, "Off", new Vector3(0f, 40f, 0f), 1, stone);
+        off.SetActive(false);
+        combiner.UpdateMeshes(typeof(RockGroup));
+        StandInEngine.Step();
+
+        Dictionary<int, Mesh> meshes = Combined(combiner);
+        Assert.Equal(new[] { -2, -1, 1, 2 }, meshes.Keys.OrderBy(k => k));
+        Assert.Equal(new[] { new Vector3(100f, 0f, 0f), new Vector3(101f, 0f, 0f), new Vector3(101f, 1f, 0f), new Vector3(100f, 1f, 0f),
+                             new Vector3(110f, 0f, 0f), new Vector3(111f, 0f, 0f), new Vector3(111f, 1f, 0f), new Vector3(110f, 1f, 0f) }, meshes[1].vertices);
+        Assert.Equal(new[] { 0, 1, 2, 0, 2, 3, 4, 5, 6, 4, 6, 7 }, meshes[1].triangles);
+        Assert.Equal(4, meshes[-2].vertexCount);
+        Assert.False(a.GetComponent<MeshRenderer>().enabled);
+        Assert.True(off.GetComponent<MeshRenderer>().enabled);
+
+        // A mesh moved to another group is merged with that group's on the next update.
+        c.GetComponent<RockGroup>().Group = 1;
+        combiner.UpdateMeshes(typeof(RockGroup));
+        StandInEngine.Step();
+        Assert.Equal(12, Combined(combiner)[1].vertexCount);
+        Assert.False(meshes[1]);
+    }
+
+    static Texture2D Picture(int width, int height)
+    {
+        Texture2D texture = new Texture2D(width, height);
+        Color[] pixels = new Color[width * height];
+        for (int y = 0; y < height; y++)
+            for (int x = 0; x < width; x++) pixels[y * width + x] = new Color(x / 4f, y / 4f, 0f, 1f);
+        texture.SetPixels(pixels);
+        return texture;
+    }
+
+    static string Pixels(Texture2D texture)
+    {
+        return string.Join(" ", texture.GetPixels().Select(c => string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.###},{1:0.###}", c.r, c.g)));
+    }
+
+    [Fact]
+    public void TextureScaleResizesByNearestPixelOrBilinearly()
+    {
+        Texture2D point = Picture(4, 4);
+        CTextureScale.Point(point, 2, 2);
+        Assert.Equal(2, point.width);
+        Assert.Equal("0,0 0.5,0 0,0.5 0.5,0.5", Pixels(point));
+
+        Texture2D smooth = Picture(4, 4);
+        CTextureScale.Bilinear(smooth, 2, 2);
+        Assert.Equal("0,0 0.375,0 0,0.375 0.375,0.375", Pixels(smooth));
+
+        Texture2D big = Picture(2, 2);
+        CTextureScale.Point(big, 4, 4);
+        Assert.Equal(16, big.GetPixels().Length);
+        Assert.Equal("0,0 0,0 0.25,0 0.25,0", string.Join(" ", Pixels(big).Split(' ').Take(4)));
+    }
+
+    static float Area(Vector2[] polygon, int[] triangles)
+    {
+        float area = 0f;
+        for (int i = 0; i < triangles.Length; i += 3)
+        {
+            Vector2 a = polygon[triangles[i]], b = polygon[triangles[i + 1]], c = polygon[triangles[i + 2]];
+            area += System.Math.Abs((b.x - a.x) * (c.y - a.y) - (b.y - a.y) * (c.x - a.x)) * 0.5f;
+        }
+        return area;
+    }
+
+    [Fact]
+    public void TheTriangulatorCutsAPolygonOfEitherWindingIntoTrianglesCoveringIt()
+    {
+        Vector2[] l = { new Vector2(0f, 0f), new Vector2(2f, 0f), new Vector2(2f, 1f), new Vector2(1f, 1f), new Vector2(1f, 2f), new Vector2(0f, 2f) };
+        int[] triangles = new Triangulator(l).Triangulate();
+        Assert.Equal(12, triangles.Length);
+        Assert.Equal(3f, Area(l, triangles), 4);
+        int[] reversed = new Triangulator(l.Reverse().ToArray()).Triangulate();
+        Assert.Equal(3f, Area(l.Reverse().ToArray(), reversed), 4);
+        Assert.Empty(new Triangulator(new[] { Vector2.zero, Vector2.one }).Triangulate());
+    }
 }
