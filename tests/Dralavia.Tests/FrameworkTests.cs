@@ -669,4 +669,174 @@ public class FrameworkTests : GameTest
         Assert.Equal(3f, Area(l.Reverse().ToArray(), reversed), 4);
         Assert.Empty(new Triangulator(new[] { Vector2.zero, Vector2.one }).Triangulate());
     }
+
+    // ---- Job 11: effects ----
+
+    static ParticleSystem Particles(GameObject go, float duration, float lifetime)
+    {
+        ParticleSystem particles = go.AddComponent<ParticleSystem>();
+        typeof(ParticleSystem).GetField("m_Duration", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(particles, duration);
+        particles.startLifetime = lifetime;
+        particles.playOnAwake = false;
+        return particles;
+    }
+
+    [Fact]
+    public void AnEffectControlStartsACopyOfItsTemplateThatRemovesItselfWhenItsParticlesAreDone()
+    {
+        GameObject sparks = new GameObject("Sparks");
+        sparks.SetActive(false);
+        GameObject small = new GameObject("Small");
+        small.transform.SetParent(sparks.transform, false);
+        Particles(small, 0.5f, 0.5f);
+        GameObject burst = new GameObject("Burst");
+        burst.transform.SetParent(sparks.transform, false);
+        burst.transform.localPosition = new Vector3(3f, 0f, 0f);
+        Particles(burst, 1f, 0.5f);
+        CEffectControl control = sparks.AddComponent<CEffectControl>();
+        control.EffectObjects = new[] { small, burst };
+        sparks.SetActive(true);
+        StandInEngine.Step();
+        Assert.False(small.activeSelf || burst.activeSelf);
+        Assert.True(burst.GetComponent<ParticleSystem>().playOnAwake);
+
+        control.StartEffect(7);
+        GameObject copy = sparks.transform.Cast<Transform>().Last().gameObject;
+        Assert.True(copy.activeInHierarchy);
+        Assert.Equal(new Vector3(3f, 0f, 0f), copy.transform.localPosition);
+        Assert.Equal(1.5f, copy.GetComponent<CAutoDestruct>().LifeTime);
+        StandInEngine.Step(85);
+        Assert.True(copy);
+        StandInEngine.Step(10);
+        Assert.False(copy);
+        Assert.True(burst);
+    }
+
+    [Theory]
+    [InlineData(CAutoDestruct.EDestructType.Destroy)]
+    [InlineData(CAutoDestruct.EDestructType.Deactivate)]
+    [InlineData(CAutoDestruct.EDestructType.Hide)]
+    public void AnAutoDestructEndsItsObjectByItsTypeAfterItsLifetimeAndTellsItsListeners(CAutoDestruct.EDestructType type)
+    {
+        GameObject puff = new GameObject("Puff");
+        puff.SetActive(false);
+        SpriteRenderer look = puff.AddComponent<SpriteRenderer>();
+        Animator animator = puff.AddComponent<Animator>();
+        CAutoDestruct destruct = puff.AddComponent<CAutoDestruct>();
+        destruct.DestructType = type;
+        int told = 0;
+        destruct.AddListener(() => told++);
+        puff.SetActive(true);
+        // No lifetime set: the animator's state (1 s here) gives it.
+        Assert.Equal(1f, destruct.LifeTime);
+        StandInEngine.Step(55);
+        Assert.True(puff.activeSelf && look.enabled);
+        StandInEngine.Step(10);
+
+        Assert.Equal(type == CAutoDestruct.EDestructType.Destroy, !puff);
+        Assert.Equal(type == CAutoDestruct.EDestructType.Deactivate, puff && !puff.activeSelf);
+        Assert.Equal(type == CAutoDestruct.EDestructType.Hide, puff && puff.activeSelf && !look.enabled && !animator.enabled && !destruct.enabled);
+        Assert.Equal(1, told);
+    }
+
+    [Fact]
+    public void AnAutoDestructWaitsForItsAnimationAndStartsAgainWhenReinitOrUnhidden()
+    {
+        GameObject ring = new GameObject("Ring");
+        ring.SetActive(false);
+        Animation animation = ring.AddComponent<Animation>();
+        AnimationClip clip = new AnimationClip { name = "Spin" };
+        typeof(AnimationClip).GetField("m_Length", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(clip, 2f);
+        animation.clip = clip;
+        CAutoDestruct destruct = ring.AddComponent<CAutoDestruct>();
+        destruct.DestructType = CAutoDestruct.EDestructType.Deactivate;
+        destruct.Reinit = true;
+        destruct.LifeTime = 0.5f;
+        ring.SetActive(true);
+        animation.Play();
+        StandInEngine.Step(60);
+        Assert.True(ring.activeSelf);
+        StandInEngine.Step(70);
+        Assert.False(ring.activeSelf);
+
+        ring.SetActive(true);
+        StandInEngine.Step(20);
+        Assert.True(ring.activeSelf);
+        StandInEngine.Step(20);
+        Assert.False(ring.activeSelf);
+
+        GameObject glow = new GameObject("Glow");
+        SpriteRenderer look = glow.AddComponent<SpriteRenderer>();
+        CAutoDestruct hide = glow.AddComponent<CAutoDestruct>();
+        hide.DestructType = CAutoDestruct.EDestructType.Hide;
+        hide.LifeTime = 0.25f;
+        StandInEngine.Step(20);
+        Assert.False(look.enabled);
+        hide.enabled = true;
+        hide.Unhide();
+        Assert.True(look.enabled);
+        StandInEngine.Step(10);
+        Assert.True(look.enabled);
+        StandInEngine.Step(10);
+        Assert.False(look.enabled);
+    }
+
+    [Fact]
+    public void AnAutoDestructMadeToGoWhenInvisibleGoesOnceNoneOfItsRenderersIsSeen()
+    {
+        Camera camera = MainCamera();
+        GameObject leaves = new GameObject("Leaves");
+        leaves.SetActive(false);
+        leaves.AddComponent<SpriteRenderer>();
+        GameObject leaf = new GameObject("Leaf");
+        leaf.transform.SetParent(leaves.transform, false);
+        leaf.transform.localPosition = new Vector3(2f, 0f, 0f);
+        leaf.AddComponent<SpriteRenderer>();
+        CAutoDestruct destruct = leaves.AddComponent<CAutoDestruct>();
+        destruct.LifeTime = 100f;
+        destruct.DestructIfInvisble = true;
+        leaves.SetActive(true);
+        Assert.NotNull(leaf.GetComponent<CVisible>());
+        StandInEngine.Step(5);
+
+        leaf.transform.position = new Vector3(50f, 0f, 0f);
+        StandInEngine.Step(5);
+        Assert.True(leaves);
+        camera.transform.position = new Vector3(200f, 0f, -10f);
+        StandInEngine.Step(2);
+        Assert.False(leaves);
+    }
+
+    [Fact]
+    public void ATk2dAutoDestructWaitsForItsSpriteAnimationAfterItsParticleLifetime()
+    {
+        GameObject hit = new GameObject("Hit");
+        hit.SetActive(false);
+        Particles(hit, 0.5f, 0.25f);
+        tk2dAnimatedSprite sprite = hit.AddComponent<tk2dAnimatedSprite>();
+        sprite.Playing = true;
+        CAutoDestructTK2D destruct = hit.AddComponent<CAutoDestructTK2D>();
+        destruct.spriteAnimations = new[] { sprite };
+        hit.SetActive(true);
+        Assert.Equal(0.75f, destruct.LifeTime);
+        StandInEngine.Step(60);
+        Assert.True(hit);
+        sprite.Playing = false;
+        StandInEngine.Step();
+        Assert.False(hit);
+    }
+
+    [Fact]
+    public void AnObjectWithDontDestroyOnLoadOutlivesASingleSceneLoad()
+    {
+        GameObject keeper = new GameObject("Keeper", typeof(CDontDestroyOnLoad));
+        GameObject child = new GameObject("Child");
+        child.transform.SetParent(keeper.transform, false);
+        GameObject local = new GameObject("Local");
+        UnityEngine.SceneManagement.SceneManager.LoadScene("Next");
+        StandInEngine.Step();
+        Assert.True(keeper && child);
+        Assert.False(local);
+        Assert.Equal("DontDestroyOnLoad", child.scene.name);
+    }
 }
