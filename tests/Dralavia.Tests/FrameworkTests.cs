@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>Issue 12, jobs 6 to 12: the framework's input, quality, screens, cameras, meshes, effects and utilities.</summary>
@@ -838,5 +839,110 @@ public class FrameworkTests : GameTest
         Assert.True(keeper && child);
         Assert.False(local);
         Assert.Equal("DontDestroyOnLoad", child.scene.name);
+    }
+
+    // ---- Job 12: utilities ----
+
+    [Fact]
+    public void ACachedValueIsBuiltOnceOnFirstReadAndARefCountedSpriteSignsOffAtItsLastReference()
+    {
+        int built = 0;
+        var size = new CCachedValue<int>(() => ++built * 100);
+        Assert.Equal("null", size.ToString());
+        Assert.Equal(0, built);
+        int first = size;
+        Assert.Equal(100, first);
+        Assert.Equal(100, size.GetValue());
+        Assert.Equal("100", size.ToString());
+        Assert.Equal(1, built);
+        size.CreateValueFunc = () => ++built * 100;
+        Assert.Equal(200, (int)size);
+
+        var sprite = new CRefCountedSprite(new Sprite());
+        sprite.IncRefCount();
+        Assert.False(sprite.DecRefCount());
+        Assert.True(sprite.DecRefCount());
+        Assert.True(sprite.DecRefCount());
+        Assert.Equal(4096, CDralaviaHelper.GetMaxSupportedTextureSize());
+    }
+
+    [Fact]
+    public void NumbersParseWithAPointWhateverTheDevicesCulture()
+    {
+        System.Globalization.CultureInfo before = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try
+        {
+            float f;
+            int i;
+            Assert.True(CNumberParser.TryParseFloat(" -1.5e2 ", out f));
+            Assert.Equal(-150f, f);
+            Assert.False(CNumberParser.TryParseFloat("1,5", out f));
+            Assert.True(CNumberParser.TryParseInt("+42", out i));
+            Assert.Equal(42, i);
+            Assert.False(CNumberParser.TryParseInt("1.000", out i));
+            Assert.False(CNumberParser.TryParseInt("4.5", out i));
+        }
+        finally
+        {
+            System.Globalization.CultureInfo.CurrentCulture = before;
+        }
+    }
+
+    /// <summary>A caller's listener: notes each event and runs an action on it.</summary>
+    sealed class Listener : IDralaviaEventListener
+    {
+        public readonly List<string> Heard = new List<string>();
+        public System.Action OnEvent;
+        public void OnDralaviaEvent(object aSource, int aEventId, object aEventData)
+        {
+            Heard.Add(aEventId + " " + aEventData + " from " + aSource);
+            if (OnEvent != null) OnEvent();
+        }
+    }
+
+    [Fact]
+    public void ListenersAddedOrRemovedDuringADispatchTakeEffectAfterIt()
+    {
+        var dispatcher = new CDralaviaEventDispatcher("Shop");
+        var first = new Listener();
+        var late = new Listener();
+        var leaving = new Listener();
+        first.OnEvent = () => { dispatcher.AddDralaviaEventListener(late); dispatcher.RemoveDralaviaEventListener(leaving); first.OnEvent = null; };
+        dispatcher.AddDralaviaEventListener(first);
+        dispatcher.AddDralaviaEventListener(leaving);
+
+        dispatcher.DispatchDralaviaEvent(1, "coin");
+        Assert.Equal(new[] { "1 coin from Shop" }, leaving.Heard);
+        Assert.Empty(late.Heard);
+        dispatcher.DispatchDralaviaEvent(2);
+        Assert.Equal(new[] { "1 coin from Shop", "2  from Shop" }, first.Heard);
+        Assert.Equal(new[] { "2  from Shop" }, late.Heard);
+        Assert.Single(leaving.Heard);
+
+        dispatcher.RemoveAllDralaviaEventListeners();
+        new CDralaviaEventDispatcher().DispatchDralaviaEvent(3);
+        dispatcher.DispatchDralaviaEvent(3);
+        Assert.Equal(2, first.Heard.Count);
+    }
+
+    [Fact]
+    public void AButtonsSpecialStateSetsTheTriggerOfItsAnimator()
+    {
+        GameObject go = new GameObject("Buy");
+        Animator animator = go.AddComponent<Animator>();
+        UnityEngine.UI.Button buy = go.AddComponent<UnityEngine.UI.Button>();
+        System.Func<string, string> after = show =>
+        {
+            foreach (string t in new[] { "Special", "Highlighted", "Normal", "Disabled" }) animator.ResetTrigger(t);
+            buy.SetButtonSpecialState(show == "special");
+            return string.Join(",", new[] { "Special", "Highlighted", "Normal", "Disabled" }.Where(animator.GetBool));
+        };
+        Assert.Equal("Special", after("special"));
+        Assert.Equal("Normal", after(""));
+        buy.interactable = false;
+        Assert.Equal("Disabled", after(""));
+        Assert.False(buy.Selected());
+        Assert.Equal(CStateObjects.EState.STATE_NORMAL, buy.NextState());
     }
 }
