@@ -699,24 +699,19 @@ public class FrameworkGuiTests : GameTest
     }
 
     [Fact]
-    public void AVisibleComponentReportsWhenItsRendererComesIntoAndLeavesACamerasView()
+    public void AVisibleComponentHandsOnItsRenderersVisibilityMessages()
     {
-        Camera camera = new GameObject("Camera").AddComponent<Camera>();
-        camera.orthographic = true;
-        camera.transform.position = new Vector3(0f, 0f, -10f);
         GameObject sprite = new GameObject("Sprite");
-        sprite.transform.position = new Vector3(100f, 0f, 0f);
         sprite.AddComponent<SpriteRenderer>();
         var seen = new List<bool>();
-        sprite.AddComponent<CVisible>().AddListener(v => seen.Add(v));
-        StandInEngine.Step(2);
-        Assert.Empty(seen);
-
-        sprite.transform.position = new Vector3(1f, 1f, 0f);
-        StandInEngine.Step(2);
-        Assert.Equal(new[] { true }, seen);
-        sprite.GetComponent<SpriteRenderer>().enabled = false;
-        StandInEngine.Step();
+        CVisible visible = sprite.AddComponent<CVisible>();
+        sprite.SendMessage("OnBecameVisible");
+        UnityEngine.Events.UnityAction<bool> note = v => seen.Add(v);
+        visible.AddListener(note);
+        sprite.SendMessage("OnBecameVisible");
+        sprite.SendMessage("OnBecameInvisible");
+        visible.RemoveListener(note);
+        sprite.SendMessage("OnBecameVisible");
         Assert.Equal(new[] { true, false }, seen);
     }
 

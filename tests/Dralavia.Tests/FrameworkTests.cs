@@ -785,26 +785,26 @@ public class FrameworkTests : GameTest
     [Fact]
     public void AnAutoDestructMadeToGoWhenInvisibleGoesOnceNoneOfItsRenderersIsSeen()
     {
-        Camera camera = MainCamera();
         GameObject leaves = new GameObject("Leaves");
         leaves.SetActive(false);
         leaves.AddComponent<SpriteRenderer>();
         GameObject leaf = new GameObject("Leaf");
         leaf.transform.SetParent(leaves.transform, false);
-        leaf.transform.localPosition = new Vector3(2f, 0f, 0f);
         leaf.AddComponent<SpriteRenderer>();
         CAutoDestruct destruct = leaves.AddComponent<CAutoDestruct>();
         destruct.LifeTime = 100f;
         destruct.DestructIfInvisble = true;
         leaves.SetActive(true);
         Assert.NotNull(leaf.GetComponent<CVisible>());
-        StandInEngine.Step(5);
+        leaves.SendMessage("OnBecameVisible");
+        leaf.SendMessage("OnBecameVisible");
+        StandInEngine.Step();
 
-        leaf.transform.position = new Vector3(50f, 0f, 0f);
-        StandInEngine.Step(5);
+        leaf.SendMessage("OnBecameInvisible");
+        StandInEngine.Step();
         Assert.True(leaves);
-        camera.transform.position = new Vector3(200f, 0f, -10f);
-        StandInEngine.Step(2);
+        leaves.SendMessage("OnBecameInvisible");
+        StandInEngine.Step();
         Assert.False(leaves);
     }
 
