@@ -85,6 +85,73 @@ public class VslTests : GameTest
         Assert.Single(VslLines());
     }
 
+    [Fact]
+    public void AGraphWithoutAnEndNodeNeverEndsAndKeepsRunningItsQueue()
+    {
+        CGraph graph = Scene(Graph(
+            Node(1, "Start") + Node(2, "Log", "", Value("String", "first")) + Node(4, "Start") + Node(5, "Log", "", Value("String", "second")),
+            Link(1, "Out", 2, "In") + Link(4, "Out", 5, "In")));
+
+        StandInEngine.Step();
+        Assert.Single(VslLines());
+        StandInEngine.Step(5);
+        Assert.False(graph.IsDone);
+        Assert.Equal(new[] { "[Vsl] VSL LOG (ID:002): first", "[Vsl] VSL LOG (ID:005): second" }, VslLines());
+    }
+
+    [Fact]
+    public void AGraphWithoutItsBehaviourWaitsForInitializeWhichRunsOnlyOnce()
+    {
+        GameObject go = new GameObject("Graph");
+        CGraph graph = go.AddComponent<CGraph>();
+        StandInEngine.Step();
+        Assert.False(graph.Initialized);
+        Assert.False(graph.IsDone);
+
+        CVslBehaviour behaviour = go.AddComponent<CVslBehaviour>();
+        typeof(CVslBehaviour).GetField("m_XMLAsset", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(behaviour, new TextAsset(Graph(Node(1, "Start") + Node(2, "End"), Link(1, "Out", 2, "In"))));
+        graph.Initialize(behaviour);
+        Assert.Throws<System.InvalidOperationException>(() => graph.Initialize(behaviour));
+        StandInEngine.Step();
+        Assert.True(graph.IsDone);
+    }
+
+    [Fact]
+    public void ANodeRegisteredForPeriodicUpdateRunsOnceASecond()
+    {
+        CGraph graph = Scene(Graph(Node(2, "Log", "", Value("String", "tick"))));
+        graph.NodeContainer.RegisterForPeriodicUpdate(NodeOf<CVSLNode>(graph, 2));
+
+        StandInEngine.Step(3);
+        Assert.Empty(VslLines());
+        System.Threading.Thread.Sleep(1100);
+        StandInEngine.Step(3);
+        Assert.Single(VslLines());
+
+        graph.NodeContainer.UnregisterForPeriodicUpdate(NodeOf<CVSLNode>(graph, 2));
+        System.Threading.Thread.Sleep(1100);
+        StandInEngine.Step();
+        Assert.Single(VslLines());
+    }
+
+    [Fact]
+    public void AValueInputKeepsOnlyItsLastLinkWhileAnExecInputKeepsThemAll()
+    {
+        CGraph graph = Scene(Graph(
+            Node(1, "Start") + Node(2, "Random Int", "", Value("Min", "1"), Value("MaxExclusive", "2")) +
+            Node(3, "Random Int", "", Value("Min", "4"), Value("MaxExclusive", "5")) + Node(4, "Log") + Node(5, "Start"),
+            Link(1, "Out", 2, "In") + Link(2, "Out", 3, "In") + Link(2, "RandomValue", 4, "String") + Link(3, "RandomValue", 4, "String") +
+            Link(3, "Out", 4, "In") + Link(5, "Out", 4, "In")));
+
+        Assert.Empty(OutputOf<CIntContact>(graph, 2, "RandomValue").Connections);
+        Assert.Equal(2, NodeOf<CVSLNode>(graph, 4).GetInput("In").Connections.Count);
+        StandInEngine.Step();
+        int first = VslLines().Count;
+        StandInEngine.Step();
+        Assert.True(VslLines().Count > first);
+        Assert.All(VslLines(), l => Assert.Equal("[Vsl] VSL LOG (ID:004): 4", l));
+    }
+
     // ---- Job 2: execution flow ----
 
     [Fact]
@@ -125,6 +192,66 @@ public class VslTests : GameTest
         Assert.Equal(4.5f, OutputOf<CFloatContact>(graph, 4, "Value").Value);
         Assert.Contains("[Vsl] VSL LOG (ID:005): 4.5", VslLines());
         Assert.Contains("[Vsl] VSL LOG (ID:006): True", VslLines());
+    }
+
+    [Theory]
+    [InlineData("Clamp", "Max", 7)]
+    [InlineData("Clamp", "Value", 2)]
+    [InlineData("Clamp Int", "Min", 7)]
+    [InlineData("Clamp Int", "Value", 2)]
+    public void AClampWithoutABoundPassesTheValueThroughAndWithoutAValueClampsZero(string clamp, string removed, int expected)
+    {
+        CGraph graph = Scene(Graph(
+            Node(1, "Start") + Node(2, "Random Int", "", Value("Min", "7"), Value("MaxExclusive", "8")) +
+            Node(3, clamp, "", Value("Min", "2"), Value("Max", "5")) + Node(4, "End"),
+            Link(1, "Out", 2, "In") + Link(2, "RandomValue", 3, "Value") + Link(2, "Out", 3, "In") + Link(3, "Out", 4, "In")));
+        CVSLNode node = NodeOf<CVSLNode>(graph, 3);
+        node.RemoveContact(node.GetInput(removed));
+
+        StandInEngine.Step();
+
+        Assert.Equal(expected.ToString(), ((CTypedNodeContact)node.GetOutput("Value")).GetValueAsObject().ToString());
+    }
+
+    static string Text(Dralavia.Xml.XmlNode node)
+    {
+        return node.Name + "(" + string.Join(",", node.Attributes.Select(a => a.Name + "=" + a.InnerText)) + ")[" + string.Join(",", node.ChildNodes.Select(Text)) + "]";
+    }
+
+    [Fact]
+    public void WhatANodeSerializesTheContainerReadsBackIntoTheSameNode()
+    {
+        CGraph graph = Scene(Graph(
+            Node(2, "Log", "", Value("String", "hi"), Value("Verbosity", "Error")) + Node(3, "Get-Set Float", "variable=\"21\"", Value("Value", "2.5")) +
+            Node(4, "Function Output", "", Declared("Where", "Input", "Vector3 Contact")) + Variables));
+
+        foreach (int id in new[] { 2, 3, 4, 20, 21 })
+        {
+            var written = new Dralavia.Xml.XmlElement("node");
+            var contacts = new Dictionary<CNodeContact, Dralavia.Xml.XmlElement>();
+            graph.NodeContainer.GetNode(id).Serialize(written, contacts, false);
+            CNode copy = graph.NodeContainer.CreateNodeFromXML(written);
+            var rewritten = new Dralavia.Xml.XmlElement("node");
+            copy.Serialize(rewritten, new Dictionary<CNodeContact, Dralavia.Xml.XmlElement>(), false);
+
+            Assert.Equal(Text(written), Text(rewritten));
+            Assert.Equal(graph.NodeContainer.GetNode(id).GetType(), copy.GetType());
+            Assert.Equal(copy.InputContacts.Count + copy.OutputContacts.Count, contacts.Count);
+        }
+
+        Assert.Contains("contact(name=String,direction=Input,type=String Contact,value=hi)", Text(Write(graph, 2)));
+        Assert.Contains("contact(name=Verbosity,direction=Input,type=Log Verbosity,value=Error)", Text(Write(graph, 2)));
+        Assert.Contains("variable=21", Text(Write(graph, 3)));
+        Assert.Contains("value=2.5", Text(Write(graph, 3)));
+        Assert.Contains("contact(name=Where,direction=Input,type=Vector3 Contact)", Text(Write(graph, 4)));
+        Assert.Equal("node(id=21,type=Float Variable,name=score,serializeToSaveGame=True,initialValue=1.5)[]", Text(Write(graph, 21)));
+    }
+
+    static Dralavia.Xml.XmlElement Write(CGraph graph, int id)
+    {
+        var element = new Dralavia.Xml.XmlElement("node");
+        graph.NodeContainer.GetNode(id).Serialize(element, new Dictionary<CNodeContact, Dralavia.Xml.XmlElement>(), false);
+        return element;
     }
 
     // ---- Job 4: variables ----
@@ -246,5 +373,42 @@ public class VslTests : GameTest
         Assert.IsType<CClampNode>(clamp);
         Assert.Same(function.Container, clamp.ParentContainer);
         Assert.Equal("5:2", clamp.ParentContainer.GetFullQualifiedId(clamp.ID));
+    }
+
+    [Fact]
+    public void AFullIdDescendsThroughNestedFunctionsAndAnUnknownOneGivesNull()
+    {
+        CTestFunctionNode.Assets["ClampTo10"] = ClampFunction;
+        CTestFunctionNode.Assets["Outer"] = Graph(Node(1, "Function Input") + Node(2, "Function Output") + Node(3, Function, "functionName=\"ClampTo10\""));
+        CGraph graph = Scene(Graph(Node(1, "Start") + Node(7, Function, "functionName=\"Outer\"")));
+        CVSLNodeContainer top = graph.NodeContainer;
+
+        CVSLNode clamp = top.GetNodeByFullQualifiedID("7:3:2");
+        Assert.IsType<CClampNode>(clamp);
+        Assert.Equal("7:3", clamp.ParentContainer.GetNamespace());
+        Assert.Equal("7:3:2", clamp.ParentContainer.GetFullQualifiedId(2));
+        Assert.Equal("", top.GetNamespace());
+        Assert.Equal("1", top.GetFullQualifiedId(1));
+        Assert.IsType<CStartNode>(top.GetNodeByFullQualifiedID("1"));
+        foreach (string unknown in new[] { "9", "x", "7:9:2", "1:2", "x:2" })
+            Assert.Null(top.GetNodeByFullQualifiedID(unknown));
+    }
+
+    [Fact]
+    public void AnUpdateRequestedInsideAFunctionQueuesTheFunctionNodeSoItKeepsRunning()
+    {
+        CTestFunctionNode.Assets["Counter"] = Graph(
+            Node(1, "Function Input", "", Declared("Run", "Output", "Exec Contact"), Declared("Go", "Output", "Bool Contact")) +
+            Node(2, "Dralavia.VSL.CQuestCounterNode") + Node(3, "Function Output", "", Declared("Count", "Input", "Int Contact")),
+            Link(1, "Run", 2, "In") + Link(1, "Go", 2, "Increment") + Link(2, "Count", 3, "Count"));
+        CGraph graph = Scene(Graph(Node(1, "Start") + Node(5, Function, "functionName=\"Counter\""), Link(1, "Started", 5, "Go") + Link(1, "Out", 5, "Run")));
+        CTestFunctionNode function = NodeOf<CTestFunctionNode>(graph, 5);
+
+        StandInEngine.Step();
+        Assert.Contains(function, graph.NodeContainer.UpdateQueue);
+        int count = ((CIntContact)function.GetOutput("Count")).Value;
+        Assert.True(count > 0);
+        StandInEngine.Step(3);
+        Assert.True(((CIntContact)function.GetOutput("Count")).Value > count);
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 using Dralavia.Xml;
 
@@ -41,6 +42,12 @@ namespace Dralavia.VSL
         {
             base.DeSerialize(myNode);
             XmlHelper.ParseString(myNode, "variable", out m_VariableID);
+        }
+
+        public override void Serialize(XmlNode myNode, Dictionary<CNodeContact, XmlElement> serializedContacts, bool useReflection)
+        {
+            base.Serialize(myNode, serializedContacts, useReflection);
+            XmlHelper.AddAttribute(myNode, "variable", m_VariableID);
         }
 
         protected virtual void OnGet()

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
 
 using Dralavia.VSL;
 using Dralavia.Xml;
@@ -50,7 +52,8 @@ public class CNode
     }
 
     /// <summary>
-    /// Writes identifier, factory name and name into the node's XML element.
+    /// Writes identifier, factory name and name into the node's XML element, and a contact element
+    /// per contact (with the value of an input), as CNodeContainer.CreateNodeFromXML reads them.
     /// </summary>
     public virtual void Serialize(XmlNode myNode, Dictionary<CNodeContact, XmlElement> serializedContacts, bool useReflection)
     {
@@ -58,6 +61,23 @@ public class CNode
         XmlHelper.AddAttribute(myNode, "id", m_ID.ToString());
         XmlHelper.AddAttribute(myNode, "type", factory != null ? factory.Name : GetType().FullName);
         XmlHelper.AddAttribute(myNode, "name", m_Name);
+
+        foreach (CNodeContact contact in m_Inputs.Concat(m_Outputs))
+        {
+            XmlElement contactElement = new XmlElement("contact");
+            ContactFactoryAttribute contactFactory = (ContactFactoryAttribute)Attribute.GetCustomAttribute(contact.GetType(), typeof(ContactFactoryAttribute));
+            XmlHelper.AddAttribute(contactElement, "name", contact.Name);
+            XmlHelper.AddAttribute(contactElement, "direction", contact.ContactType.ToString());
+            XmlHelper.AddAttribute(contactElement, "type", contactFactory != null ? contactFactory.Name : contact.GetType().FullName);
+
+            // Only values the reader can convert back from text (numbers, bools, strings, enums).
+            object value = ((CTypedNodeContact)contact).GetValueAsObject();
+            if (contact.ContactType == CNodeContact.ContactTypeEnum.Input && value is IConvertible)
+                XmlHelper.AddAttribute(contactElement, "value", Convert.ToString(value, CultureInfo.InvariantCulture));
+
+            myNode.ChildNodes.Add(contactElement);
+            serializedContacts[contact] = contactElement;
+        }
     }
 
     /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 using Dralavia.Xml;
 
@@ -24,6 +25,12 @@ namespace Dralavia.VSL
         {
             base.DeSerialize(myNode);
             XmlHelper.ParseBool(myNode, "serializeToSaveGame", out SerializeToSaveGame);
+        }
+
+        public override void Serialize(XmlNode myNode, Dictionary<CNodeContact, XmlElement> serializedContacts, bool useReflection)
+        {
+            base.Serialize(myNode, serializedContacts, useReflection);
+            XmlHelper.AddAttribute(myNode, "serializeToSaveGame", SerializeToSaveGame.ToString());
         }
     }
 }
