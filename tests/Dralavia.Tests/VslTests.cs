@@ -194,6 +194,22 @@ public class VslTests : GameTest
         Assert.Contains("[Vsl] VSL LOG (ID:006): True", VslLines());
     }
 
+    [Fact]
+    public void ANodeReachedTwiceByValuesUpdatesOncePerPassAndFiresNoExecWhileReached()
+    {
+        CGraph graph = Scene(Graph(
+            Node(1, "Start") + Node(2, "Random Int", "", Value("Min", "7"), Value("MaxExclusive", "8")) +
+            Node(3, "Clamp Int", "", Value("Min", "0"), Value("Max", "5")) + Node(4, "Clamp") + Node(5, "Log") +
+            Node(6, "Log", "", Value("String", "after")) + Node(8, "Start"),
+            Link(1, "Out", 2, "In") + Link(2, "RandomValue", 3, "Value") + Link(3, "Value", 4, "Value") + Link(2, "RandomValue", 4, "Max") +
+            Link(4, "Value", 5, "String") + Link(5, "Out", 6, "In") + Link(8, "Out", 2, "In")));
+
+        StandInEngine.Step();
+        Assert.Equal(new[] { "[Vsl] VSL LOG (ID:005): 5" }, VslLines());
+        StandInEngine.Step();
+        Assert.Equal(2, VslLines().Count);
+    }
+
     [Theory]
     [InlineData("Clamp", "Max", 7)]
     [InlineData("Clamp", "Value", 2)]
