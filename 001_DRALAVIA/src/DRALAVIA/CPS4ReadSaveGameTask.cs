@@ -15,8 +15,8 @@ namespace DRALAVIA
     {
         private Action<string, int, LoadDataResult, byte[]> Callback;
         /// <summary>
-        /// Stays NoSavedData unless a branch below sets it, so a mount error other than broken or
-        /// not found also reaches the read with this value.
+        /// Stays NoSavedData unless a branch below sets it; a mount that still fails after the
+        /// loop ends the task as Fail.
         /// </summary>
         private LoadDataResult Result = LoadDataResult.NoSavedData;
         private byte[] LoadedData = null;
@@ -134,8 +134,8 @@ namespace DRALAVIA
                     Log("Open dialog for backup");
                     Sony.PS4.SaveData.Dialogs.OpenDialog(Request, OpenDialogResult);
                     LogIfReturnCodeIsError("Open Dialog for Backup", OpenDialogResult, FunctionTypes.Dialogs_OpenDialog);
-                    // If the dialog is not confirmed, control falls through to the read below with
-                    // the broken mount response still in place.
+                    // If the dialog is not confirmed, the broken mount response stays and the task
+                    // fails after the loop.
                     if (OpenDialogResult.Result.CallResult == DialogCallResults.Ok)
                     {
                         if (bBackupFound)
@@ -241,6 +241,13 @@ namespace DRALAVIA
                     return;
                 }
             } while (bNeedRetry);
+
+            if (MResponse.IsErrorCode)
+            {
+                Result = LoadDataResult.Fail;
+                Completed = true;
+                return;
+            }
 
             var MountPoint = MResponse.MountPoint;
             var Start = DateTime.UtcNow;

@@ -196,9 +196,7 @@ namespace DRALAVIA
 
             try
             {
-                // OpenWrite does not truncate, so a shorter payload leaves the tail of a longer
-                // earlier Save.dat in place.
-                using (var StreamOfFile = File.OpenWrite(MountPoint.PathName.Data + "/Save.dat"))
+                using (var StreamOfFile = File.Create(MountPoint.PathName.Data + "/Save.dat"))
                 {
                     StreamOfFile.Write(DataToWrite, 0, DataToWrite.Length);
                 }

@@ -45,10 +45,12 @@ namespace Sony.PS4.SaveData
 
 		public static void SaveIcon(SaveIconRequest request, EmptyResponse response)
 		{
+			// The app's package (/app0) holds the StreamingAssets under Media.
+			string icon = request.IconPath.Replace("/app0/Media/StreamingAssets", UnityEngine.Application.streamingAssetsPath);
 			response.ReturnCode = ReturnCodes.Sce_Save_Data_Error_Not_Found;
-			if (File.Exists(request.IconPath))
+			if (File.Exists(icon))
 			{
-				File.Copy(request.IconPath, Path.Combine(request.MountPointName.Data, "sce_sys", "icon0.png"), true);
+				File.Copy(icon, Path.Combine(request.MountPointName.Data, "sce_sys", "icon0.png"), true);
 				response.ReturnCode = ReturnCodes.Success;
 			}
 		}
