@@ -444,7 +444,7 @@ public class DownloadManager : MonoBehaviour
 				ActState = DownloadState.DownloadInit;
 				if (null != m_CheckThread && m_CheckThread.IsAlive)
 				{
-					m_CheckThread.Abort();
+					m_CheckThread.Join();
 				}
 				m_CheckThread = null;
 				m_Mutex.ReleaseMutex();

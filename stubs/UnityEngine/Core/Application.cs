@@ -28,6 +28,7 @@ namespace UnityEngine
         internal static RuntimePlatform s_Platform = RuntimePlatform.LinuxPlayer;
         internal static SystemLanguage s_Language = SystemLanguage.English;
         internal static string s_PersistentDataPath = Path.Combine(Path.GetTempPath(), "DralaviaStandIn", "persistent");
+        internal static string s_DataPath;
 
         public static RuntimePlatform platform { get { return s_Platform; } }
         public static SystemLanguage systemLanguage { get { return s_Language; } }
@@ -40,7 +41,7 @@ namespace UnityEngine
         public static string version { get { return "1.0"; } }
         public static string productName { get { return "Game"; } }
         public static NetworkReachability internetReachability { get { return NetworkReachability.NotReachable; } }
-        public static string dataPath { get { return Path.Combine(ProjectPaths.Root, "Assets"); } }
+        public static string dataPath { get { return s_DataPath ?? Path.Combine(ProjectPaths.Root, "Assets"); } }
         public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
         public static string temporaryCachePath { get { return Path.Combine(Path.GetTempPath(), "DralaviaStandIn", "cache"); } }
 

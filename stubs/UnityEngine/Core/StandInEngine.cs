@@ -28,6 +28,8 @@ namespace UnityEngine
         public static void SetPlatform(RuntimePlatform platform) { Application.s_Platform = platform; }
         public static void SetSystemLanguage(SystemLanguage language) { Application.s_Language = language; }
         public static void SetPersistentDataPath(string path) { Application.s_PersistentDataPath = path; }
+        /// <summary>The game's data folder (the project's Assets unless set), until the next Reset.</summary>
+        public static void SetDataPath(string path) { Application.s_DataPath = path; }
 
         /// <summary>The length of one frame in seconds (before Time.timeScale); one fixed step a frame by default.</summary>
         public static void SetFrameStep(float seconds) { Time.s_FrameStep = seconds; Time.fixedDeltaTime = seconds; }
@@ -148,6 +150,7 @@ namespace UnityEngine
             Application.s_Platform = RuntimePlatform.LinuxPlayer;
             Application.s_Language = SystemLanguage.English;
             Application.targetFrameRate = -1;
+            Application.s_DataPath = null;
             Time.Reset();
             Input.Reset();
             PlayerPrefs.DeleteAll();
