@@ -1,0 +1,289 @@
+using System.Reflection;
+using DRALAVIA;
+using MoreMountains.CorgiEngine;
+using UnityEngine;
+using Xunit;
+using Season = DRALAVIA.CDralaviaSeasonManager.Season;
+
+/// <summary>Issue 11, jobs 1 to 4: season camera switch, screen shake, distance fog and haze, pixel snap.</summary>
+public class CameraAndEffectsTests : GameTest
+{
+    CDralaviaCameraManager m_Cameras;
+    Camera m_Start, m_Switch;
+    CPixelPostProcessor m_Post;
+    CCameraShakeController m_Shake;
+
+    internal static GameObject Child(GameObject parent, string name)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.parent = parent.transform;
+        return go;
+    }
+
+    /// <summary>The persistent game manager with the save manager it reads the slots from at the start.</summary>
+    internal static CDralaviaGameManager AddGameManager()
+    {
+        CDralaviaMasterManager.Instance.AddManager<CSaveDataManager>("SaveDataManager");
+        return new GameObject("GameManager").AddComponent<CDralaviaGameManager>();
+    }
+
+    /// <summary>
+    /// The camera rig a level scene holds: both season cameras rendering to their textures, the fog sprite
+    /// under the start camera, the transition and the post processor with its shake controller; the level
+    /// map point is not "1-1". The scene's objects wake together once their fields are set.
+    /// </summary>
+    void AddCameraRig(bool withFog = false)
+    {
+        AddGameManager().m_currentWorldMapPoint = "3-2";
+        GameObject scene = new GameObject("Cameras");
+        scene.SetActive(false);
+        m_Start = Child(scene, "CameraStart").AddComponent<Camera>();
+        m_Start.targetTexture = new RenderTexture(640, 360, 0);
+        m_Switch = Child(scene, "CameraSwitch").AddComponent<Camera>();
+        m_Switch.targetTexture = new RenderTexture(640, 360, 0);
+        if (withFog) Child(m_Start.gameObject, "Fog").AddComponent<SpriteRenderer>().gameObject.AddComponent<CFogBehaviour>().StartAlpha = 0.5f;
+        Child(scene, "CameraTransition").AddComponent<CDralaviaCameraTransition>();
+        m_Post = Child(scene, "PostProcessor").AddComponent<CPixelPostProcessor>();
+        m_Shake = m_Post.gameObject.AddComponent<CCameraShakeController>();
+        m_Cameras = Child(scene, "CameraManager").AddComponent<CDralaviaCameraManager>();
+        m_Cameras.CameraStart = m_Start;
+        m_Cameras.CameraSwitch = m_Switch;
+        m_Cameras.PostProcessor = m_Post;
+        scene.SetActive(true);
+    }
+
+    /// <summary>The level's season manager (season A first).</summary>
+    static CDralaviaSeasonManager AddSeasons()
+    {
+        return new GameObject("SeasonManager").AddComponent<CDralaviaSeasonManager>();
+    }
+
+    /// <summary>The player as the level scene holds it, with the data managers it reads; the level manager hands it to the game manager.</summary>
+    internal static CDralaviaCharacterBehavior AddPlayer(float x)
+    {
+        CDralaviaMasterManager.Instance.AddManager<CStaticDataManager>("StaticDataManager");
+        CDralaviaMasterManager.Instance.AddManager<CDralaviaGameDataManager>("GameDataManager");
+        GameObject fox = new GameObject("Player");
+        fox.transform.position = new Vector3(x, 0f, 0f);
+        fox.AddComponent<BoxCollider2D>();
+        fox.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
+        fox.AddComponent<CDralaviaCorgiController>();
+        CDralaviaCharacterBehavior player = fox.AddComponent<CDralaviaCharacterBehavior>();
+        GameObject shapes = Child(fox, "Colliders");
+        shapes.SetActive(false);
+        player.JumpCollider = player.DuckCollider = shapes.AddComponent<BoxCollider2D>();
+        new GameObject("LevelManager").AddComponent<LevelManager>();
+        return player;
+    }
+
+    void AssertShowing(Camera active)
+    {
+        Camera other = active == m_Start ? m_Switch : m_Start;
+        Assert.True(active.enabled);
+        Assert.False(other.enabled);
+        Assert.Same(active, m_Post.ActiveCamera);
+        Assert.Same(active.targetTexture, m_Post.Texture);
+        Assert.Empty(StandInEngine.Errors);
+    }
+
+    // ---- Job 1: season camera switch ----
+
+    [Fact]
+    public void ASeasonSwitchRunsTheOneSecondTransitionAndTheWayBackIsInstant()
+    {
+        AddCameraRig();
+        CDralaviaSeasonManager seasons = AddSeasons();
+        StandInEngine.Step();
+        AssertShowing(m_Start);
+
+        seasons.SetSeason(Season.B);
+        StandInEngine.Step(55);
+        AssertShowing(m_Start);
+        StandInEngine.Step(6);
+        AssertShowing(m_Switch);
+
+        seasons.SetSeason(Season.A);
+        AssertShowing(m_Start);
+    }
+
+    [Fact]
+    public void TheExtendedSwitchAlsoTransitionsBackAndAnInstantSwitchEndsOnTheNextFrame()
+    {
+        AddCameraRig();
+        CDralaviaSeasonManager seasons = AddSeasons();
+        seasons.ExtendedSeasonSwitch = true;
+        StandInEngine.Step();
+
+        seasons.SetSeason(Season.B);
+        StandInEngine.Step(61);
+        AssertShowing(m_Switch);
+        seasons.SetSeason(Season.A);
+        StandInEngine.Step(55);
+        AssertShowing(m_Switch);
+        StandInEngine.Step(6);
+        AssertShowing(m_Start);
+
+        m_Cameras.DoSwitch(Season.B, Season.A, Season.B, true, false);
+        StandInEngine.Step();
+        AssertShowing(m_Switch);
+    }
+
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void TheLevelStartPreparesTheStartCameraOnlyWithTheOptimizedSeasonCamera(bool optimized)
+    {
+        CGenerals.OptimizedSeasonCamera = optimized;
+        AddCameraRig();
+        m_Start.enabled = false;
+        m_Switch.enabled = true;
+
+        m_Cameras.PreInitCameraTransition();
+        StandInEngine.Step(7);
+        Assert.Equal(optimized, m_Start.enabled);
+        Assert.Equal(!optimized, m_Switch.enabled);
+    }
+
+    // ---- Job 2: screen shake ----
+
+    static float Vibration()
+    {
+        return (float)typeof(InputManager).GetField("m_vibration", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(InputManager.Instance);
+    }
+
+    [Fact]
+    public void AScreenShakeMovesThePostProcessorWithVibrationAndEndsAfterHalfASecond()
+    {
+        AddCameraRig();
+        m_Post.transform.localPosition = new Vector3(1f, 2f, -10f);
+        StandInEngine.Step();
+
+        m_Cameras.StartScreenShake();
+        Assert.Equal(0.5f, Vibration());
+        StandInEngine.Step();
+        Assert.NotEqual(new Vector3(1f, 2f, -10f), m_Post.transform.localPosition);
+        Assert.True(Vector3.Distance(new Vector3(1f, 2f, -10f), m_Post.transform.localPosition) <= 0.15f);
+
+        StandInEngine.Step(30);
+        Assert.Equal(new Vector3(1f, 2f, -10f), m_Post.transform.localPosition);
+        Assert.Equal(0f, Vibration());
+    }
+
+    [Fact]
+    public void StopScreenShakeEndsItAtOnce()
+    {
+        AddCameraRig();
+        m_Post.transform.localPosition = new Vector3(1f, 2f, -10f);
+        StandInEngine.Step();
+        m_Cameras.StartScreenShake();
+        StandInEngine.Step(3);
+
+        m_Cameras.StopScreenShake();
+        Assert.Equal(new Vector3(1f, 2f, -10f), m_Post.transform.localPosition);
+        Assert.Equal(0f, Vibration());
+        StandInEngine.Step(3);
+        Assert.Equal(new Vector3(1f, 2f, -10f), m_Post.transform.localPosition);
+    }
+
+    // ---- Job 3: distance fog and haze ----
+
+    static CDralaviaFogPoint AddFogPoint(float x, CDralaviaFogPoint.FogFadeType fade, float distance, float intensity)
+    {
+        CDralaviaFogPoint point = new GameObject("FogPoint").AddComponent<CDralaviaFogPoint>();
+        point.transform.position = new Vector3(x, 0f, 0f);
+        point.fadeType = fade;
+        point.Distance = distance;
+        point.Intensity = intensity;
+        return point;
+    }
+
+    static CHazeRenderer AddHaze(Material material)
+    {
+        GameObject haze = new GameObject("Haze");
+        haze.SetActive(false);
+        haze.AddComponent<CHazeRenderer>().HazeMaterial = material;
+        haze.SetActive(true);
+        return haze.GetComponent<CHazeRenderer>();
+    }
+
+    [Theory]
+    [InlineData(0f, 0.5f)]
+    [InlineData(13f, 0.65f)]
+    [InlineData(25f, 1f)]
+    [InlineData(32f, 0.68f)]
+    [InlineData(40f, 0.2f)]
+    public void TheFogFollowsThePlayerBetweenTheFogPointsAndReachesTheVisibleHaze(float playerX, float alpha)
+    {
+        AddCameraRig(withFog: true);
+        CDralaviaCharacterBehavior player = AddPlayer(0f);
+        AddFogPoint(30f, CDralaviaFogPoint.FogFadeType.FadeOut, 5f, 0.2f);
+        AddFogPoint(10f, CDralaviaFogPoint.FogFadeType.FadeIn, 10f, 1f);
+        Material hazeMaterial = new Material(Shader.Find("Sprites/Default"));
+        CHazeRenderer seen = AddHaze(hazeMaterial), hidden = AddHaze(hazeMaterial);
+        seen.SendMessage("OnBecameVisible");
+        StandInEngine.Step();
+
+        player.transform.position = new Vector3(playerX, 0f, 0f);
+        StandInEngine.Step();
+        SpriteRenderer fog = m_Start.GetComponentInChildren<SpriteRenderer>();
+        Assert.Equal(alpha, fog.color.a, 4);
+        Assert.Equal(alpha, seen.GetComponent<SpriteRenderer>().material.color.a, 4);
+        Assert.Equal(1f, hidden.GetComponent<SpriteRenderer>().material.color.a);
+        Assert.Equal(1f, hazeMaterial.color.a);
+    }
+
+    [Fact]
+    public void HazeHasItsOwnMaterialUntilItIsDestroyedAndHiddenHazeCatchesUpWhenSeen()
+    {
+        AddCameraRig(withFog: true);
+        AddPlayer(0f);
+        Material hazeMaterial = new Material(Shader.Find("Sprites/Default"));
+        CHazeRenderer first = AddHaze(hazeMaterial), second = AddHaze(hazeMaterial);
+        Material own = first.GetComponent<SpriteRenderer>().sharedMaterial;
+        Assert.NotSame(hazeMaterial, own);
+        Assert.NotSame(own, second.GetComponent<SpriteRenderer>().sharedMaterial);
+
+        second.SendMessage("OnBecameVisible");
+        Object.Destroy(first.gameObject);
+        StandInEngine.Step(2);
+        Assert.False(own);
+        Assert.Equal(0.5f, second.GetComponent<SpriteRenderer>().sharedMaterial.color.a);
+        Assert.Empty(StandInEngine.Errors);
+    }
+
+    // ---- Job 4: pixel snap ----
+
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void WhileTheCameraRendersItAndTheLevelSpritesSitOnThePixelGrid(bool turnedOn)
+    {
+        CCameraPixelPerfectPositioning.TurnedOn = turnedOn;
+        GameObject camera = new GameObject("CameraStart", typeof(Camera), typeof(CCameraPixelPerfectPositioning), typeof(CCameraEvents));
+        camera.transform.position = new Vector3(1.55f, -2.3f, -10f);
+        GameObject sprite = new GameObject("Tree", typeof(SpriteRenderer), typeof(CDralaviaLevelSprite));
+        sprite.transform.position = new Vector3(0.7f, 0.51f, 0f);
+
+        camera.SendMessage("OnPreRender");
+        Assert.Equal(turnedOn ? new Vector3(1.53125f, -2.28125f, -10f) : new Vector3(1.55f, -2.3f, -10f), camera.transform.position);
+        Assert.Equal(new Vector3(1.55f, -2.3f, -10f), camera.GetComponent<CCameraPixelPerfectPositioning>().ActualCameraPosition);
+        Assert.Equal(turnedOn ? new Vector3(0.6875f, 0.5f, 0f) : new Vector3(0.7f, 0.51f, 0f), sprite.transform.position);
+
+        camera.SendMessage("OnPostRender");
+        Assert.Equal(new Vector3(1.55f, -2.3f, -10f), camera.transform.position);
+        Assert.Equal(new Vector3(0.7f, 0.51f, 0f), sprite.transform.position);
+    }
+
+    [Fact]
+    public void ADisabledLevelSpriteIsNoLongerSnapped()
+    {
+        CCameraPixelPerfectPositioning.TurnedOn = true;
+        GameObject camera = new GameObject("CameraStart", typeof(Camera), typeof(CCameraEvents));
+        GameObject sprite = new GameObject("Tree", typeof(SpriteRenderer), typeof(CDralaviaLevelSprite));
+        sprite.transform.position = new Vector3(0.7f, 0.51f, 0f);
+
+        sprite.GetComponent<CDralaviaLevelSprite>().enabled = false;
+        camera.SendMessage("OnPreRender");
+        Assert.Equal(new Vector3(0.7f, 0.51f, 0f), sprite.transform.position);
+    }
+}
