@@ -1,8 +1,12 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using DRALAVIA;
 using MoreMountains.CorgiEngine;
 using UnityEngine;
 using Xunit;
+using Object = UnityEngine.Object;
 using Season = DRALAVIA.CDralaviaSeasonManager.Season;
 
 /// <summary>Issue 11, jobs 1 to 4: season camera switch, screen shake, distance fog and haze, pixel snap.</summary>
@@ -28,7 +32,8 @@ public class CameraAndEffectsTests : GameTest
     }
 
     /// <summary>
-    /// The camera rig a level scene holds: both season cameras rendering to their textures, the fog sprite
+    /// The camera rig a level scene holds: both season cameras (the start one a pixel camera, 180 pixels high at
+    /// 32 a unit) rendering to their textures, the fog sprite
     /// under the start camera, the transition and the post processor with its shake controller; the level
     /// map point is not "1-1". The scene's objects wake together once their fields are set.
     /// </summary>
@@ -38,6 +43,9 @@ public class CameraAndEffectsTests : GameTest
         GameObject scene = new GameObject("Cameras");
         scene.SetActive(false);
         m_Start = Child(scene, "CameraStart").AddComponent<Camera>();
+        m_Start.transform.position = new Vector3(0f, 0f, -10f);
+        m_Start.orthographic = true;
+        m_Start.orthographicSize = 2.8125f;
         m_Start.targetTexture = new RenderTexture(640, 360, 0);
         m_Switch = Child(scene, "CameraSwitch").AddComponent<Camera>();
         m_Switch.targetTexture = new RenderTexture(640, 360, 0);
@@ -50,6 +58,14 @@ public class CameraAndEffectsTests : GameTest
         m_Cameras.CameraSwitch = m_Switch;
         m_Cameras.PostProcessor = m_Post;
         scene.SetActive(true);
+    }
+
+    /// <summary>A prefab asset: an object of no scene that runs no messages until instantiated.</summary>
+    internal static GameObject Prefab(string name, params Type[] components)
+    {
+        GameObject prefab = new GameObject(name, true);
+        foreach (Type t in components) prefab.AddComponent(t);
+        return prefab;
     }
 
     /// <summary>The level's season manager (season A first).</summary>
@@ -285,5 +301,80 @@ public class CameraAndEffectsTests : GameTest
         sprite.GetComponent<CDralaviaLevelSprite>().enabled = false;
         camera.SendMessage("OnPreRender");
         Assert.Equal(new Vector3(0.7f, 0.51f, 0f), sprite.transform.position);
+    }
+
+    // ---- Job 6: ambient pollen and snow ----
+
+    /// <summary>A spawner as a level holds it: its particle prefab (a small sprite) and the two spawn-range markers.</summary>
+    static T AddSpawner<T>(string name, Type effect, int cap) where T : MonoBehaviour
+    {
+        GameObject particle = Prefab(name, typeof(SpriteRenderer), effect);
+        particle.GetComponent<SpriteRenderer>().sprite = Sprite.Create(null, new Rect(0f, 0f, 8f, 8f), new Vector2(0.5f, 0.5f), 32f);
+        GameObject spawner = new GameObject(name + "Spawner");
+        spawner.SetActive(false);
+        T component = spawner.AddComponent<T>();
+        typeof(T).GetField(name == "Pollen" ? "m_pollenPrefabs" : "m_snowPrefabs").SetValue(component, new[] { particle });
+        typeof(T).GetField("m_maxPollenOnScreen").SetValue(component, cap);
+        typeof(T).GetField("m_minSpawn").SetValue(component, Child(spawner, "Min").transform);
+        typeof(T).GetField("m_maxSpawn").SetValue(component, Child(spawner, "Max").transform);
+        spawner.SetActive(true);
+        return component;
+    }
+
+    [Fact]
+    public void PollenKeepsItsCapRisesSwayingAndSpawnsOnTheSideThePlayerWalksTo()
+    {
+        AddCameraRig();
+        AddPlayer(0f);
+        CDralaviaPollenSpawner spawner = AddSpawner<CDralaviaPollenSpawner>("Pollen", typeof(CDralaviaPollenEffect), 5);
+        StandInEngine.Step(150);
+        Assert.Equal(5, Object.FindObjectsOfType<CDralaviaPollenEffect>().Length);
+
+        CDralaviaPollenEffect pollen = Object.FindObjectsOfType<CDralaviaPollenEffect>().OrderBy(p => Mathf.Abs(p.transform.position.x)).First();
+        Vector3 before = pollen.transform.position;
+        float t0 = Time.time;
+        StandInEngine.Step(30);
+        float sway = pollen.m_amplitude * (Mathf.Sin(2f * Mathf.PI * pollen.m_frequency * Time.time) - Mathf.Sin(2f * Mathf.PI * pollen.m_frequency * t0));
+        Assert.Equal(before.x + sway, pollen.transform.position.x, 3);
+        Assert.Equal(before.y + pollen.m_speed * (Time.time - t0), pollen.transform.position.y, 3);
+        Assert.InRange(pollen.m_speed, 0.3f, 1f);
+
+        StandInEngine.PressKey(KeyCode.RightArrow);
+        StandInEngine.Step();
+        spawner.m_maxPollenOnScreen = 15;
+        var seen = new HashSet<CDralaviaPollenEffect>(Object.FindObjectsOfType<CDralaviaPollenEffect>());
+        StandInEngine.Step(11);
+        CDralaviaPollenEffect[] spawned = Object.FindObjectsOfType<CDralaviaPollenEffect>().Where(p => !seen.Contains(p)).ToArray();
+        Assert.Equal(10, spawned.Length);
+        Assert.All(spawned, p => Assert.InRange(p.transform.position.x, -0.6f, 20.6f));
+        Assert.All(spawned, p => Assert.Equal(20f, p.m_DestDist));
+    }
+
+    [Fact]
+    public void SnowFillsTheScreenAtOnceFallsAndIsRemovedBelowTheScreenOrFarFromThePlayer()
+    {
+        AddCameraRig();
+        CDralaviaCharacterBehavior player = AddPlayer(0f);
+        AddSpawner<CDralaviaSnowSpawner>("Snow", typeof(CDralaviaSnowEffect), 4);
+        StandInEngine.Step(20);
+        CDralaviaSnowEffect[] flakes = Object.FindObjectsOfType<CDralaviaSnowEffect>();
+        Assert.Equal(4, flakes.Length);
+        Assert.All(flakes, f => Assert.InRange(f.transform.position.x, -10f, 10f));
+        Assert.All(flakes, f => Assert.InRange(f.transform.position.y, -1.1f, 3f));
+
+        float[] heights = flakes.Select(f => f.transform.position.y).ToArray();
+        StandInEngine.Step(10);
+        Assert.All(flakes.Zip(heights, (f, y) => f.transform.position.y < y), Assert.True);
+
+        m_Start.transform.position = new Vector3(0f, 20f, -10f);
+        StandInEngine.Step(5);
+        Assert.All(flakes, f => Assert.False(f));
+        Assert.Equal(4, Object.FindObjectsOfType<CDralaviaSnowEffect>().Length);
+        Assert.All(Object.FindObjectsOfType<CDralaviaSnowEffect>(), f => Assert.True(f.transform.position.y > 17f));
+
+        flakes = Object.FindObjectsOfType<CDralaviaSnowEffect>();
+        player.transform.position = new Vector3(40f, player.transform.position.y, 0f);
+        StandInEngine.Step(2);
+        Assert.All(flakes, f => Assert.False(f));
     }
 }
