@@ -163,9 +163,9 @@ public class CDralaviaLevelSegment : MonoBehaviour {
                 LevelSegmentPos = new Vector3(0, orgTileMap.GridHeight * orgTileMap.CellSize.y, 0);
             }
         }
-        // A new segment goes after all existing list entries. With a second prefab the list holds
-        // two entries per segment, so the count here is doubled.
-        LevelSegmentPos = LevelSegmentPos * m_LevelSegments.Count;
+        // A new segment goes after all existing segments. With a second prefab the list holds
+        // two entries per segment, so they are counted in pairs, as in RefreshLevelBounds.
+        LevelSegmentPos = LevelSegmentPos * (m_LevelSegmentSecPrefab ? m_LevelSegments.Count / 2 : m_LevelSegments.Count);
         int SegmentParent = m_LevelSegments.Count;
         Seg_1.transform.position = LevelSegmentPos;
         m_LevelSegments.Add(Seg_1);

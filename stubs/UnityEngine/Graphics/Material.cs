@@ -21,7 +21,8 @@ namespace UnityEngine
 
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 
-        public bool HasProperty(string name) { return m_Values.ContainsKey(name); }
+        /// <summary>Whether the shader declares it (a value set for another name is kept, but the shader has no such property).</summary>
+        public bool HasProperty(string name) { return shader != null && System.Array.IndexOf(shader.m_Properties, name) >= 0; }
 
         public void SetFloat(string name, float value) { m_Values[name] = value; }
         public float GetFloat(string name) { object v; return m_Values.TryGetValue(name, out v) && v is float ? (float)v : 0f; }
