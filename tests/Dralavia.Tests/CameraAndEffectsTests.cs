@@ -15,7 +15,6 @@ public class CameraAndEffectsTests : GameTest
     CDralaviaCameraManager m_Cameras;
     Camera m_Start, m_Switch;
     CPixelPostProcessor m_Post;
-    CCameraShakeController m_Shake;
 
     internal static GameObject Child(GameObject parent, string name)
     {
@@ -32,10 +31,10 @@ public class CameraAndEffectsTests : GameTest
     }
 
     /// <summary>
-    /// The camera rig a level scene holds: both season cameras (the start one a pixel camera, 180 pixels high at
-    /// 32 a unit) rendering to their textures, the fog sprite
-    /// under the start camera, the transition and the post processor with its shake controller; the level
-    /// map point is not "1-1". The scene's objects wake together once their fields are set.
+    /// The camera rig a level scene holds: both season cameras rendering to their textures (the start one a pixel
+    /// camera, 180 pixels high at 32 a unit), the fog sprite under the start camera, the transition and the post
+    /// processor with its shake controller; the level map point is not "1-1". The scene's objects wake together
+    /// once their fields are set.
     /// </summary>
     void AddCameraRig(bool withFog = false)
     {
@@ -52,7 +51,7 @@ public class CameraAndEffectsTests : GameTest
         if (withFog) Child(m_Start.gameObject, "Fog").AddComponent<SpriteRenderer>().gameObject.AddComponent<CFogBehaviour>().StartAlpha = 0.5f;
         Child(scene, "CameraTransition").AddComponent<CDralaviaCameraTransition>();
         m_Post = Child(scene, "PostProcessor").AddComponent<CPixelPostProcessor>();
-        m_Shake = m_Post.gameObject.AddComponent<CCameraShakeController>();
+        m_Post.gameObject.AddComponent<CCameraShakeController>();
         m_Cameras = Child(scene, "CameraManager").AddComponent<CDralaviaCameraManager>();
         m_Cameras.CameraStart = m_Start;
         m_Cameras.CameraSwitch = m_Switch;
@@ -322,7 +321,7 @@ public class CameraAndEffectsTests : GameTest
     }
 
     [Fact]
-    public void PollenKeepsItsCapRisesSwayingAndSpawnsOnTheSideThePlayerWalksTo()
+    public void PollenKeepsItsCapRisesSwayingSpawnsOnTheSideThePlayerWalksToAndGoesAboveTheScreen()
     {
         AddCameraRig();
         AddPlayer(0f);
@@ -348,6 +347,11 @@ public class CameraAndEffectsTests : GameTest
         Assert.Equal(10, spawned.Length);
         Assert.All(spawned, p => Assert.InRange(p.transform.position.x, -0.6f, 20.6f));
         Assert.All(spawned, p => Assert.Equal(20f, p.m_DestDist));
+
+        m_Start.transform.position = new Vector3(0f, -20f, -10f);
+        StandInEngine.Step(2);
+        Assert.All(spawned, p => Assert.False(p));
+        Assert.All(Object.FindObjectsOfType<CDralaviaPollenEffect>(), p => Assert.True(p.transform.position.y < -17f));
     }
 
     [Fact]

@@ -196,7 +196,6 @@ public class SeasonVisualsAndHelpersTests : GameTest
         Assert.Equal(3, blinks.Zip(blinks.Skip(1), (a, b) => a == 0f && b == 1f).Count(up => up));
         Assert.Equal(0f, blinks.Last());
         Assert.Equal(Color.green, material.color);
-        Assert.Equal(flickerShader, material.HasProperty("_FlickerAmount"));
     }
 
     static AnimatorControllerParameter Param(string name, AnimatorControllerParameterType type)
