@@ -1,0 +1,121 @@
+using System.Linq;
+using DRALAVIA;
+using MoreMountains.CorgiEngine;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>Issue 6: the level core, the player, the seasons, the HUD, the level manager and checkpoint state.</summary>
+public class LevelCoreTests : GameTest
+{
+    static CDralaviaGUIManager Gui { get { return CDralaviaGUIManager.GetInstance(); } }
+    static CDralaviaGameDataManager Data { get { return CDralaviaGameDataManager.Instance; } }
+
+    // Job 1: player start and mana refill
+
+    [Fact]
+    public void ThePlayerStartsWithHeartUpgradeHealthFullManaAndTheHudShowsIt()
+    {
+        CDralaviaGameManager game = LevelFixture.Boot();
+        Data.HeartUpgrade = 2;
+        Data.ManaUpgrade = 1;
+        LevelFixture.Ground(new Vector3(0f, -0.5f, 0f), new Vector2(40f, 1f));
+        CDralaviaCharacterBehavior player = LevelFixture.Player(new Vector3(0f, 1f, 0f));
+        LevelFixture.Seasons();
+        LevelFixture.LevelManager();
+        LevelFixture.Hud();
+        StandInEngine.Step();
+
+        Assert.Equal(140, player.MaxHealthC);
+        Assert.Equal(140, player.HealthFox);
+        Assert.Equal(200f, player.ManaFox);
+        Assert.Equal(7, Gui.HealthUI.HealthSprites.Count(s => s.gameObject.activeSelf));
+        Assert.All(Gui.HealthUI.HealthSprites.Take(7), s => Assert.Equal("full", s.sprite.name));
+        Assert.Equal(200f / 300f, Gui.ManaBarUI.ManaFillImage.fillAmount, 3);
+        Assert.Empty(StandInEngine.Errors);
+    }
+
+    [Fact]
+    public void ManaRefillsOverTimeToTheMaximumAndSlowerUnderTheSeasonSwitchMinimum()
+    {
+        CDralaviaCharacterBehavior player = LevelFixture.Level();
+
+        player.ManaFox = 10f;
+        StandInEngine.Step(60);
+        Assert.Equal(12.5f, player.ManaFox, 1);
+        Assert.True(Gui.ManaBarUI.ManaFillRedImage.enabled);
+
+        player.ManaFox = 100f;
+        StandInEngine.Step(60);
+        Assert.Equal(105f, player.ManaFox, 1);
+        Assert.False(Gui.ManaBarUI.ManaFillRedImage.enabled);
+
+        player.ManaFox = 148f;
+        StandInEngine.Step(60);
+        Assert.Equal(150f, player.ManaFox);
+    }
+
+    // Job 2: hit, death, respawn
+
+    [Fact]
+    public void AHitCostsHealthHurtsAndLeavesTheFoxInvulnerableForTheFlickerTime()
+    {
+        CDralaviaCharacterBehavior player = LevelFixture.Level();
+        Animator animator = player.GetComponent<Animator>();
+        var enemy = new GameObject("Enemy");
+
+        player.TakeDamage(30, enemy, DamageType.Normal);
+        Assert.Equal(70, player.HealthFox);
+        Assert.True(CAudioManager.Instance.IsPlaying("sfx_ply_damage_00"));
+        Assert.True(animator.GetBool("Hurt"));
+        Assert.True(player.BehaviorState.Hurting);
+        Assert.False(LevelManager.Instance.EnabledWalkHurt);
+        Assert.Equal("half", Gui.HealthUI.HealthSprites[3].sprite.name);
+        Assert.Equal("empty", Gui.HealthUI.HealthSprites[4].sprite.name);
+
+        StandInEngine.Step(30);
+        player.TakeDamage(30, enemy, DamageType.Normal);
+        Assert.Equal(70, player.HealthFox);
+        Assert.False(player.IsVulnerable());
+
+        StandInEngine.Step(31);
+        Assert.True(player.IsVulnerable());
+        player.TakeDamage(20, enemy, DamageType.Potion);
+        Assert.Equal(50, player.HealthFox);
+        Assert.True(animator.GetBool("HurtWater"));
+    }
+
+    [Fact]
+    public void ALethalHitKillsTheFoxAndItRespawnsAtTheCheckpointInSeasonAWithTheHudRefreshed()
+    {
+        CDralaviaCharacterBehavior player = LevelFixture.Level();
+        CDralaviaSeasonManager.Instance.SwitchSeason();
+        StandInEngine.Step(100);
+        player.transform.position = new Vector3(8f, 1f, 0f);
+        StandInEngine.Step();
+        Assert.True(CDralaviaSeasonManager.Instance.IsCurrentSeason(CDralaviaSeasonManager.Season.B));
+
+        Assert.True(player.GetComponent<CorgiController>().State.IsGrounded);
+        player.TakeDamage(100, new GameObject("Enemy"), DamageType.Normal);
+        Assert.True(player.BehaviorState.IsDead);
+        Assert.Equal(0, player.HealthFox);
+        Assert.True(CAudioManager.Instance.IsPlaying("sfx_ply_death_00"));
+        Assert.True(player.GetComponent<Animator>().GetBool("Die"));
+        Assert.All(Gui.HealthUI.HealthSprites.Take(5), s => Assert.Equal("empty", s.sprite.name));
+        StandInEngine.Step(5);
+        Assert.Equal("death", CDralaviaAudioMixer.Instance.m_audioSnapshots[0].audioMixer.m_CurrentSnapshot.name);
+
+        StandInEngine.Step(82);
+        Assert.False(CAudioManager.Instance.IsPlaying("sfx_ply_death_knees_00"));
+        StandInEngine.Step();
+        Assert.True(CAudioManager.Instance.IsPlaying("sfx_ply_death_knees_00"));
+        StandInEngine.Step(40);
+        Assert.False(player.BehaviorState.IsDead);
+        Assert.Equal(new Vector3(0f, 1f, 0f), player.transform.position);
+        Assert.Equal(100, player.HealthFox);
+        Assert.All(Gui.HealthUI.HealthSprites.Take(5), s => Assert.Equal("full", s.sprite.name));
+        Assert.True(CDralaviaSeasonManager.Instance.IsCurrentSeason(CDralaviaSeasonManager.Season.A));
+        StandInEngine.Step(5);
+        Assert.Equal("ingame", CDralaviaAudioMixer.Instance.m_audioSnapshots[0].audioMixer.m_CurrentSnapshot.name);
+    }
+}
