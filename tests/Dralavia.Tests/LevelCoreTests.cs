@@ -118,4 +118,84 @@ public class LevelCoreTests : GameTest
         StandInEngine.Step(5);
         Assert.Equal("ingame", CDralaviaAudioMixer.Instance.m_audioSnapshots[0].audioMixer.m_CurrentSnapshot.name);
     }
+
+    // Job 3: season switch
+
+    static CDralaviaSeasonObject SeasonObject(Vector3 position)
+    {
+        CDralaviaSeasonObject seasonObject = null;
+        LevelFixture.Build("Bush", position, go =>
+        {
+            seasonObject = go.AddComponent<CDralaviaSeasonObject>();
+            seasonObject.ElementsSeasonA = LevelFixture.Child(go.transform, "Spring");
+            seasonObject.ElementsSeasonB = LevelFixture.Child(go.transform, "Winter");
+            seasonObject.ElementsSeasonB.SetActive(false);
+        });
+        return seasonObject;
+    }
+
+    [Fact]
+    public void TheSwitchKeySwitchesToSeasonBForManaAndBackSwappingObjectsSpritesAndPlatforms()
+    {
+        CDralaviaCharacterBehavior player = LevelFixture.Level();
+        CDralaviaSeasonObject bush = SeasonObject(new Vector3(3f, 0f, 0f));
+        var tree = new GameObject("Tree", typeof(SpriteRenderer)).AddComponent<CDralaviaSeasonSprite>();
+        tree.SpriteSeasonStart = new Sprite { name = "green" };
+        tree.SpriteSeasonSwitch = new Sprite { name = "snowy" };
+        var told = new System.Collections.Generic.List<bool>();
+        CDralaviaSeasonManager.Instance.AddListener(told.Add);
+        var controller = player.GetComponent<CorgiController>();
+
+        StandInEngine.TapKey(KeyCode.L);
+        Assert.True(CDralaviaSeasonManager.Instance.IsCurrentSeason(CDralaviaSeasonManager.Season.B));
+        Assert.Equal(new[] { true }, told);
+        Assert.False(bush.ElementsSeasonA.activeSelf);
+        Assert.True(bush.ElementsSeasonB.activeSelf);
+        Assert.Equal("snowy", tree.SpriteRenderer.sprite.name);
+        Assert.Equal(1 << 25, controller.PlatformMask.value & ((1 << 8) | (1 << 25)));
+        Assert.True(player.BehaviorState.SeasonChange);
+        Assert.True(player.GetComponent<Animator>().GetBool("SeasonChangeStart"));
+        Assert.False(LevelManager.Instance.EnabledInputs);
+        Assert.True(player.GetComponent<CorgiController>().State.IsGrounded);
+
+        StandInEngine.Step(90);
+        Assert.True(LevelManager.Instance.EnabledInputs);
+        Assert.InRange(player.ManaFox, 115f, 122f);
+
+        StandInEngine.TapKey(KeyCode.L);
+        Assert.True(CDralaviaSeasonManager.Instance.IsCurrentSeason(CDralaviaSeasonManager.Season.A));
+        Assert.Equal(new[] { true, false }, told);
+        Assert.True(bush.ElementsSeasonA.activeSelf);
+        Assert.False(bush.ElementsSeasonB.activeSelf);
+        Assert.Equal("green", tree.SpriteRenderer.sprite.name);
+        Assert.Equal(1 << 8, controller.PlatformMask.value & ((1 << 8) | (1 << 25)));
+        Assert.False(player.BehaviorState.SeasonChange);
+        Assert.Empty(StandInEngine.Errors);
+    }
+
+    [Fact]
+    public void WithoutTheMinimumManaTheSwitchStaysInSeasonAAndTheManaBarSignalsEmpty()
+    {
+        CDralaviaCharacterBehavior player = LevelFixture.Level();
+        player.ManaFox = 20f;
+
+        StandInEngine.PressKey(KeyCode.L);
+        StandInEngine.Step();
+        Assert.True(CDralaviaSeasonManager.Instance.IsCurrentSeason(CDralaviaSeasonManager.Season.A));
+        Assert.True(Gui.ManaBarUI.m_emptyEffect.GetBool("play"));
+        Assert.True(CAudioManager.Instance.IsPlaying("sfx_season_no_mana_00"));
+    }
+
+    [Fact]
+    public void SeasonBEndsWhenItsManaRunsOut()
+    {
+        CDralaviaCharacterBehavior player = LevelFixture.Level();
+        player.ManaFox = 40f;
+        StandInEngine.TapKey(KeyCode.L);
+        Assert.True(CDralaviaSeasonManager.Instance.IsCurrentSeason(CDralaviaSeasonManager.Season.B));
+
+        StandInEngine.Step(120);
+        Assert.True(CDralaviaSeasonManager.Instance.IsCurrentSeason(CDralaviaSeasonManager.Season.A));
+        Assert.Equal(1 << 8, player.GetComponent<CorgiController>().PlatformMask.value & ((1 << 8) | (1 << 25)));
+    }
 }
