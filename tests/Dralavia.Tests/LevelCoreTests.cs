@@ -16,15 +16,7 @@ public class LevelCoreTests : GameTest
     [Fact]
     public void ThePlayerStartsWithHeartUpgradeHealthFullManaAndTheHudShowsIt()
     {
-        CDralaviaGameManager game = LevelFixture.Boot();
-        Data.HeartUpgrade = 2;
-        Data.ManaUpgrade = 1;
-        LevelFixture.Ground(new Vector3(0f, -0.5f, 0f), new Vector2(40f, 1f));
-        CDralaviaCharacterBehavior player = LevelFixture.Player(new Vector3(0f, 1f, 0f));
-        LevelFixture.Seasons();
-        LevelFixture.LevelManager();
-        LevelFixture.Hud();
-        StandInEngine.Step();
+        CDralaviaCharacterBehavior player = LevelFixture.Level(() => { Data.HeartUpgrade = 2; Data.ManaUpgrade = 1; });
 
         Assert.Equal(140, player.MaxHealthC);
         Assert.Equal(140, player.HealthFox);
@@ -197,5 +189,76 @@ public class LevelCoreTests : GameTest
         StandInEngine.Step(120);
         Assert.True(CDralaviaSeasonManager.Instance.IsCurrentSeason(CDralaviaSeasonManager.Season.A));
         Assert.Equal(1 << 8, player.GetComponent<CorgiController>().PlatformMask.value & ((1 << 8) | (1 << 25)));
+    }
+
+    // Job 4: melee
+
+    [Fact]
+    public void TheMeleeKeyTurnsTheHitZoneOnBrieflyAndItHitsOnceWithTheBayonetDamage()
+    {
+        CDralaviaCharacterBehavior player = LevelFixture.Level(() => Data.BayonetUpgrade = 2);
+        Health target = LevelFixture.Target(new Vector3(1.5f, 1f, 0f));
+        GameObject hitZone = player.GetComponent<CharacterMelee>().MeleeCollider;
+        Assert.False(hitZone.activeSelf);
+
+        StandInEngine.PressKey(KeyCode.Return);
+        StandInEngine.Step();
+        Assert.True(hitZone.activeSelf);
+        Assert.True(player.BehaviorState.MeleeAttacking);
+        Assert.False(LevelManager.Instance.EnabledWalkAttack);
+        StandInEngine.ReleaseKey(KeyCode.Return);
+        StandInEngine.Step();
+        Assert.Equal(80, target.CurrentHealth);
+        Assert.False(hitZone.activeSelf);
+
+        StandInEngine.Step(30);
+        Assert.Equal(80, target.CurrentHealth);
+        Assert.False(player.BehaviorState.MeleeAttacking);
+        Assert.True(LevelManager.Instance.EnabledWalkAttack);
+    }
+
+    [Fact]
+    public void ASpecialAttackThatLeavesAnEnemyAliveKnocksTheFoxBack()
+    {
+        CDralaviaCharacterBehavior player = LevelFixture.Level();
+        player.GetComponent<CharacterMelee>().MeleeCollider.GetComponent<CDralaviaMeleeWeapon>().Type = CDralaviaMeleeWeapon.MeleeType.SpinAttack;
+        CDralaviaHealthEnemy enemy = null;
+        LevelFixture.Build("Enemy", new Vector3(1.5f, 1f, 0f), go =>
+        {
+            go.layer = LevelFixture.Enemies;
+            go.AddComponent<BoxCollider2D>().size = new Vector2(1f, 2f);
+            enemy = go.AddComponent<CDralaviaHealthEnemy>();
+            enemy.InitialHealth = 50;
+        });
+
+        StandInEngine.TapKey(KeyCode.Return);
+        Assert.Equal(40, enemy.CurrentHealth);
+        Assert.True(player.GetComponent<CorgiController>().Speed.x < 0f);
+        StandInEngine.Step(10);
+        Assert.True(player.transform.position.x < -0.3f);
+    }
+
+    [Fact]
+    public void TheEndOfAStompOnTheGroundShakesTheCameraWithItsSoundAndEffect()
+    {
+        CDralaviaCharacterBehavior player = LevelFixture.Level();
+        CDralaviaCameraManager cameras = LevelFixture.Cameras();
+        StandInEngine.Step();
+        Transform shaken = cameras.PostProcessor.transform;
+        Animator animator = player.GetComponent<Animator>();
+
+        StandInEngine.TapKey(KeyCode.Return);
+        animator.Play("Fox_stomp");
+        StandInEngine.Step();
+        Assert.True(player.GetComponent<CDralaviaCharacterMelee>().IsStompAttack());
+        animator.Play("Fox_idle");
+        StandInEngine.Step();
+
+        Assert.True(CAudioManager.Instance.IsPlaying("sfx_ply_melee_stomp_hit_00"));
+        Assert.NotNull(player.transform.Find("StompEffect(Clone)"));
+        StandInEngine.Step();
+        Assert.NotEqual(Vector3.zero, shaken.localPosition);
+        StandInEngine.Step(31);
+        Assert.Equal(Vector3.zero, shaken.localPosition);
     }
 }

@@ -245,6 +245,24 @@ public static class LevelFixture
         return target;
     }
 
+    /// <summary>
+    /// The season cameras under the camera manager, the camera transition and the post processor
+    /// whose object carries the screen shake.
+    /// </summary>
+    public static CDralaviaCameraManager Cameras()
+    {
+        new GameObject("CameraTransition").AddComponent<CameraTransitions.CameraTransition>();
+        CDralaviaCameraManager cameras = null;
+        Build("Cameras", Vector3.zero, go =>
+        {
+            cameras = go.AddComponent<CDralaviaCameraManager>();
+            cameras.CameraStart = Child<Camera>(go.transform, "CameraA");
+            cameras.CameraSwitch = Child<Camera>(go.transform, "CameraB");
+            cameras.PostProcessor = Child(go.transform, "PostProcessor", typeof(CPixelPostProcessor), typeof(CCameraShakeController)).GetComponent<CPixelPostProcessor>();
+        });
+        return cameras;
+    }
+
     public static T CheckPoint<T>(string name, Vector3 position, int order) where T : CheckPoint
     {
         T checkpoint = null;
@@ -276,11 +294,13 @@ public static class LevelFixture
     /// <summary>
     /// A whole level: boot, ground of both seasons (layers 8 and 25) from x -20 to 20 at y 0, the player, a checkpoint at x 0, the season
     /// manager and the level manager, then the HUD scene added on top (as CDralaviaGameInit's level edit
-    /// mode loads it); one frame runs the Starts.
+    /// mode loads it); one frame runs the Starts. beforeLoad runs after the boot, where the game sets up
+    /// the save data.
     /// </summary>
-    public static CDralaviaCharacterBehavior Level()
+    public static CDralaviaCharacterBehavior Level(Action beforeLoad = null)
     {
         Boot();
+        if (beforeLoad != null) beforeLoad();
         Ground(new Vector3(0f, -0.5f, 0f), new Vector2(40f, 1f));
         Ground(new Vector3(0f, -0.5f, 0f), new Vector2(40f, 1f), PlatformsB);
         CDralaviaCharacterBehavior player = Player(new Vector3(0f, 1f, 0f));
