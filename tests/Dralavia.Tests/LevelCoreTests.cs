@@ -261,4 +261,108 @@ public class LevelCoreTests : GameTest
         StandInEngine.Step(31);
         Assert.Equal(Vector3.zero, shaken.localPosition);
     }
+
+    // Job 5: bow
+
+    static int Arrows { get { return Object.FindObjectsOfType<SimpleProjectile>().Length; } }
+
+    [Fact]
+    public void TheShootKeyFiresArrowsThatHitAndSwitchShotCyclesTheUnlockedArrowsForTheirMana()
+    {
+        CDralaviaCharacterBehavior player = LevelFixture.Level(() => Data.CurArrowCount = 1);
+        Health target = LevelFixture.Target(new Vector3(6f, 1f, 0f));
+
+        StandInEngine.TapKey(KeyCode.K);
+        Assert.Equal(1, Arrows);
+        Assert.False(LevelManager.Instance.EnabledWalkAttack);
+        StandInEngine.Step(20);
+        Assert.Equal(90, target.CurrentHealth);
+        Assert.Equal(0, Arrows);
+        Assert.Equal(150f, player.ManaFox);
+
+        StandInEngine.TapKey(KeyCode.Q);
+        Assert.Equal("green", Gui.ArrowUI.ArrowUI.sprite.name);
+        Assert.True(Gui.ArrowUI.m_arrowSelectVis.GetChild(1).GetChild(0).gameObject.activeSelf);
+        Assert.False(Gui.ArrowUI.m_arrowSelectVis.GetChild(0).GetChild(0).gameObject.activeSelf);
+        StandInEngine.Step(30);
+        StandInEngine.TapKey(KeyCode.K);
+        Assert.Equal(3, Arrows);
+        Assert.InRange(player.ManaFox, 140f, 140.5f);
+        StandInEngine.Step(20);
+        Assert.Equal(80, target.CurrentHealth);
+
+        StandInEngine.TapKey(KeyCode.Q);
+        Assert.Equal("standard", Gui.ArrowUI.ArrowUI.sprite.name);
+        Assert.True(Gui.ArrowUI.m_arrowSelectVis.GetChild(0).GetChild(0).gameObject.activeSelf);
+        Assert.Empty(StandInEngine.Errors);
+    }
+
+    static CDralaviaBow Bow(CDralaviaCharacterBehavior player) { return player.GetComponent<CDralaviaCharacterShoot>().Weapon; }
+
+    [Fact]
+    public void FireArrowsComeAsThreeShotsOneFireRateApart()
+    {
+        CDralaviaCharacterBehavior player = LevelFixture.Level(() => Data.CurArrowCount = 2);
+        Bow(player).SwitchArrowType();
+        Bow(player).SwitchArrowType();
+        Assert.Equal(CDralaviaBow.ArrowType.Fire, Bow(player).CurrentType);
+
+        StandInEngine.TapKey(KeyCode.K);
+        Assert.Equal(1, Arrows);
+        Assert.InRange(player.ManaFox, 135f, 135.5f);
+        StandInEngine.Step(11);
+        Assert.Equal(2, Arrows);
+        StandInEngine.Step(12);
+        Assert.Equal(3, Arrows);
+    }
+
+    [Fact]
+    public void ABoomerangFliesOutComesBackAndCatchingItRefundsHalfItsMana()
+    {
+        CDralaviaCharacterBehavior player = LevelFixture.Level(() => Data.CurArrowCount = 3);
+        for (int i = 0; i < 3; i++) Bow(player).SwitchArrowType();
+        Assert.Equal(CDralaviaBow.ArrowType.Boomerang, Bow(player).CurrentType);
+
+        StandInEngine.TapKey(KeyCode.K);
+        var boomerang = Object.FindObjectOfType<CDralaviaProjectileBoomerang>();
+        Assert.InRange(player.ManaFox, 130f, 130.5f);
+        Assert.Equal(1, Bow(player).GetCurrentBoomerangCount());
+        Assert.True(CAudioManager.Instance.IsPlaying("sfx_ply_shoot_boomerang_loop_00"));
+        float furthest = 0f;
+        for (int i = 0; i < 300 && boomerang != null; i++)
+        {
+            StandInEngine.Step();
+            if (boomerang != null) furthest = Mathf.Max(furthest, boomerang.transform.position.x);
+        }
+        Assert.True(boomerang == null);
+        Assert.InRange(furthest, 5f, 9f);
+        Assert.InRange(player.ManaFox, 140f, 150f);
+        Assert.Equal(0, Bow(player).GetCurrentBoomerangCount());
+        StandInEngine.Step(10);
+        Assert.False(CAudioManager.Instance.IsPlaying("sfx_ply_shoot_boomerang_loop_00"));
+    }
+
+    [Fact]
+    public void WithoutTheManaForItsArrowTheBowOnlyPlaysTheEmptySound()
+    {
+        CDralaviaCharacterBehavior player = LevelFixture.Level(() => Data.CurArrowCount = 1);
+        Bow(player).SwitchArrowType();
+        player.ManaFox = 5f;
+
+        StandInEngine.PressKey(KeyCode.K);
+        StandInEngine.Step();
+        Assert.Equal(0, Arrows);
+        Assert.True(CAudioManager.Instance.IsPlaying("sfx_ply_shoot_no_mana_00"));
+    }
+
+    [Fact]
+    public void SwitchShotSkipsBackToTheStandardArrowPastTheUnlockedCount()
+    {
+        CDralaviaCharacterBehavior player = LevelFixture.Level(() => Data.CurArrowCount = 0);
+        Assert.Equal(CDralaviaBow.ArrowType.Standard, Bow(player).SwitchArrowType());
+        Data.CurArrowCount = 2;
+        Assert.Equal(CDralaviaBow.ArrowType.Spread, Bow(player).SwitchArrowType());
+        Assert.Equal(CDralaviaBow.ArrowType.Fire, Bow(player).SwitchArrowType());
+        Assert.Equal(CDralaviaBow.ArrowType.Standard, Bow(player).SwitchArrowType());
+    }
 }

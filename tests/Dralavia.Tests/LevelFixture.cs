@@ -196,6 +196,7 @@ public static class LevelFixture
             bow.Projectile = Arrow("Arrow", CDralaviaBow.ArrowType.Standard);
             bow.ProjectileGreen = Arrow("ArrowGreen", CDralaviaBow.ArrowType.Spread);
             bow.ProjectileRed = Arrow("ArrowRed", CDralaviaBow.ArrowType.Fire);
+            bow.ProjectileBlue = Boomerang();
             bow.FireRatesGreen = new[] { 0.3f, 0.3f };
             bow.FireRatesRed = new[] { 0.2f, 0.2f, 0.2f };
             bow.FireRatesBlue = new[] { 0.3f };
@@ -206,11 +207,11 @@ public static class LevelFixture
         return player;
     }
 
-    /// <summary>An inactive template object standing for a prefab.</summary>
+    /// <summary>A prefab: a template in no scene that runs no messages until instantiated.</summary>
     public static GameObject Prefab(string name, params Type[] components)
     {
-        var go = new GameObject(name, components);
-        go.SetActive(false);
+        var go = new GameObject(name, true);
+        foreach (Type t in components) go.AddComponent(t);
         return go;
     }
 
@@ -228,6 +229,24 @@ public static class LevelFixture
         arrow.OnScreenCheck = false;
         arrow.CollisionMask = (1 << Enemies) | (1 << Platforms);
         arrow.m_type = type;
+        return arrow;
+    }
+
+    /// <summary>The boomerang arrow: out 4 units, back on its arc, and caught again by the player.</summary>
+    public static CDralaviaProjectileBoomerang Boomerang()
+    {
+        GameObject go = Prefab("ArrowBlue", typeof(Rigidbody2D), typeof(BoxCollider2D));
+        go.layer = PlayerProjectiles;
+        go.GetComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
+        go.GetComponent<BoxCollider2D>().isTrigger = true;
+        go.GetComponent<BoxCollider2D>().size = new Vector2(0.5f, 0.5f);
+        var arrow = go.AddComponent<CDralaviaProjectileBoomerang>();
+        arrow.Speed = 10f;
+        arrow.Damage = 10;
+        arrow.forwardDistance = 4f;
+        arrow.returnDistance = 3f;
+        arrow.CollisionMask = (1 << Enemies) | (1 << PlayerLayer);
+        arrow.m_type = CDralaviaBow.ArrowType.Boomerang;
         return arrow;
     }
 

@@ -201,6 +201,12 @@ namespace DRALAVIA
 		    
 		    ProjectileStepForward();
 		    SubMana(CurrentType);
+
+		    // A flying boomerang loops its sound; SubProjectile fades it when the last one is gone.
+		    if (CurrentType == ArrowType.Boomerang)
+		    {
+			    m_playedSound = CAudioManager.Instance.Play("sfx_ply_shoot_boomerang_loop_00", PlayType.Loop);
+		    }
 	    }
 	    
 	    /// <summary>
