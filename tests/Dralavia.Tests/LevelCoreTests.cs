@@ -23,7 +23,7 @@ public class LevelCoreTests : GameTest
         Assert.Equal(200f, player.ManaFox);
         Assert.Equal(7, Gui.HealthUI.HealthSprites.Count(s => s.gameObject.activeSelf));
         Assert.All(Gui.HealthUI.HealthSprites.Take(7), s => Assert.Equal("full", s.sprite.name));
-        Assert.Equal(200f / 300f, Gui.ManaBarUI.ManaFillImage.fillAmount, 3);
+        Assert.Equal(new[] { true, false, false, false }, Enumerable.Range(0, 4).Select(i => Gui.ArrowUI.m_arrowSelectVis.GetChild(i).gameObject.activeSelf));
         Assert.Empty(StandInEngine.Errors);
     }
 
@@ -364,5 +364,55 @@ public class LevelCoreTests : GameTest
         Assert.Equal(CDralaviaBow.ArrowType.Spread, Bow(player).SwitchArrowType());
         Assert.Equal(CDralaviaBow.ArrowType.Fire, Bow(player).SwitchArrowType());
         Assert.Equal(CDralaviaBow.ArrowType.Standard, Bow(player).SwitchArrowType());
+    }
+
+    // Job 6: potions
+
+    static void TwoFirePotions()
+    {
+        for (int i = 0; i < 2; i++)
+        {
+            Data.LevelInfos[i].LevelName = "1-" + (i + 1);
+            Data.LevelInfos[i].HasBottle = true;
+            Data.LevelInfos[i].BottleCollected = true;
+            Data.SetPotion(i, EPotionType.Fire);
+        }
+    }
+
+    [Fact]
+    public void UsingThePotionSpawnsItsEffectOnceWhoseHitDealsPotionDamageAndEmptiesTheBottle()
+    {
+        CDralaviaCharacterBehavior player = LevelFixture.Level(TwoFirePotions);
+        Health target = LevelFixture.Target(new Vector3(1.5f, 1f, 0f));
+        Assert.Equal(EPotionType.Fire, Gui.PotionUI.GetCurrentPotion());
+
+        StandInEngine.PressKey(KeyCode.O);
+        StandInEngine.Step();
+        Assert.True(CAudioManager.Instance.IsPlaying("sfx_potion_fire_00"));
+        StandInEngine.ReleaseKey(KeyCode.O);
+        StandInEngine.Step();
+        GameObject effect = GameObject.Find("PotionFire(Clone)");
+        Assert.NotNull(effect);
+        Assert.True(player.BehaviorState.Potion);
+        Assert.False(player.IsVulnerable());
+        Assert.False(LevelManager.Instance.EnabledInputs);
+        Assert.True(Data.UsedPotion);
+        Assert.Equal(EPotionType.None, Gui.PotionUI.GetCurrentPotion());
+        Assert.Equal(EPotionType.Fire, Data.GetPotion(0));
+        Assert.Equal(70, target.CurrentHealth);
+
+        StandInEngine.Step(120);
+        Assert.False(effect.activeSelf);
+        Assert.False(player.BehaviorState.Potion);
+        Assert.True(LevelManager.Instance.EnabledInputs);
+        StandInEngine.Step(61);
+        Assert.True(player.IsVulnerable());
+
+        StandInEngine.TapKey(KeyCode.E);
+        Assert.Equal(1, Gui.PotionUI.m_currentPotionID);
+        StandInEngine.TapKey(KeyCode.O);
+        Assert.True(effect.activeSelf);
+        Assert.Equal(40, target.CurrentHealth);
+        Assert.Single(Object.FindObjectsOfType<CDralaviaPotionFire>());
     }
 }

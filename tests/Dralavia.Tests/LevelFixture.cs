@@ -203,8 +203,33 @@ public static class LevelFixture
             bow.FireRateResetGreen = bow.FireRateResetRed = bow.FireRateResetBlue = 1f;
             bow.MaxProjectilesBlue = 3;
             go.AddComponent<CDralaviaCharacterShoot>();
+
+            go.AddComponent<CDralaviaCharacterPotion>().PrefabPotionFire = PotionEffect("PotionFire", typeof(CDralaviaPotionFire));
         });
         return player;
+    }
+
+    /// <summary>
+    /// A potion's effect prefab: it deactivates itself after two seconds (and counts again when
+    /// reused); its child is the potion's hit zone, dealing 30 to what it touches on the enemy layer.
+    /// </summary>
+    public static GameObject PotionEffect(string name, Type potionType)
+    {
+        GameObject effect = Prefab(name, typeof(CAutoDestruct));
+        effect.GetComponent<CAutoDestruct>().DestructType = CAutoDestruct.EDestructType.Deactivate;
+        effect.GetComponent<CAutoDestruct>().LifeTime = 2f;
+        effect.GetComponent<CAutoDestruct>().Reinit = true;
+        var hit = new GameObject("Hit", true);
+        hit.transform.SetParent(effect.transform, false);
+        hit.layer = PlayerProjectiles;
+        hit.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
+        var box = hit.AddComponent<BoxCollider2D>();
+        box.isTrigger = true;
+        box.size = new Vector2(4f, 2f);
+        var potion = (CDralaviaPotion)hit.AddComponent(potionType);
+        potion.Damage = 30;
+        potion.CollisionMask = 1 << Enemies;
+        return effect;
     }
 
     /// <summary>A prefab: a template in no scene that runs no messages until instantiated.</summary>
@@ -311,22 +336,23 @@ public static class LevelFixture
     }
 
     /// <summary>
-    /// A whole level: boot, ground of both seasons (layers 8 and 25) from x -20 to 20 at y 0, the player, a checkpoint at x 0, the season
-    /// manager and the level manager, then the HUD scene added on top (as CDralaviaGameInit's level edit
-    /// mode loads it); one frame runs the Starts. beforeLoad runs after the boot, where the game sets up
-    /// the save data.
+    /// A whole level: boot, the HUD started (the loading router adds the HUD before a level), ground of both
+    /// seasons (layers 8 and 25) from x -20 to 20 at y 0, the player, a checkpoint at x 0, the season
+    /// manager and the level manager; one frame runs the Starts. beforeLoad runs after the boot, where
+    /// the game sets up the save data.
     /// </summary>
     public static CDralaviaCharacterBehavior Level(Action beforeLoad = null)
     {
         Boot();
         if (beforeLoad != null) beforeLoad();
+        Hud();
+        StandInEngine.Step();
         Ground(new Vector3(0f, -0.5f, 0f), new Vector2(40f, 1f));
         Ground(new Vector3(0f, -0.5f, 0f), new Vector2(40f, 1f), PlatformsB);
         CDralaviaCharacterBehavior player = Player(new Vector3(0f, 1f, 0f));
         CheckPoint<CDralaviaCheckPoint>("Start", new Vector3(0f, 1f, 0f), 0);
         Seasons();
         LevelManager();
-        Hud();
         StandInEngine.Step();
         return player;
     }

@@ -54,7 +54,27 @@ namespace MoreMountains.CorgiEngine
 				? (CharacterBehavior)Instantiate(PlayerPrefab, Vector3.zero, Quaternion.identity)
 				: FindObjectOfType<CharacterBehavior>();
 			GameManager.Instance.Player = _player;
+			// DRALAVIA >>>
+			// the level's working copy of the progress, before the level's objects read it
+			if (CDralaviaGameManager.GetInstance() != null)
+			{
+				CDralaviaGameManager.GetInstance().SetCurrentValue();
+			}
+			StartCoroutine(NotifyLevelStarted());
+			// DRALAVIA <<<
 		}
+
+		// DRALAVIA >>>
+		/// <summary>
+		/// Once every object of the level has started and registered its state, the level state
+		/// captures the start, which a respawn before any checkpoint returns to.
+		/// </summary>
+		protected virtual IEnumerator NotifyLevelStarted()
+		{
+			yield return null;
+			CDralaviaLevelState.Instance.NotifyNewLevelStarted();
+		}
+		// DRALAVIA <<<
 
 		public virtual void Start()
 		{
