@@ -415,4 +415,61 @@ public class LevelCoreTests : GameTest
         Assert.Equal(40, target.CurrentHealth);
         Assert.Single(Object.FindObjectsOfType<CDralaviaPotionFire>());
     }
+
+    // Job 7: zipline
+
+    /// <summary>A zipline wire at height 3 from x -1 to 9 riding right, with its end at x 6.</summary>
+    static void Zipline()
+    {
+        LevelFixture.Build("Wire", new Vector3(4f, 3f, 0f), go =>
+        {
+            go.layer = 19;
+            go.AddComponent<BoxCollider2D>().size = new Vector2(10f, 0.05f);
+            go.AddComponent<CDralaviaZipline>().Direction = Vector2.right;
+        });
+        LevelFixture.Build("WireEnd", new Vector3(6.5f, 2.5f, 0f), go =>
+        {
+            go.layer = 19;
+            var box = go.AddComponent<BoxCollider2D>();
+            box.size = new Vector2(0.5f, 4f);
+            box.isTrigger = true;
+            go.AddComponent<CDralaviaZiplineEnd>();
+        });
+    }
+
+    [Fact]
+    public void JumpingIntoAZiplineRidesItWithMovementBlockedAndItsLoopUntilTheEnd()
+    {
+        CDralaviaCharacterBehavior player = LevelFixture.Level();
+        Zipline();
+
+        StandInEngine.TapKey(KeyCode.Space);
+        bool rode = false;
+        for (int i = 0; i < 60 && !rode; i++)
+        {
+            StandInEngine.Step();
+            rode = player.BehaviorState.Zipline;
+        }
+        Assert.True(rode);
+        Assert.True(InputManager.Instance.m_blockMovementInputs);
+        Assert.True(player.GetComponent<Animator>().GetBool("ZiplineStart"));
+        float startX = player.transform.position.x;
+        float height = player.transform.position.y;
+        Assert.InRange(height, 2.5f, 3.5f);
+
+        StandInEngine.PressKey(KeyCode.LeftArrow);
+        StandInEngine.Step(20);
+        Assert.True(CAudioManager.Instance.IsPlaying("sfx_ply_zipline_loop_00"));
+        Assert.InRange(player.transform.position.x - startX, 1.4f, 1.8f);
+        Assert.Equal(height, player.transform.position.y, 2);
+        StandInEngine.ReleaseKey(KeyCode.LeftArrow);
+
+        for (int i = 0; i < 120 && player.BehaviorState.Zipline; i++) StandInEngine.Step();
+        Assert.False(player.BehaviorState.Zipline);
+        Assert.False(InputManager.Instance.m_blockMovementInputs);
+        Assert.False(CAudioManager.Instance.IsPlaying("sfx_ply_zipline_loop_00"));
+        Assert.InRange(player.transform.position.x, 5f, 6.5f);
+        StandInEngine.Step(60);
+        Assert.True(player.GetComponent<CorgiController>().State.IsGrounded);
+    }
 }

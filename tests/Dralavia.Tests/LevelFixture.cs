@@ -149,8 +149,9 @@ public static class LevelFixture
 
     /// <summary>
     /// The player as the level scene holds it: tagged and on the Player layer, a kinematic body, box
-    /// collider, CDralaviaCorgiController on platforms 8 and one-way 11, the behaviour, animator and
-    /// renderer, melee with its hit zone child, the bow with its three arrow kinds and the potion child.
+    /// collider, CDralaviaCorgiController on platforms 8 and one-way 11 and 20 (moving), the behaviour, animator and
+    /// renderer, melee with its hit zone child, the bow with its four arrow kinds, the potions and the
+    /// zipline hand (a trigger just below the centre).
     /// </summary>
     public static CDralaviaCharacterBehavior Player(Vector3 position)
     {
@@ -163,7 +164,7 @@ public static class LevelFixture
             go.AddComponent<BoxCollider2D>().size = new Vector2(1f, 2f);
             var controller = go.AddComponent<CDralaviaCorgiController>();
             controller.PlatformMask = 1 << Platforms;
-            controller.OneWayPlatformMask = 1 << 11;
+            controller.OneWayPlatformMask = (1 << 11) | (1 << 20);
             go.AddComponent<Animator>();
             go.AddComponent<SpriteRenderer>();
             player = go.AddComponent<CDralaviaCharacterBehavior>();
@@ -205,6 +206,12 @@ public static class LevelFixture
             go.AddComponent<CDralaviaCharacterShoot>();
 
             go.AddComponent<CDralaviaCharacterPotion>().PrefabPotionFire = PotionEffect("PotionFire", typeof(CDralaviaPotionFire));
+
+            GameObject hand = Child(go.transform, "Zipline", typeof(CapsuleCollider2D));
+            hand.GetComponent<CapsuleCollider2D>().isTrigger = true;
+            hand.GetComponent<CapsuleCollider2D>().size = new Vector2(0.6f, 0.6f);
+            hand.GetComponent<CapsuleCollider2D>().offset = new Vector2(0f, -0.2f);
+            hand.AddComponent<CDralaviaCharacterZipline>().Root = go;
         });
         return player;
     }
