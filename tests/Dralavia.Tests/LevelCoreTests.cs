@@ -472,4 +472,63 @@ public class LevelCoreTests : GameTest
         StandInEngine.Step(60);
         Assert.True(player.GetComponent<CorgiController>().State.IsGrounded);
     }
+
+    // Job 8: shooter levels
+
+    static BoxCollider2D Zone(string name, Vector3 center, Vector2 size)
+    {
+        BoxCollider2D box = LevelFixture.Ground(center, size, 0);
+        box.name = name;
+        box.isTrigger = true;
+        return box;
+    }
+
+    [Fact]
+    public void TheShooterFliesWithinItsBoundsOnTheScrollingCameraDiesOnAHazardAndRespawnsWithTheCameraReset()
+    {
+        LevelFixture.Boot();
+        LevelFixture.Hud();
+        StandInEngine.Step();
+        CDralaviaCameraMover camera = LevelFixture.ScrollingCamera(new Vector3(0f, 0f, -10f));
+        CDralaviaCharacterControllerShooter shooter = LevelFixture.Shooter(Vector3.zero);
+        LevelFixture.CheckPoint<CDralaviaCheckPointShooter>("Start", new Vector3(0f, 1f, 0f), 0);
+        LevelFixture.Seasons();
+        LevelFixture.LevelManager();
+        StandInEngine.Step();
+        Assert.Same(camera.transform, shooter.transform.parent);
+        Assert.True(InputManager.Instance.m_playerActions.m_isShooter);
+        Assert.Single(Gui.HealthUI.HealthSprites, h => h.gameObject.activeSelf);
+
+        StandInEngine.PressKey(KeyCode.RightArrow);
+        StandInEngine.Step(40);
+        Assert.Equal(3f, shooter.m_curXoffset, 1);
+        StandInEngine.Step(60);
+        Assert.Equal(6f, shooter.m_curXoffset, 3);
+        StandInEngine.ReleaseKey(KeyCode.RightArrow);
+        Assert.Equal(6f, shooter.transform.localPosition.x, 3);
+        Assert.InRange(camera.transform.position.x, 7.2f, 7.5f);
+
+        Zone("Wind", new Vector3(20f, 0f, 0f), new Vector2(20f, 20f)).gameObject.AddComponent<CDralaviaWindShooter>();
+        float y = shooter.m_curYoffset;
+        StandInEngine.Step(20);
+        Assert.Equal(y + 0.4f, shooter.m_curYoffset, 2);
+        StandInEngine.Step(200);
+        Assert.Equal(3f, shooter.m_curYoffset, 3);
+
+        Zone("Thorns", new Vector3(24f, 3f, 0f), new Vector2(1f, 1f));
+        for (int i = 0; i < 600 && !shooter.BehaviorState.IsDead; i++) StandInEngine.Step();
+        Assert.True(shooter.BehaviorState.IsDead);
+        Assert.True(camera.m_stopMove);
+        Assert.False(shooter.transform.Find("Body").gameObject.activeSelf);
+
+        StandInEngine.Step(115);
+        Assert.True(shooter.BehaviorState.IsDead);
+        for (int i = 0; i < 10 && shooter.BehaviorState.IsDead; i++) StandInEngine.Step();
+        Assert.False(shooter.BehaviorState.IsDead);
+        Assert.False(camera.m_stopMove);
+        Assert.Equal(4f, camera.transform.position.x, 1);
+        Assert.Equal(0f, camera.transform.position.y);
+        Assert.True(shooter.transform.Find("Body").gameObject.activeSelf);
+        Assert.Equal(new Vector3(-4f, 1f, 10f), shooter.transform.localPosition);
+    }
 }

@@ -239,6 +239,48 @@ public static class LevelFixture
         return effect;
     }
 
+    /// <summary>
+    /// The flying player of the shooter levels, as its scene holds it: tagged and on the Player
+    /// layer with a kinematic body, the controller's box collider, its hit circle (a trigger), the
+    /// "Body" sprite child, and level bounds of x -6..6 and y -3..3 around the camera.
+    /// </summary>
+    public static CDralaviaCharacterControllerShooter Shooter(Vector3 position)
+    {
+        CDralaviaCharacterControllerShooter shooter = null;
+        Build("Player", position, go =>
+        {
+            go.tag = "Player";
+            go.layer = PlayerLayer;
+            go.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
+            go.AddComponent<BoxCollider2D>().size = new Vector2(1f, 1f);
+            var hit = go.AddComponent<CircleCollider2D>();
+            hit.isTrigger = true;
+            hit.radius = 0.4f;
+            go.AddComponent<CDralaviaCorgiController>().PlatformMask = 1 << Platforms;
+            go.AddComponent<Animator>();
+            Child(go.transform, "Body", typeof(SpriteRenderer));
+            shooter = go.AddComponent<CDralaviaCharacterControllerShooter>();
+            shooter.m_levelBounds.m_minSize = new Vector2(-6f, -3f);
+            shooter.m_levelBounds.m_maxSize = new Vector2(6f, 3f);
+            shooter.CenterObject = Child(go.transform, "Center");
+        });
+        return shooter;
+    }
+
+    /// <summary>The shooter level's main camera, scrolling right at 2 units a second.</summary>
+    public static CDralaviaCameraMover ScrollingCamera(Vector3 position)
+    {
+        CDralaviaCameraMover mover = null;
+        Build("Main Camera", position, go =>
+        {
+            go.tag = "MainCamera";
+            go.AddComponent<Camera>();
+            mover = go.AddComponent<CDralaviaCameraMover>();
+            mover.CameraMinimalYPos = position.y;
+        });
+        return mover;
+    }
+
     /// <summary>A prefab: a template in no scene that runs no messages until instantiated.</summary>
     public static GameObject Prefab(string name, params Type[] components)
     {
