@@ -531,4 +531,52 @@ public class LevelCoreTests : GameTest
         Assert.True(shooter.transform.Find("Body").gameObject.activeSelf);
         Assert.Equal(new Vector3(-4f, 1f, 10f), shooter.transform.localPosition);
     }
+
+    // Job 9: input map
+
+    [Fact]
+    public void TheDefaultBindingsPressEachActionFromItsKeysOncePerPress()
+    {
+        PlayerActions actions = PlayerActions.CreateWithDefaultBindings();
+        var keys = new (System.Func<PlayerActions, InControl.PlayerAction> action, KeyCode[] keys)[]
+        {
+            (a => a.Jump, new[] { KeyCode.Space, KeyCode.J }), (a => a.Melee, new[] { KeyCode.Return }),
+            (a => a.Shoot, new[] { KeyCode.K }), (a => a.UsePotion, new[] { KeyCode.Backspace, KeyCode.O }),
+            (a => a.SwitchShot, new[] { KeyCode.Q, KeyCode.U }), (a => a.SetPotion, new[] { KeyCode.I, KeyCode.E }),
+            (a => a.SwitchSeason, new[] { KeyCode.LeftShift, KeyCode.RightShift, KeyCode.L }), (a => a.Pause, new[] { KeyCode.Escape }),
+            (a => a.Confirm, new[] { KeyCode.Return }), (a => a.Abort, new[] { KeyCode.Backspace }),
+            (a => a.Info, new[] { KeyCode.L }), (a => a.Skip, new[] { KeyCode.I }),
+            (a => a.Left, new[] { KeyCode.LeftArrow, KeyCode.A }), (a => a.Right, new[] { KeyCode.RightArrow, KeyCode.D }),
+            (a => a.Up, new[] { KeyCode.UpArrow, KeyCode.W }), (a => a.Down, new[] { KeyCode.DownArrow, KeyCode.S }),
+        };
+        foreach (var entry in keys)
+        {
+            foreach (KeyCode key in entry.keys)
+            {
+                InControl.PlayerAction action = entry.action(actions);
+                StandInEngine.PressKey(key);
+                StandInEngine.Step();
+                Assert.True(action.IsPressed && action.WasPressed, action.Name + " by " + key);
+                StandInEngine.Step();
+                Assert.True(action.IsPressed && !action.WasPressed, action.Name + " held by " + key);
+                StandInEngine.ReleaseKey(key);
+                StandInEngine.Step();
+                Assert.False(action.IsPressed, action.Name + " released " + key);
+            }
+        }
+        Assert.False(actions.Jump.IsPressed || actions.Shoot.IsPressed);
+
+        StandInEngine.PressKey(KeyCode.A);
+        StandInEngine.PressKey(KeyCode.W);
+        StandInEngine.Step();
+        Assert.Equal(-1f, actions.Move.X);
+        Assert.Equal(1f, actions.Move.Y);
+        StandInEngine.PressKey(KeyCode.RightArrow);
+        StandInEngine.Step();
+        Assert.Equal(0f, actions.Move.X);
+
+        Assert.False(actions.ListenOptions.OnBindingFound(actions.Jump, new InControl.KeyBindingSource(InControl.Key.Escape)));
+        Assert.True(actions.ListenOptions.OnBindingFound(actions.Jump, new InControl.KeyBindingSource(InControl.Key.K)));
+        Assert.Equal(4u, actions.ListenOptions.MaxAllowedBindings);
+    }
 }
