@@ -579,4 +579,165 @@ public class LevelCoreTests : GameTest
         Assert.True(actions.ListenOptions.OnBindingFound(actions.Jump, new InControl.KeyBindingSource(InControl.Key.K)));
         Assert.Equal(4u, actions.ListenOptions.MaxAllowedBindings);
     }
+
+    // Job 10: HUD
+
+    [Fact]
+    public void TheHudShowsHeartsPer20HealthAndTheManaBarWithItsAlarmBelowTheSwitchMinimum()
+    {
+        CDralaviaCharacterBehavior player = LevelFixture.Level(() => Data.HeartUpgrade = 1);
+        Assert.Equal(6, Gui.HealthUI.HealthSprites.Count(h => h.gameObject.activeSelf));
+
+        player.HealthFox = 50;
+        Assert.Equal(new[] { "full", "full", "half", "empty", "empty", "empty" }, Gui.HealthUI.HealthSprites.Take(6).Select(h => h.sprite.name));
+        player.HealthFox = 45;
+        Assert.Equal(new[] { "full", "full", "empty" }, Gui.HealthUI.HealthSprites.Take(3).Select(h => h.sprite.name));
+
+        player.ManaFox = 20f;
+        Assert.True(Gui.ManaBarUI.ManaFillRedImage.enabled);
+        Assert.Equal(20f / 300f, Gui.ManaBarUI.ManaFillImage.fillAmount, 3);
+        Assert.Equal(20f / 300f, Gui.ManaBarUI.ManaFillRedImage.fillAmount, 3);
+        Assert.True(Gui.ManaBarUI.ManaFillImage.GetComponent<Animator>().GetBool("StartUIAni"));
+        StandInEngine.Step();
+        Assert.True(CAudioManager.Instance.IsPlaying("sfx_season_alarm_00"));
+
+        player.ManaFox = 100f;
+        StandInEngine.Step(2);
+        Assert.False(Gui.ManaBarUI.ManaFillRedImage.enabled);
+        Assert.False(CAudioManager.Instance.IsPlaying("sfx_season_alarm_00"));
+    }
+
+    [Fact]
+    public void TheManaAlarmStaysQuietWhileThePauseLasts()
+    {
+        CDralaviaCharacterBehavior player = LevelFixture.Level();
+        player.ManaFox = 20f;
+        StandInEngine.Step();
+        Assert.True(CAudioManager.Instance.IsPlaying("sfx_season_alarm_00"));
+
+        StandInEngine.TapKey(KeyCode.Escape);
+        Assert.True(GameManager.Instance.Paused);
+        for (int i = 0; i < 4; i++)
+        {
+            StandInEngine.Step();
+            Assert.False(CAudioManager.Instance.IsPlaying("sfx_season_alarm_00"));
+        }
+        StandInEngine.TapKey(KeyCode.Escape);
+        Assert.False(GameManager.Instance.Paused);
+        Assert.True(CAudioManager.Instance.IsPlaying("sfx_season_alarm_00"));
+    }
+
+    static bool Highlighted(Transform slots, int i) { return slots.GetChild(i).GetChild(0).gameObject.activeSelf; }
+
+    [Fact]
+    public void TheArrowSelectorShowsANewArrowAndThePotionSelectorBuysSwitchesAndUsesOnTheWorkingCopy()
+    {
+        LevelFixture.Level(TwoFirePotions);
+        Transform arrows = Gui.ArrowUI.m_arrowSelectVis;
+        Data.CurArrowCount = 2;
+        Gui.ArrowUI.AddNextArrow();
+        Assert.Equal("red", Gui.ArrowUI.ArrowUI.sprite.name);
+        Assert.True(Gui.ArrowUI.UIAnimator.GetBool("Pop"));
+        Assert.True(CAudioManager.Instance.IsPlaying("sfx_ui_switch_shot_00"));
+        Assert.Equal(new[] { true, true, true, false }, Enumerable.Range(0, 4).Select(i => arrows.GetChild(i).gameObject.activeSelf));
+        Assert.Equal(new[] { false, false, true }, Enumerable.Range(0, 3).Select(i => Highlighted(arrows, i)));
+        Gui.ArrowUI.SwitchArrow();
+        Assert.Equal(new[] { true, false, false }, Enumerable.Range(0, 3).Select(i => Highlighted(arrows, i)));
+
+        CDralaviaUIPotion potions = Gui.PotionUI;
+        Assert.Equal(new[] { true, true, false, false }, Enumerable.Range(0, 4).Select(i => potions.m_potionSelectVis.GetChild(i).gameObject.activeSelf));
+        Assert.False(potions.BoughtPotion(EPotionType.Ice));
+        potions.UsePotion();
+        Assert.Equal("empty", potions.PotionUI.sprite.name);
+        Assert.Equal(EPotionType.Fire, Data.GetPotion(0));
+        Assert.False(potions.BoughtPotion(EPotionType.Ice));
+        potions.SaveUsedPotions();
+        Assert.Equal(EPotionType.None, Data.GetPotion(0));
+        Assert.True(potions.BoughtPotion(EPotionType.Ice));
+        Assert.Equal(EPotionType.Ice, Data.GetPotion(0));
+        Assert.Equal("Ice", potions.PotionUI.sprite.name);
+
+        StandInEngine.TapKey(KeyCode.E);
+        Assert.Equal(1, potions.m_currentPotionID);
+        Assert.Equal("Fire", potions.PotionUI.sprite.name);
+        Assert.True(Highlighted(potions.m_potionSelectVis, 1) && !Highlighted(potions.m_potionSelectVis, 0));
+        Assert.True(potions.UIAnimator.GetBool("Pop"));
+        StandInEngine.TapKey(KeyCode.E);
+        Assert.Equal(0, potions.m_currentPotionID);
+    }
+
+    [Fact]
+    public void APickupShowsTheInfoBoxWithTheCountTickingUpThenHidesIt()
+    {
+        LevelFixture.Level(() => { Data.LevelInfos[0].LevelName = "1-1"; Data.LevelInfos[0].ShowInfoBox = true; Data.LevelInfos[0].HasGrindStone = true; });
+        Transform box = Gui.m_infoBox;
+        System.Func<string, string> count = entry => box.Find(entry).GetComponentInChildren<Text>().text;
+
+        CDralaviaGameManager.GetInstance().AddMagicSeed(2);
+        Assert.True(box.gameObject.activeSelf);
+        Assert.Equal("0/5", count("SeedIcon"));
+        Assert.False(box.Find("ManaOre").gameObject.activeSelf);
+        Assert.True(box.Find("Grindstone").gameObject.activeSelf);
+        StandInEngine.Step(46);
+        Assert.Equal("1/5", count("SeedIcon"));
+        StandInEngine.Step(57);
+        Assert.True(box.gameObject.activeSelf);
+        StandInEngine.Step(5);
+        Assert.False(box.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void TheWhiteFlashBlinksItsCountTheFadeTurnsBlackAndTheAutoSaveIconShowsForItsTime()
+    {
+        LevelFixture.Level();
+        GameObject flash = Gui.m_whiteFlash;
+        Gui.ShowWhiteFlash(2);
+        int shown = 0;
+        bool was = false;
+        for (int i = 0; i < 60; i++)
+        {
+            StandInEngine.Step();
+            if (flash.activeSelf && !was) shown++;
+            if (i < 28) Assert.False(flash.activeSelf);
+            was = flash.activeSelf;
+        }
+        Assert.Equal(2, shown);
+        Assert.False(flash.activeSelf);
+
+        Gui.FadeToBlack(0f);
+        StandInEngine.Step(2);
+        Assert.True(flash.activeSelf);
+        Assert.Equal(Color.black.r, flash.GetComponent<Image>().color.r);
+        StandInEngine.Step(120);
+        Assert.Equal(1f, flash.GetComponent<Image>().color.a, 1);
+        Assert.True(flash.activeSelf);
+
+        Gui.ShowAutoSave(1f);
+        Assert.True(Gui.m_autoSave.activeSelf);
+        Assert.True(Gui.m_autoSave.GetComponent<Animator>().GetBool("loop"));
+        StandInEngine.Step(61);
+        Assert.False(Gui.m_autoSave.activeSelf);
+    }
+
+    [Fact]
+    public void ThePromptButtonsShowTheirTextAndHide()
+    {
+        LevelFixture.Level();
+        Gui.ShowBtnConfirm(true, 19);
+        Gui.ShowBtnInfo(true, 3);
+        Assert.True(Gui.m_btnConfirm.activeSelf);
+        Assert.Equal("Confirm", Gui.m_btnConfirm.name);
+        Assert.Equal("Delete this save game?", Gui.m_btnConfirm.GetComponentInChildren<Text>().text);
+        Assert.Equal("Info", Gui.m_btnInfo.name);
+        Assert.Equal("Return to the world map?", Gui.m_btnInfo.GetComponentInChildren<Text>().text);
+        Gui.ShowBtnSkip(true);
+        Gui.ShowBtnAbort(true);
+        Assert.Equal(new[] { "Abort", "Skip" }, new[] { Gui.m_btnAbort.name, Gui.m_btnSkip.name });
+
+        Gui.DisableButton(false, true);
+        Assert.False(Gui.m_btnConfirm.activeSelf);
+        Assert.True(Gui.m_btnInfo.activeSelf);
+        Gui.DisableButtons();
+        Assert.False(Gui.m_btnInfo.activeSelf || Gui.m_btnAbort.activeSelf || Gui.m_btnSkip.activeSelf);
+    }
 }

@@ -408,9 +408,9 @@ namespace DRALAVIA
             {
                 if (m_infoBox != null)
                 {
-                    m_infoBox.Find("SeedIcon").GetComponentInChildren<Text>().text = _lvlInfo.Seeds + "/5";
-					m_infoBox.Find("ManaOre").GetComponentInChildren<Text>().text = (_lvlInfo.ManaSource ? 1 : 0) + "/1";
-                    m_infoBox.Find("Grindstone").GetComponentInChildren<Text>().text = _lvlInfo.InfoGrindStones + "/2";
+                    m_infoBox.Find("SeedIcon").GetComponentInChildren<Text>(true).text = _lvlInfo.Seeds + "/5";
+					m_infoBox.Find("ManaOre").GetComponentInChildren<Text>(true).text = (_lvlInfo.ManaSource ? 1 : 0) + "/1";
+                    m_infoBox.Find("Grindstone").GetComponentInChildren<Text>(true).text = _lvlInfo.InfoGrindStones + "/2";
 
 
                     m_infoBox.Find("ManaOre").gameObject.SetActive(_lvlInfo.HasManaSource);
@@ -421,17 +421,17 @@ namespace DRALAVIA
                     // ticks up.
                     if(_isSeed)
                     {
-                        m_infoBox.Find("SeedIcon").GetComponentInChildren<Text>().text = (_lvlInfo.Seeds - 1) + "/5";
+                        m_infoBox.Find("SeedIcon").GetComponentInChildren<Text>(true).text = (_lvlInfo.Seeds - 1) + "/5";
                     }
 
                     if(_isManaOre)
                     {
-                        m_infoBox.Find("ManaOre").GetComponentInChildren<Text>().text = "0/1";
+                        m_infoBox.Find("ManaOre").GetComponentInChildren<Text>(true).text = "0/1";
                     }
 
                     if(_isGrindStone)
                     {
-                        m_infoBox.Find("Grindstone").GetComponentInChildren<Text>().text = (_lvlInfo.InfoGrindStones - 1) + "/2";
+                        m_infoBox.Find("Grindstone").GetComponentInChildren<Text>(true).text = (_lvlInfo.InfoGrindStones - 1) + "/2";
                     }
 
                     StartCoroutine(ShowInfos(_lvlInfo));
@@ -614,28 +614,28 @@ namespace DRALAVIA
         {
             // The label is set even when hiding. _textID 0 uses whatever string the localization
             // table holds at that index.
-            GetInstance().m_btnConfirm.GetComponentInChildren<Text>().text = CDralaviaLocaManager.GetInstance().Get(_textID);
+            GetInstance().m_btnConfirm.GetComponentInChildren<Text>(true).text = CDralaviaLocaManager.GetInstance().Get(_textID);
 
             GetInstance().m_btnConfirm.SetActive(_show);
         }
 
         public void ShowBtnAbort(bool _show, int _textID = 0)
         {
-            GetInstance().m_btnAbort.GetComponentInChildren<Text>().text = CDralaviaLocaManager.GetInstance().Get(_textID);
+            GetInstance().m_btnAbort.GetComponentInChildren<Text>(true).text = CDralaviaLocaManager.GetInstance().Get(_textID);
             
             GetInstance().m_btnAbort.SetActive(_show);
         }
 
         public void ShowBtnInfo(bool _show, int _textID = 0)
         {
-            GetInstance().m_btnInfo.GetComponentInChildren<Text>().text = CDralaviaLocaManager.GetInstance().Get(_textID);
+            GetInstance().m_btnInfo.GetComponentInChildren<Text>(true).text = CDralaviaLocaManager.GetInstance().Get(_textID);
 
             GetInstance().m_btnInfo.SetActive(_show);
         }
 
         public void ShowBtnSkip(bool _show, int _textID = 0)
         {
-            GetInstance().m_btnSkip.GetComponentInChildren<Text>().text = CDralaviaLocaManager.GetInstance().Get(_textID);
+            GetInstance().m_btnSkip.GetComponentInChildren<Text>(true).text = CDralaviaLocaManager.GetInstance().Get(_textID);
 
             GetInstance().m_btnSkip.SetActive(_show);
         }

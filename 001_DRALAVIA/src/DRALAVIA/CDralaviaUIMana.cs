@@ -17,9 +17,9 @@ namespace DRALAVIA
 
         protected virtual void Update()
         {
-            // The alarm loop starts once when the red fill turns on and stops when it turns off or
-            // the game pauses.
-            if (ManaFillRedImage.enabled && !m_manaAlarm)
+            // The alarm loop starts once when the red fill turns on outside the pause and stops
+            // when it turns off or the game pauses.
+            if (ManaFillRedImage.enabled && !m_manaAlarm && !MoreMountains.Tools.PersistentSingleton<MoreMountains.CorgiEngine.GameManager>.Instance.Paused)
             {
                 m_manaAlarm = true;
                 CAudioManager.Instance.PlayAndFadeIn("sfx_season_alarm_00", PlayType.LOOP);
