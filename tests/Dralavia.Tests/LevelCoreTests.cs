@@ -740,4 +740,58 @@ public class LevelCoreTests : GameTest
         Gui.DisableButtons();
         Assert.False(Gui.m_btnInfo.activeSelf || Gui.m_btnAbort.activeSelf || Gui.m_btnSkip.activeSelf);
     }
+
+    // Job 11: level start
+
+    static CDralaviaLevelManager LevelWithCheckpoints(out CDralaviaCharacterBehavior player, out CheckPoint[] checkpoints, System.Action beforeLoad = null)
+    {
+        LevelFixture.Boot();
+        if (beforeLoad != null) beforeLoad();
+        LevelFixture.Hud();
+        StandInEngine.Step();
+        LevelFixture.Ground(new Vector3(20f, -0.5f, 0f), new Vector2(80f, 1f));
+        player = LevelFixture.Player(new Vector3(-10f, 1f, 0f));
+        checkpoints = new CheckPoint[]
+        {
+            LevelFixture.CheckPoint<CDralaviaCheckPoint>("Middle", new Vector3(12f, 1f, 0f), 1),
+            LevelFixture.CheckPoint<CDralaviaCheckPoint>("Last", new Vector3(20f, 1f, 0f), 2),
+            LevelFixture.CheckPoint<CDralaviaCheckPoint>("First", new Vector3(5f, 1f, 0f), 0),
+        };
+        LevelFixture.Seasons();
+        return LevelFixture.LevelManager();
+    }
+
+    [Fact]
+    public void TheLevelStartSortsTheCheckpointsAndSpawnsThePlayerAtTheFirst()
+    {
+        CDralaviaCharacterBehavior player;
+        CheckPoint[] checkpoints;
+        CDralaviaLevelManager level = LevelWithCheckpoints(out player, out checkpoints);
+        StandInEngine.Step();
+
+        Assert.Equal(new Vector3(5f, 1f, 0f), player.transform.position);
+        Assert.Equal(0, level.GetCheckPointIdx(checkpoints[2]));
+        Assert.Equal(1, level.GetCheckPointIdx(checkpoints[0]));
+        Assert.Equal(2, level.GetCheckPointIdx(checkpoints[1]));
+        Assert.Same(player, GameManager.Instance.Player);
+        Assert.Equal(100, player.HealthFox);
+    }
+
+    [Fact]
+    public void BackInTheHubThePlayerSpawnsFacingLeftAtTheAlternativeSpawnWithTheCamera()
+    {
+        CDralaviaCharacterBehavior player;
+        CheckPoint[] checkpoints;
+        CDralaviaLevelManager level = LevelWithCheckpoints(out player, out checkpoints, () => CDralaviaGameManager.GetInstance().m_backToHub = true);
+        level.m_alternativSpawn = LevelFixture.CheckPoint<CheckPoint>("FromWorldMap", new Vector3(30f, 1f, 0f), 9);
+        var camera = new GameObject("Camera", typeof(CameraController));
+        camera.transform.position = new Vector3(0f, 4f, -10f);
+        camera.GetComponent<CameraController>().FollowsPlayer = false;
+        StandInEngine.Step();
+
+        Assert.Equal(new Vector3(30f, 1f, 0f), player.transform.position);
+        Assert.Equal(-1f, player.transform.localScale.x);
+        Assert.Equal(new Vector3(30f, 4f, -10f), camera.transform.position);
+        Assert.False(CDralaviaGameManager.GetInstance().m_backToHub);
+    }
 }
