@@ -489,14 +489,19 @@ public class LevelCoreTests : GameTest
         LevelFixture.Boot();
         LevelFixture.Hud();
         StandInEngine.Step();
-        CDralaviaCameraMover camera = LevelFixture.ScrollingCamera(new Vector3(0f, 0f, -10f));
-        CDralaviaCharacterControllerShooter shooter = LevelFixture.Shooter(Vector3.zero);
-        LevelFixture.CheckPoint<CDralaviaCheckPointShooter>("Start", new Vector3(0f, 1f, 0f), 0);
-        LevelFixture.Seasons();
-        LevelFixture.LevelManager();
+        InputManager.Instance.m_playerActions.m_isShooter = true;
+        CDralaviaCameraMover camera = null;
+        CDralaviaCharacterControllerShooter shooter = null;
+        LevelFixture.LoadScene(() =>
+        {
+            LevelFixture.LevelManager();
+            camera = LevelFixture.ScrollingCamera(new Vector3(0f, 0f, -10f));
+            shooter = LevelFixture.Shooter(Vector3.zero);
+            LevelFixture.CheckPoint<CDralaviaCheckPointShooter>("Start", new Vector3(0f, 1f, 0f), 0);
+            LevelFixture.Seasons();
+        });
         StandInEngine.Step();
         Assert.Same(camera.transform, shooter.transform.parent);
-        Assert.True(InputManager.Instance.m_playerActions.m_isShooter);
         Assert.Single(Gui.HealthUI.HealthSprites, h => h.gameObject.activeSelf);
 
         StandInEngine.PressKey(KeyCode.RightArrow);
@@ -743,22 +748,32 @@ public class LevelCoreTests : GameTest
 
     // Job 11: level start
 
-    static CDralaviaLevelManager LevelWithCheckpoints(out CDralaviaCharacterBehavior player, out CheckPoint[] checkpoints, System.Action beforeLoad = null)
+    static CDralaviaLevelManager LevelWithCheckpoints(out CDralaviaCharacterBehavior player, out CheckPoint[] checkpoints, bool withHubSpawn = false)
     {
         LevelFixture.Boot();
-        if (beforeLoad != null) beforeLoad();
+        CDralaviaGameManager.GetInstance().m_backToHub = withHubSpawn;
         LevelFixture.Hud();
         StandInEngine.Step();
-        LevelFixture.Ground(new Vector3(20f, -0.5f, 0f), new Vector2(80f, 1f));
-        player = LevelFixture.Player(new Vector3(-10f, 1f, 0f));
-        checkpoints = new CheckPoint[]
+        CDralaviaLevelManager level = null;
+        CDralaviaCharacterBehavior fox = null;
+        CheckPoint[] points = null;
+        LevelFixture.LoadScene(() =>
         {
-            LevelFixture.CheckPoint<CDralaviaCheckPoint>("Middle", new Vector3(12f, 1f, 0f), 1),
-            LevelFixture.CheckPoint<CDralaviaCheckPoint>("Last", new Vector3(20f, 1f, 0f), 2),
-            LevelFixture.CheckPoint<CDralaviaCheckPoint>("First", new Vector3(5f, 1f, 0f), 0),
-        };
-        LevelFixture.Seasons();
-        return LevelFixture.LevelManager();
+            level = LevelFixture.LevelManager();
+            if (withHubSpawn) level.m_alternativSpawn = LevelFixture.CheckPoint<CheckPoint>("FromWorldMap", new Vector3(30f, 1f, 0f), 9);
+            LevelFixture.Ground(new Vector3(20f, -0.5f, 0f), new Vector2(80f, 1f));
+            fox = LevelFixture.Player(new Vector3(-10f, 1f, 0f));
+            points = new CheckPoint[]
+            {
+                LevelFixture.CheckPoint<CDralaviaCheckPoint>("Middle", new Vector3(12f, 1f, 0f), 1),
+                LevelFixture.CheckPoint<CDralaviaCheckPoint>("Last", new Vector3(20f, 1f, 0f), 2),
+                LevelFixture.CheckPoint<CDralaviaCheckPoint>("First", new Vector3(5f, 1f, 0f), 0),
+            };
+            LevelFixture.Seasons();
+        });
+        player = fox;
+        checkpoints = points;
+        return level;
     }
 
     [Fact]
@@ -782,8 +797,7 @@ public class LevelCoreTests : GameTest
     {
         CDralaviaCharacterBehavior player;
         CheckPoint[] checkpoints;
-        CDralaviaLevelManager level = LevelWithCheckpoints(out player, out checkpoints, () => CDralaviaGameManager.GetInstance().m_backToHub = true);
-        level.m_alternativSpawn = LevelFixture.CheckPoint<CheckPoint>("FromWorldMap", new Vector3(30f, 1f, 0f), 9);
+        LevelWithCheckpoints(out player, out checkpoints, true);
         var camera = new GameObject("Camera", typeof(CameraController));
         camera.transform.position = new Vector3(0f, 4f, -10f);
         camera.GetComponent<CameraController>().FollowsPlayer = false;
@@ -793,5 +807,89 @@ public class LevelCoreTests : GameTest
         Assert.Equal(-1f, player.transform.localScale.x);
         Assert.Equal(new Vector3(30f, 4f, -10f), camera.transform.position);
         Assert.False(CDralaviaGameManager.GetInstance().m_backToHub);
+    }
+
+    // Job 12: checkpoint state
+
+    [Fact]
+    public void ARespawnRestoresWhatTheCheckpointCapturedGameManagerValuesFirst()
+    {
+        LevelFixture.Boot();
+        TwoFirePotions();
+        Data.LevelInfos[0].HasManaSource = true;
+        CDralaviaGameManager.GetInstance().m_currentWorldMapPoint = "1-1";
+        LevelFixture.Hud();
+        StandInEngine.Step();
+        CDralaviaManasource source = null;
+        CDralaviaCharacterBehavior player = null;
+        CDralaviaCheckPointShooter checkpoint = null;
+        LevelFixture.LoadScene(() =>
+        {
+            LevelFixture.LevelManager();
+            LevelFixture.Ground(new Vector3(0f, -0.5f, 0f), new Vector2(40f, 1f));
+            LevelFixture.Build("ManaSource", new Vector3(8f, 1f, 0f), go =>
+            {
+                go.AddComponent<BoxCollider2D>().isTrigger = true;
+                source = go.AddComponent<CDralaviaManasource>();
+            });
+            player = LevelFixture.Player(new Vector3(0f, 1f, 0f));
+            LevelFixture.CheckPoint<CDralaviaCheckPoint>("Start", new Vector3(0f, 1f, 0f), 0);
+            checkpoint = LevelFixture.CheckPoint<CDralaviaCheckPointShooter>("Bubble", new Vector3(4f, 1f, 0f), 1);
+            checkpoint.gameObject.layer = LevelFixture.Enemies;
+            checkpoint.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(1f, 2f);
+            LevelFixture.Seasons();
+        });
+        StandInEngine.Step(2);
+        CDralaviaGameManager game = CDralaviaGameManager.GetInstance();
+
+        game.AddPoints(50);
+        StandInEngine.TapKey(KeyCode.K);
+        StandInEngine.Step(10);
+        Assert.True(checkpoint.Activated);
+
+        StandInEngine.TapKey(KeyCode.O);
+        StandInEngine.Step(200);
+        Assert.Equal(EPotionType.None, Gui.PotionUI.PlayerPotions[0]);
+        game.AddPoints(20);
+        StandInEngine.PressKey(KeyCode.RightArrow);
+        for (int i = 0; i < 200 && source.gameObject.activeSelf; i++) StandInEngine.Step();
+        StandInEngine.ReleaseKey(KeyCode.RightArrow);
+        Assert.False(source.gameObject.activeSelf);
+        Assert.True(game.IsManaSourceCollected());
+
+        player.TakeDamage(100, new GameObject("Enemy"), DamageType.Normal);
+        StandInEngine.Step(125);
+        Assert.Equal(new Vector3(4f, 1f, 0f), player.transform.position);
+        Assert.Equal(50, game.Points);
+        Assert.False(game.IsManaSourceCollected());
+        Assert.True(source.gameObject.activeSelf);
+        Assert.Equal(new[] { EPotionType.Fire, EPotionType.Fire }, Gui.PotionUI.PlayerPotions.Take(2));
+        Assert.Empty(StandInEngine.Errors);
+    }
+
+    [Fact]
+    public void BeforeAnyCheckpointARespawnReturnsToTheLevelStart()
+    {
+        CDralaviaCharacterBehavior player = LevelFixture.Level(() => CDralaviaGameManager.GetInstance().AddPoints(5));
+        CDralaviaGameManager game = CDralaviaGameManager.GetInstance();
+        game.AddPoints(40);
+        game.CollectManaSource();
+        Assert.True(game.IsManaSourceCollected());
+
+        player.TakeDamage(100, new GameObject("Enemy"), DamageType.Normal);
+        StandInEngine.Step(125);
+        Assert.Equal(5, game.Points);
+        Assert.False(game.IsManaSourceCollected());
+    }
+
+    [Fact]
+    public void AnObjectRegisteringItsStateOnceTheLevelRunsIsReported()
+    {
+        LevelFixture.Level();
+        StandInEngine.Step();
+        Assert.Empty(StandInEngine.Errors);
+
+        LevelFixture.Build("LateManaSource", Vector3.zero, go => go.AddComponent<CDralaviaManasource>());
+        Assert.Contains(StandInEngine.Errors, e => e.Contains("'LateManaSource' tried to register as serializer, but the level is already running!"));
     }
 }

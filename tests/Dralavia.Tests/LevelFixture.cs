@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using DRALAVIA;
 using MoreMountains.CorgiEngine;
 using UnityEngine;
@@ -33,11 +34,28 @@ public static class LevelFixture
         return game;
     }
 
-    /// <summary>An object built inactive, filled by the caller, then activated as a loaded scene wakes it.</summary>
+    static Transform s_Scene;
+
+    /// <summary>
+    /// A scene load: what build makes goes under one root that wakes once all of it exists, in the
+    /// order it was made, so that Awake finds the scene's other objects as the engine's load does.
+    /// </summary>
+    public static void LoadScene(Action build)
+    {
+        var root = new GameObject("Level");
+        root.SetActive(false);
+        s_Scene = root.transform;
+        try { build(); }
+        finally { s_Scene = null; }
+        root.SetActive(true);
+    }
+
+    /// <summary>An object built inactive, filled by the caller, then activated (or woken with its scene).</summary>
     public static GameObject Build(string name, Vector3 position, Action<GameObject> fill, Transform parent = null)
     {
         var go = new GameObject(name);
         go.SetActive(false);
+        parent = parent ?? s_Scene;
         if (parent != null) go.transform.SetParent(parent, false);
         go.transform.position = position;
         fill(go);
@@ -59,7 +77,7 @@ public static class LevelFixture
 
     /// <summary>
     /// HUD_UI: child 0 holds "HUD" (its child 0 the panel with "InfoBox" and "WhiteFlash", then coins,
-    /// hearts, mana, arrows and potion) and "PauseSplash"; the last four children are the prompt buttons
+    /// hearts, mana with its upgrade bar, arrows and potion) and "PauseSplash"; the last four children are the prompt buttons
     /// Info, Confirm, Abort, Skip. The GUI manager finds it all by name in InitHUD.
     /// </summary>
     public static CDralaviaGUIManager Hud()
@@ -91,6 +109,8 @@ public static class LevelFixture
             mana.ManaFillImage = Child(go.transform, "Fill", typeof(Image), typeof(Animator)).GetComponent<Image>();
             mana.ManaFillRedImage = Child<Image>(go.transform, "FillRed");
             mana.m_emptyEffect = Child<Animator>(go.transform, "Empty");
+            var upgrade = Child(go.transform, "UpgradeBar", typeof(RectTransform), typeof(Image)).AddComponent<CDralaviaUpgradeSeasonbar>();
+            upgrade.m_upgdateStates = new[] { 1f, 1.4f, 1.8f }.Select((w, i) => new CDralaviaUpgradeSeasonbar.CUpgrageState { m_stateID = i, m_width = w, m_xPos = w / 2f }).ToArray();
         }, hud);
         Build("Arrows", Vector3.zero, go =>
         {
@@ -385,10 +405,10 @@ public static class LevelFixture
     }
 
     /// <summary>
-    /// A whole level: boot, the HUD started (the loading router adds the HUD before a level), ground of both
-    /// seasons (layers 8 and 25) from x -20 to 20 at y 0, the player, a checkpoint at x 0, the season
-    /// manager and the level manager; one frame runs the Starts. beforeLoad runs after the boot, where
-    /// the game sets up the save data.
+    /// A whole level: boot, the HUD started (the loading router adds the HUD before a level), then the
+    /// level scene with its level manager (which wakes first), ground of both seasons (layers 8 and 25)
+    /// from x -20 to 20 at y 0, the player, a checkpoint at x 0 and the season manager; one frame runs
+    /// the Starts. beforeLoad runs after the boot, where the game sets up the save data.
     /// </summary>
     public static CDralaviaCharacterBehavior Level(Action beforeLoad = null)
     {
@@ -396,12 +416,16 @@ public static class LevelFixture
         if (beforeLoad != null) beforeLoad();
         Hud();
         StandInEngine.Step();
-        Ground(new Vector3(0f, -0.5f, 0f), new Vector2(40f, 1f));
-        Ground(new Vector3(0f, -0.5f, 0f), new Vector2(40f, 1f), PlatformsB);
-        CDralaviaCharacterBehavior player = Player(new Vector3(0f, 1f, 0f));
-        CheckPoint<CDralaviaCheckPoint>("Start", new Vector3(0f, 1f, 0f), 0);
-        Seasons();
-        LevelManager();
+        CDralaviaCharacterBehavior player = null;
+        LoadScene(() =>
+        {
+            LevelManager();
+            Ground(new Vector3(0f, -0.5f, 0f), new Vector2(40f, 1f));
+            Ground(new Vector3(0f, -0.5f, 0f), new Vector2(40f, 1f), PlatformsB);
+            player = Player(new Vector3(0f, 1f, 0f));
+            CheckPoint<CDralaviaCheckPoint>("Start", new Vector3(0f, 1f, 0f), 0);
+            Seasons();
+        });
         StandInEngine.Step();
         return player;
     }
