@@ -62,6 +62,7 @@ public class LevelCoreTests : GameTest
         Assert.True(animator.GetBool("Hurt"));
         Assert.True(player.BehaviorState.Hurting);
         Assert.False(LevelManager.Instance.EnabledWalkHurt);
+        animator.Play("Fox_hurt");
         Assert.Equal("half", Gui.HealthUI.HealthSprites[3].sprite.name);
         Assert.Equal("empty", Gui.HealthUI.HealthSprites[4].sprite.name);
 
@@ -72,6 +73,11 @@ public class LevelCoreTests : GameTest
 
         StandInEngine.Step(31);
         Assert.True(player.IsVulnerable());
+        StandInEngine.Step(115);
+        Assert.True(player.BehaviorState.Hurting);
+        StandInEngine.Step(10);
+        Assert.False(player.BehaviorState.Hurting);
+        Assert.True(LevelManager.Instance.EnabledWalkHurt);
         player.TakeDamage(20, enemy, DamageType.Potion);
         Assert.Equal(50, player.HealthFox);
         Assert.True(animator.GetBool("HurtWater"));
@@ -130,6 +136,13 @@ public class LevelCoreTests : GameTest
     public void TheSwitchKeySwitchesToSeasonBForManaAndBackSwappingObjectsSpritesAndPlatforms()
     {
         CDralaviaCharacterBehavior player = LevelFixture.Level();
+        CDralaviaCameraManager cameras = LevelFixture.Cameras();
+        CDralaviaSeasonManager seasons = CDralaviaSeasonManager.Instance;
+        seasons.SeasonContainers = new[]
+        {
+            new CDralaviaSeasonContainer { Season = CDralaviaSeasonManager.Season.A, SeasonObjects = new GameObject("SpringThings") },
+            new CDralaviaSeasonContainer { Season = CDralaviaSeasonManager.Season.B, SeasonObjects = new GameObject("WinterThings") },
+        };
         CDralaviaSeasonObject bush = SeasonObject(new Vector3(3f, 0f, 0f));
         var tree = new GameObject("Tree", typeof(SpriteRenderer)).AddComponent<CDralaviaSeasonSprite>();
         tree.SpriteSeasonStart = new Sprite { name = "green" };
@@ -149,10 +162,15 @@ public class LevelCoreTests : GameTest
         Assert.True(player.GetComponent<Animator>().GetBool("SeasonChangeStart"));
         Assert.False(LevelManager.Instance.EnabledInputs);
         Assert.True(player.GetComponent<CorgiController>().State.IsGrounded);
+        Assert.True(seasons.SeasonContainers[1].SeasonObjects.activeSelf);
+        Assert.False(seasons.SeasonContainers[0].SeasonObjects.activeSelf);
 
         StandInEngine.Step(90);
         Assert.True(LevelManager.Instance.EnabledInputs);
         Assert.InRange(player.ManaFox, 115f, 122f);
+        Assert.True(cameras.CameraSwitch.gameObject.activeSelf);
+        Assert.False(cameras.CameraStart.gameObject.activeSelf);
+        Assert.Same(cameras.CameraSwitch, cameras.PostProcessor.ActiveCamera);
 
         StandInEngine.TapKey(KeyCode.L);
         Assert.True(CDralaviaSeasonManager.Instance.IsCurrentSeason(CDralaviaSeasonManager.Season.A));
@@ -162,6 +180,9 @@ public class LevelCoreTests : GameTest
         Assert.Equal("green", tree.SpriteRenderer.sprite.name);
         Assert.Equal(1 << 8, controller.PlatformMask.value & ((1 << 8) | (1 << 25)));
         Assert.False(player.BehaviorState.SeasonChange);
+        Assert.True(cameras.CameraStart.gameObject.activeSelf);
+        Assert.Same(cameras.CameraStart, cameras.PostProcessor.ActiveCamera);
+        Assert.True(seasons.SeasonContainers[0].SeasonObjects.activeSelf);
         Assert.Empty(StandInEngine.Errors);
     }
 
