@@ -283,6 +283,34 @@ public class LevelCoreTests : GameTest
         Assert.Equal(Vector3.zero, shaken.localPosition);
     }
 
+    [Fact]
+    public void AMeleeAttackHoldingDownInADoubleJumpFallsAtDoubleGravityUntilTheLanding()
+    {
+        CDralaviaCharacterBehavior player = LevelFixture.Level(() => Data.StompAttack = 1);
+        CorgiController controller = player.GetComponent<CorgiController>();
+        StandInEngine.TapKey(KeyCode.Space);
+        StandInEngine.TapKey(KeyCode.Space);
+        Assert.True(player.BehaviorState.DoubleJumping);
+
+        StandInEngine.PressKey(KeyCode.DownArrow);
+        StandInEngine.Step();
+        StandInEngine.TapKey(KeyCode.Return);
+        Assert.Equal(-50f, controller.Parameters.Gravity);
+        for (int i = 0; i < 120 && !controller.State.IsGrounded; i++) StandInEngine.Step();
+        StandInEngine.Step();
+        Assert.Equal(-25f, controller.Parameters.Gravity);
+
+        Data.StompAttack = 0;
+        StandInEngine.ReleaseKey(KeyCode.DownArrow);
+        StandInEngine.TapKey(KeyCode.Space);
+        StandInEngine.TapKey(KeyCode.Space);
+        StandInEngine.PressKey(KeyCode.DownArrow);
+        StandInEngine.Step();
+        StandInEngine.TapKey(KeyCode.Return);
+        Assert.True(player.BehaviorState.DoubleJumping && player.BehaviorState.MeleeAttackDone);
+        Assert.Equal(-25f, controller.Parameters.Gravity);
+    }
+
     // Job 5: bow
 
     static int Arrows { get { return Object.FindObjectsOfType<SimpleProjectile>().Length; } }

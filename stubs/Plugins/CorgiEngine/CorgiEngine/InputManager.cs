@@ -78,6 +78,12 @@ namespace MoreMountains.CorgiEngine
 			if (melee != null && m_playerActions.Melee.WasPressed)
 			{
 				melee.Melee();
+				// a melee attack while holding down in a double jump falls faster (the stomp)
+				CDralaviaCorgiController controller = player.GetComponent<CDralaviaCorgiController>();
+				if (controller != null)
+				{
+					controller.SetGravityFallDown();
+				}
 			}
 			CDralaviaCharacterShoot bowShoot = shoot as CDralaviaCharacterShoot;
 			CDralaviaBow bow = bowShoot != null ? bowShoot.Weapon : null;
