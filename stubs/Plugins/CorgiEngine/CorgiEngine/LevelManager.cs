@@ -55,8 +55,8 @@ namespace MoreMountains.CorgiEngine
 				: FindObjectOfType<CharacterBehavior>();
 			GameManager.Instance.Player = _player;
 			// DRALAVIA >>>
-			// the level's working copy of the progress, before the level's objects read it
-			if (CDralaviaGameManager.GetInstance() != null)
+			// the level's working copy of the save's progress, before the level's objects read it
+			if (CDralaviaGameManager.GetInstance() != null && CDralaviaGameDataManager.Instance != null)
 			{
 				CDralaviaGameManager.GetInstance().SetCurrentValue();
 			}
