@@ -66,14 +66,23 @@ public class LevelCoreTests : GameTest
         Assert.Equal("half", Gui.HealthUI.HealthSprites[3].sprite.name);
         Assert.Equal("empty", Gui.HealthUI.HealthSprites[4].sprite.name);
 
-        StandInEngine.Step(30);
+        Material sprite = player.GetComponent<SpriteRenderer>().material;
+        float faintest = 1f;
+        for (int i = 0; i < 30; i++)
+        {
+            StandInEngine.Step();
+            faintest = Mathf.Min(faintest, sprite.color.a);
+        }
+        Assert.Equal(0f, faintest);
         player.TakeDamage(30, enemy, DamageType.Normal);
         Assert.Equal(70, player.HealthFox);
         Assert.False(player.IsVulnerable());
 
         StandInEngine.Step(31);
         Assert.True(player.IsVulnerable());
-        StandInEngine.Step(115);
+        StandInEngine.Step(6);
+        Assert.Equal(1f, sprite.color.a);
+        StandInEngine.Step(109);
         Assert.True(player.BehaviorState.Hurting);
         StandInEngine.Step(10);
         Assert.False(player.BehaviorState.Hurting);
