@@ -1,0 +1,389 @@
+using System;
+using System.Linq;
+using DRALAVIA;
+using MoreMountains.CorgiEngine;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>Issue 10, jobs 5 to 10: the boss flow and the five boss fights, in their levels.</summary>
+public class BossTests : LevelTest
+{
+    const int EnemyProjectiles = 14;
+
+    static GameObject Child(Transform parent, string name, params Type[] components) { return LevelFixture.Child(parent, name, components); }
+
+    /// <summary>A dialog as a level holds it: its text panel with message and title, a line for each message; Confirm goes on and closes it.</summary>
+    protected static CDralaviaDialog Dialog(string name, params int[] messageIds)
+    {
+        return LevelFixture.Build(name, Vector3.zero, go =>
+        {
+            Transform panel = Child(go.transform, "txt_Panel").transform;
+            Child(panel, "txt_Message", typeof(Text));
+            Child(panel, "txt_Title", typeof(Text));
+            go.AddComponent<CDralaviaDialog>().m_Dialogs = messageIds.Select(id => new CDralaviaDialog.DialogInfo { titleID = 1, messageID = id }).ToArray();
+        }).GetComponent<CDralaviaDialog>();
+    }
+
+    /// <summary>
+    /// The parts every boss holds: the white fade, the intro and death dialogs, the hint (its first
+    /// line the help, 51, then the tip) and the bark item left when it dies.
+    /// </summary>
+    protected static void BossParts(CDralaviaEnemyBoss boss, int barkId)
+    {
+        boss.m_whiteFade = LevelFixture.Build("WhiteFade", Vector3.zero, go => go.AddComponent<Image>().color = new Color(1f, 1f, 1f, 0f)).GetComponent<Image>();
+        boss.m_introDialog = Dialog("IntroDialog", 30);
+        boss.m_playerDieDialog = Dialog("DieDialog", 31);
+        boss.m_hintDialog = Dialog("HintDialog", 51, 52);
+        boss.m_barkItem = LevelFixture.Build("Bark", new Vector3(-15f, 1f, 0f), go =>
+        {
+            go.AddComponent<BoxCollider2D>().isTrigger = true;
+            go.AddComponent<CDralaviaPickupBark>().m_barkID = barkId;
+        }).GetComponent<CDralaviaPickupBark>();
+    }
+
+    /// <summary>Closes the open dialog with Confirm.</summary>
+    protected static void Confirm() { StandInEngine.TapKey(KeyCode.Return); }
+
+    protected static CDralaviaGameDataManager Data { get { return CDralaviaGameDataManager.Instance; } }
+
+    protected static bool Shown(CDralaviaDialog dialog) { return dialog.transform.Find("txt_Panel").gameObject.activeSelf; }
+
+    /// <summary>Potions of the given kinds in the first bottles, as the save holds them after buying.</summary>
+    protected static Action Potions(params EPotionType[] potions)
+    {
+        return () =>
+        {
+            for (int i = 0; i < potions.Length; i++)
+            {
+                Data.LevelInfos[i].LevelName = "1-" + (i + 1);
+                Data.LevelInfos[i].HasBottle = true;
+                Data.LevelInfos[i].BottleCollected = true;
+                Data.SetPotion(i, potions[i]);
+            }
+        };
+    }
+
+    /// <summary>The player's fire and ice potions, whose hit covers the arena (x -15 to 15 around the player).</summary>
+    protected static void ArenaPotions()
+    {
+        var potions = ((CDralaviaCharacterBehavior)Game.Player).GetComponent<CDralaviaCharacterPotion>();
+        potions.PrefabPotionFire = LevelFixture.PotionEffect("PotionFire", typeof(CDralaviaPotionFire));
+        potions.PrefabPotionIce = LevelFixture.PotionEffect("PotionIce", typeof(CDralaviaPotionIce));
+        foreach (GameObject effect in new[] { potions.PrefabPotionFire, potions.PrefabPotionIce })
+            effect.GetComponentInChildren<BoxCollider2D>().size = new Vector2(30f, 6f);
+    }
+
+    protected static void Until(Func<bool> done, float seconds = 20f)
+    {
+        for (int i = 0; i < seconds * 60 && !done(); i++) StandInEngine.Step();
+        Assert.True(done(), "waited " + seconds + " s");
+    }
+
+    static string Dump(object o)
+    {
+        if (o == null) return "null";
+        return string.Join(" ", o.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).Select(f => f.Name + "=" + f.GetValue(o))) + "\n";
+    }
+
+    // ---- Frog (1-3) ----
+
+    CDralaviaEnemyFuriousFrog m_Frog;
+    CDralaviaHealthFuriousFrog m_FrogHealth;
+    Transform m_Spots;
+
+    /// <summary>
+    /// The frog's scene: four jump spots from x 16 to 4 (the run goes from spot 0 to 3), the frog with
+    /// its body (sprite, animator, health and collider shape) as child 0, the tongue, the shock circle,
+    /// the tadpole hatch and its death particles; the egg spawner 6 units up; the egg prefab.
+    /// </summary>
+    void HoldsFrog(Action<CDralaviaEnemyFuriousFrog> set = null, float playerX = 0f)
+    {
+        HoldsLevel("1-3_Furious_Frog", () =>
+        {
+            m_Spots = LevelFixture.Build("JumpSpots", Vector3.zero, go =>
+            {
+                for (int i = 0; i < 4; i++) Child(go.transform, "Spot" + i).transform.position = new Vector3(16f - 4f * i, 1.5f, 0f);
+            }).transform;
+            GameObject egg = Egg();
+            LevelFixture.Build("PolliwogSpawn", new Vector3(0f, 7f, 0f), go =>
+            {
+                var spawn = go.AddComponent<CDralaviaPolliwogSpawn>();
+                spawn.m_polliwogPrefab = egg;
+                spawn.m_spawnRate = 0.5f;
+            });
+            m_Frog = LevelFixture.Build("FuriousFrog", new Vector3(16f, 1.5f, 0f), go =>
+            {
+                go.layer = LevelFixture.Enemies;
+                GameObject body = Child(go.transform, "Body", typeof(SpriteRenderer), typeof(Animator), typeof(BoxCollider2D), typeof(RuntimeAnimatedColliderSwitch));
+                body.layer = LevelFixture.Enemies;
+                body.GetComponent<BoxCollider2D>().size = new Vector2(2f, 3f);
+                m_FrogHealth = body.AddComponent<CDralaviaHealthFuriousFrog>();
+                m_FrogHealth.InitialHealth = 10;
+                m_FrogHealth.m_hitsPhase1 = 3;
+                m_FrogHealth.m_hitsToDie = 4;
+
+                GameObject tongue = Child(go.transform, "Tounge", typeof(SpriteRenderer), typeof(Animator), typeof(BoxCollider2D), typeof(CDralaviaFrogTounge));
+                tongue.layer = LevelFixture.Enemies;
+                tongue.transform.localPosition = new Vector3(-2f, 0f, 0f);
+                tongue.GetComponent<BoxCollider2D>().isTrigger = true;
+                GameObject shock = Child(go.transform, "Shock", typeof(CircleCollider2D), typeof(CDralaviaGiveDamageToPlayer));
+                shock.GetComponent<CircleCollider2D>().isTrigger = true;
+                shock.GetComponent<CircleCollider2D>().radius = 3f;
+                shock.GetComponent<CDralaviaGiveDamageToPlayer>().DamageToGive = 20;
+                Child(go.transform, "Explosion", typeof(ParticleSystem));
+
+                var frog = go.AddComponent<CDralaviaEnemyFuriousFrog>();
+                frog.m_jumpSetting = new CDralaviaEnemyFuriousFrog.FrogJumpSetting
+                {
+                    m_jumpPositions = m_Spots, m_jumpSpeed = 40f, m_jumpHeight = 3f, m_waitToFirstJump = 0.5f,
+                    m_waitToJump = 0.2f, m_jumpDelay = 0.1f, m_curveAccuracy = 4,
+                };
+                frog.m_attackSetting = new CDralaviaEnemyFuriousFrog.FrogAttackSetting
+                {
+                    m_shockCol = shock.GetComponent<CircleCollider2D>(), m_tounge = tongue.transform,
+                    m_poliwogSpawnPos = Child(go.transform, "Hatch").transform, m_prefabPolliwog = Tadpole(),
+                    m_shockDistance = 3f, m_toungeDelay = 0.3f, m_toungeSpeed = 1f,
+                    m_wiggleCount = 3, m_wiggleDelay = 0.3f, m_wiggleInterval = 2f, m_firstWiggleTime = 0.5f,
+                };
+                BossParts(frog, 3);
+                if (set != null) set(frog);
+            }).GetComponent<CDralaviaEnemyFuriousFrog>();
+        }, playerX);
+    }
+
+    /// <summary>An egg or tadpole: its picture and its break animation as children 0 and 1, a trigger on the enemy projectile layer.</summary>
+    static GameObject Polliwog(string name)
+    {
+        GameObject go = LevelFixture.Prefab(name, typeof(Rigidbody2D), typeof(CircleCollider2D));
+        go.layer = EnemyProjectiles;
+        go.GetComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
+        go.GetComponent<CircleCollider2D>().isTrigger = true;
+        go.GetComponent<CircleCollider2D>().radius = 0.3f;
+        GameObject picture = Child(go.transform, "Picture", typeof(SpriteRenderer), typeof(Animator));
+        GameObject breaks = Child(go.transform, "Break", typeof(SpriteRenderer), typeof(Animator));
+        var polliwog = go.AddComponent<CDralaviaPolliwog>();
+        polliwog.m_renderPolliwog = picture.GetComponent<SpriteRenderer>();
+        polliwog.m_renderPolliwog2 = breaks.GetComponent<SpriteRenderer>();
+        polliwog.Damage = 10;
+        polliwog.OnScreenCheck = false;
+        polliwog.TimeToLive = 100f;
+        polliwog.CollisionMask = (1 << LevelFixture.PlayerLayer) | (1 << LevelFixture.Enemies) | (1 << 31) | (1 << LevelFixture.PlayerProjectiles);
+        return go;
+    }
+
+    static GameObject Tadpole() { return Polliwog("Tadpole"); }
+
+    static GameObject Egg()
+    {
+        GameObject egg = Polliwog("Egg");
+        egg.GetComponent<CDralaviaPolliwog>().m_upSpeed = 12f;
+        egg.GetComponent<CDralaviaPolliwog>().m_lifeTime = 8f;
+        return egg;
+    }
+
+    void EnterFrog(Action beforeLoad = null, Action<CDralaviaEnemyFuriousFrog> set = null, float playerX = 0f)
+    {
+        HoldsFrog(set, playerX);
+        Enter("1-3", beforeLoad);
+    }
+
+    /// <summary>The intro: the frog jumps from spot 0 to 1, then its dialog holds the player until Confirm.</summary>
+    void FrogIntro()
+    {
+        Until(() => Shown(m_Frog.m_introDialog));
+        Assert.Equal(m_Spots.GetChild(1).position, m_Frog.transform.position);
+        Confirm();
+        StandInEngine.Step(15);
+    }
+
+    /// <summary>Waits for the tongue, then shoots the frog while it is out.</summary>
+    void ShootTheTongueWindow()
+    {
+        SpriteRenderer tongue = m_Frog.m_attackSetting.m_tounge.GetComponent<SpriteRenderer>();
+        Until(() => tongue.enabled);
+        StandInEngine.TapKey(KeyCode.K);
+        Until(() => !tongue.enabled);
+
+    }
+
+    [Fact]
+    public void TheFrogJumpsBetweenItsSpotsItsTongueOpensTheDamageWindowAndThreeHitsStartTheTadpolePhase()
+    {
+        EnterFrog();
+        var player = (CDralaviaCharacterBehavior)Game.Player;
+        Assert.True(InputManager.Instance.m_dialogOpen);
+        FrogIntro();
+        Assert.False(InputManager.Instance.m_dialogOpen);
+        Assert.True(player.BehaviorState.InBossFight);
+
+        ShootTheTongueWindow();
+        Assert.Equal(2, m_FrogHealth.m_hitsPhase1);
+        ShootTheTongueWindow();
+        ShootTheTongueWindow();
+        Assert.Equal(2, m_FrogHealth.GetPhase());
+
+        Animator frog = m_Frog.GetComponentInChildren<Animator>();
+        Until(() => frog.GetBool("Wiggle"));
+        Until(() => UnityEngine.Object.FindObjectsOfType<CDralaviaPolliwog>().Length > 0);
+        CDralaviaPolliwog tadpole = UnityEngine.Object.FindObjectsOfType<CDralaviaPolliwog>()[0];
+        float y = tadpole.transform.position.y;
+        StandInEngine.Step(10);
+        Assert.True(tadpole.transform.position.y > y);
+        Until(() => !frog.GetBool("Wiggle"));
+        Until(() => UnityEngine.Object.FindObjectsOfType<CDralaviaPolliwog>().Any(p => p.name.StartsWith("Egg")));
+        CDralaviaPolliwog egg = UnityEngine.Object.FindObjectsOfType<CDralaviaPolliwog>().First(p => p.name.StartsWith("Egg"));
+        Assert.Equal(player.transform.position.x, egg.transform.position.x);
+        y = egg.transform.position.y;
+        StandInEngine.Step(10);
+        Assert.True(egg.transform.position.y < y);
+        Until(() => UnityEngine.Object.FindObjectsOfType<CDralaviaPolliwog>().Count(p => p.name.StartsWith("Egg")) == 3);
+    }
+
+    [Fact]
+    public void TheFrogWaitingNearThePlayerShocksItUntilThePlayerMovesAway()
+    {
+        EnterFrog(null, null, 10f);
+        var player = (CDralaviaCharacterBehavior)Game.Player;
+        Collider2D shock = m_Frog.m_attackSetting.m_shockCol;
+        Assert.False(shock.enabled);
+        FrogIntro();
+        Assert.True(shock.enabled);
+        Assert.True(m_Frog.GetComponentInChildren<Animator>().GetBool("Shock"));
+        Assert.Equal(80, player.HealthFox);
+        player.GetComponent<Animator>().Play("Fox_hurt");
+        StandInEngine.Step(60);
+        Assert.Equal(m_Spots.GetChild(1).position, m_Frog.transform.position);
+
+        StandInEngine.PressKey(KeyCode.LeftArrow);
+        Until(() => !shock.enabled, 5f);
+        StandInEngine.ReleaseKey(KeyCode.LeftArrow);
+        Assert.True(player.transform.position.x < 9.5f);
+        Assert.False(m_Frog.GetComponentInChildren<Animator>().GetBool("Shock"));
+        Until(() => m_Frog.transform.position != m_Spots.GetChild(1).position, 1f);
+    }
+
+    [Fact]
+    public void OutsideItsTongueTheFrogOnlyFlickersAtAHitWhileEachKindOfPotionHurtsItOnce()
+    {
+        EnterFrog(Potions(EPotionType.Fire, EPotionType.Fire, EPotionType.Ice), frog => frog.m_jumpSetting.m_waitToFirstJump = 3f);
+        ArenaPotions();
+        FrogIntro();
+        StandInEngine.TapKey(KeyCode.K);
+        Until(() => UnityEngine.Object.FindObjectsOfType<SimpleProjectile>().Length == 0, 1f);
+        Assert.Equal(3, m_FrogHealth.m_hitsPhase1);
+        Assert.Equal(10, m_FrogHealth.CurrentHealth);
+
+        StandInEngine.TapKey(KeyCode.O);
+        Assert.Equal(2, m_FrogHealth.m_hitsPhase1);
+        Seconds(3f);
+        StandInEngine.TapKey(KeyCode.E);
+        StandInEngine.TapKey(KeyCode.O);
+        Assert.Equal(EPotionType.Fire, Data.GetPotion(1));
+        Assert.Equal(2, m_FrogHealth.m_hitsPhase1);
+        Seconds(3f);
+        StandInEngine.TapKey(KeyCode.E);
+        StandInEngine.TapKey(KeyCode.O);
+        Assert.Equal(1, m_FrogHealth.m_hitsPhase1);
+    }
+
+    [Fact]
+    public void AnEggFrozenBySeasonBAndShotFliesBackIntoTheFrogAndHurtsIt()
+    {
+        EnterFrog(Potions(EPotionType.Fire), frog => { m_FrogHealth.m_hitsPhase1 = 1; frog.m_attackSetting.m_wiggleCount = 1; });
+        ArenaPotions();
+        var player = (CDralaviaCharacterBehavior)Game.Player;
+        FrogIntro();
+        StandInEngine.TapKey(KeyCode.O);
+        Until(() => UnityEngine.Object.FindObjectsOfType<CDralaviaPolliwog>().Any(p => p.name.StartsWith("Egg")));
+        CDralaviaPolliwog egg = UnityEngine.Object.FindObjectsOfType<CDralaviaPolliwog>().Single(p => p.name.StartsWith("Egg"));
+        StandInEngine.PressKey(KeyCode.LeftArrow);
+        Seconds(0.5f);
+        StandInEngine.ReleaseKey(KeyCode.LeftArrow);
+        StandInEngine.TapKey(KeyCode.RightArrow);
+        Until(() => egg.transform.position.y < 1.3f, 4f);
+
+        StandInEngine.TapKey(KeyCode.L);
+        StandInEngine.Step(90);
+        Assert.True(CDralaviaSeasonManager.Instance.IsCurrentSeason(CDralaviaSeasonManager.Season.B));
+        StandInEngine.TapKey(KeyCode.K);
+        Until(() => egg.IsActive(), 1f);
+        Until(() => m_FrogHealth.m_hitsToDie == 3, 2f);
+        Seconds(0.4f);
+        Assert.True(egg == null);
+        Assert.True(player.transform.position.x < 0f);
+    }
+
+    // Job 5: the boss flow
+
+    [Fact]
+    public void APlayerKilledByABossCountsATryGetsTheHintAtTheThresholdAndGoesBackToTheMap()
+    {
+        EnterFrog(() => Data.BossFrogTries = 2);
+        FrogIntro();
+        CDralaviaSeasonManager.Instance.SwitchSeason();
+        StandInEngine.Step(60);
+        LevelManager.Instance.KillPlayer();
+        StandInEngine.Step();
+        Assert.All(m_Frog.GetComponentsInChildren<Collider2D>(), c => Assert.False(c.enabled));
+        Assert.False(m_Frog.GetComponentInChildren<RuntimeAnimatedColliderSwitch>().enabled);
+
+        Until(() => Shown(m_Frog.m_playerDieDialog));
+        Assert.Equal(3, Data.BossFrogTries);
+        Assert.True(CDralaviaSeasonManager.Instance.IsCurrentSeason(CDralaviaSeasonManager.Season.A));
+        Assert.True(InputManager.Instance.m_dialogOpen);
+        Confirm();
+        Until(() => Shown(m_Frog.m_hintDialog));
+        Confirm();
+        Assert.True(Data.UsedBossHelp[0]);
+        Seconds(1.2f);
+        Confirm();
+        Assert.NotNull(CDralaviaFuriousFrog.Instance);
+
+        Seconds(0.2f);
+        Assert.Null(CDralaviaFuriousFrog.Instance);
+        Assert.Null(Logics.GetLogicBySceneName("HUD"));
+        Assert.True(Game.m_goToMap || CDralaviaWorldMap.Instance != null);
+        Assert.NotNull(Logics.GetLogic<CDralaviaLoadingScene>());
+        Assert.Empty(StandInEngine.Errors);
+    }
+
+    [Fact]
+    public void ADefeatedBossPlaysItsDeathChecksItsAchievementFadesToItsBarkInSeasonAAndFreesThePlayer()
+    {
+        EnterFrog(Potions(EPotionType.Fire, EPotionType.Ice), frog => { m_FrogHealth.m_hitsPhase1 = 1; m_FrogHealth.m_hitsToDie = 1; });
+        ArenaPotions();
+        var player = (CDralaviaCharacterBehavior)Game.Player;
+        FrogIntro();
+        StandInEngine.TapKey(KeyCode.O);
+        Assert.Equal(2, m_FrogHealth.GetPhase());
+        Seconds(3f);
+        StandInEngine.TapKey(KeyCode.E);
+        StandInEngine.TapKey(KeyCode.O);
+        Assert.True(m_Frog.IsDead());
+        Assert.False(player.BehaviorState.InBossFight);
+        Assert.True(player.BehaviorState.IsOutro);
+        Assert.True(InputManager.Instance.m_dialogOpen);
+        Assert.True(m_Frog.GetComponentInChildren<Animator>().GetBool("Die"));
+        Assert.True(Data.Achievements[(int)CDralaviaAchievementManager.Achievements.AMadRun - 1]);
+        Seconds(0.4f);
+        Assert.Equal("boss_death", CDralaviaAudioMixer.Instance.m_audioSnapshots[0].audioMixer.m_CurrentSnapshot.name);
+
+        Seconds(3f);
+        Assert.True(m_Frog.m_whiteFade.color.a > 0f);
+        GameObject bark = m_Frog.m_barkItem.gameObject;
+        Until(() => bark.activeSelf, 3f);
+        Assert.True(m_Frog.m_whiteFade.color.a >= 1f);
+        Seconds(0.4f);
+        Assert.False(m_Frog.transform.GetChild(0).gameObject.activeSelf);
+        Assert.True(CDralaviaSeasonManager.Instance.IsCurrentSeason(CDralaviaSeasonManager.Season.A));
+        Until(() => !player.BehaviorState.IsOutro, 3f);
+        Assert.False(InputManager.Instance.m_dialogOpen);
+        Assert.True(m_Frog.m_whiteFade.color.a <= 0f);
+        Seconds(0.3f);
+        Assert.True(m_Frog == null);
+        Assert.True(bark.activeSelf);
+        Assert.Empty(StandInEngine.Errors);
+    }
+}
