@@ -66,12 +66,6 @@ public class CDralaviaPolliwog : MoreMountains.CorgiEngine.SimpleProjectile
             m_frogHealth = FindObjectOfType<CDralaviaHealthFuriousFrog>();
         }
 
-        // Both timers are scheduled with the unscaled lifetime, so the easy-mode lifetime increase
-        // below does not delay them.
-        Invoke("DestroyPolliwog", m_lifeTime);
-        // The flicker starts 0.4 s before removal, and 5 cycles of 0.16 s run past that point.
-        Invoke("WhiteFlicker", m_lifeTime - 0.4f);
-
         if (DRALAVIA.CDralaviaGameDataManager.Instance.Difficulty == 1)
         {
             // With a factor of 0.25, a down speed of 2 becomes 1.5 and a lifetime of 5 becomes
@@ -79,6 +73,11 @@ public class CDralaviaPolliwog : MoreMountains.CorgiEngine.SimpleProjectile
             m_downSpeed -= m_downSpeed * CStaticDataManager.Instance.GetFloat("BossFrogEasyPolliwog");
             m_lifeTime += m_lifeTime * CStaticDataManager.Instance.GetFloat("BossFrogEasyPolliwog");
         }
+
+        // Both timers are scheduled after the easy-mode increase, so they use the lifetime in force.
+        Invoke("DestroyPolliwog", m_lifeTime);
+        // The flicker starts 0.4 s before removal, and 5 cycles of 0.16 s run past that point.
+        Invoke("WhiteFlicker", m_lifeTime - 0.4f);
     }
 
     // Update is called once per frame

@@ -315,6 +315,24 @@ public class BossTests : LevelTest
         Assert.True(player.transform.position.x < 0f);
     }
 
+    [Fact]
+    public void OnEasyTheEggsFallSlowerAndLastAQuarterLonger()
+    {
+        EnterFrog(() => { Data.Difficulty = 1; Potions(EPotionType.Fire)(); }, frog => { m_FrogHealth.m_hitsPhase1 = 1; frog.m_attackSetting.m_wiggleCount = 1; });
+        ArenaPotions();
+        FrogIntro();
+        StandInEngine.TapKey(KeyCode.O);
+        Until(() => UnityEngine.Object.FindObjectsOfType<CDralaviaPolliwog>().Any(p => p.name.StartsWith("Egg")));
+        float hatched = Time.time;
+        CDralaviaPolliwog egg = UnityEngine.Object.FindObjectsOfType<CDralaviaPolliwog>().Single(p => p.name.StartsWith("Egg"));
+        StandInEngine.PressKey(KeyCode.LeftArrow);
+        Seconds(1f);
+        StandInEngine.ReleaseKey(KeyCode.LeftArrow);
+        Assert.Equal(7f - 1.5f * (Time.time - hatched), egg.transform.position.y, 1);
+        Until(() => egg == null, 12f);
+        Assert.InRange(Time.time - hatched, 10.2f, 10.4f);
+    }
+
     // Job 5: the boss flow
 
     [Fact]
