@@ -65,14 +65,14 @@ public class BossTests : LevelTest
         };
     }
 
-    /// <summary>The player's fire and ice potions, whose hit covers the arena (x -15 to 15 around the player).</summary>
+    /// <summary>The player's fire and ice potions, whose hit covers the arena (x -15 to 15 and y -6 to 8 around the player).</summary>
     protected static void ArenaPotions()
     {
         var potions = ((CDralaviaCharacterBehavior)Game.Player).GetComponent<CDralaviaCharacterPotion>();
         potions.PrefabPotionFire = LevelFixture.PotionEffect("PotionFire", typeof(CDralaviaPotionFire));
         potions.PrefabPotionIce = LevelFixture.PotionEffect("PotionIce", typeof(CDralaviaPotionIce));
         foreach (GameObject effect in new[] { potions.PrefabPotionFire, potions.PrefabPotionIce })
-            effect.GetComponentInChildren<BoxCollider2D>().size = new Vector2(30f, 6f);
+            effect.GetComponentInChildren<BoxCollider2D>().size = new Vector2(30f, 14f);
     }
 
     protected static void Until(Func<bool> done, float seconds = 20f)
@@ -403,5 +403,143 @@ public class BossTests : LevelTest
         Assert.True(m_Frog == null);
         Assert.True(bark.activeSelf);
         Assert.Empty(StandInEngine.Errors);
+    }
+
+    // ---- Wasp (2-3) ----
+
+    CDralaviaEnemyWildWasp m_Wasp;
+    CDralaviaHealthWildWasp m_WaspHealth;
+
+    /// <summary>
+    /// The wasp's scene: the wasp on its patrol from x 8 to 14 at height 5 with its body (sprite,
+    /// animator, health, collider shape) as child 0, its sting and death particles; the thorns at its
+    /// hit point (x 13, which hurt what they touch), the circle shot point above the middle, two item
+    /// spawn points and the wind zone of season B.
+    /// </summary>
+    void HoldsWasp(Action<CDralaviaEnemyWildWasp> set = null)
+    {
+        HoldsLevel("2-3_Wild_Wasp", () =>
+        {
+            Transform thorns = LevelFixture.Build("Thorns", new Vector3(13f, 2f, 0f), go =>
+            {
+                go.AddComponent<BoxCollider2D>().isTrigger = true;
+                go.AddComponent<CDralaviaGiveDamage>().DamageToGive = 10;
+            }).transform;
+            GameObject wind = LevelFixture.Build("Wind", Vector3.zero, go => Child(go.transform, "Zone", typeof(BoxCollider2D), typeof(CDralaviaWind)));
+            GameObject item = LevelFixture.Prefab("ManaItem", typeof(SpriteRenderer), typeof(CDralaviaMoveItemToPosition));
+            GameObject shot = LevelFixture.Prefab("WaspShot", typeof(Rigidbody2D), typeof(CircleCollider2D));
+            shot.GetComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
+            shot.GetComponent<CircleCollider2D>().isTrigger = true;
+            shot.layer = EnemyProjectiles;
+            var projectile = shot.AddComponent<CDralaviaProjectileWildWasp>();
+            projectile.Speed = 5f;
+            projectile.Damage = 10;
+            projectile.OnScreenCheck = false;
+            projectile.TimeToLive = 2f;
+            projectile.CollisionMask = 1 << LevelFixture.PlayerLayer;
+
+            m_Wasp = LevelFixture.Build("WildWasp", new Vector3(8f, 5f, 0f), go =>
+            {
+                go.layer = LevelFixture.Enemies;
+                GameObject body = Child(go.transform, "Body", typeof(SpriteRenderer), typeof(Animator), typeof(BoxCollider2D), typeof(RuntimeAnimatedColliderSwitch));
+                body.layer = LevelFixture.Enemies;
+                body.GetComponent<BoxCollider2D>().size = new Vector2(1.5f, 1.5f);
+                m_WaspHealth = body.AddComponent<CDralaviaHealthWildWasp>();
+                m_WaspHealth.InitialHealth = 10;
+                m_WaspHealth.m_hitsToDie = 3;
+                m_WaspHealth.m_dizzyTime = 4f;
+                Child(go.transform, "Explosion", typeof(ParticleSystem));
+                var path = go.AddComponent<CDralaviaWildWaspPathMovement>();
+                path.Path = new System.Collections.Generic.List<Vector3> { Vector3.zero, new Vector3(6f, 0f, 0f) };
+                path.Speed = 2f;
+
+                var wasp = go.AddComponent<CDralaviaEnemyWildWasp>();
+                wasp.m_attackSettings = new CDralaviaEnemyWildWasp.AttackSettings
+                {
+                    offset = new Vector3(3f, 0.5f, 0f), projectile = projectile,
+                    spawnPoint = Child(go.transform, "Sting").transform,
+                    circleShotPosition = LevelFixture.Build("CircleShotPoint", new Vector3(10f, 6f, 0f), p => { }).transform,
+                    timeToAttack = 1.5f, distanceToAttack = 1f, attackSpeed = 8f, waitToAttack = 0.3f, waitOnAttackPoint = 1f,
+                    waitAfterCircleShot = 0.5f, circliShotInterval = 0.2f, speedFactor = 0.5f,
+                };
+                wasp.m_pushBackSpeed = 4f;
+                wasp.m_hitTargetPoint = thorns;
+                wasp.m_ItemSpawnPoints = new[] { new Vector3(2f, 1f, 0f), new Vector3(6f, 1f, 0f) }.Select(v => LevelFixture.Build("ItemPoint", v, p => { }).transform).ToArray();
+                wasp.m_spawnItems = new[] { item, item };
+                wasp.m_windZone = wind.GetComponentInChildren<CDralaviaWind>();
+                BossParts(wasp, 6);
+                if (set != null) set(wasp);
+            }).GetComponent<CDralaviaEnemyWildWasp>();
+        });
+    }
+
+    void WaspIntro()
+    {
+        Until(() => Shown(m_Wasp.m_introDialog));
+        Confirm();
+        Seconds(1.2f);
+    }
+
+    [Fact]
+    public void TheWaspPatrolsChargesAndReturnsAShotMakesItDizzyAndSeasonBPushesItIntoTheThornsThenItDropsItemsAndFiresItsFan()
+    {
+        HoldsWasp();
+        Enter("2-3");
+        var player = (CDralaviaCharacterBehavior)Game.Player;
+        WaspIntro();
+        Assert.False(InputManager.Instance.m_dialogOpen);
+        Vector3 patrol = m_Wasp.transform.position;
+        StandInEngine.Step(10);
+        Assert.Equal(5f, m_Wasp.transform.position.y);
+        Assert.True(m_Wasp.transform.position.x > patrol.x);
+
+        Animator wasp = m_Wasp.GetComponentInChildren<Animator>();
+        Until(() => wasp.GetBool("Attack"), 2f);
+        Until(() => Vector3.Distance(m_Wasp.transform.position, new Vector3(3f, 1.5f, 0f)) < 0.3f, 3f);
+        StandInEngine.TapKey(KeyCode.K);
+        Until(() => wasp.GetBool("Dizzy"), 1f);
+        Vector3 dizzy = m_Wasp.transform.position;
+        StandInEngine.Step(30);
+        Assert.Equal(dizzy, m_Wasp.transform.position);
+
+        StandInEngine.TapKey(KeyCode.L);
+        Until(() => m_Wasp.transform.position.x > dizzy.x + 1f, 2f);
+        Until(() => wasp.GetBool("GetHit"), 4f);
+        Assert.Equal(2, m_WaspHealth.m_hitsToDie);
+        GameObject[] items = UnityEngine.Object.FindObjectsOfType<CDralaviaMoveItemToPosition>().Select(i => i.gameObject).ToArray();
+        Assert.Equal(2, items.Length);
+        Seconds(2f);
+        Assert.All(items, i => Assert.InRange(i.transform.position.y, 0.9f, 1.1f));
+
+        Until(() => UnityEngine.Object.FindObjectsOfType<CDralaviaProjectileWildWasp>().Length > 0, 4f);
+        Seconds(1.5f);
+        Vector2[] fan = UnityEngine.Object.FindObjectsOfType<CDralaviaProjectileWildWasp>().Select(p => p.Direction).ToArray();
+        Assert.Equal(7, fan.Length);
+        Assert.Equal(7, fan.Distinct().Count());
+        Assert.DoesNotContain(Vector2.right, fan);
+        var path = m_Wasp.GetComponent<CDralaviaWildWaspPathMovement>();
+        Assert.False(path.enabled);
+        Until(() => path.enabled, 2f);
+        Assert.Equal(2.5f, path.Speed);
+    }
+
+    [Fact]
+    public void APotionMakesTheWaspDizzyAndAnotherKindWhileDizzyHurtsIt()
+    {
+        HoldsWasp();
+        Enter("2-3", Potions(EPotionType.Fire, EPotionType.Ice));
+        ArenaPotions();
+        WaspIntro();
+        Animator wasp = m_Wasp.GetComponentInChildren<Animator>();
+        StandInEngine.TapKey(KeyCode.O);
+        Assert.True(wasp.GetBool("Dizzy"));
+        Assert.Equal(3, m_WaspHealth.m_hitsToDie);
+        Seconds(3f);
+        Assert.True(wasp.GetBool("Dizzy"));
+        StandInEngine.TapKey(KeyCode.E);
+        StandInEngine.TapKey(KeyCode.O);
+        Assert.Equal(2, m_WaspHealth.m_hitsToDie);
+        StandInEngine.Step();
+        Assert.True(wasp.GetBool("GetHit"));
     }
 }
