@@ -542,4 +542,167 @@ public class BossTests : LevelTest
         StandInEngine.Step();
         Assert.True(wasp.GetBool("GetHit"));
     }
+
+    // ---- Spider (3-3) ----
+
+    CDralaviaEnemySpitefulSpider m_Spider;
+    CDralaviaHealtSpitefulSpider m_SpiderHealth;
+
+    /// <summary>
+    /// The spider's scene: the player starts on a ledge at height 20 (climbing the tower); the main
+    /// camera follows it and can enter triggers; the spider waits at the foot of its climb (x 0) with
+    /// its body (sprite, animator, health, collider shape) as child 0, its sound trigger, explosion and
+    /// ground dust.
+    /// </summary>
+    void HoldsSpider(Action build = null)
+    {
+        HoldsLevel("3-3_Spiteful_Spider", () =>
+        {
+            LevelFixture.Ground(new Vector3(4f, 19.5f, 0f), new Vector2(4f, 1f));
+            BuiltPlayer.LadderDown = true;
+            GameObject view = CDralaviaCameraManager.Instance.CameraStart.gameObject;
+            view.tag = "MainCamera";
+            view.AddComponent<CameraController>().CameraOffset = new Vector3(0f, 1f, 0f);
+            view.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
+            view.AddComponent<BoxCollider2D>().isTrigger = true;
+            m_Spider = LevelFixture.Build("SpitefulSpider", Vector3.zero, go =>
+            {
+                GameObject body = Child(go.transform, "Body", typeof(SpriteRenderer), typeof(Animator), typeof(BoxCollider2D), typeof(RuntimeAnimatedColliderSwitch));
+                body.layer = LevelFixture.Enemies;
+                body.GetComponent<BoxCollider2D>().size = new Vector2(2f, 2f);
+                m_SpiderHealth = body.AddComponent<CDralaviaHealtSpitefulSpider>();
+                m_SpiderHealth.m_hitsToDie = 3;
+                GameObject sound = Child(go.transform, "SoundTrigger", typeof(BoxCollider2D), typeof(CDralaviaSpiderSoundTrigger));
+                sound.GetComponent<BoxCollider2D>().isTrigger = true;
+                sound.GetComponent<BoxCollider2D>().size = new Vector2(10f, 9f);
+                var spider = go.AddComponent<CDralaviaEnemySpitefulSpider>();
+                spider.m_bossExplode = Child(go.transform, "Explode", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+                spider.m_groundFX = Child(go.transform, "GroundFX");
+                spider.m_newOffset = new Vector3(0f, -2f, 0f);
+                spider.m_movementSetting = new CDralaviaEnemySpitefulSpider.MovementSetting
+                {
+                    introPosition = LevelFixture.Build("IntroPoint", new Vector3(0f, 2f, 0f), p => { }).transform,
+                    movePoints = new[] { new Vector3(0f, 30f, 0f), Vector3.zero }.Select(v => LevelFixture.Build("MovePoint", v, p => { }).transform).ToArray(),
+                    walkSpeed = 1.5f, speedFactor = 0.5f, maxDistance = 5f, setDistance = 4f,
+                };
+                spider.m_settings = new CDralaviaEnemySpitefulSpider.TimeSetting { waitAfterIntro = 0.5f, DizzyTime = 1f, WaitTime = 1f };
+                BossParts(spider, 9);
+            }).GetComponent<CDralaviaEnemySpitefulSpider>();
+            if (build != null) build();
+        }, 3f, 20f);
+    }
+
+    void SpiderIntro()
+    {
+        Until(() => Shown(m_Spider.m_introDialog));
+        Assert.InRange(m_Spider.transform.position.y, 1.9f, 2f);
+        Confirm();
+    }
+
+    [Fact]
+    public void TheSpiderClimbsAfterThePlayerTeleportsWithinReachAndOnlyAPotionHurtsAndSpeedsItUp()
+    {
+        HoldsSpider();
+        Enter("3-3", Potions(EPotionType.Fire));
+        ArenaPotions();
+        Assert.False(Game.Player.LadderDown);
+        SpiderIntro();
+        StandInEngine.Step();
+        Assert.Equal(Game.Player.transform.position.y - 4f, m_Spider.transform.position.y);
+        Animator spider = m_Spider.GetComponentInChildren<Animator>();
+        Until(() => spider.GetBool("Walk"), 1f);
+        float y = m_Spider.transform.position.y;
+        Seconds(0.5f);
+        Assert.Equal(y + 0.75f, m_Spider.transform.position.y, 1);
+
+        StandInEngine.TapKey(KeyCode.LeftArrow);
+        Until(() => m_Spider.transform.position.y > 20.5f, 4f);
+        StandInEngine.TapKey(KeyCode.K);
+        Until(() => Audio.IsPlaying("sfx_eny_hit_invul_00"), 1f);
+        Assert.False(m_SpiderHealth.IsDizzy());
+        Assert.True(spider.GetBool("Walk"));
+        StandInEngine.TapKey(KeyCode.O);
+        Assert.True(spider.GetBool("Hurt"));
+        Assert.False(spider.GetBool("Walk"));
+        y = m_Spider.transform.position.y;
+        Seconds(1.5f);
+        Assert.Equal(y, m_Spider.transform.position.y);
+        Until(() => spider.GetBool("Walk"), 1f);
+        Assert.Equal(1.5f, spider.speed);
+        y = m_Spider.transform.position.y;
+        Seconds(0.5f);
+        Assert.Equal(y + 1f, m_Spider.transform.position.y, 1);
+    }
+
+    [Fact]
+    public void AZoneOnItsWaySpeedsTheSpiderUpAndItsSoundSwellsAsItNearsTheCamera()
+    {
+        HoldsSpider(() => LevelFixture.Build("SpeedZone", new Vector3(0f, 19.5f, 0f), go =>
+        {
+            go.AddComponent<BoxCollider2D>().isTrigger = true;
+            go.AddComponent<CDralaviaSpiderSpeedModification>().m_speed = 1f;
+        }));
+        Enter("3-3");
+        SpiderIntro();
+        Until(() => m_Spider.GetComponentInChildren<Animator>().GetBool("Walk"), 2f);
+        float y = m_Spider.transform.position.y;
+        Seconds(0.5f);
+        Assert.Equal(y + 0.75f, m_Spider.transform.position.y, 1);
+        Until(() => m_Spider.transform.position.y > 18.6f, 2f);
+        y = m_Spider.transform.position.y;
+        Seconds(0.5f);
+        Assert.Equal(y + 1.25f, m_Spider.transform.position.y, 1);
+
+        AudioSource onScreen = GameObject.Find("sfx_boss_spider_onscreen_00").GetComponent<AudioSource>();
+        Transform view = CDralaviaCameraManager.Instance.CameraStart.transform;
+        float Expected() { return (4.5f - Vector2.Distance(m_Spider.transform.position, view.position)) / 2f; }
+        Assert.Equal(Expected(), onScreen.volume, 2);
+        float volume = onScreen.volume;
+        StandInEngine.Step(20);
+        Assert.True(onScreen.volume > volume);
+        Assert.Equal(Expected(), GameObject.Find("sfx_boss_spider_onscreen_01").GetComponent<AudioSource>().volume, 2);
+    }
+
+    [Fact]
+    public void ARockOnItsWayKillsTheSpiderWhichTheCameraFollowsToTheTopWhereItExplodesAndLeavesTheBark()
+    {
+        HoldsSpider(() =>
+        {
+            LevelFixture.Build("Rock", new Vector3(0f, 22f, 0f), go =>
+            {
+                go.AddComponent<BoxCollider2D>().isTrigger = true;
+                go.AddComponent<CDralaviaGiveDamage>();
+            });
+            LevelFixture.Build("CameraSwitch", new Vector3(0f, 19.5f, 0f), go =>
+            {
+                go.AddComponent<BoxCollider2D>().isTrigger = true;
+                var offset = go.AddComponent<CDralaviaSwitchCameraOffset>();
+                offset.m_newOffset = new Vector3(0f, 3f, 0f);
+                offset.m_switchSmooth = true;
+                offset.m_bossHealth = m_SpiderHealth;
+            });
+        });
+        Enter("3-3");
+        var player = (CDralaviaCharacterBehavior)Game.Player;
+        SpiderIntro();
+        Until(() => m_Spider.transform.position.y > 18.6f, 3f);
+        StandInEngine.Step();
+        CameraController camera = UnityEngine.Object.FindObjectOfType<CameraController>();
+        Transform view = camera.transform;
+        Assert.Equal(m_Spider.transform.position.y + 1f, view.position.y, 1);
+        Until(() => m_Spider.IsDead(), 4f);
+        Assert.True(m_Spider.m_bossExplode.isPlaying);
+        Assert.All(m_Spider.GetComponentsInChildren<Collider2D>(), c => Assert.False(c.enabled));
+        Assert.True(player.BehaviorState.InBossFight);
+        Until(() => Vector3.Distance(camera.CameraOffset, new Vector3(0f, 3f, 0f)) < 0.1f, 3f);
+        Until(() => m_Spider.GetComponentInChildren<Animator>().GetBool("Dead"), 4f);
+        Assert.InRange(m_Spider.transform.position.y, 29.8f, 30f);
+        Assert.False(player.BehaviorState.InBossFight);
+        Assert.True(Data.Achievements[(int)CDralaviaAchievementManager.Achievements.AMadRun - 1]);
+        GameObject bark = m_Spider.m_barkItem.gameObject;
+        Until(() => bark.activeSelf, 6f);
+        Seconds(0.4f);
+        Assert.Equal(player.transform.position.y + 3f, view.position.y, 1);
+        Until(() => m_Spider == null, 3f);
+    }
 }

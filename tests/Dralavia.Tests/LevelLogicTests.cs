@@ -60,15 +60,18 @@ public abstract class LevelTest : GameTest
     /// player, a start checkpoint, the season manager), with the season cameras (the start camera
     /// showing x -2.7 to 18.7 and y -3 to 9); more is added by fill.
     /// </summary>
-    protected void HoldsLevel(string scene, Action fill = null, float startX = 0f)
+    /// <summary>The player of the level scene last built.</summary>
+    protected CDralaviaCharacterBehavior BuiltPlayer;
+
+    protected void HoldsLevel(string scene, Action fill = null, float startX = 0f, float startY = 1f)
     {
         Holds(scene, () => LevelFixture.LoadScene(() =>
         {
             LevelFixture.LevelManager();
             LevelFixture.Ground(new Vector3(0f, -0.5f, 0f), new Vector2(40f, 1f));
             LevelFixture.Ground(new Vector3(0f, -0.5f, 0f), new Vector2(40f, 1f), LevelFixture.PlatformsB);
-            LevelFixture.Player(new Vector3(startX, 1f, 0f));
-            LevelFixture.CheckPoint<CDralaviaCheckPoint>("Start", new Vector3(startX, 1f, 0f), 0);
+            BuiltPlayer = LevelFixture.Player(new Vector3(startX, startY, 0f));
+            LevelFixture.CheckPoint<CDralaviaCheckPoint>("Start", new Vector3(startX, startY, 0f), 0);
             LevelFixture.Seasons();
             Camera view = LevelFixture.Cameras().CameraStart;
             view.orthographic = true;
