@@ -705,4 +705,223 @@ public class BossTests : LevelTest
         Assert.Equal(player.transform.position.y + 3f, view.position.y, 1);
         Until(() => m_Spider == null, 3f);
     }
+
+    // ---- Hyena (4-3) ----
+
+    CDralaviaEnemyHystericalHyena m_Hyena;
+    CDralaviaHealthHyena m_HyenaHealth;
+    Transform m_Slots;
+
+    /// <summary>A private field the inspector sets ([SerializeField]).</summary>
+    static void Serialized(object target, string field, object value)
+    {
+        target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
+    }
+
+    /// <summary>
+    /// The hyena's scene: the player on a ledge at the left (top at height 4, x -3 to 1); the hyena
+    /// patrolling from x 6 to 14 with its body (sprite, animator, health, collider shape) as child 0,
+    /// its attack area, the shield over its head that catches icicles, its shot point and particles;
+    /// the icicle spawner with four slots at height 5 (x 6 to 12) and its four icicles, each under a
+    /// holder the spawner moves; the energy wave prefab.
+    /// </summary>
+    void HoldsHyena()
+    {
+        HoldsLevel("4-3_Hysterical_Hyena", () =>
+        {
+            LevelFixture.Ground(new Vector3(-1f, 3.5f, 0f), new Vector2(4f, 1f));
+            var spawner = LevelFixture.Build("IcicleSpawner", Vector3.zero, go =>
+            {
+                for (int i = 0; i < 4; i++) Child(go.transform, "Slot" + i).transform.position = new Vector3(6f + 2f * i, 5f, 0f);
+                m_Slots = go.transform;
+            }).AddComponent<CDralaviaIcicleSpawner>();
+            GameObject[] icicles = new GameObject[4];
+            for (int i = 0; i < 4; i++)
+            {
+                Transform holder = LevelFixture.Build("IcicleHolder" + i, Vector3.zero, go => { }).transform;
+                icicles[i] = LevelFixture.Build("Icicle", Vector3.zero, go =>
+                {
+                    go.AddComponent<SpriteRenderer>();
+                    go.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Static;
+                    go.AddComponent<BoxCollider2D>().isTrigger = true;
+                    go.GetComponent<BoxCollider2D>().size = new Vector2(0.5f, 1f);
+                    var icicle = go.AddComponent<CDralaviaIcicleHyena>();
+                    icicle.m_icicleImgs = new[] { "whole", "cracked", "broken" }.Select(n => new Sprite { name = n }).ToArray();
+                    icicle.m_respawnTime = 1f;
+                }, holder);
+            }
+            spawner.m_icicleA = icicles[0];
+            spawner.m_icicleB = icicles[1];
+            spawner.m_icicleC = icicles[2];
+            spawner.m_icicleD = icicles[3];
+
+            GameObject wave = LevelFixture.Prefab("EnergyWave", typeof(Rigidbody2D), typeof(BoxCollider2D));
+            wave.GetComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
+            wave.GetComponent<BoxCollider2D>().isTrigger = true;
+            wave.layer = EnemyProjectiles;
+            var projectile = wave.AddComponent<CDralaviaProjectileHyena>();
+            projectile.Speed = 6f;
+            projectile.Damage = 20;
+            projectile.m_checkOnScreen = false;
+            projectile.CollisionMask = 1 << LevelFixture.PlayerLayer;
+
+            m_Hyena = LevelFixture.Build("HystericalHyena", new Vector3(16f, 1.5f, 0f), go =>
+            {
+                GameObject body = Child(go.transform, "Body", typeof(SpriteRenderer), typeof(Animator), typeof(BoxCollider2D), typeof(RuntimeAnimatedColliderSwitch));
+                body.layer = LevelFixture.Enemies;
+                body.GetComponent<BoxCollider2D>().size = new Vector2(2f, 3f);
+                m_HyenaHealth = body.AddComponent<CDralaviaHealthHyena>();
+                m_HyenaHealth.InitialHealth = 10;
+                m_HyenaHealth.m_hitsToDie = 3;
+                m_HyenaHealth.m_hitsToRush = 3;
+                GameObject area = Child(go.transform, "AttackArea", typeof(BoxCollider2D), typeof(CDralaviaShieldHyena));
+                area.GetComponent<BoxCollider2D>().isTrigger = true;
+                area.GetComponent<BoxCollider2D>().size = new Vector2(6f, 3f);
+                GameObject shield = Child(go.transform, "Shield", typeof(BoxCollider2D), typeof(CDralaviaShieldIcicle));
+                shield.transform.localPosition = new Vector3(0f, 2f, 0f);
+                shield.GetComponent<BoxCollider2D>().isTrigger = true;
+                shield.GetComponent<BoxCollider2D>().size = new Vector2(3f, 1f);
+                shield.GetComponent<CDralaviaShieldIcicle>().m_spawner = spawner;
+
+                var hyena = go.AddComponent<CDralaviaEnemyHystericalHyena>();
+                Serialized(area.GetComponent<CDralaviaShieldHyena>(), "m_enemyBoss", hyena);
+                hyena.m_bossExplode = Child(go.transform, "Explode", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+                hyena.m_waterdrops = Child(go.transform, "Waterdrops", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+                hyena.m_iceSparkles = Child(go.transform, "IceSparkles", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+                hyena.m_projectile = projectile;
+                Transform Point(string name, float x) { return LevelFixture.Build(name, new Vector3(x, 1.5f, 0f), p => { }).transform; }
+                hyena.m_movementSetting = new CDralaviaEnemyHystericalHyena.MovementSetting
+                {
+                    introPosition = Point("IntroPoint", 12f), movePoints = new[] { Point("MovePoint", 6f), Point("MovePoint", 14f) },
+                    endRushPositon = Point("EndRush", 4f), shotPosition = Point("ShotPosition", 15f), walkSpeed = 1f, rushSpeed = 4f,
+                };
+                hyena.m_attackSetting = new CDralaviaEnemyHystericalHyena.AttackSetting
+                {
+                    shieldArea = area.GetComponent<CDralaviaShieldHyena>(), shotPosition = Child(go.transform, "ShotPoint").transform,
+                    waitAfterAttack = 0.5f, waitAttackDelay = 0.3f, speedFactor = 0.5f, shotDelay = 0.3f, waitSingleShot = 0.5f,
+                };
+                hyena.m_settings = new CDralaviaEnemyHystericalHyena.Setting
+                {
+                    shieldUp = shield.GetComponent<CDralaviaShieldIcicle>(), waitAfterIntro = 0.5f, stayInProtect = 1f, stayWithIcicle = 5f,
+                    stayWet = 4f, delayShake = 1f, stayFrozen = 6f, delayHurt = 0.5f,
+                };
+                BossParts(hyena, 12);
+            }).GetComponent<CDralaviaEnemyHystericalHyena>();
+        }, -1f, 5f);
+    }
+
+    void HyenaIntro()
+    {
+        Until(() => Shown(m_Hyena.m_introDialog));
+        Assert.InRange(m_Hyena.transform.position.x, 12f, 12.1f);
+        Confirm();
+    }
+
+    /// <summary>The opening: a rush to its end point, an attack there, then the patrol.</summary>
+    Animator HyenaOpening()
+    {
+        Animator hyena = m_Hyena.GetComponentInChildren<Animator>();
+        Until(() => m_Hyena.transform.position.x < 4.3f, 3f);
+        Until(() => hyena.GetBool("Attack"), 1f);
+        Until(() => hyena.GetBool("Walk"), 3f);
+        return hyena;
+    }
+
+    CDralaviaIcicleHyena IcicleAt(float x)
+    {
+        return UnityEngine.Object.FindObjectsOfType<CDralaviaIcicleHyena>().Single(i => Mathf.Abs(i.transform.position.x - x) < 0.01f);
+    }
+
+    [Fact]
+    public void AnIcicleShotDownOntoTheShieldedHyenaMeltsInSeasonBFreezesItBackInAAndOnlyThenAShotHurtsIt()
+    {
+        HoldsHyena();
+        Enter("4-3");
+        HyenaIntro();
+        Animator hyena = HyenaOpening();
+        Assert.Equal(new[] { 6f, 8f, 10f, 12f }, UnityEngine.Object.FindObjectsOfType<CDralaviaIcicleHyena>().Select(i => i.transform.position.x).OrderBy(x => x));
+        CDralaviaIcicleHyena icicle = IcicleAt(6f);
+        SpriteRenderer picture = icicle.GetComponent<SpriteRenderer>();
+        StandInEngine.TapKey(KeyCode.K);
+        Until(() => picture.sprite.name == "cracked", 1f);
+        Seconds(0.3f);
+        StandInEngine.TapKey(KeyCode.K);
+        Until(() => picture.sprite.name == "broken", 1f);
+        Seconds(0.3f);
+        Until(() => Mathf.Abs(m_Hyena.transform.position.x - 6f) < 0.3f, 8f);
+        StandInEngine.TapKey(KeyCode.K);
+        Until(() => hyena.GetBool("Protect"), 1f);
+        Until(() => icicle.GetComponent<Rigidbody2D>().bodyType == RigidbodyType2D.Static, 1f);
+        Vector3 stuck = icicle.transform.position;
+        Seconds(0.5f);
+        Assert.Equal(stuck, icicle.transform.position);
+        Assert.True(picture.enabled);
+
+        StandInEngine.TapKey(KeyCode.L);
+        StandInEngine.Step();
+        Assert.True(hyena.GetBool("Wet"));
+        Assert.True(m_Hyena.m_waterdrops.gameObject.activeSelf);
+        Assert.False(picture.enabled);
+        Seconds(1.6f);
+        StandInEngine.TapKey(KeyCode.L);
+        Assert.True(hyena.GetBool("Frozen"));
+        Assert.True(m_Hyena.m_iceSparkles.gameObject.activeSelf);
+        Seconds(1.5f);
+
+        StandInEngine.PressKey(KeyCode.RightArrow);
+        Until(() => Game.Player.transform.position.x > 2f, 2f);
+        StandInEngine.ReleaseKey(KeyCode.RightArrow);
+        Seconds(0.5f);
+        StandInEngine.TapKey(KeyCode.K);
+        Until(() => hyena.GetBool("GetHit"), 1f);
+        Assert.Equal(2, m_HyenaHealth.m_hitsToDie);
+        Until(() => UnityEngine.Object.FindObjectsOfType<CDralaviaProjectileHyena>().Length > 0, 4f);
+        Assert.InRange(m_Hyena.transform.position.x, 14.7f, 15.3f);
+        CDralaviaProjectileHyena wave = UnityEngine.Object.FindObjectsOfType<CDralaviaProjectileHyena>()[0];
+        Assert.Equal(Vector2.left, wave.Direction);
+        Until(() => hyena.GetBool("Walk"), 3f);
+        Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<CDralaviaProjectileHyena>().Length);
+        Assert.Equal(new[] { 6f, 8f, 10f, 12f }, UnityEngine.Object.FindObjectsOfType<CDralaviaIcicleHyena>().Select(i => i.transform.position.x).OrderBy(x => x));
+    }
+
+    [Fact]
+    public void TheHyenaShieldsItselfInSeasonBAndShotsItBlocksAddUpToARushThatEndsInAnAttack()
+    {
+        HoldsHyena();
+        Enter("4-3");
+        HyenaIntro();
+        Animator hyena = HyenaOpening();
+        Collider2D shield = m_Hyena.m_settings.shieldUp.GetComponent<Collider2D>();
+        Assert.False(shield.enabled);
+        StandInEngine.TapKey(KeyCode.L);
+        Assert.True(hyena.GetBool("Protect"));
+        Assert.True(shield.enabled);
+        Vector3 held = m_Hyena.transform.position;
+        Seconds(1.6f);
+        Assert.True(hyena.GetBool("Protect"));
+        Assert.Equal(held, m_Hyena.transform.position);
+        StandInEngine.TapKey(KeyCode.L);
+        Until(() => hyena.GetBool("Walk"), 2f);
+        StandInEngine.Step();
+        Assert.False(shield.enabled);
+
+        Until(() => m_Hyena.transform.position.x > 10f, 8f);
+        StandInEngine.PressKey(KeyCode.RightArrow);
+        Until(() => Game.Player.transform.position.x > 1.6f, 2f);
+        StandInEngine.ReleaseKey(KeyCode.RightArrow);
+        for (int i = 0; i < 3; i++)
+        {
+            Seconds(0.6f);
+            StandInEngine.TapKey(KeyCode.K);
+            Until(() => Audio.IsPlaying("sfx_eny_hit_invul_00"), 1f);
+        }
+        Assert.Equal(3, m_HyenaHealth.m_hitsToDie);
+        Assert.True(hyena.GetBool("Protect"));
+        Until(() => !hyena.GetBool("Protect"), 2f);
+        float x = m_Hyena.transform.position.x;
+        StandInEngine.Step(10);
+        Assert.Equal(x - 4f * 10f / 60f, m_Hyena.transform.position.x, 1);
+        Until(() => hyena.GetBool("Attack"), 3f);
+        Assert.InRange(m_Hyena.transform.position.x - Game.Player.transform.position.x, 3f, 3.6f);
+    }
 }
