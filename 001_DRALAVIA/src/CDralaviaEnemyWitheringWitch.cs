@@ -119,6 +119,7 @@ public class CDralaviaEnemyWitheringWitch : CDralaviaEnemyBoss
     private Transform m_currentBeam;
 
     private bool m_outro;
+    private Coroutine m_dieFlicker;
 
     public class Animations
     {
@@ -208,7 +209,7 @@ public class CDralaviaEnemyWitheringWitch : CDralaviaEnemyBoss
                 if (!m_seasonClear)
                 {
                     m_seasonClear = true;
-                    StopCoroutine(DieFlicker());
+                    StopCoroutine(m_dieFlicker);
                     m_animator.SetTrigger(m_animations.Dead);
                     CAudioManager.Instance.PlayAndFadeIn("sfx_boss_witch_final_blow_00", PlayType.OneShot);
 
@@ -357,8 +358,8 @@ public class CDralaviaEnemyWitheringWitch : CDralaviaEnemyBoss
     }
 
     /// <summary>
-    /// Each frame while the player is dead, this runs in order: the death dialog, then one hint
-    /// dialog that also counts a try, then a return to the map after both close. It returns true so
+    /// Each frame while the player is dead, this runs in order: the death dialog, which also counts
+    /// a try, then one hint dialog, then a return to the map after both close. It returns true so
     /// Update skips the fight.
     /// </summary>
     protected override bool IsPlayerDie()
@@ -379,13 +380,13 @@ public class CDralaviaEnemyWitheringWitch : CDralaviaEnemyBoss
                 }
                 m_isDialogOpen = true;
                 m_playerDieDialog.OpenDialogAfterSec(1f, true);
+                CDralaviaGameDataManager.Instance.BossWitchTries++;
             }
             else if (m_playerDieDialog.IsDialogClose() && m_showHint)
             {
                 m_isDialogOpen = true;
                 m_showHint = false;
                 m_hintDialog.OpenHintDialog(4);
-                CDralaviaGameDataManager.Instance.BossWitchTries++;
             }
             else if (m_playerDieDialog.IsDialogClose() && m_hintDialog.IsDialogClose())
             {
@@ -979,7 +980,7 @@ public class CDralaviaEnemyWitheringWitch : CDralaviaEnemyBoss
 
                 CDralaviaGameManager.GetInstance().SaveCurrentValues();
 
-                StartCoroutine(DieFlicker());
+                m_dieFlicker = StartCoroutine(DieFlicker());
 
                 if (CDralaviaAchievementManager.Instance != null)
                 {

@@ -14,6 +14,14 @@ public class BossTests : LevelTest
 
     static GameObject Child(Transform parent, string name, params Type[] components) { return LevelFixture.Child(parent, name, components); }
 
+    /// <summary>A child of a prefab, itself part of the prefab (no messages until instantiated).</summary>
+    static GameObject PrefabChild(Transform parent, string name, params Type[] components)
+    {
+        GameObject go = LevelFixture.Prefab(name, components);
+        go.transform.SetParent(parent, false);
+        return go;
+    }
+
     /// <summary>A dialog as a level holds it: its text panel with message and title, a line for each message; Confirm goes on and closes it.</summary>
     protected static CDralaviaDialog Dialog(string name, params int[] messageIds)
     {
@@ -79,12 +87,6 @@ public class BossTests : LevelTest
     {
         for (int i = 0; i < seconds * 60 && !done(); i++) StandInEngine.Step();
         Assert.True(done(), "waited " + seconds + " s");
-    }
-
-    static string Dump(object o)
-    {
-        if (o == null) return "null";
-        return string.Join(" ", o.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).Select(f => f.Name + "=" + f.GetValue(o))) + "\n";
     }
 
     // ---- Frog (1-3) ----
@@ -161,8 +163,8 @@ public class BossTests : LevelTest
         go.GetComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
         go.GetComponent<CircleCollider2D>().isTrigger = true;
         go.GetComponent<CircleCollider2D>().radius = 0.3f;
-        GameObject picture = Child(go.transform, "Picture", typeof(SpriteRenderer), typeof(Animator));
-        GameObject breaks = Child(go.transform, "Break", typeof(SpriteRenderer), typeof(Animator));
+        GameObject picture = PrefabChild(go.transform, "Picture", typeof(SpriteRenderer), typeof(Animator));
+        GameObject breaks = PrefabChild(go.transform, "Break", typeof(SpriteRenderer), typeof(Animator));
         var polliwog = go.AddComponent<CDralaviaPolliwog>();
         polliwog.m_renderPolliwog = picture.GetComponent<SpriteRenderer>();
         polliwog.m_renderPolliwog2 = breaks.GetComponent<SpriteRenderer>();
@@ -923,5 +925,189 @@ public class BossTests : LevelTest
         Assert.Equal(x - 4f * 10f / 60f, m_Hyena.transform.position.x, 1);
         Until(() => hyena.GetBool("Attack"), 3f);
         Assert.InRange(m_Hyena.transform.position.x - Game.Player.transform.position.x, 3f, 3.6f);
+    }
+
+    // ---- Witch (0-3) ----
+
+    CDralaviaEnemyWitheringWitch m_Witch;
+    CDralaviaHealthWitheringWitch m_WitchHealth;
+
+    /// <summary>A beam prefab: the root the beam destroys when done, and the moving ray with its segments.</summary>
+    static GameObject Beam(string name, CDralaviaWitchBeam.Direction direction)
+    {
+        GameObject root = LevelFixture.Prefab(name);
+        GameObject ray = PrefabChild(root.transform, "Ray");
+        for (int i = 0; i < 3; i++) PrefabChild(ray.transform, "Segment" + i).SetActive(false);
+        ray.AddComponent<CDralaviaWitchBeam>().m_direction = direction;
+        return root;
+    }
+
+    /// <summary>
+    /// The witch's scene: the player at x 4; the witch resting at height 5 above x 6 with her body
+    /// (sprite, animator, health of one hit a phase, collider shape) as child 0 and her nose under
+    /// it at the player's height; her attack effects, the beams of the five phases, the wind zone of
+    /// phase 3, her five spawn columns, two item points and the mana item; the second dialog of
+    /// phase 4, the death and outro dialogs.
+    /// </summary>
+    void HoldsWitch()
+    {
+        HoldsLevel("0-3_Withering_Witch", () =>
+        {
+            GameObject wind = LevelFixture.Build("Wind", Vector3.zero, go => Child(go.transform, "Zone", typeof(BoxCollider2D), typeof(CDralaviaWind)));
+            wind.SetActive(false);
+            GameObject item = LevelFixture.Prefab("ManaItem", typeof(SpriteRenderer), typeof(CDralaviaMoveItemToPosition));
+            GameObject strong = LevelFixture.Prefab("StrongBeam");
+            GameObject ray = PrefabChild(strong.transform, "Ray");
+            PrefabChild(ray.transform, "Glow");
+            var strongBeam = ray.AddComponent<CDralaviaWitchStrongBeam>();
+            strongBeam.m_burst = PrefabChild(strong.transform, "Burst").transform;
+            strongBeam.m_layer = 1 << LevelFixture.Platforms;
+            Transform columns = LevelFixture.Build("SpawnSpots", Vector3.zero, go =>
+            {
+                for (int i = 0; i < 5; i++) Child(go.transform, "Spot" + i).transform.position = new Vector3(2f * i, 0f, 0f);
+            }).transform;
+
+            m_Witch = LevelFixture.Build("WitheringWitch", new Vector3(6f, 5f, 0f), go =>
+            {
+                GameObject body = Child(go.transform, "Body", typeof(SpriteRenderer), typeof(Animator), typeof(RuntimeAnimatedColliderSwitch));
+                m_WitchHealth = body.AddComponent<CDralaviaHealthWitheringWitch>();
+                m_WitchHealth.InitialHealth = 1;
+                m_WitchHealth.m_phases = new CDralaviaHealthWitheringWitch.CPhases { HitsPhase1 = 1, HitsPhase2 = 1, HitsPhase3 = 1, HitsPhase4 = 1, HitsPhase5 = 1 };
+                GameObject nose = Child(body.transform, "Nose", typeof(BoxCollider2D), typeof(CDralaviaWitchNose));
+                nose.transform.localPosition = new Vector3(-1f, -4f, 0f);
+                nose.GetComponent<BoxCollider2D>().isTrigger = true;
+                nose.GetComponent<BoxCollider2D>().size = new Vector2(1f, 2f);
+                Child(go.transform, "Explode", typeof(ParticleSystem));
+
+                var witch = go.AddComponent<CDralaviaEnemyWitheringWitch>();
+                GameObject Effect(string name) { GameObject e = Child(go.transform, name); e.SetActive(false); return e; }
+                witch.m_attackSetting = new CDralaviaEnemyWitheringWitch.AttackSetting
+                {
+                    state1 = new CDralaviaEnemyWitheringWitch.AttackSetting.State1
+                    {
+                        m_attackEffect = Effect("MouthEffect"), m_beam = Beam("HorizontalBeam", CDralaviaWitchBeam.Direction.Horizontal),
+                        m_beamSpawnPoint = Child(go.transform, "BeamSpawn").transform, m_waitToAttack = 0.5f, m_attackDelay = 0.3f,
+                        m_attackSpeed = 30f, m_attackTime = 0.5f, m_goDownToAttack = 0.5f, m_moveSpeed = 4f,
+                    },
+                    state2 = new CDralaviaEnemyWitheringWitch.AttackSetting.State2
+                    {
+                        m_attackEffect = Effect("ChargeEffect"), m_beam = Beam("RisingBeam", CDralaviaWitchBeam.Direction.VerticalUp),
+                        m_waitToAttack = 0.5f, m_attackDelay = 0.3f, m_attackSpeed = 30f, m_delayBetweenAttack = 0.2f,
+                    },
+                    state3 = new CDralaviaEnemyWitheringWitch.AttackSetting.State3
+                    {
+                        m_windZone = wind, m_beam = Beam("TwoLegBeam", CDralaviaWitchBeam.Direction.VerticalDown),
+                        m_waitToAttack = 0.5f, m_attackDelay = 0.3f, m_attackSpeed = 30f, m_horiDelay = 0.2f,
+                    },
+                    state4 = new CDralaviaEnemyWitheringWitch.AttackSetting.State4
+                    {
+                        m_beam = Beam("FallingBeam", CDralaviaWitchBeam.Direction.VerticalDown), m_dialog2 = Dialog("SecondDialog", 40),
+                        m_waitToAttack = 0.5f, m_attackDelay = 0.3f, m_attackSpeed = 30f, m_delayBetweenAttack = 0.2f,
+                    },
+                    state5 = new CDralaviaEnemyWitheringWitch.AttackSetting.State5
+                    {
+                        m_beam = strong, m_beamSpawn = Child(go.transform, "EyeSpawn").transform, m_targetPosition = BuiltPlayer.transform,
+                        m_waitToAttack = 0.5f, m_attackDelay = 0.3f, m_attackSpeed = 5f,
+                    },
+                };
+                witch.m_witchSetting = new CDralaviaEnemyWitheringWitch.WitchSetting
+                {
+                    m_spawnSponts = columns, m_spawnItems = new[] { item },
+                    m_ItemSpawnPoints = new[] { 1f, 9f }.Select(x => LevelFixture.Build("ItemPoint", new Vector3(x, 1f, 0f), p => { }).transform).ToArray(),
+                    m_hurtDelay = 0.5f, m_waitForSwitch = 0.5f,
+                };
+                witch.m_outroDialog = Dialog("OutroDialog", 41);
+                witch.m_bossDieDialog = Dialog("BossDieDialog", 42);
+                BossParts(witch, 20);
+            }).GetComponent<CDralaviaEnemyWitheringWitch>();
+        }, 4f);
+    }
+
+    /// <summary>A bayonet hit on the nose, then the phase change until the next phase runs.</summary>
+    void HitTheNose(int phaseAfter)
+    {
+        StandInEngine.TapKey(KeyCode.Return);
+        Assert.True(m_WitchHealth.GoToNextPhase() || m_Witch.IsDead());
+        Assert.Equal(phaseAfter, m_WitchHealth.CurrentPhase());
+    }
+
+    [Fact]
+    public void TheWitchFightsFivePhasesOfBeamsSwitchingSeasonsTakesShotPotionsAndManaBarAndHerDefeatSavesAndLeadsToTheOutro()
+    {
+        HoldsWitch();
+        Enter("0-3", Potions(EPotionType.Fire));
+        var player = (CDralaviaCharacterBehavior)Game.Player;
+        CDralaviaSeasonManager seasons = CDralaviaSeasonManager.Instance;
+        Until(() => Shown(m_Witch.m_introDialog));
+        Confirm();
+        Seconds(0.3f);
+        Assert.True(player.BehaviorState.InBossFight);
+        Until(() => UnityEngine.Object.FindObjectsOfType<CDralaviaWitchBeam>().Length == 1, 3f);
+        Assert.Equal(CDralaviaWitchBeam.Direction.Horizontal, UnityEngine.Object.FindObjectOfType<CDralaviaWitchBeam>().m_direction);
+        HitTheNose(2);
+        Until(() => UnityEngine.Object.FindObjectsOfType<CDralaviaMoveItemToPosition>().Length == 1, 1f);
+        Until(() => seasons.IsCurrentSeason(CDralaviaSeasonManager.Season.B), 2f);
+
+        Until(() => UnityEngine.Object.FindObjectsOfType<CDralaviaWitchBeam>().Count(b => b.m_direction == CDralaviaWitchBeam.Direction.VerticalUp) == 3, 4f);
+        HitTheNose(3);
+        Until(() => seasons.IsCurrentSeason(CDralaviaSeasonManager.Season.A), 2f);
+        GameObject wind = m_Witch.m_attackSetting.state3.m_windZone;
+        Until(() => wind.activeSelf, 2f);
+        Until(() => UnityEngine.Object.FindObjectsOfType<CDralaviaWitchBeam>().Any(b => b.name == "Ray" && b.transform.parent.name.StartsWith("TwoLegBeam")), 4f);
+        HitTheNose(4);
+        Until(() => seasons.IsCurrentSeason(CDralaviaSeasonManager.Season.B), 2f);
+        Assert.False(wind.activeSelf);
+        Assert.Equal(3, UnityEngine.Object.FindObjectsOfType<CDralaviaMoveItemToPosition>().Length);
+
+        Until(() => UnityEngine.Object.FindObjectsOfType<CDralaviaWitchBeam>().Count(b => b.transform.parent.name.StartsWith("FallingBeam")) == 3, 4f);
+        HitTheNose(5);
+        Until(() => Shown(m_Witch.m_attackSetting.state4.m_dialog2), 3f);
+        Assert.True(seasons.IsCurrentSeason(CDralaviaSeasonManager.Season.B));
+        Confirm();
+        Assert.True(seasons.IsCurrentSeason(CDralaviaSeasonManager.Season.A));
+        Assert.False(player.Permissions.ShootEnabled);
+        Assert.False(player.Permissions.PotionEnabled);
+        Assert.False(Gui.ArrowUI.ArrowUI.enabled);
+        Assert.False(Gui.PotionUI.PotionUI.enabled);
+        Seconds(3.5f);
+        Assert.Equal(new Vector2(2.344f, 0.25f), CDralaviaUpgradeSeasonbar.Instance.GetComponent<RectTransform>().sizeDelta);
+        Until(() => UnityEngine.Object.FindObjectOfType<CDralaviaWitchStrongBeam>() != null, 3f);
+
+        HitTheNose(-1);
+        Assert.Equal(20, Data.StoryProgress);
+        Assert.True(Data.Achievements[(int)CDralaviaAchievementManager.Achievements.Victory - 1]);
+        Until(() => Shown(m_Witch.m_bossDieDialog), 1f);
+        Confirm();
+        Until(() => Shown(m_Witch.m_outroDialog), 1f);
+        Material body = m_WitchHealth.GetComponent<Renderer>().material;
+        Seconds(0.2f);
+        Color[] shades = Enumerable.Range(0, 12).Select(i => { StandInEngine.Step(3); return body.color; }).ToArray();
+        Assert.Single(shades.Distinct());
+        Confirm();
+        Seconds(2.5f);
+        Assert.True(player.GetComponent<Animator>().GetBool("StartOutro"));
+        Until(() => CDralaviaWitheringWitch.Instance == null, 20f);
+        Assert.Equal("Outro", Game.m_currentWorldMapPoint);
+        Assert.False(InputManager.Instance.m_witchFigth);
+        Until(() => Logics.GetLogic<CDralaviaStoryOutro>() != null, 3f);
+    }
+
+    [Fact]
+    public void APlayerKilledByTheWitchCountsATryAndIsSentBackToTheHubThroughTheMap()
+    {
+        HoldsWitch();
+        Enter("0-3");
+        Until(() => Shown(m_Witch.m_introDialog));
+        Confirm();
+        Seconds(0.5f);
+        LevelManager.Instance.KillPlayer();
+        Until(() => Shown(m_Witch.m_playerDieDialog), 2f);
+        Assert.Equal(1, Data.BossWitchTries);
+        Confirm();
+        Seconds(0.5f);
+        Assert.True(Game.m_backToHub);
+        Assert.True(Game.Player.Permissions.PotionEnabled);
+        Assert.Null(CDralaviaWitheringWitch.Instance);
+        Assert.NotNull(Logics.GetLogic<CDralaviaLoadingScene>());
     }
 }
