@@ -18,7 +18,7 @@ public class LevelContentTests : GameTest
     /// ground from x -20 to 20, the player at x 0, the start checkpoint and the season manager, then
     /// what inScene builds; one frame runs the Starts.
     /// </summary>
-    public static CDralaviaCharacterBehavior Level(Action beforeLoad, Action inScene)
+    public static CDralaviaCharacterBehavior Level(Action beforeLoad, Action inScene, CDralaviaSeasonManager.Season season = CDralaviaSeasonManager.Season.A)
     {
         LevelFixture.Boot();
         if (beforeLoad != null) beforeLoad();
@@ -32,7 +32,7 @@ public class LevelContentTests : GameTest
             LevelFixture.Ground(new Vector3(0f, -0.5f, 0f), new Vector2(40f, 1f), LevelFixture.PlatformsB);
             player = LevelFixture.Player(new Vector3(0f, 1f, 0f));
             LevelFixture.CheckPoint<CDralaviaCheckPoint>("Start", new Vector3(0f, 1f, 0f), 0);
-            LevelFixture.Seasons();
+            LevelFixture.Seasons(season);
             if (inScene != null) inScene();
         });
         StandInEngine.Step();
@@ -249,22 +249,33 @@ public class LevelContentTests : GameTest
 
     // Job 3: treasure chest
 
-    /// <summary>A coin prefab as the level manager's drops hold it: a dynamic body with a trigger circle and its sprite.</summary>
-    public static GameObject CoinPrefab(string name)
+    /// <summary>
+    /// A coin as the level holds it or the level manager drops it: a body with its circle (the
+    /// solid part once it lies) and a trigger box to be picked up, and its sprite; in a bubble, the
+    /// bubble is child 0, the body kinematic and the circle a trigger.
+    /// </summary>
+    public static CDralaviaCoin Coin(string name, Vector3 position, bool prefab = true, bool inBubble = false)
     {
-        GameObject go = LevelFixture.Prefab(name, typeof(Rigidbody2D), typeof(CircleCollider2D), typeof(SpriteRenderer));
-        go.GetComponent<Rigidbody2D>().gravityScale = 0f;
-        go.GetComponent<CircleCollider2D>().isTrigger = true;
-        go.GetComponent<CircleCollider2D>().radius = 0.3f;
-        go.AddComponent<CDralaviaCoin>();
-        return go;
+        GameObject go = prefab ? LevelFixture.Prefab(name) : LevelFixture.Build(name, position, g => { });
+        go.transform.position = position;
+        if (inBubble) LevelFixture.Child(go.transform, "Bubble", typeof(SpriteRenderer));
+        go.AddComponent<Rigidbody2D>().bodyType = inBubble ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic;
+        go.GetComponent<Rigidbody2D>().gravityScale = inBubble ? 1f : 0f;
+        go.AddComponent<CircleCollider2D>().radius = 0.3f;
+        go.GetComponent<CircleCollider2D>().isTrigger = inBubble;
+        go.AddComponent<BoxCollider2D>().isTrigger = true;
+        go.GetComponent<BoxCollider2D>().size = new Vector2(0.6f, 0.6f);
+        go.AddComponent<SpriteRenderer>();
+        CDralaviaCoin coin = go.AddComponent<CDralaviaCoin>();
+        coin.m_inBubble = inBubble;
+        return coin;
     }
 
     static void CoinDrops()
     {
-        LevelManager.Instance.m_coinPrefabsGold = CoinPrefab("CoinGold");
-        LevelManager.Instance.m_coinPrefabsSilver = CoinPrefab("CoinSilver");
-        LevelManager.Instance.m_coinPrefabsCopper = CoinPrefab("CoinCopper");
+        LevelManager.Instance.m_coinPrefabsGold = Coin("CoinGold", Vector3.zero).gameObject;
+        LevelManager.Instance.m_coinPrefabsSilver = Coin("CoinSilver", Vector3.zero).gameObject;
+        LevelManager.Instance.m_coinPrefabsCopper = Coin("CoinCopper", Vector3.zero).gameObject;
     }
 
     static TreasureChest Chest(EChestType type, Vector3 position, Action<TreasureChest> fill = null)
@@ -391,6 +402,308 @@ public class LevelContentTests : GameTest
         Assert.Null(UnityEngine.Object.FindObjectOfType<CDralaviaPickupBottle>());
         Assert.False(chest.GetComponent<Collider2D>().enabled);
         Assert.Equal(1, Data.TreasureCount);
+    }
+
+
+    // Job 4: pickups
+
+    /// <summary>A pickup placed in the level: its sprite, animator and trigger box.</summary>
+    static T Placed<T>(string name, Vector3 position, Action<T> fill = null) where T : Component
+    {
+        T pickup = null;
+        LevelFixture.Build(name, position, go =>
+        {
+            go.AddComponent<SpriteRenderer>();
+            go.AddComponent<Animator>();
+            go.AddComponent<BoxCollider2D>().isTrigger = true;
+            pickup = go.AddComponent<T>();
+            if (fill != null) fill(pickup);
+        });
+        return pickup;
+    }
+
+    static void Touch(CDralaviaCharacterBehavior player, Component pickup)
+    {
+        player.transform.position = pickup.transform.position;
+        StandInEngine.Step();
+    }
+
+    static string InfoCount(string entry) { return Gui.m_infoBox.Find(entry).GetComponentInChildren<Text>(true).text; }
+
+    [Fact]
+    public void PickupsHealFillManaCollectTheSeedManaSourceAndBottleIntoTheLevelCopyHideAndComeBackAtARespawn()
+    {
+        CDralaviaPickupHealth health = null, farHealth = null;
+        CDralaviaPickupMana mana = null;
+        CDralaviaMagicseed seed = null;
+        CDralaviaManasource source = null;
+        CDralaviaPickupBottle bottle = null;
+        CDralaviaCharacterBehavior player = Level(() =>
+        {
+            CDralaviaLevelInfo info = Data.LevelInfos[0];
+            info.LevelName = "1-1";
+            info.ShowInfoBox = info.HasManaSource = info.HasBottle = true;
+        }, () =>
+        {
+            LevelFixture.Cameras();
+            health = Placed<CDralaviaPickupHealth>("Heart", new Vector3(2f, 1f, 0f));
+            farHealth = Placed<CDralaviaPickupHealth>("FarHeart", new Vector3(12f, 1f, 0f));
+            mana = Placed<CDralaviaPickupMana>("Mana", new Vector3(3f, 1f, 0f), m => m.ManaToAdd = 30f);
+            seed = Placed<CDralaviaMagicseed>("Seed", new Vector3(4f, 1f, 0f), m => m.m_seedID = 2);
+            source = Placed<CDralaviaManasource>("ManaSource", new Vector3(5f, 1f, 0f));
+            bottle = Placed<CDralaviaPickupBottle>("Bottle", new Vector3(6f, 1f, 0f));
+        });
+        StandInEngine.Step(2);
+        Assert.True(health.GetComponent<SpriteRenderer>().enabled && health.GetComponent<Collider2D>().enabled);
+        Assert.False(farHealth.GetComponent<SpriteRenderer>().enabled || farHealth.GetComponent<Collider2D>().enabled);
+
+        player.HealthFox = 50;
+        Touch(player, health);
+        Assert.Equal(70, player.HealthFox);
+        Assert.Equal(new[] { "full", "full", "full", "half", "empty" }, Gui.HealthUI.HealthSprites.Take(5).Select(h => h.sprite.name));
+        Assert.True(CAudioManager.Instance.IsPlaying("sfx_ui_pickup_heart_00"));
+        Assert.False(health.gameObject.activeSelf);
+
+        player.ManaFox = 100f;
+        Touch(player, mana);
+        Assert.InRange(player.ManaFox, 130f, 131f);
+        Assert.Equal(player.ManaFox / 300f, Gui.ManaBarUI.ManaFillImage.fillAmount, 3);
+        Assert.False(mana.gameObject.activeSelf);
+
+        Touch(player, seed);
+        Assert.True(seed.gameObject.activeSelf);
+        seed.SendMessage("ActivateSeedCollider");
+        StandInEngine.Step(2);
+        Assert.False(seed.gameObject.activeSelf);
+        Assert.True(Game.IsSeedCollected(2));
+        Assert.True(Gui.m_infoBox.gameObject.activeSelf);
+        Assert.Equal("0/5", InfoCount("SeedIcon"));
+        StandInEngine.Step(50);
+        Assert.Equal("1/5", InfoCount("SeedIcon"));
+
+        Touch(player, source);
+        Assert.True(Game.IsManaSourceCollected());
+        Assert.False(source.gameObject.activeSelf);
+
+        Touch(player, bottle);
+        Assert.True(bottle.gameObject.activeSelf);
+        StandInEngine.Step(120);
+        Touch(player, bottle);
+        Assert.False(bottle.gameObject.activeSelf);
+        Assert.True(Game.IsBottleCollected());
+        Assert.Equal(1, Data.CurBottleCount);
+        Assert.True(Gui.PotionUI.m_potionSelectVis.GetChild(0).gameObject.activeSelf);
+        Assert.Empty(StandInEngine.Errors);
+
+        StandInEngine.Step(60);
+        DieAndRespawn(player);
+        Assert.True(health.gameObject.activeSelf && mana.gameObject.activeSelf && seed.gameObject.activeSelf && source.gameObject.activeSelf && bottle.gameObject.activeSelf);
+        Assert.False(Game.IsSeedCollected(2) || Game.IsManaSourceCollected() || Game.IsBottleCollected());
+        Assert.Equal(0, Data.CurBottleCount);
+        Assert.False(Data.LevelInfos[0].CollectedSeeds[1]);
+    }
+
+
+    [Fact]
+    public void SeedsAndManaSourcesTheSaveHoldsAsCollectedStayHiddenAndOnlyACharacterTakesAPickup()
+    {
+        CDralaviaMagicseed seed = null, other = null;
+        CDralaviaManasource source = null;
+        CDralaviaPickupMana mana = null;
+        Level(() =>
+        {
+            CDralaviaLevelInfo info = Data.LevelInfos[0];
+            info.LevelName = "1-1";
+            info.CollectedSeeds[2] = info.ManaSource = true;
+        }, () =>
+        {
+            LevelFixture.Cameras();
+            seed = Placed<CDralaviaMagicseed>("Seed3", new Vector3(4f, 1f, 0f), m => m.m_seedID = 3);
+            other = Placed<CDralaviaMagicseed>("Seed4", new Vector3(5f, 1f, 0f), m => m.m_seedID = 4);
+            source = Placed<CDralaviaManasource>("ManaSource", new Vector3(6f, 1f, 0f));
+            mana = Placed<CDralaviaPickupMana>("Mana", new Vector3(3f, 1f, 0f));
+        });
+        StandInEngine.Step(2);
+        Assert.False(seed.gameObject.activeSelf);
+        Assert.True(other.gameObject.activeSelf);
+        Assert.False(source.gameObject.activeSelf);
+
+        LevelFixture.Target(mana.transform.position);
+        StandInEngine.Step(2);
+        Assert.True(mana.gameObject.activeSelf);
+    }
+
+
+    // Job 5: coins and the Corgi helpers
+
+    [Fact]
+    public void AnArrowPopsTheCoinBubbleTheCoinFallsAndThePlayerCollectsItsPointsWhileADroppedCoinFlickersAndExpires()
+    {
+        CDralaviaCoin bubble = null, dropped = null;
+        CDralaviaCharacterBehavior player = Level(null, () =>
+        {
+            bubble = Coin("BubbleCoin", new Vector3(4f, 1f, 0f), false, true);
+            dropped = Coin("DroppedCoin", new Vector3(-4f, 0.5f, 0f), false);
+            dropped.GetComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
+            bubble.LifeTime = 0f;
+        });
+        Material sprite = dropped.GetComponent<SpriteRenderer>().material;
+
+        StandInEngine.TapKey(KeyCode.K);
+        for (int i = 0; i < 20 && bubble.transform.GetChild(0).gameObject.activeSelf; i++) StandInEngine.Step();
+        Assert.False(bubble.transform.GetChild(0).gameObject.activeSelf);
+        Assert.Equal(RigidbodyType2D.Dynamic, bubble.GetComponent<Rigidbody2D>().bodyType);
+        Assert.False(bubble.GetComponent<CircleCollider2D>().isTrigger);
+        bool fell = false;
+        for (int i = 0; i < 60 && !fell; i++)
+        {
+            StandInEngine.Step();
+            fell = CAudioManager.Instance.IsPlaying("sfx_ui_coin_fall_00");
+        }
+        Assert.True(fell);
+        Assert.True(bubble.transform.position.y < 1f);
+
+        Touch(player, bubble);
+        Assert.Equal(10, Game.Points);
+        Assert.Equal("10", Gui.PointsText.text);
+        Assert.True(CAudioManager.Instance.IsPlaying("sfx_ui_pickup_coin_00"));
+        StandInEngine.Step();
+        Assert.True(bubble == null);
+
+        float faintest = 1f;
+        while (Time.time < 2.9f)
+        {
+            StandInEngine.Step();
+            faintest = Mathf.Min(faintest, sprite.color.a);
+        }
+        Assert.Equal(1f, faintest);
+        for (int i = 0; i < 30; i++)
+        {
+            StandInEngine.Step();
+            faintest = Mathf.Min(faintest, sprite.color.a);
+        }
+        Assert.Equal(0f, faintest);
+        StandInEngine.Step(260);
+        Assert.False(dropped == null);
+        StandInEngine.Step(40);
+        Assert.True(dropped == null);
+        Assert.Empty(StandInEngine.Errors);
+    }
+
+
+    [Fact]
+    public void InTheFifthSeasonCoinsAreWorthTheBonusValueButTheShooterFinalCoinKeepsItsOwnSilentlyAndADroppedCoinFallsThroughToItsHeight()
+    {
+        CDralaviaCoin small = null, final = null, falling = null;
+        CDralaviaCharacterBehavior player = Level(null, () =>
+        {
+            small = Coin("Coin", new Vector3(2f, 1f, 0f), false);
+            final = Coin("FinalCoin", new Vector3(4f, 1f, 0f), false);
+            final.gameObject.AddComponent<CDralaviaShooterFinalCoin>();
+            final.PointsToAdd = 50;
+            falling = Coin("Falling", new Vector3(-5f, 3f, 0f), false);
+        }, CDralaviaSeasonManager.Season.FifthSeason);
+        Assert.Equal(1, small.PointsToAdd);
+        Assert.Equal(50, final.PointsToAdd);
+
+        Touch(player, small);
+        Assert.Equal(1, Game.Points);
+        Touch(player, final);
+        Assert.Equal(51, Game.Points);
+        Assert.False(CAudioManager.Instance.IsPlaying("sfx_ui_pickup_coin_00"));
+
+        falling.DisableCollisionUntilUnderHeight(1f);
+        falling.GetComponent<Rigidbody2D>().velocity = new Vector2(0f, -2f);
+        StandInEngine.Step(30);
+        Assert.True(falling.GetComponent<CircleCollider2D>().isTrigger);
+        StandInEngine.Step(30);
+        Assert.False(falling.GetComponent<CircleCollider2D>().isTrigger);
+    }
+
+    /// <summary>An item of the Corgi helpers as a level holds it: a sprite with a trigger circle and its pickup effect.</summary>
+    static T CorgiItem<T>(string name, Vector3 position, Action<T> fill = null) where T : Component
+    {
+        T item = null;
+        LevelFixture.Build(name, position, go =>
+        {
+            go.AddComponent<SpriteRenderer>();
+            go.AddComponent<CircleCollider2D>().isTrigger = true;
+            item = go.AddComponent<T>();
+            item.GetType().GetField("Effect").SetValue(item, LevelFixture.Prefab(name + "Effect"));
+            if (fill != null) fill(item);
+        });
+        return item;
+    }
+
+    [Fact]
+    public void TheCorgiPickupsGivePointsHealthSlowTimeAndAWeaponThenComeBackWhenThePlayerRespawnsAtTheirCheckpoint()
+    {
+        Coin coin = null;
+        Stimpack stimpack = null;
+        TimeModifier slow = null;
+        WeaponUpgrade upgrade = null;
+        Weapon crossbow = LevelFixture.Prefab("Crossbow").AddComponent<Weapon>();
+        CDralaviaCharacterBehavior player = Level(null, () =>
+        {
+            coin = CorgiItem<Coin>("Coin", new Vector3(2f, 1f, 0f), c => c.PointsToAdd = 5);
+            stimpack = CorgiItem<Stimpack>("Stimpack", new Vector3(3f, 1f, 0f), c => c.HealthToGive = 30);
+            slow = CorgiItem<TimeModifier>("Slow", new Vector3(4f, 1f, 0f));
+            upgrade = CorgiItem<WeaponUpgrade>("Upgrade", new Vector3(5f, 1f, 0f), c => c.WeaponToGive = crossbow);
+        });
+
+        Touch(player, coin);
+        Assert.Equal(5, Game.Points);
+        Assert.NotNull(GameObject.Find("CoinEffect(Clone)"));
+        Assert.False(coin.gameObject.activeSelf);
+
+        player.HealthFox = 40;
+        Touch(player, stimpack);
+        Assert.Equal(70, player.HealthFox);
+        Assert.False(stimpack.gameObject.activeSelf);
+
+        Touch(player, slow);
+        Assert.Equal(0.5f, Time.timeScale);
+        Assert.False(slow.GetComponent<SpriteRenderer>().enabled || slow.GetComponent<CircleCollider2D>().enabled);
+        StandInEngine.Step(55);
+        Assert.Equal(0.5f, Time.timeScale);
+        StandInEngine.Step(10);
+        Assert.Equal(1f, Time.timeScale);
+        Assert.False(slow.gameObject.activeSelf);
+        Assert.True(slow.GetComponent<SpriteRenderer>().enabled);
+
+        Touch(player, upgrade);
+        Assert.NotNull(player.transform.Find("Crossbow(Clone)"));
+        Assert.Null(player.transform.Find("Bow"));
+        Assert.False(upgrade.gameObject.activeSelf);
+
+        StandInEngine.Step(60);
+        DieAndRespawn(player);
+        Assert.True(coin.gameObject.activeSelf && stimpack.gameObject.activeSelf && slow.gameObject.activeSelf && upgrade.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void TheHealthBarFollowsThePlayersHealthHipsterGuiHidesTheAvatarAndBackgroundMusicLoopsItsClip()
+    {
+        Transform bar = null;
+        AudioClip theme = new AudioClip { name = "theme" };
+        CDralaviaCharacterBehavior player = Level(null, () =>
+        {
+            LevelFixture.Build("HealthBar", Vector3.zero, go => bar = (go.AddComponent<HealthBar>().ForegroundSprite = LevelFixture.Child(go.transform, "Foreground").transform));
+            LevelFixture.Build("Music", Vector3.zero, go => go.AddComponent<BackgroundMusic>().SoundClip = theme);
+        });
+        GameObject avatar = LevelFixture.Child(Gui.HUD.transform, "Avatar");
+        LevelFixture.Build("Hipster", Vector3.zero, go => go.AddComponent<HipsterGUI>());
+        StandInEngine.Step();
+        Assert.False(avatar.activeSelf);
+
+        player.HealthFox = 30;
+        StandInEngine.Step();
+        Assert.Equal(new Vector3(0.3f, 1f, 1f), bar.localScale);
+
+        AudioSource music = UnityEngine.Object.FindObjectOfType<BackgroundMusic>().GetComponent<AudioSource>();
+        Assert.Same(theme, music.clip);
+        Assert.True(music.loop && music.isPlaying);
+        Assert.Equal(0f, music.spatialBlend);
     }
 
 }
