@@ -109,9 +109,8 @@ public class CDralaviaTutorial : CDralaviaDialog
 	
 	protected override void ShowMsg(int _param = -1) 
 	{ 
-		base.ShowMsg();
-		
-		// Visibility of the picture panel follows the message about to be shown.
+		// Visibility of the picture panel follows the message about to be shown; the indices
+		// are read before base.ShowMsg advances them.
 		Panel_img.SetActive(m_tutDialogs[m_nextMessageID].showImage);
 		
 		// The previous picture is hidden only when the next message uses a different object, so
@@ -125,6 +124,8 @@ public class CDralaviaTutorial : CDralaviaDialog
 		{
 			m_tutDialogs[m_nextMessageID].VisObject.SetActive(true);			
 		}
+		
+		base.ShowMsg();
 		
 		if (m_end) 
 		{

@@ -39,6 +39,14 @@ public class LevelContentTests : GameTest
         return player;
     }
 
+    /// <summary>Presses the key for one frame; it is released for the next.</summary>
+    public static void Press(KeyCode key)
+    {
+        StandInEngine.PressKey(key);
+        StandInEngine.Step();
+        StandInEngine.ReleaseKey(key);
+    }
+
     /// <summary>Kills the player and runs the frames to its respawn.</summary>
     static void DieAndRespawn(CDralaviaCharacterBehavior player)
     {
@@ -199,9 +207,7 @@ public class LevelContentTests : GameTest
         Assert.True(Gui.m_btnInfo.activeSelf && Gui.m_btnAbort.activeSelf);
         Assert.True(InputManager.Instance.m_dialogOpen);
 
-        StandInEngine.PressKey(KeyCode.L);
-        StandInEngine.Step();
-        StandInEngine.ReleaseKey(KeyCode.L);
+        Press(KeyCode.L);
         Assert.True(checkpoint.Activated);
         Assert.Equal(5, Game.Points);
         Assert.True(checkpoint.CheckpointAnimator.GetBool("Activate"));
@@ -704,6 +710,292 @@ public class LevelContentTests : GameTest
         Assert.Same(theme, music.clip);
         Assert.True(music.loop && music.isPlaying);
         Assert.Equal(0f, music.spatialBlend);
+    }
+
+
+    // Job 6: dialog box
+
+    /// <summary>A dialog object: its text panel, the fonts of its speakers and its lines.</summary>
+    public static T DialogBox<T>(string name, Vector3 position, params CDralaviaDialog.DialogInfo[] lines) where T : CDralaviaDialog
+    {
+        T dialog = null;
+        LevelFixture.Build(name, position, go =>
+        {
+            DialogPanel(go.transform);
+            dialog = go.AddComponent<T>();
+            dialog.m_Dialogs = lines;
+            dialog.m_fontSettings.fontNormal = new Font { name = "normal" };
+            dialog.m_fontSettings.fontRick = new Font { name = "rick" };
+            dialog.m_fontSettings.fontPatty = new Font { name = "patty" };
+        });
+        return dialog;
+    }
+
+    static Text Title(CDralaviaDialog dialog) { return dialog.transform.Find("txt_Panel/txt_Title").GetComponent<Text>(); }
+    static bool PanelShown(CDralaviaDialog dialog) { return dialog.transform.Find("txt_Panel").gameObject.activeSelf; }
+
+    [Fact]
+    public void UpInTheDialogTriggerOpensTheDialogWhichTalksLineByLineOnConfirmAndItsTimerAndClosesOnTheAbortItsLastLineAllows()
+    {
+        Animator patty = null;
+        CDralaviaDialog dialog = null;
+        CDralaviaOpenDialog opener = null;
+        CDralaviaCharacterBehavior player = Level(null, () =>
+        {
+            patty = LevelFixture.Build("Patty", new Vector3(2f, 1f, 0f), go => go.AddComponent<Animator>()).GetComponent<Animator>();
+            CDralaviaDialog.DialogInfo first = Line(3);
+            first.fontType = CDralaviaDialog.FontTypes.Patty;
+            first.anim = patty;
+            CDralaviaDialog.DialogInfo second = Line(4);
+            second.fontType = CDralaviaDialog.FontTypes.Rick;
+            second.talkType = CDralaviaDialog.TalkTypes.Special;
+            second.timeDialog = true;
+            second.waitTime = 1f;
+            dialog = DialogBox<CDralaviaDialog>("Dialog", Vector3.zero, first, second, Line(19, false, true));
+            dialog.gameObject.SetActive(false);
+            LevelFixture.Build("Talk", new Vector3(1f, 1f, 0f), go =>
+            {
+                var trigger = go.AddComponent<BoxCollider2D>();
+                trigger.isTrigger = true;
+                trigger.size = new Vector2(3f, 2f);
+                LevelFixture.Child(LevelFixture.Child(go.transform, "ArrowCheckpoint").transform, "Sprite", typeof(SpriteRenderer));
+                opener = go.AddComponent<CDralaviaOpenDialog>();
+                opener.m_Dialog = dialog;
+            });
+        });
+        StandInEngine.Step();
+        Assert.True(opener.transform.Find("ArrowCheckpoint").gameObject.activeSelf);
+        Assert.True(dialog.gameObject.activeSelf);
+        CDralaviaSeasonManager.Instance.SwitchSeason();
+
+        StandInEngine.TapKey(KeyCode.UpArrow);
+        Assert.True(PanelShown(dialog));
+        Assert.Equal("Return to the world map?", Shown(dialog));
+        Assert.Equal("Coins", Title(dialog).text);
+        Assert.Equal("patty", Title(dialog).font.name);
+        Assert.Equal(1, patty.GetInteger("TalkID"));
+        Assert.True(patty.GetBool("Talk"));
+        Assert.True(Gui.m_btnConfirm.activeSelf);
+        Assert.False(Gui.m_btnAbort.activeSelf);
+        Assert.True(InputManager.Instance.m_dialogOpen);
+        Assert.True(CDralaviaSeasonManager.Instance.IsCurrentSeason(CDralaviaSeasonManager.Season.A));
+
+        StandInEngine.TapKey(KeyCode.Return);
+        Assert.StartsWith("The game saves automatically.", Shown(dialog));
+        Assert.Equal("rick", Title(dialog).font.name);
+        Assert.Equal(0, patty.GetInteger("TalkID"));
+        Assert.Equal(2, player.GetComponent<Animator>().GetInteger("TalkID"));
+        Assert.Equal(0f, player.GetComponent<CorgiController>().Speed.x);
+
+        StandInEngine.Step(55);
+        Assert.StartsWith("The game saves automatically.", Shown(dialog));
+        StandInEngine.Step(10);
+        Assert.Equal("Delete this save game?", Shown(dialog));
+        Assert.Equal(-1, player.GetComponent<Animator>().GetInteger("TalkID"));
+        Assert.True(Gui.m_btnAbort.activeSelf && !Gui.m_btnConfirm.activeSelf);
+
+        StandInEngine.TapKey(KeyCode.Return);
+        Assert.True(PanelShown(dialog));
+        Press(KeyCode.Backspace);
+        Assert.False(PanelShown(dialog));
+        Assert.False(Gui.m_btnAbort.activeSelf);
+        Assert.True(CAudioManager.Instance.IsPlaying("sfx_ui_shop_back_00"));
+        Assert.True(InputManager.Instance.m_dialogOpen);
+        StandInEngine.Step(14);
+        Assert.False(InputManager.Instance.m_dialogOpen);
+
+        player.transform.position = new Vector3(-8f, 1f, 0f);
+        StandInEngine.Step(2);
+        Assert.False(dialog.gameObject.activeSelf);
+        Assert.False(opener.transform.Find("ArrowCheckpoint").gameObject.activeSelf);
+    }
+
+
+    static SaveGameData ReadSlot(int slot)
+    {
+        var data = new SaveGameData();
+        CSaveDataManager.Instance.ReadDataFromSlot("User", slot, data, (n, i, r, d) => Assert.Equal(LoadDataResult.Success, r));
+        return data;
+    }
+
+    [Fact]
+    public void TheBossHintLineMarksTheHelpUsedAndSavesPausingTheDialogOnlyTheFirstTime()
+    {
+        CDralaviaDialog dialog = null;
+        Level(() => Data.SetSaveData(new SaveGameData(), 0), () => dialog = DialogBox<CDralaviaDialog>("Hint", Vector3.zero, Line(51), Line(3)));
+
+        dialog.OpenHintDialog(2);
+        StandInEngine.Step();
+        Press(KeyCode.Return);
+        Assert.True(Data.UsedBossHelp[2]);
+        Assert.True(ReadSlot(0).m_usedBossHelp[2]);
+        Assert.True(Gui.m_autoSave.activeSelf);
+        Assert.Equal("#51#", Shown(dialog));
+        Assert.False(Gui.m_btnConfirm.activeSelf);
+        StandInEngine.Step(60);
+        Press(KeyCode.Return);
+        Assert.Equal("#51#", Shown(dialog));
+        StandInEngine.Step(10);
+        Assert.Equal("Return to the world map?", Shown(dialog));
+        Assert.True(Gui.m_btnConfirm.activeSelf);
+        Press(KeyCode.Return);
+        Assert.False(PanelShown(dialog));
+
+        StandInEngine.Step(70);
+        Assert.False(Gui.m_autoSave.activeSelf);
+        dialog.OpenHintDialog(2);
+        StandInEngine.Step();
+        Press(KeyCode.Return);
+        Assert.Equal("Return to the world map?", Shown(dialog));
+        Assert.False(Gui.m_autoSave.activeSelf);
+    }
+
+    [Fact]
+    public void TheShopDialogKeepsItsLastLineOpenAgainstConfirmAndAbortAndKeepsThePlayerStopped()
+    {
+        CDralaviaShopDialog dialog = null;
+        CDralaviaCharacterBehavior player = Level(null, () => dialog = DialogBox<CDralaviaShopDialog>("ShopDialog", Vector3.zero, Line(3), Line(4, true, true)));
+        dialog.SetDialog(dialog.m_Dialogs);
+        StandInEngine.PressKey(KeyCode.RightArrow);
+        StandInEngine.Step(10);
+        Assert.True(InputManager.Instance.m_dialogOpen);
+        float x = player.transform.position.x;
+
+        StandInEngine.TapKey(KeyCode.Return);
+        Assert.StartsWith("The game saves", Shown(dialog));
+        StandInEngine.TapKey(KeyCode.Return);
+        Assert.True(dialog.IsFinish());
+        StandInEngine.TapKey(KeyCode.Return);
+        StandInEngine.TapKey(KeyCode.Backspace);
+        StandInEngine.Step(20);
+        Assert.True(PanelShown(dialog));
+        Assert.False(dialog.IsDialogClose());
+        Assert.InRange(player.transform.position.x, x, x + 0.05f);
+    }
+
+    [Fact]
+    public void ACheckpointTriggerDialogShowsACostMessageWithItsStaticDataPriceAndAMissingPriceKeyIsReported()
+    {
+        CDralaviaCheckpointDialog dialog = null;
+        CDralaviaOpenDialog opener = null, broken = null;
+        Level(null, () =>
+        {
+            dialog = DialogBox<CDralaviaCheckpointDialog>("CheckpointDialog", Vector3.zero, Line(0, false, true, true));
+            foreach (string key in new[] { "1_1Checkpoint_3", "NoSuchPrice" })
+                LevelFixture.Build("Checkpoint " + key, key == "NoSuchPrice" ? new Vector3(15f, 1f, 0f) : new Vector3(1f, 1f, 0f), go =>
+                {
+                    go.AddComponent<BoxCollider2D>().isTrigger = true;
+                    go.GetComponent<BoxCollider2D>().size = new Vector2(3f, 2f);
+                    LevelFixture.Child(go.transform, "ArrowCheckpoint");
+                    LevelFixture.Child(go.transform, "Cost", typeof(Text));
+                    var open = go.AddComponent<CDralaviaOpenDialog>();
+                    open.m_dialogType = CDralaviaOpenDialog.DialogType.Checkpoint;
+                    open.m_Dialog = dialog;
+                    open.m_xmlCostID = key;
+                    open.m_messageIDs = new[] { 20030 };
+                    if (key == "NoSuchPrice") broken = open; else opener = open;
+                });
+        });
+        Assert.Equal("30", opener.GetComponentInChildren<Text>(true).text);
+        Assert.False(opener.transform.Find("Cost").gameObject.activeSelf);
+        Assert.Equal("0", broken.GetComponentInChildren<Text>(true).text);
+        Assert.Contains(StandInEngine.Errors, e => e.Contains("xmlCostID: NoSuchPrice"));
+
+        StandInEngine.TapKey(KeyCode.UpArrow);
+        Assert.Equal("Activate this checkpoint for 30 coins? (4)", Shown(dialog));
+    }
+
+
+    // Job 7: tutorial signs
+
+    static CDralaviaTutorial TutorialSign(Vector3 position, out CDralaviaTutorialOpen sign, out GameObject[] pictures)
+    {
+        CDralaviaTutorial tutorial = DialogBox<CDralaviaTutorial>("Tutorial", Vector3.zero, Line(3), Line(4), Line(19));
+        Transform images = LevelFixture.Child(LevelFixture.Child(tutorial.transform, "Panel_img").transform, "images").transform;
+        GameObject[] pics = { LevelFixture.Child(images, "Jump"), LevelFixture.Child(images, "Shoot") };
+        tutorial.m_tutDialogs = new[]
+        {
+            new CDralaviaTutorial.TutInfo { showImage = true, VisObject = pics[0] },
+            new CDralaviaTutorial.TutInfo(),
+            new CDralaviaTutorial.TutInfo { showImage = true, VisObject = pics[1] },
+        };
+        tutorial.gameObject.SetActive(false);
+        CDralaviaTutorialOpen open = null;
+        LevelFixture.Build("Sign", position, go =>
+        {
+            go.AddComponent<BoxCollider2D>().isTrigger = true;
+            go.GetComponent<BoxCollider2D>().size = new Vector2(3f, 2f);
+            open = go.AddComponent<CDralaviaTutorialOpen>();
+            open.m_Arrow = LevelFixture.Child(go.transform, "Arrow");
+            LevelFixture.Child(open.m_Arrow.transform, "Sprite", typeof(SpriteRenderer));
+            open.m_Arrow.SetActive(false);
+            open.m_Tutorial = tutorial;
+        });
+        sign = open;
+        pictures = pics;
+        return tutorial;
+    }
+
+    [Fact]
+    public void AtATutorialSignUpOpensTheTutorialConfirmPagesThroughItsLinesWithTheirPicturesAndTheLastLineClosesIt()
+    {
+        CDralaviaTutorial tutorial = null;
+        CDralaviaTutorialOpen sign = null;
+        GameObject[] pictures = null;
+        Level(null, () => tutorial = TutorialSign(new Vector3(1f, 1f, 0f), out sign, out pictures));
+        StandInEngine.Step();
+        Assert.True(sign.m_Arrow.activeSelf);
+        Assert.True(tutorial.gameObject.activeSelf);
+        Transform panel = tutorial.transform.Find("Panel_img");
+        Time.timeScale = 0.5f;
+
+        StandInEngine.TapKey(KeyCode.UpArrow);
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Equal("Return to the world map?", Shown(tutorial));
+        Assert.True(InputManager.Instance.m_dialogOpen);
+        Assert.True(panel.gameObject.activeSelf && pictures[0].activeSelf);
+
+        StandInEngine.TapKey(KeyCode.Return);
+        Assert.StartsWith("The game saves", Shown(tutorial));
+        Assert.False(panel.gameObject.activeSelf || pictures[0].activeSelf);
+
+        StandInEngine.TapKey(KeyCode.Return);
+        Assert.Equal("Delete this save game?", Shown(tutorial));
+        Assert.True(panel.gameObject.activeSelf && pictures[1].activeSelf);
+        Assert.False(sign.m_Arrow.GetComponentInChildren<SpriteRenderer>().enabled);
+
+        Press(KeyCode.Return);
+        Assert.False(PanelShown(tutorial) || panel.gameObject.activeSelf);
+        Assert.False(InputManager.Instance.m_dialogOpen);
+        Assert.True(sign.m_Arrow.GetComponentInChildren<SpriteRenderer>().enabled);
+        StandInEngine.Step(2);
+        Assert.True(tutorial.gameObject.activeSelf);
+        Assert.False(pictures[1].activeSelf);
+    }
+
+    [Fact]
+    public void PauseClosesAnOpenTutorialAndLeavingTheSignHidesItAndFreesTheInput()
+    {
+        CDralaviaTutorial tutorial = null;
+        CDralaviaTutorialOpen sign = null;
+        GameObject[] pictures = null;
+        CDralaviaCharacterBehavior player = Level(null, () => tutorial = TutorialSign(new Vector3(1f, 1f, 0f), out sign, out pictures));
+        StandInEngine.Step();
+        StandInEngine.TapKey(KeyCode.UpArrow);
+
+        Press(KeyCode.Escape);
+        Assert.False(tutorial.gameObject.activeSelf);
+        Assert.False(PanelShown(tutorial));
+        Assert.False(GameManager.Instance.Paused);
+
+        StandInEngine.Step(2);
+        StandInEngine.TapKey(KeyCode.UpArrow);
+        Assert.True(PanelShown(tutorial));
+        player.transform.position = new Vector3(-10f, 1f, 0f);
+        StandInEngine.Step(2);
+        Assert.False(tutorial.gameObject.activeSelf || sign.m_Arrow.activeSelf);
+        Assert.False(InputManager.Instance.m_dialogOpen);
+        Assert.False(Gui.m_btnConfirm.activeSelf);
     }
 
 }
