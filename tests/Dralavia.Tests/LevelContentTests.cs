@@ -47,6 +47,17 @@ public class LevelContentTests : GameTest
         StandInEngine.ReleaseKey(key);
     }
 
+    /// <summary>Runs frames until the sound starts, at most the given number.</summary>
+    public static bool Heard(string sound, int frames)
+    {
+        for (int i = 0; i < frames; i++)
+        {
+            StandInEngine.Step();
+            if (CAudioManager.Instance.IsPlaying(sound)) return true;
+        }
+        return false;
+    }
+
     /// <summary>Kills the player and runs the frames to its respawn.</summary>
     static void DieAndRespawn(CDralaviaCharacterBehavior player)
     {
@@ -117,11 +128,12 @@ public class LevelContentTests : GameTest
     /// Map point 1-1 as the loading step leaves it: the HUD logic runs beside the level, so that a
     /// popup logic's scene loads next to them.
     /// </summary>
-    public static CDralaviaCharacterBehavior LevelWithHudLogic(Action inScene)
+    public static CDralaviaCharacterBehavior LevelWithHudLogic(Action inScene, string point = "1-1", Action beforeLoad = null)
     {
         return Level(() =>
         {
-            Game.m_currentWorldMapPoint = "1-1";
+            Game.m_currentWorldMapPoint = point;
+            if (beforeLoad != null) beforeLoad();
             CLogicManager.Instance.AddLogic<CDralaviaHUDLoader>(new HUDLogicParams());
             StandInEngine.Step();
         }, inScene);
@@ -996,6 +1008,211 @@ public class LevelContentTests : GameTest
         Assert.False(tutorial.gameObject.activeSelf || sign.m_Arrow.activeSelf);
         Assert.False(InputManager.Instance.m_dialogOpen);
         Assert.False(Gui.m_btnConfirm.activeSelf);
+    }
+
+
+    // Job 8: NPCs
+
+    [Fact]
+    public void AtStoryProgress10PattyTurnsTheFoxTalksAfterASecondAndOnClosingAdvancesTheStoryAndFadesAway()
+    {
+        CDralaviaDialog dialog = null;
+        GameObject patty = null;
+        CDralaviaCharacterBehavior player = Level(() => Data.StoryProgress = 10, () =>
+        {
+            dialog = DialogBox<CDralaviaDialog>("PattyDialog", Vector3.zero, Line(3));
+            patty = LevelFixture.Build("Patty", new Vector3(2f, 1f, 0f), go =>
+            {
+                go.AddComponent<SpriteRenderer>();
+                go.AddComponent<CDralaviaNPCPatty>().m_dialog = dialog;
+            });
+        });
+        Assert.Equal(-1f, player.transform.localScale.x);
+        Assert.True(InputManager.Instance.m_dialogOpen);
+        Assert.False(PanelShown(dialog));
+        Assert.True(Heard("sfx_ui_shop_text_00", 70));
+        Assert.InRange(Time.time, 1f, 1.1f);
+        Assert.Equal("Return to the world map?", Shown(dialog));
+
+        StandInEngine.TapKey(KeyCode.Return);
+        Assert.Equal(11, Data.StoryProgress);
+        Assert.True(player.BehaviorState.IsOutro);
+        Image fader = Gui.m_whiteFlash.GetComponent<Image>();
+        StandInEngine.Step(60);
+        Assert.True(Gui.m_whiteFlash.activeSelf);
+        Assert.Equal(Color.black.r, fader.color.r);
+        Assert.InRange(fader.color.a, 0.4f, 0.9f);
+        StandInEngine.Step(60);
+        Assert.False(patty.GetComponent<SpriteRenderer>().enabled);
+        Assert.Equal(1f, player.transform.localScale.x);
+        StandInEngine.Step(60);
+        Assert.False(patty.activeSelf);
+        Assert.False(Gui.m_whiteFlash.activeSelf);
+        Assert.Equal(Color.white, fader.color);
+        Assert.False(player.BehaviorState.IsOutro);
+    }
+
+    [Fact]
+    public void BeforeOrAfterStoryProgress10PattyIsNotThere()
+    {
+        GameObject patty = null;
+        Level(() => Data.StoryProgress = 11, () => patty = LevelFixture.Build("Patty", Vector3.zero, go => go.AddComponent<CDralaviaNPCPatty>().m_dialog = DialogBox<CDralaviaDialog>("PattyDialog", Vector3.zero, Line(3))));
+        Assert.False(patty.activeSelf);
+        Assert.False(InputManager.Instance.m_dialogOpen);
+    }
+
+    static CDralaviaDialog.DialogInfo[] Lines(int message) { return new[] { Line(message) }; }
+
+    /// <summary>
+    /// The season tree as its level holds it: its sprite and a child, its dialog, the lines for each
+    /// story step, Patty, the fox's intro animator, the arrow burst that flies to the HUD, the witch
+    /// that replaces it and its particles.
+    /// </summary>
+    static CDralaviaNPCSeasontree SeasonTree(out CDralaviaDialog dialog)
+    {
+        CDralaviaDialog box = DialogBox<CDralaviaDialog>("TreeDialog", Vector3.zero);
+        CDralaviaNPCSeasontree tree = null;
+        LevelFixture.Build("SeasonTree", new Vector3(4f, 1f, 0f), go =>
+        {
+            go.AddComponent<SpriteRenderer>();
+            LevelFixture.Child(go.transform, "Crown", typeof(SpriteRenderer));
+            tree = go.AddComponent<CDralaviaNPCSeasontree>();
+            tree.m_dialogue = box;
+            tree.m_dialogues = new CDralaviaNPCSeasontree.Dialogues
+            {
+                m_Intro = Lines(3), m_Bark_1 = Lines(4), m_Bark_2 = Lines(19), m_Bark_3 = Lines(24), m_Bark_4 = Lines(59), m_Default = Lines(6),
+            };
+            CDralaviaNPCSeasontree.ObjectSettings settings = tree.m_objectSettings;
+            settings.m_patty = LevelFixture.Child(go.transform.parent, "Patty");
+            settings.m_patty.SetActive(false);
+            settings.m_foxIntroAnim = new RuntimeAnimatorController { name = "FoxIntro" };
+            GameObject send = LevelFixture.Prefab("ArrowSend", typeof(ParticleSystem), typeof(ParticleSystemRenderer));
+            var arrow = send.AddComponent<CDralaviaSendNewArrowToHUD>();
+            arrow.m_hudBurst = LevelFixture.Prefab("HudBurst", typeof(ParticleSystem), typeof(ParticleSystemRenderer));
+            arrow.m_sentMaterials = new[] { new Material(Shader.Find("Sprites/Default")) { name = "green" }, new Material(Shader.Find("Sprites/Default")) { name = "red" }, new Material(Shader.Find("Sprites/Default")) { name = "blue" } };
+            arrow.m_speed = 10f;
+            settings.m_sendEffect = send;
+            settings.m_hudBurstPos = LevelFixture.Child(go.transform.parent, "HudArrowPosition").transform;
+            settings.m_hudBurstPos.position = new Vector3(-4f, 6f, 0f);
+            settings.m_witchTransition = LevelFixture.Prefab("Witch");
+            LevelFixture.Child(settings.m_witchTransition.transform, "Body", typeof(Animator));
+            settings.m_particle = LevelFixture.Child(go.transform.parent, "Leaves", typeof(ParticleSystem));
+            settings.m_particle.SetActive(false);
+        });
+        dialog = box;
+        return tree;
+    }
+
+    [Fact]
+    public void TheSeasonTreesSecondBarkDialogGivesTheFireArrowWhichBurstsToTheHudAndSavesTheStoryStep()
+    {
+        CDralaviaDialog dialog = null;
+        CDralaviaNPCSeasontree tree = null;
+        CDralaviaCharacterBehavior player = Level(() =>
+        {
+            Game.m_currentWorldMapPoint = "0-2";
+            Data.SetSaveData(new SaveGameData(), 0);
+            Data.StoryProgress = 2;
+            Data.CurArrowCount = 1;
+        }, () =>
+        {
+            tree = SeasonTree(out dialog);
+            tree.transform.parent.Find("Player").GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { name = "Fox" };
+        });
+        Animator fox = player.GetComponent<Animator>();
+        Assert.Equal("Delete this save game?", Shown(dialog));
+        Assert.True(tree.m_objectSettings.m_patty.activeSelf);
+        Assert.Equal("FoxIntro", fox.runtimeAnimatorController.name);
+        Assert.True(fox.GetBool("HasBow"));
+
+        Press(KeyCode.Return);
+        Assert.False(PanelShown(dialog));
+        Assert.Equal(5, Data.StoryProgress);
+        Assert.Equal(2, Data.CurArrowCount);
+        SaveGameData saved = ReadSlot(0);
+        Assert.Equal(5, saved.StoryProgress);
+        Assert.Equal(2, saved.CurArrowCount);
+        Assert.True(CAudioManager.Instance.IsPlaying("lvl_seasonTreeJingle"));
+        Assert.False(LevelManager.Instance.EnabledWalkHurt);
+
+        StandInEngine.Step(92);
+        Assert.True(fox.GetBool("GetBow") && fox.GetBool("Wait"));
+        CDralaviaSendNewArrowToHUD burst = null;
+        for (int i = 0; i < 30 && burst == null; i++)
+        {
+            StandInEngine.Step();
+            burst = UnityEngine.Object.FindObjectOfType<CDralaviaSendNewArrowToHUD>();
+        }
+        Assert.Equal("red", burst.GetComponent<ParticleSystemRenderer>().material.name);
+        Assert.Equal(player.CenterObject.transform.position + new Vector3(0f, 1.1f, 0f), burst.transform.position);
+        StandInEngine.Step(45);
+        Assert.True(Vector3.Distance(burst.transform.position, new Vector3(-4f, 6f, 0f)) <= 0.1f);
+        Transform hudBurst = Gui.ArrowUI.transform.Find("HudBurst(Clone)");
+        Assert.True(hudBurst.GetComponent<ParticleSystem>().isPlaying);
+        Assert.StartsWith("red", hudBurst.GetComponent<ParticleSystemRenderer>().material.name);
+        StandInEngine.Step(70);
+        Assert.True(hudBurst == null);
+        Assert.Equal("red", Gui.ArrowUI.ArrowUI.sprite.name);
+        Assert.True(Gui.ArrowUI.m_arrowSelectVis.GetChild(2).gameObject.activeSelf);
+
+        StandInEngine.Step(240);
+        Assert.False(tree.m_objectSettings.m_patty.activeSelf);
+        Assert.Equal("Fox", fox.runtimeAnimatorController.name);
+        Assert.False(Gui.m_whiteFlash.activeSelf);
+        Assert.True(LevelManager.Instance.EnabledWalkHurt);
+        Assert.Empty(StandInEngine.Errors);
+    }
+
+    [Fact]
+    public void TheSeasonTreesFourthBarkTurnsItIntoTheWitchAndGoesToTheMap()
+    {
+        CDralaviaDialog dialog = null;
+        CDralaviaNPCSeasontree tree = null;
+        CDralaviaCameraManager cameras = null;
+        LevelWithHudLogic(() => { tree = SeasonTree(out dialog); cameras = LevelFixture.Cameras(); }, "0-2", () => Data.StoryProgress = 4);
+        Assert.Equal("New game", Shown(dialog));
+        Assert.False(tree.m_objectSettings.m_patty.activeSelf);
+
+        StandInEngine.TapKey(KeyCode.Return);
+        Assert.Equal(10, Data.StoryProgress);
+        Assert.True(Heard("sfx_boss_witch_thunder_00", 40));
+        Assert.True(Heard("sfx_boss_witch_rumble_00", 70));
+        Transform shaken = cameras.PostProcessor.transform;
+        StandInEngine.Step(45);
+        Assert.NotEqual(Vector3.zero, shaken.localPosition);
+        Assert.NotNull(GameObject.Find("Witch(Clone)"));
+        Assert.False(tree.GetComponent<SpriteRenderer>().enabled || tree.transform.GetChild(0).gameObject.activeSelf);
+        Assert.True(tree.m_objectSettings.m_particle.activeSelf);
+
+        for (int i = 0; i < 900 && CLogicManager.Instance.GetLogic<CDralaviaLoadingScene>() == null; i++) StandInEngine.Step();
+        Assert.NotNull(CLogicManager.Instance.GetLogic<CDralaviaLoadingScene>());
+        Assert.True(Game.m_goToMap);
+        Assert.False(CAudioManager.Instance.IsPlaying("sfx_boss_witch_rumble_00"));
+    }
+
+    [Fact]
+    public void TheSeasonTreeIntroOpensTheFirstLevelItsDefaultTalkHidesPattyAndAtTheStoryEndItIsGone()
+    {
+        CDralaviaDialog dialog = null;
+        CDralaviaNPCSeasontree tree = null;
+        Level(() => { Game.m_currentWorldMapPoint = "0-2"; Data.StoryProgress = 0; }, () => tree = SeasonTree(out dialog));
+        Assert.Equal("Return to the world map?", Shown(dialog));
+        StandInEngine.TapKey(KeyCode.Return);
+        Assert.Equal("1-1", Game.m_openNewLvl);
+        Assert.Equal(5, Data.StoryProgress);
+        Assert.Equal(0, Data.CurArrowCount);
+        StandInEngine.Step(400);
+        Assert.Null(UnityEngine.Object.FindObjectOfType<CDralaviaSendNewArrowToHUD>());
+
+        StandInEngine.Reset();
+        Level(() => Data.StoryProgress = 7, () => tree = SeasonTree(out dialog));
+        Assert.Equal("Coins", Shown(dialog));
+        Assert.False(tree.m_objectSettings.m_patty.activeSelf);
+
+        StandInEngine.Reset();
+        Level(() => Data.StoryProgress = 20, () => tree = SeasonTree(out dialog));
+        Assert.False(tree.gameObject.activeSelf);
+        Assert.False(PanelShown(dialog));
     }
 
 }
