@@ -278,8 +278,6 @@ public class CDralaviaMagicShop : CDralaviaShop
         else
         {
             bool haveIt = false;
-            // Even when every check passes, the refusal sound still plays at the end of this
-            // branch.
             ReadOnlyCollection<EPotionType> potions = CDralaviaGameDataManager.Instance.Potions;
             for (int id = 0; id < potions.Count; ++id)
             {
@@ -294,9 +292,8 @@ public class CDralaviaMagicShop : CDralaviaShop
             {
                 SetDialog(m_shopDialogues.m_haveThisPotion);
                 returnValue = false;
+                CAudioManager.Instance.PlayAndFadeIn("sfx_ui_shop_noCash_00");
             }
-
-            CAudioManager.Instance.PlayAndFadeIn("sfx_ui_shop_noCash_00");
         }
         return returnValue;
     }

@@ -1215,4 +1215,29 @@ public class LevelContentTests : GameTest
         Assert.False(PanelShown(dialog));
     }
 
+
+    // Left: coins reach the save
+
+    [Fact]
+    public void CoinsCollectedInALevelReachTheSlotWhenTheLevelSavesAndComeBackWhenThePlayMenuTakesTheSlotAgain()
+    {
+        CDralaviaCoin coin = null;
+        CDralaviaCharacterBehavior player = Level(() =>
+        {
+            new CDralaviaPlayMenu().StartGame(0, 1);
+            StandInEngine.Step();
+        }, () => coin = Coin("Coin", new Vector3(2f, 1f, 0f), false));
+        int start = Game.Points;
+
+        Touch(player, coin);
+        Game.SaveCurrentValues();
+        Assert.Equal(start + 10, ReadSlot(0).Coins);
+
+        Game.SetPoints(0);
+        Game.ReloadSaveGames();
+        new CDralaviaPlayMenu().StartGame(0);
+        Assert.Equal(start + 10, Game.Points);
+        Assert.Equal((start + 10).ToString(), Gui.PointsText.text);
+    }
+
 }

@@ -41,6 +41,7 @@ namespace DRALAVIA
         {
             m_SaveData = Data;
             m_Slot = Slot;
+            CDralaviaGameManager.GetInstance().SetPoints(Coins);
         }
 
         public void SaveDataToCurrentSlot()

@@ -356,6 +356,7 @@ namespace DRALAVIA
             }
             // The slot is saved even when there is no level info, so upgrades and coins are still
             // written.
+            CDralaviaGameDataManager.Instance.Coins = Points;
             CDralaviaGameDataManager.Instance.SaveDataToCurrentSlot();
         }
 

@@ -1,0 +1,181 @@
+using System;
+using System.Linq;
+using DRALAVIA;
+using MoreMountains.CorgiEngine;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>Issue 8: the shops, their items and the collection panel.</summary>
+public class ShopTests : GameTest
+{
+    static CDralaviaGUIManager Gui { get { return CDralaviaGUIManager.GetInstance(); } }
+    static CDralaviaGameDataManager Data { get { return CDralaviaGameDataManager.Instance; } }
+    static CDralaviaGameManager Game { get { return CDralaviaGameManager.GetInstance(); } }
+
+    static CDralaviaDialog.DialogInfo[] Say(int message, bool buttons = false)
+    {
+        return new[] { LevelContentTests.Line(message, true, buttons, buttons) };
+    }
+
+    /// <summary>
+    /// A shop area as the level holds it: the keeper's animator, the trigger with its loader and
+    /// arrow, and the shop's panel (hidden until shown) with its title, dialog, item menu, name,
+    /// price and currency texts; fill adds the shop's items to the menu.
+    /// </summary>
+    static T ShopArea<T>(Vector3 position, Action<T, Transform> fill) where T : CDralaviaShop
+    {
+        T shop = null;
+        GameObject ui = LevelFixture.Build("ShopUI", Vector3.zero, go =>
+        {
+            LevelFixture.Child(go.transform, "txt_Title");
+            shop = go.AddComponent<T>();
+            shop.m_dialogue = LevelContentTests.DialogBox<CDralaviaShopDialog>("ShopDialog", Vector3.zero);
+            shop.m_dialogue.transform.SetParent(go.transform, false);
+            shop.m_itemMenu = LevelFixture.Child(go.transform, "Items");
+            shop.m_nameTxt = LevelFixture.Child(go.transform, "Name", typeof(Text)).GetComponent<Text>();
+            shop.m_priceTxt = LevelFixture.Child(go.transform, "Price", typeof(Text)).GetComponent<Text>();
+            shop.m_currencyTxt = LevelFixture.Child(go.transform, "Currency", typeof(Text)).GetComponent<Text>();
+            fill(shop, shop.m_itemMenu.transform);
+        });
+        ui.SetActive(false);
+        LevelFixture.Build("ShopArea", position, go =>
+        {
+            var trigger = go.AddComponent<BoxCollider2D>();
+            trigger.isTrigger = true;
+            trigger.size = new Vector2(3f, 2f);
+            LevelFixture.Child(go.transform, "Keeper", typeof(Animator));
+            var loader = go.AddComponent<CDralaviaShopLoader>();
+            loader.m_ArrowObj = LevelFixture.Child(go.transform, "Arrow");
+            loader.m_ArrowObj.SetActive(false);
+            loader.m_UiShop = ui;
+        });
+        return shop;
+    }
+
+    /// <summary>A slot of a shop's menu: the item (with its animator), the price tag, and the icon and greyed icon.</summary>
+    static CDralaviaShopItem Slot(Transform menu, string slot, string item, string priceId, Action<CDralaviaShopItem> fill = null)
+    {
+        Transform parent = LevelFixture.Child(menu, slot).transform;
+        CDralaviaShopItem shopItem = LevelFixture.Child(parent, item, typeof(Animator)).AddComponent<CDralaviaShopItem>();
+        LevelFixture.Child(parent, "PriceTag", typeof(Image));
+        LevelFixture.Child(parent, "Icon", typeof(Image));
+        LevelFixture.Child(parent, "Icon_NA", typeof(Image));
+        shopItem.m_priceID = priceId;
+        shopItem.m_nameID = 17090;
+        shopItem.m_dialog = Say(800, true);
+        if (fill != null) fill(shopItem);
+        return shopItem;
+    }
+
+    static void Bottles(params EPotionType[] potions)
+    {
+        for (int i = 0; i < potions.Length; i++)
+        {
+            Data.LevelInfos[i].LevelName = "1-" + (i + 1);
+            Data.LevelInfos[i].HasBottle = Data.LevelInfos[i].BottleCollected = true;
+            Data.SetPotion(i, potions[i]);
+        }
+    }
+
+    // Job 9: magic shop
+
+    static readonly EPotionType[] Grid =
+    {
+        EPotionType.Fire, EPotionType.Ice, EPotionType.Water, EPotionType.Thunder, EPotionType.Tornado,
+        EPotionType.Comet, EPotionType.Spirit, EPotionType.Nightmare, EPotionType.Tendril,
+    };
+
+    /// <summary>The potion shop: nine potions on a 3x3 grid, the second row for two barks, the third for three and the cheat.</summary>
+    static CDralaviaMagicShop MagicShop()
+    {
+        return ShopArea<CDralaviaMagicShop>(new Vector3(1f, 1f, 0f), (shop, menu) =>
+        {
+            for (int i = 0; i < Grid.Length; i++)
+            {
+                EPotionType type = Grid[i];
+                Slot(menu, "Slot" + i, "Select_" + (i % 3) + "_" + (i / 3), "Potion" + type, item =>
+                {
+                    item.m_type = type;
+                    item.m_requirementType = i < 3 ? CDralaviaShopItem.RequirementType.none : i < 6 ? CDralaviaShopItem.RequirementType.Wasp : CDralaviaShopItem.RequirementType.Spider;
+                    item.m_available = i < 3;
+                    item.m_needCheat = i >= 6;
+                    item.m_itemFrame = item.transform.parent.Find("PriceTag").gameObject;
+                });
+            }
+            shop.m_shopDialogues = new CDralaviaMagicShop.ShopDialogues
+            {
+                m_welcome = Say(901), m_firstBottleFound = Say(902), m_noBottles = Say(903), m_outOfEmptyBottles = Say(904),
+                m_noEmptyBottles = Say(905), m_selectEmptyBottles = Say(906), m_noMoney = Say(907), m_notAvailable = Say(908),
+                m_haveThisPotion = Say(909), m_soldOut = 15001,
+            };
+        });
+    }
+
+    static string Said(CDralaviaShop shop) { return shop.m_dialogue.transform.Find("txt_Panel/txt_Message").GetComponent<Text>().text; }
+
+    static SaveGameData ReadSlot(int slot)
+    {
+        var data = new SaveGameData();
+        CSaveDataManager.Instance.ReadDataFromSlot("User", slot, data, (n, i, r, d) => Assert.Equal(LoadDataResult.Success, r));
+        return data;
+    }
+
+    /// <summary>Steps into the shop area, waits for its panel and opens the shop with Up.</summary>
+    static void EnterAndOpen()
+    {
+        StandInEngine.Step(40);
+        StandInEngine.TapKey(KeyCode.UpArrow);
+    }
+
+    [Fact]
+    public void UpOpensTheMagicShopAndInfoBuysTheSelectedPotionIntoTheEmptyBottleTakingTheCoinsAndSaving()
+    {
+        CDralaviaMagicShop shop = null;
+        LevelContentTests.Level(() =>
+        {
+            Data.SetSaveData(new SaveGameData(), 0);
+            Bottles(EPotionType.None, EPotionType.Fire);
+            Data.FirstBottleDialogueCompleted = true;
+            Game.AddPoints(250);
+        }, () => shop = MagicShop());
+        StandInEngine.Step(40);
+        Assert.True(shop.gameObject.activeSelf);
+
+        StandInEngine.TapKey(KeyCode.UpArrow);
+        Assert.True(shop.IsOpen());
+        Assert.Equal("#901#", Said(shop));
+        StandInEngine.TapKey(KeyCode.Return);
+        StandInEngine.Step();
+        Assert.Equal("Select_0_0", shop.m_itemMenu.GetComponentsInChildren<CDralaviaShopItem>().Single().name);
+        Assert.Equal("Spin attack", shop.m_nameTxt.text);
+        Assert.Equal("Sold out", shop.m_priceTxt.text);
+
+        StandInEngine.TapKey(KeyCode.RightArrow);
+        Assert.Equal("100 Coins", shop.m_priceTxt.text);
+        Assert.Equal("#800#", Said(shop));
+
+        LevelContentTests.Press(KeyCode.L);
+        Assert.Equal(150, Game.Points);
+        Assert.Equal(EPotionType.Ice, Data.GetPotion(0));
+        Assert.Equal(EPotionType.Ice, Gui.PotionUI.PlayerPotions[0]);
+        Assert.Equal("Ice", Gui.PotionUI.PotionUI.sprite.name);
+        Assert.Equal("Sold out", shop.m_priceTxt.text);
+        Assert.True(CAudioManager.Instance.IsPlaying("sfx_ui_shop_buy_00"));
+        Assert.False(CAudioManager.Instance.IsPlaying("sfx_ui_shop_noCash_00"));
+        SaveGameData saved = ReadSlot(0);
+        Assert.Equal(EPotionType.Ice, saved.Potions[0]);
+        Assert.Equal(150, saved.Coins);
+        Assert.True(Gui.m_autoSave.activeSelf);
+        Assert.False(Gui.m_btnInfo.activeSelf);
+        StandInEngine.Step(70);
+        Assert.True(Gui.m_btnInfo.activeSelf);
+
+        StandInEngine.TapKey(KeyCode.E);
+        Assert.Equal("Fire", Gui.PotionUI.PotionUI.sprite.name);
+        StandInEngine.TapKey(KeyCode.Backspace);
+        Assert.False(shop.IsOpen() || shop.m_itemMenu.activeSelf);
+        Assert.False(InputManager.Instance.m_dialogOpen);
+        Assert.Empty(StandInEngine.Errors);
+    }
+}
