@@ -105,9 +105,9 @@ public class ShopTests : GameTest
             }
             shop.m_shopDialogues = new CDralaviaMagicShop.ShopDialogues
             {
-                m_welcome = Say(901), m_firstBottleFound = Say(902), m_noBottles = Say(903), m_outOfEmptyBottles = Say(904),
-                m_noEmptyBottles = Say(905), m_selectEmptyBottles = Say(906), m_noMoney = Say(907), m_notAvailable = Say(908),
-                m_haveThisPotion = Say(909), m_soldOut = 15001,
+                m_welcome = Say(901), m_firstBottleFound = Say(902), m_noBottles = Say(903), m_outOfEmptyBottles = Say(904, true),
+                m_noEmptyBottles = Say(905, true), m_selectEmptyBottles = Say(906, true), m_noMoney = Say(907, true), m_notAvailable = Say(908, true),
+                m_haveThisPotion = Say(909, true), m_soldOut = 15001,
             };
         });
     }
@@ -178,4 +178,204 @@ public class ShopTests : GameTest
         Assert.False(InputManager.Instance.m_dialogOpen);
         Assert.Empty(StandInEngine.Errors);
     }
+
+    [Fact]
+    public void TheMagicShopRefusesWithoutAnEmptySelectedBottleTheCoinsOrWhenThePotionIsOwnedAndLocksRowsByBarks()
+    {
+        CDralaviaMagicShop shop = null;
+        LevelContentTests.Level(() =>
+        {
+            Bottles(EPotionType.Fire, EPotionType.None, EPotionType.None);
+            Data.FirstBottleDialogueCompleted = true;
+            Data.CollectedBarks[0] = true;
+            Game.AddPoints(50);
+        }, () => shop = MagicShop());
+        EnterAndOpen();
+        StandInEngine.TapKey(KeyCode.Return);
+        StandInEngine.TapKey(KeyCode.RightArrow);
+
+        LevelContentTests.Press(KeyCode.L);
+        Assert.Equal("#906#", Said(shop));
+        Assert.True(CAudioManager.Instance.IsPlaying("sfx_ui_shop_noCash_00"));
+        Assert.True(shop.m_itemMenu.GetComponentInChildren<CDralaviaShopItem>().GetComponent<Animator>().GetBool("buy"));
+        StandInEngine.Step();
+        StandInEngine.TapKey(KeyCode.E);
+        StandInEngine.TapKey(KeyCode.L);
+        Assert.Equal("#907#", Said(shop));
+
+        Game.AddPoints(500);
+        StandInEngine.TapKey(KeyCode.LeftArrow);
+        StandInEngine.TapKey(KeyCode.L);
+        Assert.Equal("#909#", Said(shop));
+
+        StandInEngine.TapKey(KeyCode.DownArrow);
+        Assert.Equal("Select_0_1", shop.m_itemMenu.GetComponentInChildren<CDralaviaShopItem>().name);
+        Assert.Equal("#908#", Said(shop));
+        Assert.Equal(string.Empty, shop.m_priceTxt.text);
+        Assert.True(shop.m_itemMenu.transform.Find("Slot3/Icon_NA").gameObject.activeSelf);
+        StandInEngine.TapKey(KeyCode.L);
+        Assert.Equal(550, Game.Points);
+        StandInEngine.TapKey(KeyCode.DownArrow);
+        Assert.Equal("Select_0_0", shop.m_itemMenu.GetComponentInChildren<CDralaviaShopItem>().name);
+        Assert.False(shop.m_itemMenu.transform.Find("Slot6").gameObject.activeSelf);
+        Assert.Equal(new[] { EPotionType.Fire, EPotionType.None, EPotionType.None }, Gui.PotionUI.PlayerPotions.Take(3));
+    }
+
+    [Fact]
+    public void WithoutBottlesTheMagicShopSaysSoAndWithTheFirstBottleItTellsOnceOfItAndWithAllBottlesFullItIsOutOfBottles()
+    {
+        CDralaviaMagicShop shop = null;
+        LevelContentTests.Level(null, () => shop = MagicShop());
+        EnterAndOpen();
+        Assert.Equal("#903#", Said(shop));
+
+        StandInEngine.Reset();
+        LevelContentTests.Level(() => Bottles(EPotionType.None), () => shop = MagicShop());
+        EnterAndOpen();
+        Assert.Equal("#901#", Said(shop));
+        StandInEngine.TapKey(KeyCode.Return);
+        Assert.Equal("#902#", Said(shop));
+        Assert.True(Data.FirstBottleDialogueCompleted);
+        StandInEngine.TapKey(KeyCode.Return);
+        StandInEngine.Step();
+        Assert.Equal("#800#", Said(shop));
+
+        StandInEngine.Reset();
+        LevelContentTests.Level(() =>
+        {
+            Bottles(EPotionType.Fire, EPotionType.Ice, EPotionType.Water, EPotionType.Comet);
+            Data.FirstBottleDialogueCompleted = Data.UnlockPotion = true;
+            Game.AddPoints(500);
+        }, () => shop = MagicShop());
+        EnterAndOpen();
+        StandInEngine.TapKey(KeyCode.Return);
+        StandInEngine.TapKey(KeyCode.UpArrow);
+        Assert.Equal("Select_0_2", shop.m_itemMenu.GetComponentInChildren<CDralaviaShopItem>().name);
+        StandInEngine.TapKey(KeyCode.DownArrow);
+        StandInEngine.TapKey(KeyCode.RightArrow);
+        StandInEngine.TapKey(KeyCode.L);
+        Assert.Equal("#904#", Said(shop));
+    }
+
+
+    // Job 10: tool shop
+
+    /// <summary>The tool shop: the heart and the mana bar under element_Items, their grey and upgrade icons, the ore price text.</summary>
+    static CDralaviaToolShop ToolShop()
+    {
+        return ShopArea<CDralaviaToolShop>(new Vector3(1f, 1f, 0f), (shop, menu) =>
+        {
+            Transform items = LevelFixture.Child(menu, "element_Items").transform;
+            Slot(items, "Heart", "HeartItem", "Heart", item => { item.m_toolWeaponType = CDralaviaShopItem.ToolWeaponType.Heart; item.m_available = true; });
+            Slot(items, "Manabar", "ManabarItem", "Manabar", item =>
+            {
+                item.m_toolWeaponType = CDralaviaShopItem.ToolWeaponType.Manabar;
+                item.m_secondPriceID = "ManabarOre";
+                item.m_available = true;
+            });
+            shop.m_secPriceValue = LevelFixture.Child(shop.transform, "OrePrice", typeof(Text)).GetComponent<Text>();
+            shop.m_manaUpgradeState = new[] { new Sprite { name = "bar1" }, new Sprite { name = "bar2" }, new Sprite { name = "bar3" } };
+            shop.m_shopDialogues = new CDralaviaToolShop.ShopDialogues
+            {
+                m_welcome = Say(901), m_noMoney = Say(907, true), m_noManaOrb = Say(910, true), m_soldOut = Say(911, true), m_soldOutID = 15001,
+            };
+        });
+    }
+
+    static void ManaOre(int count)
+    {
+        for (int i = 0; i < count; i++)
+        {
+            Data.LevelInfos[4 + i].LevelName = "2-" + (i + 1);
+            Data.LevelInfos[4 + i].ManaSource = true;
+        }
+    }
+
+    static bool Achieved(CDralaviaAchievementManager.Achievements type) { return Data.Achievements[(int)type - 1]; }
+
+    [Fact]
+    public void TheToolShopSellsHeartsUpToFiveAndTheManaBarForCoinsAndOreAtItsStaticDataPrices()
+    {
+        CDralaviaToolShop shop = null;
+        CDralaviaCharacterBehavior player = LevelContentTests.Level(() =>
+        {
+            Data.SetSaveData(new SaveGameData(), 0);
+            Data.HeartUpgrade = 3;
+            Data.ManaUpgrade = 1;
+            ManaOre(4);
+            Game.AddPoints(1000);
+        }, () => shop = ToolShop());
+        player.BehaviorParameters.MaxHealth = 200;
+        EnterAndOpen();
+        Assert.Equal("#901#", Said(shop));
+        StandInEngine.TapKey(KeyCode.Return);
+        StandInEngine.Step();
+        Assert.Equal("250", shop.m_priceTxt.text);
+
+        LevelContentTests.Press(KeyCode.L);
+        Assert.Equal(750, Game.Points);
+        Assert.Equal(4, Data.HeartUpgrade);
+        Assert.Equal(180, player.MaxHealthC);
+        Assert.Equal(180, player.HealthFox);
+        Assert.Equal(9, Gui.HealthUI.HealthSprites.Count(h => h.gameObject.activeSelf));
+        Assert.Equal("300", shop.m_priceTxt.text);
+        Assert.Equal(4, ReadSlot(0).HeartUpgrade);
+        StandInEngine.Step(70);
+        StandInEngine.TapKey(KeyCode.L);
+        Assert.Equal(5, Data.HeartUpgrade);
+        Assert.Equal(200, player.MaxHealthC);
+        Assert.Equal("Sold out", shop.m_priceTxt.text);
+        Assert.False(shop.m_currencyTxt.enabled);
+        Assert.True(Achieved(CDralaviaAchievementManager.Achievements.LongLiveTheFox));
+
+        StandInEngine.Step(70);
+        StandInEngine.TapKey(KeyCode.RightArrow);
+        Assert.Equal("250", shop.m_priceTxt.text);
+        Assert.Equal("4", shop.m_secPriceValue.text);
+        StandInEngine.TapKey(KeyCode.L);
+        Assert.Equal(2, Data.ManaUpgrade);
+        Assert.Equal(200, Game.Points);
+        Assert.Equal(250f, ((CDralaviaCharacterBehavior)Game.Player).ManaFox);
+        Assert.Equal(1.8f, CDralaviaUpgradeSeasonbar.Instance.GetComponent<RectTransform>().sizeDelta.x);
+        Assert.Equal("350", shop.m_priceTxt.text);
+        Assert.Equal("6", shop.m_secPriceValue.text);
+        Assert.Equal(2, ReadSlot(0).ManaUpgrade);
+    }
+
+    [Fact]
+    public void TheToolShopRefusesTheManaBarWithoutTheOreOrTheCoinsAndMarksWhatIsMaxedOutAsSoldOut()
+    {
+        CDralaviaToolShop shop = null;
+        CDralaviaCharacterBehavior player = LevelContentTests.Level(() =>
+        {
+            Data.HeartUpgrade = 5;
+            Data.ManaUpgrade = 2;
+            ManaOre(4);
+            Game.AddPoints(300);
+        }, () => shop = ToolShop());
+        player.BehaviorParameters.MaxHealth = 200;
+        EnterAndOpen();
+        StandInEngine.TapKey(KeyCode.Return);
+        StandInEngine.Step();
+        Assert.Equal("Sold out", shop.m_priceTxt.text);
+        Assert.True(shop.m_itemMenu.transform.Find("element_Items/Heart/Icon_NA").gameObject.activeSelf);
+        StandInEngine.TapKey(KeyCode.L);
+        Assert.Equal("#911#", Said(shop));
+
+        StandInEngine.TapKey(KeyCode.RightArrow);
+        StandInEngine.TapKey(KeyCode.L);
+        Assert.Equal("#907#", Said(shop));
+        Game.AddPoints(100);
+        StandInEngine.TapKey(KeyCode.L);
+        Assert.Equal("#910#", Said(shop));
+        ManaOre(6);
+        StandInEngine.TapKey(KeyCode.L);
+        Assert.Equal(3, Data.ManaUpgrade);
+        Assert.Equal(50, Game.Points);
+        Assert.True(Achieved(CDralaviaAchievementManager.Achievements.MaxedOut));
+        Assert.False(CDralaviaUpgradeSeasonbar.Instance.GetComponent<Image>().enabled);
+        Assert.Equal("Sold out", shop.m_priceTxt.text);
+        Assert.False(shop.m_secPriceValue.gameObject.activeSelf);
+    }
+
 }
