@@ -370,11 +370,11 @@ public class CDralaviaArmoryShop : CDralaviaShop
     {
         m_selectionObjs = new CDralaviaShopItem[2];
         m_selectionObjs[0] = m_moveItem;
-        m_selectionObjs[0].m_soldOut = CDralaviaGameDataManager.Instance.ManaUpgrade >= 3;
+        m_selectionObjs[0].m_soldOut = GetUpgrade(false) >= 3;
         m_selectionObjs[0].Refresh();
         m_selectionObjs[0].gameObject.SetActive(false);
         m_selectionObjs[1] = m_bayonetItem;
-        m_selectionObjs[1].m_soldOut = CDralaviaGameDataManager.Instance.HeartUpgrade > 4;
+        m_selectionObjs[1].m_soldOut = GetUpgrade(true) >= 3;
         m_selectionObjs[1].Refresh();
         m_selectionObjs[1].gameObject.SetActive(false);
     }

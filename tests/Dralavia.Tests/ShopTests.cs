@@ -378,4 +378,141 @@ public class ShopTests : GameTest
         Assert.False(shop.m_secPriceValue.gameObject.activeSelf);
     }
 
+
+    // Job 11: armory
+
+    static Sprite[] Sprites(string name) { return new[] { new Sprite { name = name + "1" }, new Sprite { name = name + "2" }, new Sprite { name = name + "3" } }; }
+
+    /// <summary>The armory: the bayonet and the moves under element_Items, their upgrade icons, the sold-out and grindstone texts.</summary>
+    static CDralaviaArmoryShop Armory()
+    {
+        return ShopArea<CDralaviaArmoryShop>(new Vector3(1f, 1f, 0f), (shop, menu) =>
+        {
+            Transform items = LevelFixture.Child(menu, "element_Items").transform;
+            Slot(items, "Bayonet", "BayonetItem", "Bayonet", item =>
+            {
+                item.m_toolWeaponType = CDralaviaShopItem.ToolWeaponType.Bayonet;
+                item.m_secondPriceID = "BayonetGrindstones";
+                item.m_available = true;
+            });
+            Slot(items, "Move", "MoveItem", string.Empty, item =>
+            {
+                item.m_toolWeaponType = CDralaviaShopItem.ToolWeaponType.Move;
+                item.m_dialog = new[] { Say(821, true)[0], Say(822, true)[0], Say(823, true)[0] };
+                item.m_available = true;
+            });
+            shop.m_soldOutTxt = LevelFixture.Child(shop.transform, "SoldOut", typeof(Text)).GetComponent<Text>();
+            shop.m_secPriceValue = LevelFixture.Child(shop.transform, "StonePrice", typeof(Text)).GetComponent<Text>();
+            shop.m_bayonetUpgradeState = Sprites("bayonet");
+            shop.m_bayonetGreyState = Sprites("bayonetGrey");
+            shop.m_attackUpgrades = Sprites("attack");
+            shop.m_attackGrey = Sprites("attackGrey");
+            shop.m_shopDialogues = new CDralaviaArmoryShop.ShopDialogues
+            {
+                m_welcome = Say(901), m_noMoney = Say(907, true), m_noGrindStone = Say(912, true), m_soldOut = Say(911, true), m_notAvailable = Say(908, true),
+            };
+        });
+    }
+
+    static void GrindStones(int count)
+    {
+        for (int i = 0; i < count; i++)
+        {
+            Data.LevelInfos[8 + i / 2].LevelName = "3-" + (i / 2 + 1);
+            Data.LevelInfos[8 + i / 2].GrindStones[i % 2] = true;
+        }
+    }
+
+    static bool Shown(CDralaviaShop shop, string icon) { return shop.m_itemMenu.transform.Find("element_Items/" + icon).gameObject.activeSelf; }
+
+    [Fact]
+    public void TheArmorySellsAMoveThenABayonetLevelInTurnForCoinsAndGrindstones()
+    {
+        CDralaviaArmoryShop shop = null;
+        LevelContentTests.Level(() =>
+        {
+            Data.SetSaveData(new SaveGameData(), 0);
+            GrindStones(4);
+            Game.AddPoints(1000);
+        }, () => shop = Armory());
+        EnterAndOpen();
+        StandInEngine.TapKey(KeyCode.Return);
+        StandInEngine.Step();
+        Assert.Equal("Spin attack", shop.m_nameTxt.text);
+        Assert.Equal("100", shop.m_priceTxt.text);
+        Assert.Equal("#821#", Said(shop));
+
+        LevelContentTests.Press(KeyCode.L);
+        Assert.Equal(1, Data.SpinAttack);
+        Assert.Equal(900, Game.Points);
+        Assert.Equal("Stomp attack", shop.m_nameTxt.text);
+        Assert.Equal("200", shop.m_priceTxt.text);
+        Assert.Equal("#822#", Said(shop));
+        Assert.Equal(1, ReadSlot(0).SpinAttack);
+        Assert.True(Shown(shop, "Move/Icon_NA") && Shown(shop, "Bayonet/Icon"));
+        Assert.Equal("attack2", shop.m_itemMenu.transform.Find("element_Items/Move/Icon").GetComponent<Image>().sprite.name);
+        StandInEngine.Step(70);
+        StandInEngine.TapKey(KeyCode.L);
+        Assert.Equal("#908#", Said(shop));
+        Assert.Equal(0, Data.StompAttack);
+
+        StandInEngine.TapKey(KeyCode.RightArrow);
+        Assert.Equal("200", shop.m_priceTxt.text);
+        Assert.Equal("4", shop.m_secPriceValue.text);
+        StandInEngine.TapKey(KeyCode.L);
+        Assert.Equal(1, Data.BayonetUpgrade);
+        Assert.Equal(700, Game.Points);
+        Assert.Equal(4, Data.SpentGrindStones);
+        Assert.Equal("300", shop.m_priceTxt.text);
+        Assert.Equal("8", shop.m_secPriceValue.text);
+        Assert.Equal(15, Game.BayonetDamage);
+        Assert.True(Shown(shop, "Move/Icon") && Shown(shop, "Bayonet/Icon_NA"));
+    }
+
+    [Fact]
+    public void TheArmoryShowsWhatIsSoldOutFromTheFirstDisplayRefusesWithoutGrindstonesAndTheLastUpgradesEarnTheirAchievements()
+    {
+        CDralaviaArmoryShop shop = null;
+        LevelContentTests.Level(() =>
+        {
+            Data.ManaUpgrade = 3;
+            Data.SpinAttack = Data.StompAttack = 1;
+            Data.BayonetUpgrade = 2;
+            GrindStones(8);
+            Game.AddPoints(1000);
+        }, () => shop = Armory());
+        StandInEngine.Step(40);
+        Assert.True(Shown(shop, "Move/Icon") && !Shown(shop, "Move/Icon_NA"));
+
+        StandInEngine.TapKey(KeyCode.UpArrow);
+        StandInEngine.TapKey(KeyCode.Return);
+        StandInEngine.Step();
+        Assert.Equal("Round slash", shop.m_nameTxt.text);
+        StandInEngine.TapKey(KeyCode.RightArrow);
+        Assert.Equal("12", shop.m_secPriceValue.text);
+        StandInEngine.TapKey(KeyCode.L);
+        Assert.Equal("#908#", Said(shop));
+        StandInEngine.TapKey(KeyCode.RightArrow);
+        StandInEngine.TapKey(KeyCode.L);
+        Assert.Equal(1, Data.RoundSlashAttack);
+        Assert.True(Achieved(CDralaviaAchievementManager.Achievements.SmoothMoves));
+        Assert.Equal("Sold out", shop.m_soldOutTxt.text);
+        Assert.True(shop.m_soldOutTxt.enabled && !shop.m_priceTxt.enabled);
+        Assert.True(Shown(shop, "Move/Icon_NA"));
+
+        StandInEngine.Step(70);
+        StandInEngine.TapKey(KeyCode.RightArrow);
+        StandInEngine.TapKey(KeyCode.L);
+        Assert.Equal("#912#", Said(shop));
+        GrindStones(12);
+        StandInEngine.TapKey(KeyCode.L);
+        Assert.Equal(3, Data.BayonetUpgrade);
+        Assert.True(Achieved(CDralaviaAchievementManager.Achievements.SharpThinking));
+        Assert.True(Shown(shop, "Bayonet/Icon_NA"));
+        StandInEngine.Step(70);
+        StandInEngine.TapKey(KeyCode.L);
+        Assert.Equal("#911#", Said(shop));
+        Assert.Equal(1000 - 300 - 400, Game.Points);
+    }
+
 }
