@@ -515,4 +515,150 @@ public class ShopTests : GameTest
         Assert.Equal(1000 - 300 - 400, Game.Points);
     }
 
+
+    // Job 12: shop area, items, collection panel, season bar
+
+    [Fact]
+    public void TheShopAreaGreetsThePlayerShowsThePanelAfterItsDelayKeepsItsTitleOffWhilePausedAndClosesTheShopOnLeaving()
+    {
+        CDralaviaMagicShop shop = null;
+        CDralaviaCharacterBehavior player = LevelContentTests.Level(() => Bottles(EPotionType.None), () => shop = MagicShop());
+        CDralaviaShopLoader loader = UnityEngine.Object.FindObjectOfType<CDralaviaShopLoader>();
+        Animator keeper = loader.GetComponentInChildren<Animator>();
+        Assert.True(keeper.GetBool("start") && !keeper.GetBool("end"));
+        Assert.False(loader.m_ArrowObj.activeSelf || shop.gameObject.activeSelf);
+        StandInEngine.Step(25);
+        Assert.False(shop.gameObject.activeSelf);
+        StandInEngine.Step(10);
+        Assert.True(loader.m_ArrowObj.activeSelf && shop.gameObject.activeSelf);
+        Assert.Same(shop, loader.m_shop);
+
+        StandInEngine.TapKey(KeyCode.Escape);
+        Assert.True(GameManager.Instance.Paused);
+        Assert.False(shop.transform.Find("txt_Title").gameObject.activeSelf);
+        StandInEngine.TapKey(KeyCode.Escape);
+        Assert.True(shop.transform.Find("txt_Title").gameObject.activeSelf);
+
+        StandInEngine.TapKey(KeyCode.UpArrow);
+        Assert.True(shop.IsOpen());
+        Assert.True(InputManager.Instance.m_dialogOpen);
+        player.transform.position = new Vector3(-10f, 1f, 0f);
+        StandInEngine.Step(2);
+        Assert.True(keeper.GetBool("end") && !keeper.GetBool("start"));
+        Assert.False(loader.m_ArrowObj.activeSelf || shop.gameObject.activeSelf || shop.IsOpen());
+        Assert.False(InputManager.Instance.m_dialogOpen);
+        Assert.True(shop.m_dialogue.IsDialogClose());
+    }
+
+    [Fact]
+    public void ShopItemsOpenWithTheBarksTheirPotionsNeedHideCheatOnlyPotionsAndPriceFromStaticDataWithMaximaAndMissingKeys()
+    {
+        CDralaviaShopItem wasp = null, spider = null, cheat = null, broken = null, heart = null, mana = null, move = null, bayonet = null;
+        LevelContentTests.Level(() => { Data.CollectedBarks[0] = Data.CollectedBarks[1] = true; Data.HeartUpgrade = 5; Data.ManaUpgrade = 2; }, () =>
+        {
+            Transform menu = LevelFixture.Build("Menu", Vector3.zero, go => { }).transform;
+            wasp = Slot(menu, "A", "Wasp", "PotionThunder", i => i.m_requirementType = CDralaviaShopItem.RequirementType.Wasp);
+            spider = Slot(menu, "B", "Spider", "PotionSpirit", i => i.m_requirementType = CDralaviaShopItem.RequirementType.Spider);
+            cheat = Slot(menu, "C", "Cheat", "PotionTendril", i => { i.m_requirementType = CDralaviaShopItem.RequirementType.Spider; i.m_needCheat = true; i.m_itemFrame = i.transform.parent.Find("PriceTag").gameObject; });
+            broken = Slot(menu, "D", "Broken", "PotionNoSuch");
+            heart = Slot(menu, "E", "Heart", "Heart");
+            mana = Slot(menu, "F", "Mana", "Manabar");
+            move = Slot(menu, "G", "Move", string.Empty);
+            bayonet = Slot(menu, "H", "Bayonet", "Bayonet");
+        });
+        Assert.True(wasp.m_available);
+        Assert.False(spider.m_available);
+        Assert.False(cheat.transform.parent.gameObject.activeSelf || cheat.m_itemFrame.activeSelf);
+        wasp.Refresh();
+        spider.Refresh();
+        Assert.True(wasp.transform.parent.Find("Icon").gameObject.activeSelf && !wasp.transform.parent.Find("Icon_NA").gameObject.activeSelf);
+        Assert.True(spider.transform.parent.Find("Icon_NA").gameObject.activeSelf);
+        Data.CollectedBarks[2] = true;
+        spider.Refresh();
+        Assert.True(spider.m_available && spider.transform.parent.Find("Icon").gameObject.activeSelf);
+
+        Assert.Equal(150, wasp.GetPotionPrice());
+        Assert.Equal(0, broken.GetPotionPrice());
+        Assert.Contains(StandInEngine.Errors, e => e.Contains("m_priceID: PotionNoSuch"));
+        Assert.Equal(0, heart.GetToolPrice(true));
+        Assert.Equal(350, mana.GetToolPrice(false));
+        Assert.Equal(100, move.GetArmoryPrice(false));
+        Data.SpinAttack = Data.StompAttack = Data.RoundSlashAttack = 1;
+        Assert.Equal(0, move.GetArmoryPrice(false));
+        Assert.True(move.m_soldOut);
+        Data.BayonetUpgrade = 1;
+        Assert.Equal(300, bayonet.GetArmoryPrice(true));
+        Assert.Equal("Spin attack", heart.GetName());
+        Assert.Equal("#800#", heart.GetMessage());
+    }
+
+    [Fact]
+    public void TheCollectionPanelCountsSeedsOreAndGrindstonesAndUnlocksTheBarksMovesAndBayonetLevelsOwned()
+    {
+        LevelContentTests.Level(() =>
+        {
+            Data.LevelInfos[0].LevelName = "1-2";
+            Data.LevelInfos[0].CollectedSeeds[0] = Data.LevelInfos[0].CollectedSeeds[3] = true;
+            ManaOre(3);
+            GrindStones(5);
+            Data.CollectedBarks[1] = true;
+            Data.StompAttack = 1;
+            Data.BayonetUpgrade = 2;
+        }, null);
+        Func<Transform, string, int, Transform> rows = (parent, name, count) =>
+        {
+            Transform group = LevelFixture.Child(parent, name).transform;
+            for (int i = 0; i < count; i++)
+            {
+                Transform row = LevelFixture.Child(group, name + i).transform;
+                LevelFixture.Child(row, "Count", typeof(Text));
+                LevelFixture.Child(LevelFixture.Child(row, "Frame").transform, "Lock");
+            }
+            return group;
+        };
+        CDralaviaInventory panel = null;
+        LevelFixture.Build("Inventory", Vector3.zero, go =>
+        {
+            panel = go.AddComponent<CDralaviaInventory>();
+            panel.m_currency = rows(go.transform, "Currency", 3);
+            Transform barks = rows(go.transform, "Barks", 4);
+            panel.m_barks = Enumerable.Range(0, 4).Select(i => barks.GetChild(i)).ToArray();
+            panel.m_moves = rows(go.transform, "Moves", 3);
+            panel.m_bayonet = rows(go.transform, "Bayonet", 3);
+        });
+        Func<Transform, int, bool> locked = (group, i) => group.GetChild(i).GetChild(1).GetChild(0).gameObject.activeSelf;
+        Assert.Equal(new[] { "2/40", "3/6", "5/12" }, Enumerable.Range(0, 3).Select(i => panel.m_currency.GetChild(i).GetComponentInChildren<Text>().text));
+        Assert.Equal(new[] { true, false, true, true }, panel.m_barks.Select(b => b.GetChild(1).GetChild(0).gameObject.activeSelf));
+        Assert.Equal(new[] { true, false, true }, Enumerable.Range(0, 3).Select(i => locked(panel.m_moves, i)));
+        Assert.Equal(new[] { false, false, true }, Enumerable.Range(0, 3).Select(i => locked(panel.m_bayonet, i)));
+
+        panel.gameObject.SetActive(false);
+        Data.BayonetUpgrade = 3;
+        Game.CollectSeed(5);
+        panel.gameObject.SetActive(true);
+        Assert.False(locked(panel.m_bayonet, 2));
+        Assert.Equal("3/40", panel.m_currency.GetChild(0).GetComponentInChildren<Text>().text);
+    }
+
+    [Fact]
+    public void TheSeasonBarFitsTheManaUpgradeAndForTheBonusLevelsGrowsToTheFullBar()
+    {
+        LevelContentTests.Level(() => Data.ManaUpgrade = 1, null);
+        CDralaviaUpgradeSeasonbar bar = CDralaviaUpgradeSeasonbar.Instance;
+        RectTransform rect = bar.GetComponent<RectTransform>();
+        Assert.Equal(new Vector2(1.4f, 0.25f), rect.sizeDelta);
+        Assert.Equal(0.7f, rect.localPosition.x);
+
+        bar.StartCoroutine(bar.SetNoManaBarWithAnimation());
+        StandInEngine.Step(10);
+        Assert.InRange(rect.sizeDelta.x, 1.5f, 2.3f);
+        StandInEngine.Step(60);
+        Assert.Equal(2.344f, rect.sizeDelta.x);
+        Assert.Equal(1.1874f, rect.localPosition.x);
+        Data.ManaUpgrade = 3;
+        bar.SetUpgradeBar();
+        Assert.True(bar.GetComponent<Image>().enabled);
+        Assert.Equal(2.344f, rect.sizeDelta.x);
+    }
+
 }
