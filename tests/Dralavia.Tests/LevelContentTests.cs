@@ -1240,4 +1240,91 @@ public class LevelContentTests : GameTest
         Assert.Equal((start + 10).ToString(), Gui.PointsText.text);
     }
 
+
+    // Job 13: level end by bark
+
+    static CDralaviaPickupBark Bark(Vector3 position, int id, out Image flash)
+    {
+        CDralaviaPickupBark bark = null;
+        Image image = LevelFixture.Build("Flash", Vector3.zero, go => go.AddComponent<Image>()).GetComponent<Image>();
+        CDralaviaDialog outro = DialogBox<CDralaviaDialog>("OutroDialog", Vector3.zero, Line(24));
+        LevelFixture.Build("Bark", position, go =>
+        {
+            LevelFixture.Child(go.transform, "BarkSprite", typeof(SpriteRenderer));
+            go.AddComponent<BoxCollider2D>().isTrigger = true;
+            bark = go.AddComponent<CDralaviaPickupBark>();
+            bark.m_barkID = id;
+            bark.m_flash = image;
+            bark.m_flashColor = new Color(1f, 1f, 1f, 0f);
+            bark.m_outroDialog = outro;
+            bark.Effect = LevelFixture.Prefab("BarkEffect");
+        });
+        flash = image;
+        return bark;
+    }
+
+    [Fact]
+    public void TheBarkMarksItselfCollectedSetsTheStoryStepSavesPlaysTheOutroOnTheGroundAndGoesToTheMap()
+    {
+        CDralaviaPickupBark bark = null;
+        Image flash = null;
+        CDralaviaCharacterBehavior player = Level(() =>
+        {
+            Game.m_currentWorldMapPoint = "1-3";
+            Data.SetSaveData(new SaveGameData(), 0);
+            Data.StoryProgress = 1;
+        }, () => bark = Bark(new Vector3(3f, 1f, 0f), 2, out flash));
+        Game.AddPoints(30);
+        CDralaviaSeasonManager.Instance.SwitchSeason();
+        StandInEngine.Step(100);
+
+        Touch(player, bark);
+        Assert.True(player.BehaviorState.IsOutro);
+        Assert.True(CAudioManager.Instance.IsPlaying("sfx_bark_pickup_00"));
+        Assert.True(CDralaviaSeasonManager.Instance.IsCurrentSeason(CDralaviaSeasonManager.Season.A));
+        Assert.True(Data.CollectedBarks[1]);
+        Assert.Equal(2, Data.StoryProgress);
+        SaveGameData saved = ReadSlot(0);
+        Assert.True(saved.m_Barks[1]);
+        Assert.Equal(2, saved.StoryProgress);
+        Assert.Equal(30, saved.Coins);
+        Assert.Contains(Data.LevelInfos, l => l.LevelName == "1-3" && l.LevelCompleted);
+        Assert.True(Gui.m_autoSave.activeSelf);
+        Assert.False(bark.transform.GetChild(0).gameObject.activeSelf || bark.GetComponent<Collider2D>().enabled);
+        Assert.True(bark.gameObject.activeSelf);
+
+        Assert.True(player.GetComponent<Animator>().GetBool("StartOutro"));
+        Assert.True(Heard("lvl_win", 15));
+        Assert.True(Heard("sfx_ui_shop_text_00", 30));
+        Assert.Equal("Return to the title screen?", Shown(bark.m_outroDialog));
+        StandInEngine.Step(110);
+        Assert.InRange(flash.color.a, 0.05f, 0.9f);
+        for (int i = 0; i < 200 && CLogicManager.Instance.GetLogic<CDralaviaLoadingScene>() == null; i++) StandInEngine.Step();
+        Assert.True(Game.m_goToMap);
+        Assert.NotNull(CLogicManager.Instance.GetLogic<CDralaviaLoadingScene>());
+        Assert.False(CAudioManager.Instance.IsPlaying("lvl_win"));
+        Assert.Null(Game.GetCurrentLevelInfo);
+    }
+
+    [Fact]
+    public void AfterTheStoryEndABarkKeepsTheStoryStepAndTheOutroWaitsForThePlayerToLand()
+    {
+        CDralaviaPickupBark bark = null;
+        Image flash = null;
+        CDralaviaCharacterBehavior player = Level(() => Data.StoryProgress = 20, () => bark = Bark(new Vector3(0f, 3f, 0f), 4, out flash));
+        LevelFixture.Target(bark.transform.position);
+        StandInEngine.Step(2);
+        Assert.True(bark.GetComponent<Collider2D>().enabled);
+
+        StandInEngine.PressKey(KeyCode.Space);
+        for (int i = 0; i < 60 && !Data.CollectedBarks[3]; i++) StandInEngine.Step();
+        StandInEngine.ReleaseKey(KeyCode.Space);
+        Assert.True(Data.CollectedBarks[3]);
+        Assert.Equal(20, Data.StoryProgress);
+        Assert.False(player.GetComponent<Animator>().GetBool("StartOutro"));
+        for (int i = 0; i < 120 && !player.GetComponent<CorgiController>().State.IsGrounded; i++) StandInEngine.Step();
+        StandInEngine.Step();
+        Assert.True(player.GetComponent<Animator>().GetBool("StartOutro"));
+    }
+
 }
