@@ -1327,4 +1327,138 @@ public class LevelContentTests : GameTest
         Assert.True(player.GetComponent<Animator>().GetBool("StartOutro"));
     }
 
+
+    // Job 14: level end by plank
+
+    /// <summary>What the "Reward" scene holds when it loads: its canvas root with the reward panel, its four ratings and the shooter's.</summary>
+    static void RewardScene()
+    {
+        UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) =>
+        {
+            if (scene.name != "Reward") return;
+            var canvas = new GameObject("Canvas", typeof(Canvas));
+            UnityEngine.SceneManagement.SceneManager.MoveGameObjectToScene(canvas, scene);
+            LevelFixture.Build("Reward", Vector3.zero, go =>
+            {
+                var reward = go.AddComponent<CDralaviaReward>();
+                reward.m_CoinsTxt = LevelFixture.Child(go.transform, "Coins", typeof(Text)).GetComponent<Text>();
+                foreach (string zone in new[] { "Rating", "RatingShooter" })
+                {
+                    var rating = LevelFixture.Child(go.transform, zone, typeof(RectTransform)).GetComponent<RectTransform>();
+                    for (int i = 0; i < 4; i++) LevelFixture.Child(rating, zone + i).SetActive(false);
+                    if (zone == "Rating") reward.m_RewardZone = rating; else reward.m_RewardZoneShooter = rating;
+                }
+            }, canvas.transform);
+            canvas.AddComponent<CUGuiScreen>();
+        };
+    }
+
+    /// <summary>
+    /// The end plank at x with its animator, Patty's animator in its serialized list, and its hit
+    /// zones: zone 1 in the middle, zone 2 three units to the right.
+    /// </summary>
+    static CDralaviaHitZone Plank(float zoneHeight, out Animator patty, float x = 0f)
+    {
+        CDralaviaHitZone plank = null;
+        Animator pattyAnimator = null;
+        LevelFixture.Build("Plank", new Vector3(x, 0.2f, 0f), go =>
+        {
+            go.AddComponent<Animator>();
+            plank = go.AddComponent<CDralaviaHitZone>();
+            pattyAnimator = LevelFixture.Child(go.transform, "Patty", typeof(Animator)).GetComponent<Animator>();
+            typeof(CDralaviaHitZone).GetField("m_animators", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(plank, new[] { pattyAnimator });
+            foreach (var zone in new[] { CDralaviaCheckHitZone.HitZone.Hitzone1, CDralaviaCheckHitZone.HitZone.Hitzone2 })
+            {
+                GameObject child = LevelFixture.Child(go.transform, zone.ToString(), typeof(BoxCollider2D));
+                child.transform.localPosition = new Vector3(zone == CDralaviaCheckHitZone.HitZone.Hitzone1 ? 0f : 3f, zoneHeight, 0f);
+                child.GetComponent<BoxCollider2D>().isTrigger = true;
+                child.GetComponent<BoxCollider2D>().size = new Vector2(1f, 0.4f);
+                child.AddComponent<CDralaviaCheckHitZone>().m_hitZone = zone;
+            }
+        });
+        patty = pattyAnimator;
+        return plank;
+    }
+
+    [Fact]
+    public void AJumpIntoTheFirstZoneOfThePlankLaunchesPattyPaysTwiceTheJumpRewardSavesChecksTheAchievementsAndGoesToTheMap()
+    {
+        RewardScene();
+        CDralaviaHitZone plank = null;
+        Animator patty = null;
+        CDralaviaCharacterBehavior player = LevelWithHudLogic(() => plank = Plank(2.5f, out patty), "1-2", () => Data.SetSaveData(new SaveGameData(), 0));
+        Game.AddPoints(40);
+        CDralaviaSeasonManager.Instance.SwitchSeason();
+        StandInEngine.Step(100);
+
+        StandInEngine.PressKey(KeyCode.Space);
+        bool launched = false;
+        for (int i = 0; i < 60 && !launched; i++)
+        {
+            StandInEngine.Step();
+            launched = CAudioManager.Instance.IsPlaying("sfx_char_patty_launch_00");
+        }
+        StandInEngine.ReleaseKey(KeyCode.Space);
+        Assert.True(launched);
+        Assert.True(plank.GetComponent<Animator>().GetBool("start"));
+        Assert.True(patty.GetBool("start"));
+        Assert.True(CDralaviaSeasonManager.Instance.IsCurrentSeason(CDralaviaSeasonManager.Season.A));
+        Assert.True(Game.Paused);
+        Assert.True(InputManager.Instance.m_dialogOpen);
+
+        StandInEngine.Step(62);
+        Assert.Equal(40, ReadSlot(0).Coins);
+        Assert.Contains(Data.LevelInfos, l => l.LevelName == "1-2" && l.LevelCompleted);
+        Assert.True(Data.Achievements[(int)CDralaviaAchievementManager.Achievements.FlyingHigh - 1]);
+        Assert.True(ReadSlot(0).m_achievements[(int)CDralaviaAchievementManager.Achievements.SuperFox - 1]);
+        CDralaviaReward reward = null;
+        for (int i = 0; i < 5 && reward == null; i++)
+        {
+            StandInEngine.Step();
+            reward = UnityEngine.Object.FindObjectOfType<CDralaviaReward>();
+        }
+        Assert.NotNull(CLogicManager.Instance.GetLogicBySceneName("Reward"));
+        StandInEngine.Step(50);
+        Assert.InRange(int.Parse(reward.m_CoinsTxt.text.Replace(" Coins", "")), 45, 55);
+        Assert.Equal(40, Game.Points);
+        StandInEngine.Step(60);
+        Assert.Equal("100 Coins", reward.m_CoinsTxt.text);
+        Assert.True(reward.m_RewardZone.GetChild(1).gameObject.activeSelf);
+        Assert.Equal(140, Game.Points);
+        Assert.True(Gui.m_btnConfirm.activeSelf);
+
+        StandInEngine.TapKey(KeyCode.Return);
+        Assert.False(InputManager.Instance.m_dialogOpen);
+        for (int i = 0; i < 60 && CLogicManager.Instance.GetLogic<CDralaviaLoadingScene>() == null; i++) StandInEngine.Step();
+        Assert.NotNull(CLogicManager.Instance.GetLogic<CDralaviaLoadingScene>());
+        Assert.True(Game.m_goToMap);
+        StandInEngine.Step();
+        Assert.Null(CLogicManager.Instance.GetLogicBySceneName("Reward"));
+        Assert.Null(CLogicManager.Instance.GetLogicBySceneName("HUD"));
+    }
+
+
+    [Fact]
+    public void WalkingOntoAPlankZoneCountsNothingAndADoubleJumpInTheSecondZonePaysItsRewardOnce()
+    {
+        RewardScene();
+        CDralaviaHitZone plank = null;
+        Animator patty = null;
+        CDralaviaCharacterBehavior player = LevelWithHudLogic(() => plank = Plank(0.8f, out patty, 3f));
+        StandInEngine.PressKey(KeyCode.RightArrow);
+        for (int i = 0; i < 120 && player.transform.position.x < 3f; i++) StandInEngine.Step();
+        StandInEngine.ReleaseKey(KeyCode.RightArrow);
+        Assert.True(player.transform.position.x >= 3f);
+        Assert.False(plank.GetComponent<Animator>().GetBool("start"));
+
+        plank.AddHitZone(CDralaviaCheckHitZone.HitZone.Hitzone2, true, true, false);
+        plank.AddHitZone(CDralaviaCheckHitZone.HitZone.Hitzone1, true, false, true);
+        StandInEngine.Step(70);
+        CDralaviaReward reward = UnityEngine.Object.FindObjectOfType<CDralaviaReward>();
+        StandInEngine.Step(100);
+        Assert.Equal("75 Coins", reward.m_CoinsTxt.text);
+        Assert.True(reward.m_RewardZone.GetChild(1).gameObject.activeSelf);
+        Assert.Equal(75, Game.Points);
+    }
+
 }
