@@ -1461,4 +1461,152 @@ public class LevelContentTests : GameTest
         Assert.Equal(75, Game.Points);
     }
 
+
+    // Job 15: treeling
+
+    /// <summary>The HUD's system info panel: its message text, a hidden root and the treeling prompts (plant: Confirm or Abort; too few seeds: Confirm).</summary>
+    static CDralaviaSystemInfo SystemInfo()
+    {
+        CDralaviaSystemInfo info = null;
+        LevelFixture.Build("SystemInfo", Vector3.zero, go =>
+        {
+            info = go.AddComponent<CDralaviaSystemInfo>();
+            info.m_root = LevelFixture.Child(go.transform, "Root");
+            info.m_msgText = LevelFixture.Child(info.m_root.transform, "Message", typeof(Text)).GetComponent<Text>();
+            info.m_root.SetActive(false);
+            info.m_massageInfos = new[]
+            {
+                new CDralaviaSystemInfo.MassageInfo { infoType = CDralaviaSystemInfo.InfoType.TreelingPlant, massageID = 20000, BtnConfirmID = 22, showBtnAbort = true, BtnAbortID = 20 },
+                new CDralaviaSystemInfo.MassageInfo { infoType = CDralaviaSystemInfo.InfoType.Treeling, massageID = 20010, BtnConfirmID = 22 },
+            };
+        }, Gui.transform);
+        Gui.m_systemInfoPanel = info;
+        return info;
+    }
+
+    static CDralaviaTreeling Treeling(int id, Vector3 position)
+    {
+        CDralaviaTreeling treeling = null;
+        CDralaviaDialog dialog = DialogBox<CDralaviaDialog>("TreelingDialog", Vector3.zero);
+        LevelFixture.Build("Treeling" + id, position, go =>
+        {
+            var trigger = go.AddComponent<BoxCollider2D>();
+            trigger.isTrigger = true;
+            trigger.size = new Vector2(3f, 2f);
+            LevelFixture.Child(go.transform, "Sparkle", typeof(ParticleSystem));
+            treeling = go.AddComponent<CDralaviaTreeling>();
+            treeling.m_treelingID = id;
+            treeling.m_needMagicSeeds = 10;
+            treeling.m_plant = new[] { Line(3) };
+            treeling.m_dialog = dialog;
+            treeling.m_ArrowObj = LevelFixture.Child(go.transform, "Arrow");
+            treeling.m_ArrowObj.SetActive(false);
+            treeling.m_treelingVis = go.AddComponent<SpriteRenderer>();
+            treeling.m_anim = go.AddComponent<Animator>();
+            treeling.m_leavesToShow = new[] { LevelFixture.Child(go.transform, "Leaves") };
+            treeling.m_leavesToShow[0].SetActive(false);
+            treeling.m_whiteFlash = LevelFixture.Child(go.transform, "Flash", typeof(Image)).GetComponent<Image>();
+            treeling.m_whiteFlash.color = new Color(1f, 1f, 1f, 0f);
+            treeling.m_whiteFlash.gameObject.SetActive(false);
+        });
+        return treeling;
+    }
+
+    static void Seeds(int count)
+    {
+        for (int i = 0; i < count; i++)
+        {
+            Data.LevelInfos[2 + i / 5].LevelName = "2-" + (i / 5 + 1);
+            Data.LevelInfos[2 + i / 5].CollectedSeeds[i % 5] = true;
+        }
+    }
+
+    [Fact]
+    public void UpAtAnOpenTreelingAsksToPlantItAndConfirmPlantsItSavesOpensWorldThreeAndShowsItsLeavesAndDialog()
+    {
+        CDralaviaTreeling treeling = null;
+        CDralaviaCharacterBehavior player = Level(() =>
+        {
+            Data.SetSaveData(new SaveGameData(), 0);
+            Data.StoryProgress = 5;
+            Data.CollectedBarks[0] = Data.CollectedBarks[1] = true;
+            Seeds(10);
+        }, () => treeling = Treeling(1, new Vector3(1f, 1f, 0f)));
+        CDralaviaSystemInfo info = SystemInfo();
+        StandInEngine.Step();
+        Assert.True(treeling.m_ArrowObj.activeSelf);
+        Assert.True(treeling.GetComponentInChildren<ParticleSystem>().isPlaying);
+
+        LevelContentTests.Press(KeyCode.UpArrow);
+        Assert.True(info.m_root.activeSelf);
+        Assert.Equal("Activate this checkpoint for 10 coins? (1)", info.m_msgText.text);
+        Assert.True(Gui.m_btnConfirm.activeSelf && Gui.m_btnAbort.activeSelf);
+        Assert.True(InputManager.Instance.m_dialogOpen);
+        Assert.False(treeling.m_ArrowObj.activeSelf);
+        Assert.True(CAudioManager.Instance.IsPlaying("sfx_ui_shop_text_00"));
+
+        StandInEngine.TapKey(KeyCode.Return);
+        Assert.False(info.m_root.activeSelf);
+        Assert.True(Data.PlantTreelings[1]);
+        Assert.True(ReadSlot(0).m_Treelings[1]);
+        Assert.Equal("3-1", Game.m_openNewLvl);
+        Assert.True(treeling.m_anim.GetBool("plant"));
+        Assert.False(treeling.GetComponentInChildren<ParticleSystem>().isPlaying);
+        Assert.Equal(0f, player.GetComponent<CorgiController>().Speed.x);
+
+        StandInEngine.Step(60);
+        Assert.True(treeling.m_whiteFlash.gameObject.activeSelf);
+        Assert.False(treeling.m_leavesToShow[0].activeSelf);
+        StandInEngine.Step(150);
+        Assert.True(treeling.m_leavesToShow[0].activeSelf);
+        for (int i = 0; i < 200 && !PanelShown(treeling.m_dialog); i++) StandInEngine.Step();
+        Assert.Equal("Return to the world map?", Shown(treeling.m_dialog));
+        Assert.False(treeling.m_whiteFlash.gameObject.activeSelf);
+
+        StandInEngine.TapKey(KeyCode.Return);
+        StandInEngine.TapKey(KeyCode.UpArrow);
+        Assert.False(info.m_root.activeSelf);
+    }
+
+    [Fact]
+    public void WithTooFewSeedsTheTreelingSaysSoADeclinedPlantKeepsItAndTheLastTreelingWaitsForTheStoryEnd()
+    {
+        CDralaviaTreeling treeling = null, forest = null;
+        Level(() =>
+        {
+            Data.StoryProgress = 5;
+            Data.CollectedBarks[0] = true;
+            Seeds(4);
+        }, () => { treeling = Treeling(0, new Vector3(1f, 1f, 0f)); forest = Treeling(3, new Vector3(12f, 1f, 0f)); });
+        CDralaviaSystemInfo info = SystemInfo();
+        StandInEngine.Step();
+        Assert.False(forest.m_treelingVis.enabled);
+
+        StandInEngine.TapKey(KeyCode.UpArrow);
+        Assert.Equal("Activate this checkpoint for 10 coins? (2)", info.m_msgText.text);
+        Assert.False(Gui.m_btnAbort.activeSelf);
+        StandInEngine.TapKey(KeyCode.Return);
+        Assert.False(info.m_root.activeSelf);
+        Assert.True(treeling.m_ArrowObj.activeSelf);
+        Assert.False(Data.PlantTreelings[0]);
+        StandInEngine.Step(8);
+        Assert.False(InputManager.Instance.m_dialogOpen);
+
+        Seeds(10);
+        StandInEngine.TapKey(KeyCode.UpArrow);
+        Assert.True(Gui.m_btnAbort.activeSelf);
+        StandInEngine.TapKey(KeyCode.Backspace);
+        Assert.False(Data.PlantTreelings[0]);
+        Assert.True(treeling.m_ArrowObj.activeSelf);
+        Assert.False(InputManager.Instance.m_dialogOpen);
+        Assert.Equal(string.Empty, Game.m_openNewLvl);
+
+        StandInEngine.Reset();
+        Level(() => { Data.StoryProgress = 20; Data.PlantTreelings[3] = true; }, () => forest = Treeling(3, new Vector3(1f, 1f, 0f)));
+        Assert.True(forest.m_treelingVis.enabled);
+        Assert.True(forest.m_anim.GetBool("isReady"));
+        Assert.True(forest.m_leavesToShow[0].activeSelf);
+        Assert.False(forest.m_ArrowObj.activeSelf);
+    }
+
 }
