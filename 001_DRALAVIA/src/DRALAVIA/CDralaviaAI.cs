@@ -332,7 +332,7 @@ namespace DRALAVIA
             {
 				try
 				{
-					var _health = GetComponentInChildren<CDralaviaHealthEnemy>();
+					var _health = GetComponentInChildren<CDralaviaHealthEnemy>(true);
 					if (_health != null)
 					{
                     	_health.OnStateReset();
