@@ -114,7 +114,7 @@ static class Level
         T projectile = prefab.AddComponent<T>();
         projectile.Damage = damage;
         projectile.Speed = speed;
-        projectile.CollisionMask = (1 << PlayerLayer) | (1 << Ground);
+        projectile.CollisionMask = 1 << PlayerLayer;
         return projectile;
     }
 
@@ -180,11 +180,37 @@ static class Level
         visual.AddComponent<SpriteRenderer>();
         visual.AddComponent<CDralaviaHealthEnemy>().RootGameobject = enemy;
         visual.AddComponent<CDralaviaGiveDamageToPlayer>();
+        visual.AddComponent<CDralaviaAnimationEvents>().RootGameobject = enemy;
         return enemy.AddComponent<T>();
     }
 
     public static Animator Animator(Component enemy) { return enemy.GetComponentInChildren<Animator>(true); }
     public static CDralaviaHealthEnemy Health(Component enemy) { return enemy.GetComponentInChildren<CDralaviaHealthEnemy>(true); }
+
+    /// <summary>An animation event of the enemy's animation: a message to its animated object.</summary>
+    public static void AnimationEvent(Component enemy, string name, object value = null)
+    {
+        Animator(enemy).gameObject.SendMessage(name, value);
+    }
+
+    /// <summary>The trigger that starts (or un-pauses) the enemy when the player walks into it, 4 high at x.</summary>
+    public static CDralaviaAnimationStart StartTrigger(Component enemy, float x, CDralaviaAnimationStart.StartType type)
+    {
+        GameObject trigger = Inactive("AnimationStart");
+        trigger.transform.position = new Vector3(x, 0f, 0f);
+        BoxCollider2D box = trigger.AddComponent<BoxCollider2D>();
+        box.isTrigger = true;
+        box.size = new Vector2(1f, 4f);
+        CDralaviaAnimationStart start = trigger.AddComponent<CDralaviaAnimationStart>();
+        start.WaitForEvent = true;
+        start.Type = type;
+        start.RootGameobject = enemy.gameObject;
+        start.ItemAnimator = Animator(enemy);
+        trigger.SetActive(true);
+        return start;
+    }
+
+    public static T[] All<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectsOfType<T>(); }
 
     public static void SetParameters(Animator animator, params AnimatorControllerParameter[] parameters)
     {
