@@ -57,6 +57,7 @@ static class Level
         CharacterBehavior behavior = player.AddComponent<CharacterBehavior>();
         player.SetActive(true);
         LevelManager level = new GameObject("LevelManager").AddComponent<LevelManager>();
+        level.LevelBounds = new Bounds(Vector3.zero, new Vector3(100f, 40f, 0f));
         level.m_coinPrefabsGold = Coin("CoinGold");
         level.m_coinPrefabsSilver = Coin("CoinSilver");
         level.m_coinPrefabsCopper = Coin("CoinCopper");

@@ -318,4 +318,262 @@ public class EnemyTypeTests : GameTest
         Assert.Equal(11f, crow.transform.position.x);
         Level.NoErrors();
     }
+
+    [Fact]
+    public void DeerHunterHomesOnThePlayerStopsAtAHoleAndItsAnimationShootsAnArrowOfItsProjectileDamage()
+    {
+        Level.Start(difficulty: 3);
+        Level.Floor(-10f, 2f);
+        Level.Floor(3f, 20f);
+        Level.Player(6f);
+        CDralaviaEnemyDeerHunter hunter = Level.Enemy<CDralaviaEnemyDeerHunter>(-2f, 0f, Level.Trigger("Attack"));
+        hunter.GoesRightInitially = false;
+        hunter.DoSpawn = false;
+        hunter.Speed = 2f;
+        hunter.HomingDistance = 9f;
+        hunter.AttackDistance = 1f;
+        hunter.Projectile = Level.Projectile<CDralaviaProjectileDeerHunter>(0, 8f);
+        hunter.ProjectileOffset = new Vector2(-0.5f, 0.8f);
+        hunter.gameObject.SetActive(true);
+
+        StandInEngine.Step(120);
+        Assert.True(hunter.Homing);
+        Assert.Equal(Vector2.right, hunter.GetDirection());
+        Assert.InRange(hunter.transform.position.x, 1f, 2f);
+        float x = hunter.transform.position.x;
+        StandInEngine.Step(30);
+        Assert.Equal(x, hunter.transform.position.x);
+
+        Level.AnimationEvent(hunter, "DeerHunterFireProjectile");
+        CDralaviaProjectileDeerHunter arrow = Level.All<CDralaviaProjectileDeerHunter>().Single();
+        Assert.Equal(20, arrow.Damage);
+        Assert.False(arrow.PlayerDamageAllowed);
+        Assert.Equal(x + 0.5f, arrow.transform.position.x, 3);
+        Assert.True(arrow.Direction.x > 0.9f);
+        Assert.True(Level.Played("sfx_eny_deerHunter_shoot_00"));
+        Level.NoErrors();
+    }
+
+    [Fact]
+    public void LittleDeerHunterCallerBlowsItsHornOnSeeingThePlayerAndItsHiddenScoutsComeHoming()
+    {
+        CharacterBehavior player = LevelWithPlayer(-10f);
+        CDralaviaAIWalk scout = Level.Enemy<CDralaviaAIWalk>(8f);
+        scout.DoSpawn = false;
+        scout.IdleMode = true;
+        scout.gameObject.SetActive(true);
+        CDralaviaEnemyLittleDeerHunter caller = Level.Enemy<CDralaviaEnemyLittleDeerHunter>(2f, 0f, Level.Trigger("Horn"), Level.Bool("Idle"));
+        caller.GoesRightInitially = false;
+        caller.DoSpawn = false;
+        caller.IdleMode = true;
+        caller.CallerMode = true;
+        caller.SightDistance = 5f;
+        caller.RaycastOriginOffset = new Vector2(0f, 0.5f);
+        caller.CalledEnemies = new CDralaviaAIWalk[] { scout };
+        caller.gameObject.SetActive(true);
+
+        StandInEngine.Step(30);
+        Assert.False(scout.gameObject.activeSelf);
+        Assert.Equal(0f, Level.Animator(caller).GetFloat("Horn"));
+
+        player.transform.position = new Vector3(-1f, 0f, 0f);
+        StandInEngine.Step();
+        Assert.Equal(1f, Level.Animator(caller).GetFloat("Horn"));
+        Assert.True(Level.Played("sfx_eny_horn_play_00"));
+        Assert.True(scout.gameObject.activeSelf);
+        Assert.False(scout.IdleMode);
+        Assert.Equal(2f, caller.transform.position.x);
+        Level.NoErrors();
+    }
+
+    /// <summary>The animator runs the spawn animation through and leaves it, as its Spawn parameter makes it.</summary>
+    static void PlaySpawnAnimation(Component enemy)
+    {
+        Level.Animator(enemy).Play("Spawn");
+        StandInEngine.Step();
+        Level.Animator(enemy).Play("Fly");
+        StandInEngine.Step();
+    }
+
+    [Fact]
+    public void DragonflyKilledOnItsPathComesBackAtItsStartWithItsSpawnAnimationAndFliesThePathAgain()
+    {
+        CharacterBehavior player = LevelWithPlayer(-10f);
+        CDralaviaEnemyDragonfly dragonfly = Flier<CDralaviaEnemyDragonfly>(0f, 3f, Level.Bool("Spawn"));
+        CDralaviaPathMovement path = dragonfly.gameObject.AddComponent<CDralaviaPathMovement>();
+        path.Path.Add(Vector3.zero);
+        path.Path.Add(new Vector3(4f, 0f, 0f));
+        path.Speed = 2f;
+        dragonfly.SpawnAnimationName = "Spawn";
+        dragonfly.ReSpawnTime = 1f;
+        dragonfly.gameObject.SetActive(true);
+        StandInEngine.Step(10);
+        Assert.Equal(0f, dragonfly.transform.position.x);
+        PlaySpawnAnimation(dragonfly);
+        StandInEngine.Step(58);
+        Assert.Equal(2f, dragonfly.transform.position.x, 1);
+
+        Level.Health(dragonfly).TakeDamage(100, player.gameObject, DamageType.Normal);
+        StandInEngine.Step(2);
+        Assert.False(Level.Health(dragonfly).gameObject.activeSelf);
+        Assert.False(path.enabled);
+        Assert.True(Level.StepUntil(() => Level.Health(dragonfly).gameObject.activeSelf, 70));
+        Assert.True(path.enabled);
+        Assert.Equal(new Vector3(0f, 3f, 0f), dragonfly.transform.position);
+        Assert.True(Level.Animator(dragonfly).GetBool("Spawn"));
+        StandInEngine.Step(30);
+        Assert.Equal(0f, dragonfly.transform.position.x);
+        PlaySpawnAnimation(dragonfly);
+        StandInEngine.Step(58);
+        Assert.Equal(2f, dragonfly.transform.position.x, 1);
+        Level.NoErrors();
+    }
+
+    [Fact]
+    public void ElectriceelJumpsEveryJumpRateHoversAndFallsBackButInWinterOnlyTheEnvironmentHurtsItWhileUp()
+    {
+        Level.Start();
+        Level.Floor(-10f, 0f);
+        Level.Player(-3f);
+        CDralaviaSeasonManager.Instance.SeasonB = CDralaviaSeasonManager.Season.Winter;
+        CDralaviaEnemyElectriceel eel = Flier<CDralaviaEnemyElectriceel>(2f, 0f, Level.Bool("Attack"));
+        eel.DoSpawn = false;
+        eel.JumpRate = 1f;
+        eel.JumpHeight = 3f;
+        CDralaviaGetDamage environment = Level.Health(eel).gameObject.AddComponent<CDralaviaGetDamage>();
+        environment.IsOnScreen = false;
+        eel.gameObject.SetActive(true);
+        Animator animator = Level.Animator(eel);
+
+        StandInEngine.Step(55);
+        Assert.Equal(0f, eel.transform.position.y);
+        Assert.True(Level.StepUntil(() => animator.GetBool("Attack"), 40));
+        Assert.InRange(eel.transform.position.y, 2.8f, 3.2f);
+        Assert.True(Level.Played("sfx_eny_eel_00"));
+        StandInEngine.Step(100);
+        Assert.InRange(eel.transform.position.y, 2.8f, 3.2f);
+        Assert.True(Level.StepUntil(() => eel.transform.position.y == 0f, 60));
+        Assert.False(animator.GetBool("Attack"));
+
+        GameObject ice = new GameObject("Ice") { layer = 25 };
+        ice.SetActive(false);
+        ice.transform.position = new Vector3(2f, 3f, 0f);
+        ice.AddComponent<BoxCollider2D>().size = new Vector2(2f, 2f);
+        Assert.True(Level.StepUntil(() => animator.GetBool("Attack"), 120));
+        ice.SetActive(true);
+        StandInEngine.Step(2);
+        Assert.Equal(30, Level.Health(eel).CurrentHealth);
+        ice.SetActive(false);
+        StandInEngine.Step();
+        CDralaviaSeasonManager.Instance.SetSeason(CDralaviaSeasonManager.Season.Winter);
+        ice.SetActive(true);
+        StandInEngine.Step(2);
+        Assert.True(Level.Health(eel).CurrentHealth <= 0);
+        Level.NoErrors();
+    }
+
+    [Fact]
+    public void GearspiderDropsAFallingGearAmongTheEnemiesWhenItIsKilledAndTheGearHurtsThePlayerThenGoes()
+    {
+        CharacterBehavior player = LevelWithPlayer(2f);
+        StandInEngine.Step();
+        int health = player.Health;
+        GameObject enemies = new GameObject("Enemies");
+        CDralaviaEnemyGearspider spider = Flier<CDralaviaEnemyGearspider>(2f, 5f);
+        spider.DoSpawn = false;
+        spider.gameObject.AddComponent<CDralaviaPathMovement>();
+        CDralaviaProjectileGear gear = Level.Projectile<CDralaviaProjectileGear>(0, 0f);
+        gear.GetComponent<Rigidbody2D>().isKinematic = false;
+        spider.GearProjectile = gear;
+        spider.ProjectileOffset = new Vector2(0f, -0.5f);
+        spider.gameObject.SetActive(true);
+        StandInEngine.Step(10);
+        Assert.Empty(Level.All<CDralaviaProjectileGear>());
+
+        Level.Health(spider).TakeDamage(100, player.gameObject, DamageType.Normal);
+        gear = Level.All<CDralaviaProjectileGear>().Single();
+        Assert.Same(enemies.transform, gear.transform.parent);
+        Assert.Equal(10, gear.Damage);
+        Assert.Equal(4.5f, gear.transform.position.y);
+        Assert.True(Level.StepUntil(() => player.Health < health, 80));
+        Assert.Equal(health - 10, player.Health);
+        StandInEngine.Step(150);
+        Assert.Empty(Level.All<CDralaviaProjectileGear>());
+        Assert.Equal(health - 10, player.Health);
+        Level.NoErrors();
+    }
+
+    [Fact]
+    public void GhostHomesOnThePlayerSinkingTowardsItAndShootsWithItsCry()
+    {
+        LevelWithPlayer(-1f);
+        CDralaviaEnemyGhost ghost = Flier<CDralaviaEnemyGhost>(3f, 4f, Level.Trigger("Attack"));
+        ghost.DoSpawn = false;
+        ghost.HomingDistance = 6f;
+        ghost.ShootDistance = 3f;
+        ghost.FireRate = 2f;
+        ghost.Projectile = Level.Projectile<CDralaviaProjectileCaterpillar>(10, 4f);
+        ghost.gameObject.SetActive(true);
+
+        StandInEngine.Step(2);
+        Assert.True(ghost.Homing);
+        Assert.Equal(Vector2.left, ghost.GetDirection());
+        StandInEngine.Step(60);
+        Assert.InRange(ghost.transform.position.x, 0.5f, 1.5f);
+        Assert.InRange(ghost.transform.position.y, 3f, 3.8f);
+        Assert.True(Level.StepUntil(() => Level.Played("sfx_eny_ghost_00"), 60));
+        Assert.Single(Level.All<CDralaviaProjectileCaterpillar>());
+        Level.NoErrors();
+    }
+
+    [Fact]
+    public void HornyantAttacksWithItsSoundAndItsAnimationShootsAtThePlayersMiddleWithItsProjectileDamage()
+    {
+        CharacterBehavior player = LevelWithPlayer(-2f);
+        StandInEngine.Step();
+        int health = player.Health;
+        CDralaviaEnemyHornyant ant = Level.Enemy<CDralaviaEnemyHornyant>(1f, 0f, Level.Trigger("Attack"));
+        ant.GoesRightInitially = false;
+        ant.DoSpawn = false;
+        ant.AttackDistance = 4f;
+        ant.AttackRate = 5f;
+        ant.Projectile = Level.Projectile<CDralaviaProjectileCaterpillar>(0, 1f);
+        ant.gameObject.SetActive(true);
+
+        StandInEngine.Step(2);
+        Assert.Equal(1f, Level.Animator(ant).GetFloat("Attack"));
+        Assert.True(Level.Played("sfx_eny_ant_attack_00"));
+        Level.AnimationEvent(ant, "HornyantFireProjectile");
+        CDralaviaProjectileCaterpillar shot = Level.All<CDralaviaProjectileCaterpillar>().Single();
+        Assert.Equal(1.43f, shot.transform.position.x, 3);
+        Assert.Equal(-0.43f, shot.transform.position.y, 3);
+        Assert.Equal(10, shot.Damage);
+        Assert.True(Level.StepUntil(() => player.Health < health, 60));
+        Assert.Equal(health - 10, player.Health);
+        Level.NoErrors();
+    }
+
+    [Fact]
+    public void IsopodRollsAtThePlayerWithItsSoundAndKeepsItsScaledSpeedAcrossACheckpointReset()
+    {
+        CharacterBehavior player = LevelWithPlayer(-10f, difficulty: 3);
+        CDralaviaEnemyIsopod isopod = Level.Enemy<CDralaviaEnemyIsopod>(2f, 0f, Level.Trigger("Attack"));
+        isopod.Speed = 2f;
+        isopod.GoesRightInitially = false;
+        isopod.DoSpawn = false;
+        isopod.AttackDistance = 3f;
+        isopod.gameObject.SetActive(true);
+        StandInEngine.Step(2);
+        Assert.Equal(2.4f, isopod.Speed, 3);
+        Level.ShootCheckpoint(-10f);
+        Level.KillPlayerAndRespawn();
+        Assert.Equal(2.4f, isopod.Speed, 3);
+
+        player.transform.position = new Vector3(-1f, 0f, 0f);
+        isopod.transform.position = new Vector3(2f, 0f, 0f);
+        StandInEngine.Step(2);
+        Assert.Equal(1f, Level.Animator(isopod).GetFloat("Attack"));
+        Assert.True(Level.Played("sfx_eny_isopod_roll_00"));
+        Level.NoErrors();
+    }
 }
