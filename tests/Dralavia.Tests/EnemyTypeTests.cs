@@ -576,4 +576,356 @@ public class EnemyTypeTests : GameTest
         Assert.True(Level.Played("sfx_eny_isopod_roll_00"));
         Level.NoErrors();
     }
+
+    /// <summary>A bat hanging at (0, 3) on a path to the right, shooting leaves at the player within 6.</summary>
+    static T Bat<T>() where T : CDralaviaEnemyLeavesbat
+    {
+        T bat = Flier<T>(0f, 3f, Level.Trigger("Attack"));
+        CDralaviaPathMovement path = bat.gameObject.AddComponent<CDralaviaPathMovement>();
+        path.Path.Add(Vector3.zero);
+        path.Path.Add(new Vector3(3f, 0f, 0f));
+        path.Speed = 2f;
+        bat.DoSpawn = false;
+        bat.ShootDistance = 6f;
+        bat.FireRate = 1f;
+        bat.ProjectileOffset = new Vector2(0f, -0.5f);
+        bat.Projectile = Level.Projectile<CDralaviaProjectileCaterpillar>(0, 3f);
+        return bat;
+    }
+
+    [Fact]
+    public void LeavesbatHangsIdleUntilAHitWakesItThenFliesItsPathShootingLeavesOfItsProjectileDamage()
+    {
+        CharacterBehavior player = LevelWithPlayer(-2f);
+        CDralaviaEnemyLeavesbat bat = Bat<CDralaviaEnemyLeavesbat>();
+        bat.IdleMode = true;
+        bat.gameObject.SetActive(true);
+
+        StandInEngine.Step(60);
+        Assert.Equal(new Vector3(0f, 3f, 0f), bat.transform.position);
+        Assert.Empty(Level.All<CDralaviaProjectileCaterpillar>());
+
+        Level.Health(bat).TakeDamage(10, player.gameObject, DamageType.Normal);
+        StandInEngine.Step(2);
+        Assert.False(bat.IdleMode);
+        CDralaviaProjectileCaterpillar leaf = Level.All<CDralaviaProjectileCaterpillar>().Single();
+        Assert.Equal(10, leaf.Damage);
+        Assert.Equal(2.5f, leaf.transform.position.y, 1);
+        Assert.Equal(1f, Level.Animator(bat).GetFloat("Attack"));
+        StandInEngine.Step(30);
+        Assert.InRange(bat.transform.position.x, 0.8f, 1.3f);
+        Level.NoErrors();
+    }
+
+    [Fact]
+    public void LeavesbatBWaitsHiddenBehindItsStartTriggerAndAppearsToAttackWhenThePlayerComes()
+    {
+        CharacterBehavior player = LevelWithPlayer(-8f);
+        CDralaviaEnemyLeavesbatB bat = Bat<CDralaviaEnemyLeavesbatB>();
+        bat.gameObject.SetActive(true);
+        CDralaviaAnimationStart start = Level.StartTrigger(bat, -4f, CDralaviaAnimationStart.StartType.Activate);
+        start.HideSprite = true;
+        SpriteRenderer sprite = Level.Health(bat).GetComponent<SpriteRenderer>();
+        start.ItemSpriteRenderer = sprite;
+
+        StandInEngine.Step(60);
+        Assert.False(sprite.enabled);
+        Assert.False(bat.enabled);
+        Assert.Equal(new Vector3(0f, 3f, 0f), bat.transform.position);
+        Assert.Empty(Level.All<CDralaviaProjectileCaterpillar>());
+
+        player.transform.position = new Vector3(-4f, 0f, 0f);
+        StandInEngine.Step(2);
+        Assert.True(sprite.enabled);
+        Assert.True(bat.enabled);
+        Assert.False(start.gameObject.activeSelf);
+        Assert.Single(Level.All<CDralaviaProjectileCaterpillar>());
+        StandInEngine.Step(30);
+        Assert.Equal(1f, bat.transform.position.x, 1);
+        Level.NoErrors();
+    }
+
+    [Fact]
+    public void LizardFacesThePlayerAttacksWithADelayedSoundAndIsHurtOnlyWhileItsAnimationMakesItVulnerable()
+    {
+        CharacterBehavior player = LevelWithPlayer(1.5f);
+        CDralaviaEnemyLizard lizard = Level.Enemy<CDralaviaEnemyLizard>(0f, 0f, Level.Trigger("Attack"), Level.Int("AttackType"));
+        lizard.GoesRightInitially = false;
+        lizard.DoSpawn = false;
+        lizard.AttackDistance = 2f;
+        lizard.AttackRate = 5f;
+        lizard.AttackAnimationNameA = "AttackA";
+        lizard.AttackAnimationNameB = "AttackB";
+        lizard.gameObject.SetActive(true);
+        CDralaviaHealthEnemy health = Level.Health(lizard);
+
+        StandInEngine.Step(2);
+        Assert.Equal(Vector2.right, lizard.GetDirection());
+        Assert.True(lizard.transform.localScale.x < 0f);
+        Assert.True(Level.Played("sfx_eny_lizard_scream_00"));
+        int type = Level.Animator(lizard).GetInteger("AttackType");
+        string sound = type == 0 ? "sfx_eny_lizard_shield_00" : "sfx_eny_lizard_sword_00";
+        StandInEngine.Step(25);
+        Assert.False(Level.Played(sound));
+        StandInEngine.Step(20);
+        Assert.True(Level.Played(sound));
+
+        health.TakeDamage(10, player.gameObject, DamageType.Normal);
+        Assert.Equal(30, health.CurrentHealth);
+        health.TakeDamage(5, player.gameObject, DamageType.Potion);
+        Assert.Equal(25, health.CurrentHealth);
+        Level.AnimationEvent(lizard, "LizardSetVulnerable", 1);
+        health.TakeDamage(10, player.gameObject, DamageType.Normal);
+        Assert.Equal(15, health.CurrentHealth);
+        Level.AnimationEvent(lizard, "LizardSetVulnerable", 0);
+        health.TakeDamage(10, player.gameObject, DamageType.Normal);
+        Assert.Equal(15, health.CurrentHealth);
+        Level.NoErrors();
+    }
+
+    [Fact]
+    public void MillerAttacksThePlayerInLineWithItsSoundsAndItsAnimationThrowsAHarmlessFeather()
+    {
+        CharacterBehavior player = LevelWithPlayer(-10f);
+        CDralaviaEnemyMiller miller = Level.Enemy<CDralaviaEnemyMiller>(2f, 0f, Level.Trigger("Attack"));
+        miller.GoesRightInitially = false;
+        miller.DoSpawn = false;
+        miller.Speed = 1f;
+        miller.AttackDistance = 1f;
+        miller.AttackRate = 5f;
+        miller.ProjectileOffset = new Vector2(-0.5f, 1f);
+        miller.Projectile = Level.Projectile<CDralaviaProjectileMiller>(0, 4f);
+        miller.gameObject.SetActive(true);
+
+        StandInEngine.Step(30);
+        Assert.True(miller.transform.position.x < 1.8f);
+        Assert.Equal(0f, Level.Animator(miller).GetFloat("Attack"));
+        player.transform.position = new Vector3(miller.transform.position.x - 0.5f, 3f, 0f);
+        StandInEngine.Step();
+        Assert.Equal(1f, Level.Animator(miller).GetFloat("Attack"));
+        Assert.True(Level.Played("sfx_eny_miller_start_00"));
+        StandInEngine.Step(80);
+        Assert.False(Level.Played("sfx_eny_miller_grab_00"));
+        StandInEngine.Step(12);
+        Assert.True(Level.Played("sfx_eny_miller_grab_00"));
+
+        Level.AnimationEvent(miller, "MillerFireProjectile");
+        CDralaviaProjectileMiller feather = Level.All<CDralaviaProjectileMiller>().Single();
+        Assert.Equal(10, feather.Damage);
+        Assert.False(feather.PlayerDamageAllowed);
+        Assert.True(feather.Direction.x < -0.9f);
+        Assert.True(Level.Played("sfx_eny_miller_throw_00"));
+        Level.NoErrors();
+    }
+
+    [Fact]
+    public void PlantfrogSitsIdleForTwoSecondsThenItsAnimationJumpsItForwardAndSitsItDownAgain()
+    {
+        LevelWithPlayer(-10f);
+        CDralaviaEnemyPlantfrog frog = Level.Enemy<CDralaviaEnemyPlantfrog>(0f, 0f, Level.Bool("Idle"));
+        frog.DoSpawn = false;
+        frog.IdleMode = true;
+        frog.Speed = 2f;
+        frog.JumpHeight = 2f;
+        frog.AttackDistance = 0.5f;
+        frog.gameObject.SetActive(true);
+        Animator animator = Level.Animator(frog);
+
+        StandInEngine.Step(100);
+        Assert.True(animator.GetBool("Idle"));
+        Assert.Equal(0f, frog.transform.position.x);
+        StandInEngine.Step(25);
+        Assert.False(animator.GetBool("Idle"));
+
+        Level.AnimationEvent(frog, "PlantfrogJump");
+        StandInEngine.Step(24);
+        Assert.InRange(frog.transform.position.y, 1.8f, 2.1f);
+        Assert.InRange(frog.transform.position.x, 0.7f, 1f);
+        Level.AnimationEvent(frog, "PlantfrogJumpMoveStop");
+        float x = frog.transform.position.x;
+        StandInEngine.Step(30);
+        Assert.Equal(x, frog.transform.position.x, 3);
+        Assert.Equal(0f, frog.transform.position.y, 2);
+        Level.AnimationEvent(frog, "PlantfrogJumpEnd");
+        Assert.True(animator.GetBool("Idle"));
+        StandInEngine.Step(110);
+        Assert.True(animator.GetBool("Idle"));
+        StandInEngine.Step(15);
+        Assert.False(animator.GetBool("Idle"));
+        Level.NoErrors();
+    }
+
+    [Fact]
+    public void ShamanSummonsTwoHelpersOnTheGroundWithinItsPathUpToItsLimit()
+    {
+        LevelWithPlayer(-2f);
+        GameObject enemies = new GameObject("Enemies");
+        CDralaviaAIWalk helper = Level.Enemy<CDralaviaAIWalk>(0f);
+        helper.DoSpawn = false;
+        CDralaviaEnemyShaman shaman = Flier<CDralaviaEnemyShaman>(0f, 2f);
+        shaman.DoSpawn = false;
+        shaman.ShootDistance = 6f;
+        shaman.FireRate = 1f;
+        shaman.PathLeftEnd = new Vector3(-3f, 0f, 0f);
+        shaman.PathRightEnd = new Vector3(3f, 0f, 0f);
+        shaman.SummonEnemy = helper;
+        shaman.MaxEnemySpawnCount = 2;
+        shaman.gameObject.SetActive(true);
+
+        StandInEngine.Step(2);
+        Assert.True(Level.Played("sfx_eny_shaman_00"));
+        CDralaviaAIWalk[] helpers = enemies.GetComponentsInChildren<CDralaviaAIWalk>();
+        Assert.Equal(2, helpers.Length);
+        Assert.Equal(new[] { -3f, 3f }, helpers.Select(h => h.transform.position.x).OrderBy(x => x));
+        Assert.All(helpers, h => Assert.Equal(0.2f, h.transform.position.y, 1));
+        Assert.Equal(1, Level.Health(helpers[0]).VC);
+        Assert.False(helper.gameObject.activeSelf);
+
+        StandInEngine.Step(65);
+        Assert.Equal(2, enemies.GetComponentsInChildren<CDralaviaAIWalk>().Length);
+        helpers[0].gameObject.SetActive(false);
+        StandInEngine.Step(65);
+        Assert.Equal(3, enemies.GetComponentsInChildren<CDralaviaAIWalk>(true).Length);
+        Assert.Equal(2, enemies.GetComponentsInChildren<CDralaviaAIWalk>().Length);
+        Level.NoErrors();
+    }
+
+    [Fact]
+    public void TreemanWalksAtItsOwnSpeedScaledByTheDifficultyWithItsBalancing()
+    {
+        LevelWithPlayer(-20f, difficulty: 3);
+        CDralaviaEnemyTreeman treeman = Level.Enemy<CDralaviaEnemyTreeman>(0f);
+        treeman.Speed = 5f;
+        treeman.DoSpawn = false;
+        treeman.gameObject.SetActive(true);
+
+        StandInEngine.Step(61);
+        Assert.Equal(1.2f, treeman.transform.position.x, 1);
+        Assert.Equal(30, treeman.GetComponentInChildren<CDralaviaGiveDamageToPlayer>().DamageToGive);
+        Assert.Equal(37, Level.Health(treeman).InitialHealth);
+        Level.NoErrors();
+    }
+
+    /// <summary>A tree stump at x facing left, shooting 5 far.</summary>
+    static T Stump<T>(float x) where T : CDralaviaEnemyTreestump
+    {
+        T stump = Level.Enemy<T>(x, 0f, Level.Trigger("Attack"), Level.Bool("AttackMode"));
+        stump.ShootDistance = 5f;
+        stump.FireRate = 1f;
+        stump.RaycastOriginOffset = new Vector2(0f, 0.5f);
+        stump.Projectile = Level.Projectile<CDralaviaProjectileCaterpillar>(0, 4f);
+        return stump;
+    }
+
+    [Fact]
+    public void TreestumpComesUpWhenItsRaySeesThePlayerShootsAlongItsFacingAndCanBeHurtOnlyUntilItSinks()
+    {
+        CharacterBehavior player = LevelWithPlayer(-10f);
+        CDralaviaEnemyTreestump stump = Stump<CDralaviaEnemyTreestump>(3f);
+        stump.gameObject.SetActive(true);
+        CDralaviaHealthEnemy health = Level.Health(stump);
+        Animator animator = Level.Animator(stump);
+
+        StandInEngine.Step(10);
+        health.TakeDamage(10, player.gameObject, DamageType.Normal);
+        Assert.Equal(30, health.CurrentHealth);
+        Assert.False(animator.GetBool("AttackMode"));
+
+        player.transform.position = new Vector3(0f, 0f, 0f);
+        StandInEngine.Step();
+        Assert.True(animator.GetBool("AttackMode"));
+        Assert.Equal(1f, animator.GetFloat("Attack"));
+        Assert.True(Level.Played("sfx_eny_treestump_appear_00"));
+        Level.AnimationEvent(stump, "TreestumpFireProjectile");
+        CDralaviaProjectileCaterpillar shot = Level.All<CDralaviaProjectileCaterpillar>().Single();
+        Assert.Equal(Vector2.left, shot.Direction);
+        Assert.Equal(10, shot.Damage);
+        Assert.Equal(new Vector3(2.57f, 0.07f, 0f).x, shot.transform.position.x, 3);
+        Assert.True(Level.Played("sfx_eny_treestump_shoot_00"));
+        health.TakeDamage(10, player.gameObject, DamageType.Normal);
+        Assert.Equal(20, health.CurrentHealth);
+
+        Level.AnimationEvent(stump, "TreestumpSink");
+        Assert.False(animator.GetBool("AttackMode"));
+        health.TakeDamage(10, player.gameObject, DamageType.Normal);
+        Assert.Equal(20, health.CurrentHealth);
+        Level.NoErrors();
+    }
+
+    [Fact]
+    public void TreestumpBIsDownAndInvulnerableAgainAfterACheckpointResetWithItsBalancing()
+    {
+        CharacterBehavior player = LevelWithPlayer(0f, difficulty: 1);
+        CDralaviaEnemyTreestumpB stump = Stump<CDralaviaEnemyTreestumpB>(3f);
+        stump.gameObject.SetActive(true);
+        CDralaviaHealthEnemy health = Level.Health(stump);
+        StandInEngine.Step(2);
+        Assert.True(Level.Animator(stump).GetBool("AttackMode"));
+        Assert.Equal(22, health.InitialHealth);
+        Level.ShootCheckpoint(0f);
+
+        Level.KillPlayerAndRespawn();
+        Assert.False(Level.Animator(stump).GetBool("AttackMode"));
+        health.TakeDamage(10, player.gameObject, DamageType.Normal);
+        Assert.Equal(22, health.CurrentHealth);
+        Level.NoErrors();
+    }
+
+    [Fact]
+    public void VinemanRedRisesWithItsCallWhenStartedWalksAtItsSpeedAndItsAttackSoundFollowsTheAnimation()
+    {
+        CharacterBehavior player = LevelWithPlayer(-8f);
+        CDralaviaEnemyVinemanRed vineman = Level.Enemy<CDralaviaEnemyVinemanRed>(0f, 0f, Level.Trigger("Attack"));
+        vineman.GoesRightInitially = false;
+        vineman.DoSpawn = false;
+        vineman.AttackAnimationName = "Attack";
+        vineman.gameObject.SetActive(true);
+        Level.StartTrigger(vineman, -4f, CDralaviaAnimationStart.StartType.Activate);
+        StandInEngine.Step(30);
+        Assert.Equal(0f, vineman.transform.position.x);
+
+        player.transform.position = new Vector3(-4f, 0f, 0f);
+        StandInEngine.Step();
+        Assert.True(Level.Played("sfx_eny_vineman_00"));
+        StandInEngine.Step(60);
+        Assert.Equal(1.4f, vineman.Speed, 3);
+        Assert.InRange(vineman.transform.position.x, -1.5f, -1f);
+        Assert.True(Level.StepUntil(() => Level.Animator(vineman).GetFloat("Attack") == 1f, 120));
+        Assert.InRange(vineman.transform.position.x - player.transform.position.x, 1.1f, 1.7f);
+        Level.Animator(vineman).Play("Attack");
+        StandInEngine.Step(10);
+        Assert.False(Level.Played("sfx_eny_vineman_attack_00"));
+        StandInEngine.Step(5);
+        Assert.True(Level.Played("sfx_eny_vineman_attack_00"));
+        Level.NoErrors();
+    }
+
+    [Fact]
+    public void WildhogChargesThePlayerFromIdleButOnceWokenOnlyHomesOnIt()
+    {
+        CharacterBehavior player = LevelWithPlayer(-2f);
+        CDralaviaEnemyWildhog hog = Level.Enemy<CDralaviaEnemyWildhog>(0f, 0f, Level.Trigger("Attack"));
+        hog.DoSpawn = false;
+        hog.IdleMode = true;
+        hog.Speed = 2f;
+        hog.AttackDistance = 3f;
+        hog.AttackRate = 0.5f;
+        hog.HomingDistance = 5f;
+        hog.gameObject.SetActive(true);
+        Animator animator = Level.Animator(hog);
+
+        StandInEngine.Step();
+        Assert.Equal(1f, animator.GetFloat("Attack"));
+        Assert.True(hog.IdleMode);
+        animator.ResetTrigger("Attack");
+
+        player.transform.position = new Vector3(3f, 0f, 0f);
+        Level.Health(hog).TakeDamage(10, player.gameObject, DamageType.Normal);
+        Assert.False(hog.IdleMode);
+        StandInEngine.Step(60);
+        Assert.Equal(Vector2.right, hog.GetDirection());
+        Assert.True(hog.transform.position.x > 1f);
+        Assert.Equal(0f, animator.GetFloat("Attack"));
+        Level.NoErrors();
+    }
 }

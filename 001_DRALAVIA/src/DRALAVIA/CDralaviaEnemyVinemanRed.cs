@@ -17,7 +17,7 @@ namespace DRALAVIA
 
         public override void Init()
 	    {
-	        m_initSpeed = 1.2f;
+	        if ( m_initSpeed < 0 ) m_initSpeed = 1.2f;
 	        base.Init();
 	    }
 

@@ -23,6 +23,7 @@ namespace MoreMountains.CorgiEngine
 
 		protected virtual void Start()
 		{
+			_controller = GetComponent<CDralaviaCorgiController>();
 			_directionLeft = Vector2.left;
 			_directionRight = Vector2.right;
 		}
