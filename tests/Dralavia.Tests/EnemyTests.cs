@@ -43,7 +43,12 @@ static class Level
     }
 
     /// <summary>The player (tag and layer Player) with its controller, and the level manager that finds it.</summary>
-    public static CharacterBehavior Player(float x, float y = 0f)
+    public static CharacterBehavior Player(float x, float y = 0f) { return Player<CharacterBehavior>(x, y); }
+
+    /// <summary>The player with the game's own character behaviour, where level objects look for that.</summary>
+    public static CDralaviaCharacterBehavior FoxPlayer(float x, float y = 0f) { return Player<CDralaviaCharacterBehavior>(x, y); }
+
+    static T Player<T>(float x, float y) where T : CharacterBehavior
     {
         GameObject player = Inactive("Player");
         player.tag = "Player";
@@ -53,8 +58,15 @@ static class Level
         player.GetComponent<BoxCollider2D>().offset = new Vector2(0f, 0.7f);
         player.AddComponent<Rigidbody2D>().isKinematic = true;
         CDralaviaCorgiController controller = player.AddComponent<CDralaviaCorgiController>();
-        controller.PlatformMask = 1 << Ground;
-        CharacterBehavior behavior = player.AddComponent<CharacterBehavior>();
+        controller.PlatformMask = (1 << Ground) | (1 << 18);
+        controller.OneWayPlatformMask = 1 << 20;
+        T behavior = player.AddComponent<T>();
+        CDralaviaCharacterBehavior fox = behavior as CDralaviaCharacterBehavior;
+        if (fox != null)
+        {
+            fox.DuckCollider = SizeTemplate(player, "DuckCollider", new Vector2(0.8f, 0.8f), new Vector2(0f, 0.4f));
+            fox.JumpCollider = SizeTemplate(player, "JumpCollider", new Vector2(0.8f, 1f), new Vector2(0f, 0.7f));
+        }
         player.SetActive(true);
         LevelManager level = new GameObject("LevelManager").AddComponent<LevelManager>();
         level.LevelBounds = new Bounds(Vector3.zero, new Vector3(100f, 40f, 0f));
@@ -62,6 +74,18 @@ static class Level
         level.m_coinPrefabsSilver = Coin("CoinSilver");
         level.m_coinPrefabsCopper = Coin("CoinCopper");
         return behavior;
+    }
+
+    /// <summary>A disabled box on a child, whose size and offset the player's collider takes on.</summary>
+    static BoxCollider2D SizeTemplate(GameObject player, string name, Vector2 size, Vector2 offset)
+    {
+        GameObject child = new GameObject(name);
+        child.transform.SetParent(player.transform, false);
+        BoxCollider2D box = child.AddComponent<BoxCollider2D>();
+        box.size = size;
+        box.offset = offset;
+        box.enabled = false;
+        return box;
     }
 
     /// <summary>A floor of layer 8 whose top is at y, from x0 to x1.</summary>
@@ -183,6 +207,15 @@ static class Level
         visual.AddComponent<CDralaviaGiveDamageToPlayer>();
         visual.AddComponent<CDralaviaAnimationEvents>().RootGameobject = enemy;
         return enemy.AddComponent<T>();
+    }
+
+    /// <summary>An enemy prefab: built as Enemy builds it, under the inactive prefab root.</summary>
+    public static T EnemyPrefab<T>(params AnimatorControllerParameter[] parameters) where T : CDralaviaAI
+    {
+        T enemy = Enemy<T>(0f, 0f, parameters);
+        enemy.transform.SetParent(s_Prefabs.transform);
+        enemy.gameObject.SetActive(true);
+        return enemy;
     }
 
     public static Animator Animator(Component enemy) { return enemy.GetComponentInChildren<Animator>(true); }
