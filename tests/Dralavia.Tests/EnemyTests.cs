@@ -23,6 +23,9 @@ static class Level
         CDralaviaMasterManager.Instance.AddManager<CAudioManager>("AudioManager");
         CDralaviaMasterManager.Instance.AddManager<CStaticDataManager>("StaticDataManager");
         new GameObject("GameManager").AddComponent<CDralaviaGameManager>();
+        new GameObject("InputManager").AddComponent<InputManager>();
+        new GameObject("AudioMixer").AddComponent<CDralaviaAudioMixer>().m_audioSnapshots = Array.ConvertAll(new[] { "ingame", "death" },
+            n => new UnityEngine.Audio.AudioMixerSnapshot { name = n });
         CDralaviaGameDataManager.Instance.SetSaveData(new SaveGameData { Difficulty = difficulty }, 0);
         s_Prefabs = new GameObject("Prefabs");
         s_Prefabs.SetActive(false);
@@ -57,6 +60,7 @@ static class Level
         player.AddComponent<BoxCollider2D>().size = new Vector2(0.8f, 1.4f);
         player.GetComponent<BoxCollider2D>().offset = new Vector2(0f, 0.7f);
         player.AddComponent<Rigidbody2D>().isKinematic = true;
+        player.AddComponent<Animator>();
         CDralaviaCorgiController controller = player.AddComponent<CDralaviaCorgiController>();
         controller.PlatformMask = (1 << Ground) | (1 << 18);
         controller.OneWayPlatformMask = 1 << 20;
@@ -118,7 +122,7 @@ static class Level
         bool respawned = false;
         LevelManager.Instance.OnPlayerRespawnedAtCheckpoint += () => respawned = true;
         LevelManager.Instance.KillPlayer();
-        Assert.True(StepUntil(() => respawned, 200));
+        Assert.True(StepUntil(() => respawned, 200), "no respawn: " + string.Join("\n", StandInEngine.Errors));
     }
 
     /// <summary>Runs frames until the condition holds; false if it never did.</summary>

@@ -303,4 +303,143 @@ public class LevelObjectTests : GameTest
         Assert.Equal(new Vector3(0f, 0f, 0f), GameObject.Find("Unlocked(Clone)").transform.position);
         Level.NoErrors();
     }
+
+    // Job 7: platforms
+
+    /// <summary>A platform whose ground (layer 8, 2 wide) has its top at y = 0, with its trigger box over it.</summary>
+    static T Platform<T>(string name, float x) where T : MonoBehaviour
+    {
+        GameObject platform = Level.Inactive(name);
+        platform.transform.position = new Vector3(x, -0.5f, 0f);
+        BoxCollider2D zone = platform.AddComponent<BoxCollider2D>();
+        zone.isTrigger = true;
+        zone.size = new Vector2(2f, 0.8f);
+        zone.offset = new Vector2(0f, 0.6f);
+        GameObject ground = new GameObject("Ground") { layer = Level.Ground };
+        ground.transform.SetParent(platform.transform, false);
+        ground.AddComponent<BoxCollider2D>().size = new Vector2(2f, 1f);
+        ground.AddComponent<SpriteRenderer>();
+        return platform.AddComponent<T>();
+    }
+
+    [Fact]
+    public void AFallingPlatformShakesAfterThePlayerStoodOnItThenFallsAndIsBackAtItsPlaceAfterASeasonChange()
+    {
+        Level.Start();
+        Level.Floor(4f, 10f);
+        CharacterBehavior player = Level.Player(0f, 0.01f);
+        CDralaviaFallingPlatform platform = Platform<CDralaviaFallingPlatform>("Fruit", 0f);
+        Transform shake = platform.transform.Find("Ground");
+        platform.ShakeObject = shake.gameObject;
+        platform.FallSpeed = 10f;
+        platform.gameObject.SetActive(true);
+
+        StandInEngine.Step(90);
+        player.transform.position = new Vector3(5f, 0f, 0f);
+        StandInEngine.Step(10);
+        player.transform.position = new Vector3(0f, 0.01f, 0f);
+        StandInEngine.Step(90);
+        Assert.Equal(0f, shake.localPosition.x);
+        Assert.True(Level.StepUntil(() => CAudioManager.Instance.IsPlaying("sfx_obj_fruit_shake_00"), 40));
+        StandInEngine.Step(3);
+        Assert.Equal(platform.ShakeIntensity, Mathf.Abs(shake.localPosition.x), 4);
+        Assert.Equal(-0.5f, platform.transform.position.y);
+
+        Assert.True(Level.StepUntil(() => Level.Played("sfx_obj_fruit_fall_00"), 130));
+        Assert.Equal(4, shake.GetComponent<SpriteRenderer>().sortingOrder);
+        StandInEngine.Step(30);
+        Assert.True(platform.transform.position.y < -4f);
+        Assert.True(player.transform.position.y < -1f);
+        Assert.True(Level.StepUntil(() => !platform.gameObject.activeSelf, 150));
+        Assert.Equal(-0.5f, platform.transform.position.y);
+
+        CDralaviaSeasonManager.Instance.SetSeason(CDralaviaSeasonManager.Season.B);
+        Assert.True(platform.gameObject.activeSelf);
+        Assert.Equal(0f, shake.localPosition.x);
+        Level.NoErrors();
+    }
+
+    [Fact]
+    public void AStompFromAboveBreaksTheFloorWithItsRockSoundStopsTheFallAndACheckpointResetPutsItBack()
+    {
+        Level.Start();
+        CDralaviaCharacterBehavior player = Level.FoxPlayer(0f, 0.01f);
+        CDralaviaItemBreakablePlatform floor = Platform<CDralaviaItemBreakablePlatform>("Floor", 0f);
+        floor.GroundCollider = floor.transform.Find("Ground").GetComponent<BoxCollider2D>();
+        floor.DestroyEffect = Level.Prefab("Rubble");
+        floor.StompAirHitEffect = Level.Prefab("Smoke");
+        floor.ActivateEffect = Level.Prefab("Rebuilt");
+        floor.gameObject.SetActive(true);
+        Level.ShootCheckpoint(0f);
+        GameObject slash = Level.Melee(player, CDralaviaMeleeWeapon.MeleeType.Normal);
+        GameObject stomp = Level.Melee(player, CDralaviaMeleeWeapon.MeleeType.StompAttack);
+        slash.transform.localPosition = stomp.transform.localPosition = new Vector3(0f, 0.1f, 0f);
+        StandInEngine.Step(10);
+
+        Hit(slash);
+        Assert.True(floor.gameObject.activeSelf);
+        stomp.SetActive(true);
+        StandInEngine.Step();
+        Assert.False(floor.gameObject.activeSelf);
+        Assert.False(floor.GroundCollider.gameObject.activeSelf);
+        Assert.True(Level.Played("sfx_dst_floor_rock_00"));
+        Assert.NotNull(GameObject.Find("Rubble(Clone)"));
+        Assert.NotNull(GameObject.Find("Smoke(Clone)"));
+        StandInEngine.Step(40);
+        Assert.Null(GameObject.Find("Smoke(Clone)"));
+        Assert.True(player.transform.position.y < -0.5f);
+
+        Level.KillPlayerAndRespawn();
+        Assert.True(floor.gameObject.activeSelf);
+        Assert.True(floor.GroundCollider.gameObject.activeSelf);
+        Assert.NotNull(GameObject.Find("Rebuilt(Clone)"));
+        Level.NoErrors();
+    }
+
+    [Fact]
+    public void AStompedWellLosesItsFloorOnceWithTheRockSoundAndGetsItBackOnACheckpointReset()
+    {
+        Level.Start();
+        CDralaviaCharacterBehavior player = Level.FoxPlayer(0f, 0.01f);
+        CDralaviaItemWell well = Platform<CDralaviaItemWell>("Well", 0f);
+        well.GroundCollider = well.transform.Find("Ground").GetComponent<BoxCollider2D>();
+        well.gameObject.SetActive(true);
+        Level.ShootCheckpoint(0f);
+        GameObject stomp = Level.Melee(player, CDralaviaMeleeWeapon.MeleeType.StompAttack);
+        stomp.transform.localPosition = new Vector3(0f, 0.1f, 0f);
+        StandInEngine.Step(10);
+
+        stomp.SetActive(true);
+        StandInEngine.Step();
+        Assert.True(well.gameObject.activeSelf);
+        Assert.False(well.GroundCollider.gameObject.activeSelf);
+        Assert.True(Level.Played("sfx_dst_floor_rock_00"));
+
+        Level.KillPlayerAndRespawn();
+        Assert.True(well.GroundCollider.gameObject.activeSelf);
+        Level.NoErrors();
+    }
+
+    [Fact]
+    public void AnElevatorRunsItsPathInSeasonAAndStandsStillInSeasonB()
+    {
+        LevelWithPlayer(-10f);
+        GameObject lift = Level.Inactive("Elevator");
+        CDralaviaPathMovement path = lift.AddComponent<CDralaviaPathMovement>();
+        path.Path.Add(Vector3.zero);
+        path.Path.Add(new Vector3(0f, 4f, 0f));
+        path.Speed = 2f;
+        lift.AddComponent<CDralaviaItemElevator>();
+        lift.SetActive(true);
+
+        StandInEngine.Step(30);
+        Assert.Equal(1f, lift.transform.position.y, 1);
+        CDralaviaSeasonManager.Instance.SetSeason(CDralaviaSeasonManager.Season.B);
+        StandInEngine.Step(30);
+        Assert.Equal(1f, lift.transform.position.y, 1);
+        CDralaviaSeasonManager.Instance.SetSeason(CDralaviaSeasonManager.Season.A);
+        StandInEngine.Step(30);
+        Assert.Equal(2f, lift.transform.position.y, 1);
+        Level.NoErrors();
+    }
 }

@@ -25,6 +25,7 @@ namespace DRALAVIA
 			}
 
 			CAudioManager.Instance.PlayAndFadeIn("sfx_dst_floor_rock_00");
+			m_Activated = false;
 		}
 	}
 }
