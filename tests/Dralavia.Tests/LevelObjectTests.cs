@@ -442,4 +442,51 @@ public class LevelObjectTests : GameTest
         Assert.Equal(2f, lift.transform.position.y, 1);
         Level.NoErrors();
     }
+
+    // Job 8: level items
+
+    [Fact]
+    public void LeavesFillTheirColumnToTheFloorOnlyCarryThePlayerInAutumnAndRiseWhenItLands()
+    {
+        Level.Start();
+        Level.Floor(-12f, -6f);
+        CharacterBehavior player = Level.Player(-8f);
+        CDralaviaSeasonManager.Instance.SeasonB = CDralaviaSeasonManager.Season.Autumn;
+        GameObject column = Level.Inactive("Leaves");
+        column.transform.position = new Vector3(0f, -1f, 0f);
+        GameObject template = new GameObject("Leaf") { layer = 20 };
+        template.transform.SetParent(column.transform, false);
+        template.AddComponent<BoxCollider2D>().size = new Vector2(1.5f, 0.2f);
+        template.AddComponent<Animator>();
+        CDralaviaItemLeaf leaf = template.AddComponent<CDralaviaItemLeaf>();
+        leaf.XMovement = 0f;
+        leaf.YSpeedLandingBoost = 1f;
+        leaf.YSpeedDecay = 0.5f;
+        CDralaviaItemLeavesContainer container = column.AddComponent<CDralaviaItemLeavesContainer>();
+        container.LeavesSequence = new[] { template };
+        container.EndPoint = new Vector3(0f, -8f, 0f);
+        container.TimeBetweenSequence = 4f;
+        column.SetActive(true);
+
+        StandInEngine.Step();
+        CDralaviaItemLeaf[] leaves = column.GetComponentsInChildren<CDralaviaItemLeaf>();
+        Assert.Equal(new[] { -7f, -5f, -3f, -1f }, leaves.Select(l => Mathf.Round(l.transform.position.y)).OrderBy(y => y));
+        Assert.All(leaves, l => Assert.False(l.GetComponent<Collider2D>().enabled));
+
+        CDralaviaSeasonManager.Instance.SetSeason(CDralaviaSeasonManager.Season.Autumn);
+        StandInEngine.Step();
+        Assert.All(leaves, l => Assert.True(l.GetComponent<Collider2D>().enabled));
+        CDralaviaItemLeaf ridden = leaves.OrderBy(l => l.transform.position.y).ElementAt(2);
+        player.transform.position = new Vector3(0f, ridden.transform.position.y + 0.15f, 0f);
+        StandInEngine.Step(6);
+        float landed = ridden.transform.position.y;
+        Assert.Equal(ridden.gameObject, player.GetComponent<CDralaviaCorgiController>().StandingOn);
+        StandInEngine.Step(30);
+        Assert.True(ridden.transform.position.y > landed + 0.1f);
+        Assert.Equal(ridden.transform.position.y + 0.1f, player.transform.position.y, 1);
+
+        Assert.True(Level.StepUntil(() => !ridden, 900));
+        Assert.InRange(player.transform.position.y, -9.5f, -7f);
+        Level.NoErrors();
+    }
 }

@@ -73,7 +73,7 @@ namespace DRALAVIA {
 				// Distance and YSpeed are both negative when falling, so timeToDrop is positive.
 				// For example, -20 / -0.5 = 40 s, which with a 10 s interval pre-spawns 4 leaves
 				// spaced 5 units apart.
-				float distance = EndPoint.y - _OriginalTransformPosition.y - LeavesSequence[i].transform.localPosition.y;
+				float distance = EndPoint.y - LeavesSequence[i].transform.localPosition.y;
 				float timeToDrop = distance / LeavesSequence[i].GetComponent<CDralaviaItemLeaf>().YSpeed;
 
 				int preInitCount = (int)(timeToDrop / TimeBetweenSequence);

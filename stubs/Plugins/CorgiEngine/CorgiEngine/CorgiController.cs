@@ -68,7 +68,8 @@ namespace MoreMountains.CorgiEngine
 			_newPosition = _speed * Time.deltaTime;
 			if (m_movingPlatform != null)
 			{
-				_newPosition += (Vector2)m_movingPlatform.CurrentSpeed * Time.deltaTime;
+				// the rider is carried first, so its own move is cast from where the platform took it
+				transform.Translate(m_movingPlatform.CurrentSpeed * Time.deltaTime, Space.World);
 			}
 			State.WasGroundedLastFrame = State.IsCollidingBelow;
 			if (ActiceRaycast)
