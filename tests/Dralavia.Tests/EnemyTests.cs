@@ -518,4 +518,35 @@ public class EnemyTests : GameTest
         Assert.Equal(1, health.VC);
         Level.NoErrors();
     }
+
+    [Fact]
+    public void AnEnemyPausedBehindItsStartTriggerCanBeHitThroughItsAnimatedColliderOnceStarted()
+    {
+        Level.Start();
+        Level.Floor(-20f, 20f);
+        CharacterBehavior player = Level.Player(-8f);
+        CDralaviaAIWalk enemy = Level.Enemy<CDralaviaAIWalk>(0f);
+        enemy.DoSpawn = false;
+        GameObject visual = Level.Health(enemy).gameObject;
+        visual.GetComponent<BoxCollider2D>().enabled = false;
+        visual.AddComponent<PolygonCollider2D>().points = new[] { new Vector2(-0.5f, 0f), new Vector2(0.5f, 1f) };
+        visual.GetComponent<PolygonCollider2D>().isTrigger = true;
+        visual.AddComponent<RuntimeAnimatedColliderSwitch>();
+        enemy.gameObject.SetActive(true);
+        CDralaviaAnimationStart start = Level.StartTrigger(enemy, -1f, CDralaviaAnimationStart.StartType.Pause);
+        start.PauseAnimator = true;
+        StandInEngine.Step();
+        Assert.False(visual.GetComponent<PolygonCollider2D>().enabled);
+        Assert.False(Level.Animator(enemy).enabled);
+
+        player.transform.position = new Vector3(-1f, 0f, 0f);
+        StandInEngine.Step();
+        Assert.True(Level.Animator(enemy).enabled);
+        Assert.True(visual.GetComponent<PolygonCollider2D>().enabled);
+        GameObject melee = Level.Melee(player, CDralaviaMeleeWeapon.MeleeType.Normal);
+        melee.SetActive(true);
+        StandInEngine.Step();
+        Assert.Equal(20, Level.Health(enemy).CurrentHealth);
+        Level.NoErrors();
+    }
 }

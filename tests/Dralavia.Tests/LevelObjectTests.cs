@@ -489,4 +489,115 @@ public class LevelObjectTests : GameTest
         Assert.InRange(player.transform.position.y, -9.5f, -7f);
         Level.NoErrors();
     }
+
+    [Fact]
+    public void ARotationBladeHurtsByTheEnvironmentDamageAndSeasonBFreezesItsTurnWhereSeasonATakesItUp()
+    {
+        CharacterBehavior player = LevelWithPlayer(-10f);
+        StandInEngine.Step();
+        int health = player.Health;
+        GameObject pole = Level.Inactive("Pole");
+        pole.transform.position = new Vector3(3f, 0f, 0f);
+        GameObject bladeA = new GameObject("BladeA", typeof(Animator)), bladeB = new GameObject("BladeB", typeof(Animator));
+        bladeA.transform.SetParent(pole.transform, false);
+        bladeB.transform.SetParent(pole.transform, false);
+        bladeA.AddComponent<BoxCollider2D>().isTrigger = true;
+        bladeA.AddComponent<CDralaviaGiveDamageToPlayer>();
+        CDralaviaItemRotationBlade blade = pole.AddComponent<CDralaviaItemRotationBlade>();
+        blade.BladeSeasonA = bladeA;
+        blade.BladeSeasonB = bladeB;
+        pole.SetActive(true);
+        Animator a = bladeA.GetComponent<Animator>(), b = bladeB.GetComponent<Animator>();
+
+        StandInEngine.Step(77);
+        CDralaviaSeasonManager.Instance.SetSeason(CDralaviaSeasonManager.Season.B);
+        StandInEngine.Step(30);
+        Assert.Equal(0.3f, a.GetCurrentAnimatorStateInfo(0).normalizedTime, 1);
+        Assert.Equal(0.3f, b.GetCurrentAnimatorStateInfo(0).normalizedTime, 1);
+        CDralaviaSeasonManager.Instance.SetSeason(CDralaviaSeasonManager.Season.A);
+        StandInEngine.Step(30);
+        Assert.Equal(0.8f, a.GetCurrentAnimatorStateInfo(0).normalizedTime, 1);
+
+        player.transform.position = new Vector3(3f, 0f, 0f);
+        StandInEngine.Step();
+        Assert.Equal(health - 20, player.Health);
+        Level.NoErrors();
+    }
+
+    [Fact]
+    public void ASpikeTrapGoesOffOnceWhenThePlayerStepsOnItAndOpensItsDamagingSpikesAfterItsPause()
+    {
+        CharacterBehavior player = LevelWithPlayer(-5f);
+        StandInEngine.Step();
+        int health = player.Health;
+        GameObject trap = Level.Inactive("SpikeTrap");
+        trap.transform.position = new Vector3(0f, 0f, 0f);
+        BoxCollider2D trigger = trap.AddComponent<BoxCollider2D>();
+        trigger.isTrigger = true;
+        CDralaviaItemSpikeTrap spikes = trap.AddComponent<CDralaviaItemSpikeTrap>();
+        spikes.TrapTriggerCollider = trigger;
+        spikes.TrapDamageColliderTime = 0.5f;
+        spikes.TrapFall = Spikes(trap, "Fall");
+        spikes.TrapWinter = Spikes(trap, "Winter");
+        spikes.TrapWinter.gameObject.SetActive(false);
+        trap.SetActive(true);
+        Assert.NotNull(spikes.TrapFall.GetComponent<CDralaviaGiveDamage>());
+        Assert.False(spikes.TrapFall.GetComponent<PolygonCollider2D>().enabled);
+
+        player.transform.position = Vector3.zero;
+        StandInEngine.Step();
+        Assert.True(spikes.TrapFall.enabled && spikes.TrapWinter.enabled);
+        Assert.False(trigger.enabled);
+        StandInEngine.Step(10);
+        Assert.False(spikes.TrapFall.enabled);
+        Assert.Equal(health, player.Health);
+        StandInEngine.Step(30);
+        Assert.True(spikes.TrapFall.enabled && spikes.TrapWinter.enabled);
+        Assert.True(spikes.TrapFall.GetComponent<PolygonCollider2D>().enabled);
+        Assert.Equal(health - 10, player.Health);
+
+        StandInEngine.Step(120);
+        Assert.True(spikes.TrapFall.GetComponent<PolygonCollider2D>().enabled);
+        Assert.Equal(health - 10, player.Health);
+        Level.NoErrors();
+    }
+
+    static Animator Spikes(GameObject trap, string name)
+    {
+        GameObject spikes = new GameObject(name, typeof(Animator));
+        spikes.transform.SetParent(trap.transform, false);
+        spikes.AddComponent<PolygonCollider2D>().points = new[] { new Vector2(-0.5f, 0f), new Vector2(0.5f, 0f), new Vector2(0f, 1f) };
+        spikes.GetComponent<PolygonCollider2D>().isTrigger = true;
+        spikes.AddComponent<RuntimeAnimatedColliderSwitch>();
+        return spikes.GetComponent<Animator>();
+    }
+
+    [Fact]
+    public void ATreadmillPushesThePlayerItsWayInSeasonAAndNotInSeasonB()
+    {
+        CharacterBehavior player = LevelWithPlayer(0f);
+        GameObject mill = Level.Inactive("Treadmill");
+        GameObject belt = new GameObject("Belt");
+        belt.transform.SetParent(mill.transform, false);
+        BoxCollider2D zone = belt.AddComponent<BoxCollider2D>();
+        zone.size = new Vector2(40f, 1f);
+        zone.offset = new Vector2(0f, 0.5f);
+        belt.AddComponent<SurfaceModifier>().AddedForce = new Vector2(1f, 0f);
+        mill.AddComponent<CDralaviaItemTreadmill>().DirectionRight = false;
+        mill.SetActive(true);
+        Assert.True(zone.isTrigger);
+        Assert.Equal(-1f, belt.GetComponent<SurfaceModifier>().AddedForce.x);
+
+        StandInEngine.Step(30);
+        Assert.True(player.transform.position.x < -0.5f);
+        CDralaviaSeasonManager.Instance.SetSeason(CDralaviaSeasonManager.Season.B);
+        StandInEngine.Step(10);
+        float x = player.transform.position.x;
+        StandInEngine.Step(30);
+        Assert.Equal(x, player.transform.position.x, 2);
+        CDralaviaSeasonManager.Instance.SetSeason(CDralaviaSeasonManager.Season.A);
+        StandInEngine.Step(30);
+        Assert.True(player.transform.position.x < x - 0.5f);
+        Level.NoErrors();
+    }
 }

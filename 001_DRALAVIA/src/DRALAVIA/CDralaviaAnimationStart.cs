@@ -196,7 +196,7 @@ namespace DRALAVIA
                     ItemSpriteRenderer.enabled = true;
                 }
 
-                if (HideSprite && m_ItemVisualRuntimeAnimatedColliderSwitch != null)
+                if (m_ItemVisualRuntimeAnimatedColliderSwitch != null)
                 {
                     m_ItemVisualRuntimeAnimatedColliderSwitch.enabled = true;
                 }
