@@ -600,4 +600,196 @@ public class LevelObjectTests : GameTest
         Assert.True(player.transform.position.x < x - 0.5f);
         Level.NoErrors();
     }
+
+    // Job 9: damage dealers and hazards
+
+    /// <summary>A hazard: a trigger box 1 wide at x holding the damage dealer.</summary>
+    static T Hazard<T>(string name, float x, bool colliderOn = true) where T : GiveDamageToPlayer
+    {
+        GameObject hazard = Level.Inactive(name);
+        hazard.transform.position = new Vector3(x, 0f, 0f);
+        BoxCollider2D box = hazard.AddComponent<BoxCollider2D>();
+        box.isTrigger = true;
+        box.offset = new Vector2(0f, 0.5f);
+        box.enabled = colliderOn;
+        T dealer = hazard.AddComponent<T>();
+        hazard.SetActive(true);
+        return dealer;
+    }
+
+    [Fact]
+    public void TouchDamageHurtsThePlayerAndKnocksItAwayAndUp()
+    {
+        CharacterBehavior player = LevelWithPlayer(-3f);
+        StandInEngine.Step();
+        int health = player.Health;
+        CDralaviaGiveDamageToPlayer thorns = Hazard<CDralaviaGiveDamageToPlayer>("Thorns", 0.5f);
+        thorns.DamageToGive = 20;
+
+        player.transform.position = Vector3.zero;
+        StandInEngine.Step();
+        Assert.Equal(health - 20, player.Health);
+        Vector2 speed = player.GetComponent<CDralaviaCorgiController>().Speed;
+        Assert.True(speed.x < -5f);
+        Assert.True(speed.y > 4f);
+        StandInEngine.Step(10);
+        Assert.True(player.transform.position.x < -0.5f);
+        Assert.True(player.transform.position.y > 0.3f);
+        Level.NoErrors();
+    }
+
+    [Fact]
+    public void AGiveDamageHazardHurtsEnemiesToo()
+    {
+        LevelWithPlayer(-10f);
+        CDralaviaAIWalk enemy = Level.Enemy<CDralaviaAIWalk>(3f);
+        enemy.DoSpawn = false;
+        enemy.gameObject.SetActive(true);
+        Hazard<CDralaviaGiveDamage>("Spikes", 0f).DamageToGive = 20;
+
+        enemy.transform.position = Vector3.zero;
+        StandInEngine.Step();
+        Assert.Equal(10, Level.Health(enemy).CurrentHealth);
+        Level.NoErrors();
+    }
+
+    [Fact]
+    public void ABarrierPushesThePlayerBackWithDoubleForceAsLongAsItIsInIt()
+    {
+        CharacterBehavior player = LevelWithPlayer(0f);
+        StandInEngine.Step();
+        int health = player.Health;
+        CDralaviaGiveDamageBarrier barrier = Hazard<CDralaviaGiveDamageBarrier>("Barrier", 0.3f);
+        barrier.DamageToGive = 0;
+        barrier.GetComponent<BoxCollider2D>().size = new Vector2(1f, 4f);
+
+        StandInEngine.Step(2);
+        Assert.True(player.GetComponent<CDralaviaCorgiController>().Speed.x < -15f);
+        Assert.True(Level.StepUntil(() => player.transform.position.x < -1f, 20));
+        Assert.Equal(health, player.Health);
+        Level.NoErrors();
+    }
+
+    [Fact]
+    public void AFireColumnHurtsThePlayerAndBurnsArrowsButIsOutInSeasonB()
+    {
+        CharacterBehavior player = LevelWithPlayer(-3f);
+        StandInEngine.Step();
+        int health = player.Health;
+        Hazard<CDralaviaFireCollumn>("FireColumn", 0f).DamageToGive = 20;
+
+        SimpleProjectile arrow = Object.Instantiate(Level.Projectile<SimpleProjectile>(10, 10f), new Vector3(-2f, 0.5f, 0f), Quaternion.identity);
+        arrow.Initialize(player.gameObject, Vector2.right, Vector2.zero);
+        StandInEngine.Step(10);
+        Assert.False(arrow);
+        player.transform.position = Vector3.zero;
+        StandInEngine.Step();
+        Assert.Equal(health - 20, player.Health);
+
+        CDralaviaSeasonManager.Instance.SetSeason(CDralaviaSeasonManager.Season.B);
+        player.transform.position = new Vector3(-3f, 0f, 0f);
+        StandInEngine.Step(5);
+        player.transform.position = Vector3.zero;
+        arrow = Object.Instantiate(Level.Projectile<SimpleProjectile>(10, 10f), new Vector3(-2f, 0.5f, 0f), Quaternion.identity);
+        arrow.Initialize(player.gameObject, Vector2.right, Vector2.zero);
+        StandInEngine.Step(10);
+        Assert.True(arrow);
+        Assert.Equal(health - 20, player.Health);
+        Level.NoErrors();
+    }
+
+    [Fact]
+    public void AThundercloudStrikesWithTheLowEnemyDamageOnlyInSeasonB()
+    {
+        CharacterBehavior player = LevelWithPlayer(-3f);
+        StandInEngine.Step();
+        int health = player.Health;
+        CDralaviaThundercloud cloud = Hazard<CDralaviaThundercloud>("Thundercloud", 0f, colliderOn: false);
+        Assert.Equal(10, cloud.DamageToGive);
+
+        player.transform.position = Vector3.zero;
+        StandInEngine.Step(5);
+        Assert.Equal(health, player.Health);
+        CDralaviaSeasonManager.Instance.SetSeason(CDralaviaSeasonManager.Season.B);
+        StandInEngine.Step();
+        Assert.Equal(health - 10, player.Health);
+        Level.NoErrors();
+    }
+
+    // Job 10: path movement
+
+    [Fact]
+    public void APathFollowerGoesBackAndForthAlongItsPathTurningToFaceItsWay()
+    {
+        LevelWithPlayer(-10f);
+        GameObject mover = Level.Inactive("Platform");
+        mover.transform.position = new Vector3(2f, 3f, 0f);
+        CDralaviaPathMovement path = mover.AddComponent<CDralaviaPathMovement>();
+        path.Path.Add(new Vector3(-1f, 0f, 0f));
+        path.Path.Add(new Vector3(2f, 0f, 0f));
+        path.Speed = 3f;
+        path.CheckOrientation = true;
+        mover.SetActive(true);
+
+        StandInEngine.Step();
+        Assert.Equal(1f, mover.transform.position.x, 1);
+        StandInEngine.Step(30);
+        Assert.Equal(2.5f, mover.transform.position.x, 1);
+        Assert.True(mover.transform.localScale.x < 0f);
+        StandInEngine.Step(40);
+        Assert.InRange(mover.transform.position.x, 3.3f, 3.7f);
+        Assert.True(mover.transform.localScale.x > 0f);
+        Assert.Equal(3f, mover.transform.position.y);
+        Level.NoErrors();
+    }
+
+    [Fact]
+    public void APathFollowerThatKeepsItsScenePositionStartsFromThereAndHeadsForItsFirstPoint()
+    {
+        LevelWithPlayer(-10f);
+        GameObject mover = Level.Inactive("Platform");
+        mover.transform.position = new Vector3(2f, 3f, 0f);
+        CDralaviaPathMovement path = mover.AddComponent<CDralaviaPathMovement>();
+        path.Path.Add(new Vector3(-1f, 0f, 0f));
+        path.Path.Add(new Vector3(2f, 0f, 0f));
+        path.Speed = 3f;
+        path.DontInitPosition = true;
+        mover.SetActive(true);
+
+        StandInEngine.Step();
+        Assert.Equal(1.95f, mover.transform.position.x, 2);
+        float nearest = 2f;
+        for (int i = 0; i < 40; i++)
+        {
+            StandInEngine.Step();
+            nearest = Mathf.Min(nearest, mover.transform.position.x);
+        }
+        Assert.InRange(nearest, 1f, 1.1f);
+        Assert.True(mover.transform.position.x > 1.5f);
+        Level.NoErrors();
+    }
+
+    [Fact]
+    public void AFlierOnAPathIsBackAtItsStartAfterACheckpointResetAndFliesTheFirstLegAgain()
+    {
+        LevelWithPlayer(-10f);
+        CDralaviaAIFlight flier = Level.Enemy<CDralaviaAIFlight>(0f, 3f);
+        flier.GetComponent<CDralaviaCorgiController>().DefaultParameters.Gravity = 0f;
+        flier.DoSpawn = false;
+        CDralaviaPathMovement path = flier.gameObject.AddComponent<CDralaviaPathMovement>();
+        path.Path.Add(Vector3.zero);
+        path.Path.Add(new Vector3(3f, 0f, 0f));
+        path.Speed = 3f;
+        flier.gameObject.SetActive(true);
+        StandInEngine.Step(2);
+        Level.ShootCheckpoint(-10f);
+        StandInEngine.Step(40);
+        Assert.InRange(flier.transform.position.x, 1.5f, 2.5f);
+
+        Level.KillPlayerAndRespawn();
+        Assert.Equal(0f, flier.transform.position.x, 1);
+        StandInEngine.Step(30);
+        Assert.InRange(flier.transform.position.x, 1.3f, 1.6f);
+        Level.NoErrors();
+    }
 }
