@@ -10,7 +10,7 @@ using Xunit;
 /// them, the game manager, the player, the level manager, the season manager, the camera and the ground;
 /// and enemies built as their prefabs hold them.
 /// </summary>
-static class Level
+static class EnemyLevel
 {
     public const int Ground = 8, PlayerLayer = 9, EnemyLayer = 13;
     static GameObject s_Prefabs;
@@ -273,35 +273,35 @@ public class EnemyTests : GameTest
     [Fact]
     public void InitAppliesTheBalancingDataAndACheckpointResetBringsADeadEnemyBack()
     {
-        Level.Start(difficulty: 3);
-        Level.Floor(-20f, 20f);
-        Level.Player(-10f);
-        CDralaviaEnemyBug bug = Level.Enemy<CDralaviaEnemyBug>(5f);
+        EnemyLevel.Start(difficulty: 3);
+        EnemyLevel.Floor(-20f, 20f);
+        EnemyLevel.Player(-10f);
+        CDralaviaEnemyBug bug = EnemyLevel.Enemy<CDralaviaEnemyBug>(5f);
         bug.DoSpawn = false;
         bug.gameObject.SetActive(true);
         StandInEngine.Step(2);
 
-        CDralaviaHealthEnemy health = Level.Health(bug);
+        CDralaviaHealthEnemy health = EnemyLevel.Health(bug);
         Assert.Equal(30, bug.GetComponentInChildren<CDralaviaGiveDamageToPlayer>().DamageToGive);
         Assert.Equal(37, health.InitialHealth);
         Assert.Equal(2, health.VC);
         Assert.Equal(1.8f, bug.Speed, 3);
 
-        Level.ShootCheckpoint(-10f);
+        EnemyLevel.ShootCheckpoint(-10f);
         StandInEngine.Step(30);
         health.TakeDamage(100, CDralaviaGameManager.GetInstance().Player.gameObject, DamageType.Normal);
         StandInEngine.Step(2);
         Assert.False(bug.gameObject.activeSelf);
         Assert.True(bug.Died);
-        Assert.Equal(2, Level.Coins().Length);
+        Assert.Equal(2, EnemyLevel.Coins().Length);
 
-        Level.KillPlayerAndRespawn();
+        EnemyLevel.KillPlayerAndRespawn();
         Assert.True(bug.gameObject.activeSelf);
         Assert.False(bug.Died);
         Assert.Equal(37, health.CurrentHealth);
         Assert.Equal(5f, bug.transform.position.x);
-        Assert.Empty(Level.Coins());
-        Level.NoErrors();
+        Assert.Empty(EnemyLevel.Coins());
+        EnemyLevel.NoErrors();
     }
 
     // Job 2: walking AI
@@ -309,11 +309,11 @@ public class EnemyTests : GameTest
     [Fact]
     public void AWalkerPatrolsTurningAtTheHoleAheadAndAtAWall()
     {
-        Level.Start();
-        Level.Floor(-6f, 4f);
-        Level.Wall(-3f);
-        Level.Player(-20f, 10f);
-        CDralaviaAIWalk walker = Level.Enemy<CDralaviaAIWalk>(0f);
+        EnemyLevel.Start();
+        EnemyLevel.Floor(-6f, 4f);
+        EnemyLevel.Wall(-3f);
+        EnemyLevel.Player(-20f, 10f);
+        CDralaviaAIWalk walker = EnemyLevel.Enemy<CDralaviaAIWalk>(0f);
         walker.Speed = 3f;
         walker.DoSpawn = false;
         walker.gameObject.SetActive(true);
@@ -329,16 +329,16 @@ public class EnemyTests : GameTest
         Assert.InRange(max, 2.5f, 4f);
         Assert.InRange(min, -2.5f, -1.9f);
         Assert.Equal(0f, walker.transform.position.y, 2);
-        Level.NoErrors();
+        EnemyLevel.NoErrors();
     }
 
     [Fact]
     public void AnIdleFlierHoldsItsPathUntilItsSightRayMeetsThePlayerThenFliesIt()
     {
-        Level.Start();
-        Level.Floor(-20f, 20f);
-        CharacterBehavior player = Level.Player(9f);
-        CDralaviaAIFlight flier = Level.Enemy<CDralaviaAIFlight>(0f, 2f, Level.Bool("Idle"));
+        EnemyLevel.Start();
+        EnemyLevel.Floor(-20f, 20f);
+        CharacterBehavior player = EnemyLevel.Player(9f);
+        CDralaviaAIFlight flier = EnemyLevel.Enemy<CDralaviaAIFlight>(0f, 2f, EnemyLevel.Bool("Idle"));
         CDralaviaPathMovement path = flier.gameObject.AddComponent<CDralaviaPathMovement>();
         path.Path.Add(Vector3.zero);
         path.Path.Add(new Vector3(0f, -1.5f, 0f));
@@ -353,33 +353,33 @@ public class EnemyTests : GameTest
 
         StandInEngine.Step(60);
         Assert.Equal(2f, flier.transform.position.y, 3);
-        Assert.True(Level.Animator(flier).GetBool("Idle"));
+        Assert.True(EnemyLevel.Animator(flier).GetBool("Idle"));
 
         player.transform.position = new Vector3(3f, 0f, 0f);
         StandInEngine.Step(30);
         Assert.False(flier.IdleMode);
-        Assert.False(Level.Animator(flier).GetBool("Idle"));
+        Assert.False(EnemyLevel.Animator(flier).GetBool("Idle"));
         Assert.InRange(flier.transform.position.y, 0.5f, 1.5f);
         StandInEngine.Step(60);
         Assert.InRange(flier.transform.position.y, 1f, 2f);
-        Level.NoErrors();
+        EnemyLevel.NoErrors();
     }
 
     [Fact]
     public void AnAttackWalkerStopsAndStrikesThePlayerInFrontThenWalksOnWhenTheAttackEnds()
     {
-        Level.Start();
-        Level.Floor(-20f, 20f);
-        CharacterBehavior player = Level.Player(1.6f);
+        EnemyLevel.Start();
+        EnemyLevel.Floor(-20f, 20f);
+        CharacterBehavior player = EnemyLevel.Player(1.6f);
         StandInEngine.Step();
         int health = player.Health;
-        CDralaviaAIAttackWalk walker = Level.Enemy<CDralaviaAIAttackWalk>(0f, 0f, Level.Trigger("Attack"), Level.Bool("Attacking"));
+        CDralaviaAIAttackWalk walker = EnemyLevel.Enemy<CDralaviaAIAttackWalk>(0f, 0f, EnemyLevel.Trigger("Attack"), EnemyLevel.Bool("Attacking"));
         walker.Speed = 1f;
         walker.DoSpawn = false;
         walker.AttackDistance = 2f;
         walker.AttackRate = 5f;
         walker.AttackAnimationName = "Attack";
-        GameObject melee = new GameObject("Melee") { layer = Level.EnemyLayer };
+        GameObject melee = new GameObject("Melee") { layer = EnemyLevel.EnemyLayer };
         melee.transform.SetParent(walker.transform, false);
         melee.transform.localPosition = new Vector3(1f, 0.5f, 0f);
         melee.AddComponent<BoxCollider2D>().isTrigger = true;
@@ -389,7 +389,7 @@ public class EnemyTests : GameTest
         Assert.False(melee.activeSelf);
 
         StandInEngine.Step(3);
-        Animator animator = Level.Animator(walker);
+        Animator animator = EnemyLevel.Animator(walker);
         Assert.True(animator.GetBool("Attacking"));
         Assert.Equal(1f, animator.GetFloat("Attack"));
         Assert.Equal(0f, walker.Speed);
@@ -404,24 +404,24 @@ public class EnemyTests : GameTest
         Assert.False(animator.GetBool("Attacking"));
         Assert.False(melee.activeSelf);
         Assert.Equal(1f, walker.Speed);
-        Level.NoErrors();
+        EnemyLevel.NoErrors();
     }
 
     [Fact]
     public void ARangedFlierShootsAtThePlayerInRangeEveryFireRate()
     {
-        Level.Start();
-        Level.Floor(-20f, 20f);
-        CharacterBehavior player = Level.Player(-3f);
+        EnemyLevel.Start();
+        EnemyLevel.Floor(-20f, 20f);
+        CharacterBehavior player = EnemyLevel.Player(-3f);
         StandInEngine.Step();
         int health = player.Health;
-        CDralaviaAIAttackFlight flier = Level.Enemy<CDralaviaAIAttackFlight>(2f, 3f, Level.Trigger("Attack"));
+        CDralaviaAIAttackFlight flier = EnemyLevel.Enemy<CDralaviaAIAttackFlight>(2f, 3f, EnemyLevel.Trigger("Attack"));
         flier.GetComponent<CDralaviaCorgiController>().ActiceRaycast = false;
         flier.GetComponent<CDralaviaCorgiController>().DefaultParameters.Gravity = 0f;
         flier.DoSpawn = false;
         flier.ShootDistance = 6f;
         flier.FireRate = 1.5f;
-        flier.Projectile = Level.Projectile<CDralaviaProjectileCaterpillar>(10, 6f);
+        flier.Projectile = EnemyLevel.Projectile<CDralaviaProjectileCaterpillar>(10, 6f);
         flier.gameObject.SetActive(true);
 
         StandInEngine.Step(2);
@@ -435,7 +435,7 @@ public class EnemyTests : GameTest
         player.transform.position = new Vector3(-8f, 0f, 0f);
         StandInEngine.Step(120);
         Assert.Empty(UnityEngine.Object.FindObjectsOfType<CDralaviaProjectileCaterpillar>());
-        Level.NoErrors();
+        EnemyLevel.NoErrors();
     }
 
     // Job 3: enemy damage and death
@@ -443,14 +443,14 @@ public class EnemyTests : GameTest
     [Fact]
     public void MeleeHitsFlickerTheEnemyAndTheLastOneKillsItWithItsAnimationSoundAndCoins()
     {
-        Level.Start();
-        Level.Floor(-20f, 20f);
-        CharacterBehavior player = Level.Player(0f);
-        GameObject melee = Level.Melee(player, CDralaviaMeleeWeapon.MeleeType.Normal);
-        CDralaviaAIWalk enemy = Level.Enemy<CDralaviaAIWalk>(1.2f, 0f, Level.Trigger("Die"));
+        EnemyLevel.Start();
+        EnemyLevel.Floor(-20f, 20f);
+        CharacterBehavior player = EnemyLevel.Player(0f);
+        GameObject melee = EnemyLevel.Melee(player, CDralaviaMeleeWeapon.MeleeType.Normal);
+        CDralaviaAIWalk enemy = EnemyLevel.Enemy<CDralaviaAIWalk>(1.2f, 0f, EnemyLevel.Trigger("Die"));
         enemy.GoesRightInitially = false;
         enemy.DoSpawn = false;
-        CDralaviaHealthEnemy health = Level.Health(enemy);
+        CDralaviaHealthEnemy health = EnemyLevel.Health(enemy);
         health.DieAnimationName = "Die";
         enemy.gameObject.SetActive(true);
         StandInEngine.Step();
@@ -460,7 +460,7 @@ public class EnemyTests : GameTest
         StandInEngine.Step();
         Assert.False(melee.activeSelf);
         Assert.Equal(20, health.CurrentHealth);
-        Assert.True(Level.Played("sfx_eny_hit"));
+        Assert.True(EnemyLevel.Played("sfx_eny_hit"));
         StandInEngine.Step(6);
         Assert.Equal(150 / 255f, material.color.a, 2);
         StandInEngine.Step(6);
@@ -471,13 +471,13 @@ public class EnemyTests : GameTest
             melee.SetActive(true);
             StandInEngine.Step(2);
         }
-        Animator animator = Level.Animator(enemy);
+        Animator animator = EnemyLevel.Animator(enemy);
         Assert.Equal(1f, animator.GetFloat("Die"));
-        Assert.True(Level.Played("sfx_eny_die_00"));
+        Assert.True(EnemyLevel.Played("sfx_eny_die_00"));
         Assert.True(LevelManager.Instance.HasKillEnemy);
         Assert.False(enemy.enabled);
-        Assert.Equal(2, Level.Coins().Length);
-        Assert.True(Level.Coins().All(c => c.PointsToAdd == 1));
+        Assert.Equal(2, EnemyLevel.Coins().Length);
+        Assert.True(EnemyLevel.Coins().All(c => c.PointsToAdd == 1));
 
         animator.Play("Die");
         StandInEngine.Step(30);
@@ -485,20 +485,20 @@ public class EnemyTests : GameTest
         StandInEngine.Step(35);
         Assert.False(enemy.gameObject.activeSelf);
         Assert.True(enemy.Died);
-        Level.NoErrors();
+        EnemyLevel.NoErrors();
     }
 
     [Fact]
     public void AKilledSpawningEnemyComesBackAtItsSpawnPointAfterItsDelayWorthTheRespawnCoins()
     {
-        Level.Start();
-        Level.Floor(-20f, 20f);
-        CharacterBehavior player = Level.Player(-10f);
-        CDralaviaEnemyBushman bushman = Level.Enemy<CDralaviaEnemyBushman>(4f);
+        EnemyLevel.Start();
+        EnemyLevel.Floor(-20f, 20f);
+        CharacterBehavior player = EnemyLevel.Player(-10f);
+        CDralaviaEnemyBushman bushman = EnemyLevel.Enemy<CDralaviaEnemyBushman>(4f);
         bushman.Speed = 2f;
         bushman.ReSpawnTime = 1f;
         bushman.gameObject.SetActive(true);
-        CDralaviaHealthEnemy health = Level.Health(bushman);
+        CDralaviaHealthEnemy health = EnemyLevel.Health(bushman);
         StandInEngine.Step(30);
         Assert.NotNull(bushman.GetComponent<CDralaviaEnemyRespawn>());
         bushman.transform.position = new Vector3(6f, 0f, 0f);
@@ -507,46 +507,46 @@ public class EnemyTests : GameTest
         StandInEngine.Step();
         Assert.False(health.gameObject.activeSelf);
         Assert.True(bushman.gameObject.activeSelf);
-        Assert.Equal(2, Level.Coins().Length);
+        Assert.Equal(2, EnemyLevel.Coins().Length);
 
         StandInEngine.Step(55);
         Assert.False(health.gameObject.activeSelf);
-        Assert.True(Level.StepUntil(() => health.gameObject.activeSelf, 10));
+        Assert.True(EnemyLevel.StepUntil(() => health.gameObject.activeSelf, 10));
         Assert.True(bushman.enabled);
         Assert.Equal(4f, bushman.transform.position.x, 1);
         Assert.Equal(30, health.CurrentHealth);
         Assert.Equal(1, health.VC);
-        Level.NoErrors();
+        EnemyLevel.NoErrors();
     }
 
     [Fact]
     public void AnEnemyPausedBehindItsStartTriggerCanBeHitThroughItsAnimatedColliderOnceStarted()
     {
-        Level.Start();
-        Level.Floor(-20f, 20f);
-        CharacterBehavior player = Level.Player(-8f);
-        CDralaviaAIWalk enemy = Level.Enemy<CDralaviaAIWalk>(0f);
+        EnemyLevel.Start();
+        EnemyLevel.Floor(-20f, 20f);
+        CharacterBehavior player = EnemyLevel.Player(-8f);
+        CDralaviaAIWalk enemy = EnemyLevel.Enemy<CDralaviaAIWalk>(0f);
         enemy.DoSpawn = false;
-        GameObject visual = Level.Health(enemy).gameObject;
+        GameObject visual = EnemyLevel.Health(enemy).gameObject;
         visual.GetComponent<BoxCollider2D>().enabled = false;
         visual.AddComponent<PolygonCollider2D>().points = new[] { new Vector2(-0.5f, 0f), new Vector2(0.5f, 1f) };
         visual.GetComponent<PolygonCollider2D>().isTrigger = true;
         visual.AddComponent<RuntimeAnimatedColliderSwitch>();
         enemy.gameObject.SetActive(true);
-        CDralaviaAnimationStart start = Level.StartTrigger(enemy, -1f, CDralaviaAnimationStart.StartType.Pause);
+        CDralaviaAnimationStart start = EnemyLevel.StartTrigger(enemy, -1f, CDralaviaAnimationStart.StartType.Pause);
         start.PauseAnimator = true;
         StandInEngine.Step();
         Assert.False(visual.GetComponent<PolygonCollider2D>().enabled);
-        Assert.False(Level.Animator(enemy).enabled);
+        Assert.False(EnemyLevel.Animator(enemy).enabled);
 
         player.transform.position = new Vector3(-1f, 0f, 0f);
         StandInEngine.Step();
-        Assert.True(Level.Animator(enemy).enabled);
+        Assert.True(EnemyLevel.Animator(enemy).enabled);
         Assert.True(visual.GetComponent<PolygonCollider2D>().enabled);
-        GameObject melee = Level.Melee(player, CDralaviaMeleeWeapon.MeleeType.Normal);
+        GameObject melee = EnemyLevel.Melee(player, CDralaviaMeleeWeapon.MeleeType.Normal);
         melee.SetActive(true);
         StandInEngine.Step();
-        Assert.Equal(20, Level.Health(enemy).CurrentHealth);
-        Level.NoErrors();
+        Assert.Equal(20, EnemyLevel.Health(enemy).CurrentHealth);
+        EnemyLevel.NoErrors();
     }
 }

@@ -9,9 +9,9 @@ public class LevelObjectTests : GameTest
 {
     static CharacterBehavior LevelWithPlayer(float x)
     {
-        Level.Start();
-        Level.Floor(-30f, 30f);
-        return Level.Player(x);
+        EnemyLevel.Start();
+        EnemyLevel.Floor(-30f, 30f);
+        return EnemyLevel.Player(x);
     }
 
     /// <summary>One melee attack: the hit zone is on for a few frames, as the melee ability holds it, then off.</summary>
@@ -29,8 +29,8 @@ public class LevelObjectTests : GameTest
     public void MeleeHitsOnTheBeehiveReleaseUpToThreeSwarmsThatGoWhenTheyReachThePlayerAndOnARespawn()
     {
         CharacterBehavior player = LevelWithPlayer(0f);
-        GameObject melee = Level.Melee(player, CDralaviaMeleeWeapon.MeleeType.Normal);
-        CDralaviaAnimalBees bees = Level.EnemyPrefab<CDralaviaAnimalBees>(Level.Trigger("Attack"));
+        GameObject melee = EnemyLevel.Melee(player, CDralaviaMeleeWeapon.MeleeType.Normal);
+        CDralaviaAnimalBees bees = EnemyLevel.EnemyPrefab<CDralaviaAnimalBees>(EnemyLevel.Trigger("Attack"));
         bees.GetComponent<BoxCollider2D>().isTrigger = true;
         bees.GetComponent<CDralaviaCorgiController>().DefaultParameters.Gravity = 0f;
         bees.HomingDistance = 2f;
@@ -44,7 +44,7 @@ public class LevelObjectTests : GameTest
         CDralaviaAnimalBeehive beehive = hive.AddComponent<CDralaviaAnimalBeehive>();
         beehive.BeesPrefab = bees;
         beehive.BeesOffset = new Vector2(0f, 6f);
-        Level.ShootCheckpoint(0f);
+        EnemyLevel.ShootCheckpoint(0f);
 
         for (int i = 0; i < 4; i++) Hit(melee);
         CDralaviaAnimalBees[] swarms = tree.GetComponentsInChildren<CDralaviaAnimalBees>();
@@ -53,31 +53,31 @@ public class LevelObjectTests : GameTest
 
         CDralaviaAnimalBees swarm = swarms[0];
         swarm.transform.position = new Vector3(1.2f, 1.2f, 0f);
-        Assert.True(Level.StepUntil(() => Level.Played("sfx_animal_wasp_fly_00"), 10));
-        Assert.True(Level.StepUntil(() => !swarm.gameObject.activeSelf, 60));
+        Assert.True(EnemyLevel.StepUntil(() => EnemyLevel.Played("sfx_animal_wasp_fly_00"), 10));
+        Assert.True(EnemyLevel.StepUntil(() => !swarm.gameObject.activeSelf, 60));
         Hit(melee);
         Assert.True(swarm.gameObject.activeSelf);
         Assert.Equal(3, tree.GetComponentsInChildren<CDralaviaAnimalBees>(true).Length);
 
-        Level.KillPlayerAndRespawn();
+        EnemyLevel.KillPlayerAndRespawn();
         Assert.Empty(tree.GetComponentsInChildren<CDralaviaAnimalBees>(true));
-        Level.NoErrors();
+        EnemyLevel.NoErrors();
     }
 
     [Fact]
     public void TheSnowmanTellsItsAnimatorOfEachSeasonChange()
     {
         LevelWithPlayer(-10f);
-        CDralaviaAnimalSnowman snowman = Level.Enemy<CDralaviaAnimalSnowman>(3f, 0f, Level.Bool("SeasonChange"));
+        CDralaviaAnimalSnowman snowman = EnemyLevel.Enemy<CDralaviaAnimalSnowman>(3f, 0f, EnemyLevel.Bool("SeasonChange"));
         snowman.DoSpawn = false;
         snowman.gameObject.SetActive(true);
         StandInEngine.Step();
 
         CDralaviaSeasonManager.Instance.SetSeason(CDralaviaSeasonManager.Season.B);
-        Assert.True(Level.Animator(snowman).GetBool("SeasonChange"));
+        Assert.True(EnemyLevel.Animator(snowman).GetBool("SeasonChange"));
         CDralaviaSeasonManager.Instance.SetSeason(CDralaviaSeasonManager.Season.A);
-        Assert.False(Level.Animator(snowman).GetBool("SeasonChange"));
-        Level.NoErrors();
+        Assert.False(EnemyLevel.Animator(snowman).GetBool("SeasonChange"));
+        EnemyLevel.NoErrors();
     }
 
     // Job 6: destructibles
@@ -94,19 +94,19 @@ public class LevelObjectTests : GameTest
 
     static GameObject Pickup<T>(string name) where T : CDralaviaPickup
     {
-        GameObject pickup = Level.Prefab(name, typeof(BoxCollider2D), typeof(Animator), typeof(SpriteRenderer), typeof(T));
+        GameObject pickup = EnemyLevel.Prefab(name, typeof(BoxCollider2D), typeof(Animator), typeof(SpriteRenderer), typeof(T));
         pickup.GetComponent<BoxCollider2D>().isTrigger = true;
         return pickup;
     }
 
     static T Breakable<T>(string name, float x, float y = 0f) where T : CDralaviaDestroyItem
     {
-        GameObject item = Level.Inactive(name);
+        GameObject item = EnemyLevel.Inactive(name);
         item.transform.position = new Vector3(x, y, 0f);
         item.AddComponent<BoxCollider2D>().offset = new Vector2(0f, 0.5f);
         item.GetComponent<BoxCollider2D>().isTrigger = true;
         T breakable = item.AddComponent<T>();
-        breakable.DestroyEffect = Level.Prefab(name + "Effect");
+        breakable.DestroyEffect = EnemyLevel.Prefab(name + "Effect");
         item.SetActive(true);
         return breakable;
     }
@@ -120,17 +120,17 @@ public class LevelObjectTests : GameTest
     public void UrnsBreakOnMeleeWithTheirSoundDropPickupsAtFloorHeightAndComeBackOnACheckpointReset()
     {
         CharacterBehavior player = LevelWithPlayer(0f);
-        GameObject melee = Level.Melee(player, CDralaviaMeleeWeapon.MeleeType.Normal);
+        GameObject melee = EnemyLevel.Melee(player, CDralaviaMeleeWeapon.MeleeType.Normal);
         melee.GetComponent<CDralaviaMeleeWeapon>().CollisionMask = 1;
         DropPrefabs();
         CDralaviaDestructibleUrn[] urns = Enumerable.Range(0, 4).Select(i => Breakable<CDralaviaDestructibleUrn>("Urn", 1.2f, 0.3f)).ToArray();
-        Level.ShootCheckpoint(0f);
+        EnemyLevel.ShootCheckpoint(0f);
 
         Hit(melee);
         Assert.All(urns, u => Assert.False(u.gameObject.activeSelf));
-        Assert.True(Level.Played("sfx_dst_urn_00"));
+        Assert.True(EnemyLevel.Played("sfx_dst_urn_00"));
         Assert.Equal(4, GameObject.FindObjectsOfType<Transform>().Count(t => t.name == "UrnEffect(Clone)"));
-        CDralaviaPickup[] drops = Level.All<CDralaviaPickup>();
+        CDralaviaPickup[] drops = EnemyLevel.All<CDralaviaPickup>();
         Assert.NotEmpty(drops);
         foreach (CDralaviaPickup drop in drops)
         {
@@ -141,10 +141,10 @@ public class LevelObjectTests : GameTest
             Assert.Equal(kind == "ManaSmall" ? 20 : kind == "ManaBig" ? 50 : kind == "HeartSmall" ? 20 : 40, amount);
         }
 
-        Level.KillPlayerAndRespawn();
+        EnemyLevel.KillPlayerAndRespawn();
         Assert.All(urns, u => Assert.True(u.gameObject.activeSelf));
-        Assert.Empty(Level.All<CDralaviaPickup>());
-        Level.NoErrors();
+        Assert.Empty(EnemyLevel.All<CDralaviaPickup>());
+        EnemyLevel.NoErrors();
     }
 
     [Fact]
@@ -152,18 +152,18 @@ public class LevelObjectTests : GameTest
     {
         LevelWithPlayer(-20f);
         DropPrefabs();
-        GameObject weapon = Level.Melee(CDralaviaGameManager.GetInstance().Player, CDralaviaMeleeWeapon.MeleeType.Normal);
+        GameObject weapon = EnemyLevel.Melee(CDralaviaGameManager.GetInstance().Player, CDralaviaMeleeWeapon.MeleeType.Normal);
         const int count = 400;
         for (int i = 0; i < count; i++)
             Breakable<CDralaviaDestructible>("Rock", i % 20, 3f).TakeDamage(10, weapon, DamageType.Normal);
 
-        var kinds = Level.All<CDralaviaPickup>().GroupBy(p => Dropped(p.gameObject)).ToDictionary(g => g.Key, g => g.Count());
+        var kinds = EnemyLevel.All<CDralaviaPickup>().GroupBy(p => Dropped(p.gameObject)).ToDictionary(g => g.Key, g => g.Count());
         Assert.InRange(kinds["ManaSmall"], 95, 145);
         Assert.InRange(kinds["HeartSmall"], 60, 100);
         Assert.InRange(kinds["ManaBig"], 25, 55);
         Assert.InRange(kinds["HeartBig"], 10, 30);
         Assert.InRange(count - kinds.Values.Sum(), 115, 165);
-        Level.NoErrors();
+        EnemyLevel.NoErrors();
     }
 
     [Fact]
@@ -171,7 +171,7 @@ public class LevelObjectTests : GameTest
     {
         LevelWithPlayer(-20f);
         DropPrefabs();
-        GameObject weapon = Level.Melee(CDralaviaGameManager.GetInstance().Player, CDralaviaMeleeWeapon.MeleeType.Normal);
+        GameObject weapon = EnemyLevel.Melee(CDralaviaGameManager.GetInstance().Player, CDralaviaMeleeWeapon.MeleeType.Normal);
         CDralaviaDestructibleFrog frog = Breakable<CDralaviaDestructibleFrog>("Frog", 2f);
 
         frog.TakeDamage(10, weapon, DamageType.Normal);
@@ -181,8 +181,8 @@ public class LevelObjectTests : GameTest
         Assert.True(frog.gameObject.activeSelf);
         Assert.False(frog.enabled);
         frog.TakeDamage(10, frog.gameObject, DamageType.Normal);
-        Assert.Single(GameObject.FindObjectsOfType<Transform>().Where(t => t.name == "FrogEffect(Clone)"));
-        Level.NoErrors();
+        Assert.Single(GameObject.FindObjectsOfType<Transform>(), t => t.name == "FrogEffect(Clone)");
+        EnemyLevel.NoErrors();
     }
 
     [Fact]
@@ -191,34 +191,34 @@ public class LevelObjectTests : GameTest
         CharacterBehavior player = LevelWithPlayer(0f);
         CDralaviaDestroyItem item = Breakable<CDralaviaDestroyItem>("Rope", 5f, 2f);
         item.m_HitType = CDralaviaDestroyItem.HitType.Arrow;
-        GameObject knot = new GameObject("Knot") { layer = Level.EnemyLayer };
+        GameObject knot = new GameObject("Knot") { layer = EnemyLevel.EnemyLayer };
         knot.transform.position = new Vector3(3f, 0.7f, 0f);
         knot.AddComponent<BoxCollider2D>().isTrigger = true;
         knot.AddComponent<CDralaviaTakeDamage>().LinkedDamageObject = item;
-        Level.ShootCheckpoint(0f);
+        EnemyLevel.ShootCheckpoint(0f);
 
-        item.TakeDamage(10, Level.Melee(player, CDralaviaMeleeWeapon.MeleeType.Normal), DamageType.Normal);
+        item.TakeDamage(10, EnemyLevel.Melee(player, CDralaviaMeleeWeapon.MeleeType.Normal), DamageType.Normal);
         Assert.True(item.gameObject.activeSelf);
-        SimpleProjectile arrow = Object.Instantiate(Level.Projectile<SimpleProjectile>(10, 10f), new Vector3(1f, 0.7f, 0f), Quaternion.identity);
-        arrow.CollisionMask = 1 << Level.EnemyLayer;
+        SimpleProjectile arrow = Object.Instantiate(EnemyLevel.Projectile<SimpleProjectile>(10, 10f), new Vector3(1f, 0.7f, 0f), Quaternion.identity);
+        arrow.CollisionMask = 1 << EnemyLevel.EnemyLayer;
         arrow.Initialize(player.gameObject, Vector2.right, Vector2.zero);
         StandInEngine.Step(20);
         Assert.False(item.gameObject.activeSelf);
         Assert.NotNull(GameObject.Find("RopeEffect(Clone)"));
         Assert.False(arrow);
 
-        Level.KillPlayerAndRespawn();
+        EnemyLevel.KillPlayerAndRespawn();
         Assert.True(item.gameObject.activeSelf);
-        Level.NoErrors();
+        EnemyLevel.NoErrors();
     }
 
     [Fact]
     public void AWindowShattersOnAMeleeHitWithItsGlassSoundAndIsWholeAgainAfterACheckpointReset()
     {
         CharacterBehavior player = LevelWithPlayer(0f);
-        GameObject melee = Level.Melee(player, CDralaviaMeleeWeapon.MeleeType.Normal);
+        GameObject melee = EnemyLevel.Melee(player, CDralaviaMeleeWeapon.MeleeType.Normal);
         melee.GetComponent<CDralaviaMeleeWeapon>().CollisionMask = 1;
-        GameObject house = Level.Inactive("Window");
+        GameObject house = EnemyLevel.Inactive("Window");
         house.transform.position = new Vector3(1.2f, 0.2f, 0f);
         house.AddComponent<BoxCollider2D>().isTrigger = true;
         GameObject whole = new GameObject("Whole"), broken = new GameObject("Broken");
@@ -227,28 +227,28 @@ public class LevelObjectTests : GameTest
         CDralaviaItemWindowGlass window = house.AddComponent<CDralaviaItemWindowGlass>();
         window.WindowNormal = whole;
         window.WindowDestroyed = broken;
-        window.DestroyEffect = Level.Prefab("Shards");
+        window.DestroyEffect = EnemyLevel.Prefab("Shards");
         house.SetActive(true);
         Assert.False(broken.activeSelf);
-        Level.ShootCheckpoint(0f);
+        EnemyLevel.ShootCheckpoint(0f);
 
         Hit(melee);
         Assert.False(whole.activeSelf);
         Assert.True(broken.activeSelf);
         Assert.True(house.activeSelf);
-        Assert.True(Level.Played("sfx_dst_glass_00"));
+        Assert.True(EnemyLevel.Played("sfx_dst_glass_00"));
         Assert.NotNull(GameObject.Find("Shards(Clone)"));
 
-        Level.KillPlayerAndRespawn();
+        EnemyLevel.KillPlayerAndRespawn();
         Assert.True(whole.activeSelf);
         Assert.False(broken.activeSelf);
-        Level.NoErrors();
+        EnemyLevel.NoErrors();
     }
 
     static SimpleProjectile Shoot(CharacterBehavior player, CDralaviaBow.ArrowType type, float y)
     {
-        SimpleProjectile arrow = Object.Instantiate(Level.Projectile<SimpleProjectile>(10, 10f), new Vector3(player.transform.position.x + 1f, y, 0f), Quaternion.identity);
-        arrow.CollisionMask = 1 << Level.EnemyLayer;
+        SimpleProjectile arrow = Object.Instantiate(EnemyLevel.Projectile<SimpleProjectile>(10, 10f), new Vector3(player.transform.position.x + 1f, y, 0f), Quaternion.identity);
+        arrow.CollisionMask = 1 << EnemyLevel.EnemyLayer;
         arrow.m_type = type;
         arrow.Initialize(player.gameObject, Vector2.right, Vector2.zero);
         return arrow;
@@ -257,19 +257,19 @@ public class LevelObjectTests : GameTest
     [Fact]
     public void ATargetHitByItsArrowTypeShowsItsPlatformsAndUnlocksAndHidesItsBlockersAndOnlyInCameraScope()
     {
-        Level.Start();
-        Level.Floor(-30f, 30f);
-        CDralaviaCharacterBehavior player = Level.FoxPlayer(0f);
-        GameObject board = Level.Inactive("Target");
-        board.layer = Level.EnemyLayer;
+        EnemyLevel.Start();
+        EnemyLevel.Floor(-30f, 30f);
+        CDralaviaCharacterBehavior player = EnemyLevel.FoxPlayer(0f);
+        GameObject board = EnemyLevel.Inactive("Target");
+        board.layer = EnemyLevel.EnemyLayer;
         board.transform.position = new Vector3(4f, 1f, 0f);
         board.AddComponent<BoxCollider2D>().isTrigger = true;
         CDralaviaItemTarget target = board.AddComponent<CDralaviaItemTarget>();
         target.m_HitType = CDralaviaDestroyItem.HitType.Arrow;
         target.ArrowType = CDralaviaBow.ArrowType.Fire;
-        target.ActivateEffect = Level.Prefab("Unlocked");
+        target.ActivateEffect = EnemyLevel.Prefab("Unlocked");
         CDralaviaPlatformWood wood = new GameObject("Wood").AddComponent<CDralaviaPlatformWood>();
-        wood.ActivateEffect = Level.Prefab("Planks");
+        wood.ActivateEffect = EnemyLevel.Prefab("Planks");
         CDralaviaPlatform bridge = new GameObject("Bridge").AddComponent<CDralaviaPlatform>();
         CDralaviaPlatform vines = new GameObject("Vines").AddComponent<CDralaviaPlatform>();
         vines.gameObject.SetActive(false);
@@ -301,7 +301,7 @@ public class LevelObjectTests : GameTest
         Assert.True(bridge.gameObject.activeSelf);
         Assert.False(vines.gameObject.activeSelf);
         Assert.Equal(new Vector3(0f, 0f, 0f), GameObject.Find("Unlocked(Clone)").transform.position);
-        Level.NoErrors();
+        EnemyLevel.NoErrors();
     }
 
     // Job 7: platforms
@@ -309,13 +309,13 @@ public class LevelObjectTests : GameTest
     /// <summary>A platform whose ground (layer 8, 2 wide) has its top at y = 0, with its trigger box over it.</summary>
     static T Platform<T>(string name, float x) where T : MonoBehaviour
     {
-        GameObject platform = Level.Inactive(name);
+        GameObject platform = EnemyLevel.Inactive(name);
         platform.transform.position = new Vector3(x, -0.5f, 0f);
         BoxCollider2D zone = platform.AddComponent<BoxCollider2D>();
         zone.isTrigger = true;
         zone.size = new Vector2(2f, 0.8f);
         zone.offset = new Vector2(0f, 0.6f);
-        GameObject ground = new GameObject("Ground") { layer = Level.Ground };
+        GameObject ground = new GameObject("Ground") { layer = EnemyLevel.Ground };
         ground.transform.SetParent(platform.transform, false);
         ground.AddComponent<BoxCollider2D>().size = new Vector2(2f, 1f);
         ground.AddComponent<SpriteRenderer>();
@@ -325,9 +325,9 @@ public class LevelObjectTests : GameTest
     [Fact]
     public void AFallingPlatformShakesAfterThePlayerStoodOnItThenFallsAndIsBackAtItsPlaceAfterASeasonChange()
     {
-        Level.Start();
-        Level.Floor(4f, 10f);
-        CharacterBehavior player = Level.Player(0f, 0.01f);
+        EnemyLevel.Start();
+        EnemyLevel.Floor(4f, 10f);
+        CharacterBehavior player = EnemyLevel.Player(0f, 0.01f);
         CDralaviaFallingPlatform platform = Platform<CDralaviaFallingPlatform>("Fruit", 0f);
         Transform shake = platform.transform.Find("Ground");
         platform.ShakeObject = shake.gameObject;
@@ -340,39 +340,39 @@ public class LevelObjectTests : GameTest
         player.transform.position = new Vector3(0f, 0.01f, 0f);
         StandInEngine.Step(90);
         Assert.Equal(0f, shake.localPosition.x);
-        Assert.True(Level.StepUntil(() => CAudioManager.Instance.IsPlaying("sfx_obj_fruit_shake_00"), 40));
+        Assert.True(EnemyLevel.StepUntil(() => CAudioManager.Instance.IsPlaying("sfx_obj_fruit_shake_00"), 40));
         StandInEngine.Step(3);
         Assert.Equal(platform.ShakeIntensity, Mathf.Abs(shake.localPosition.x), 4);
         Assert.Equal(-0.5f, platform.transform.position.y);
 
-        Assert.True(Level.StepUntil(() => Level.Played("sfx_obj_fruit_fall_00"), 130));
+        Assert.True(EnemyLevel.StepUntil(() => EnemyLevel.Played("sfx_obj_fruit_fall_00"), 130));
         Assert.Equal(4, shake.GetComponent<SpriteRenderer>().sortingOrder);
         StandInEngine.Step(30);
         Assert.True(platform.transform.position.y < -4f);
         Assert.True(player.transform.position.y < -1f);
-        Assert.True(Level.StepUntil(() => !platform.gameObject.activeSelf, 150));
+        Assert.True(EnemyLevel.StepUntil(() => !platform.gameObject.activeSelf, 150));
         Assert.Equal(-0.5f, platform.transform.position.y);
 
         CDralaviaSeasonManager.Instance.SetSeason(CDralaviaSeasonManager.Season.B);
         Assert.True(platform.gameObject.activeSelf);
         Assert.Equal(0f, shake.localPosition.x);
-        Level.NoErrors();
+        EnemyLevel.NoErrors();
     }
 
     [Fact]
     public void AStompFromAboveBreaksTheFloorWithItsRockSoundStopsTheFallAndACheckpointResetPutsItBack()
     {
-        Level.Start();
-        CDralaviaCharacterBehavior player = Level.FoxPlayer(0f, 0.01f);
+        EnemyLevel.Start();
+        CDralaviaCharacterBehavior player = EnemyLevel.FoxPlayer(0f, 0.01f);
         CDralaviaItemBreakablePlatform floor = Platform<CDralaviaItemBreakablePlatform>("Floor", 0f);
         floor.GroundCollider = floor.transform.Find("Ground").GetComponent<BoxCollider2D>();
-        floor.DestroyEffect = Level.Prefab("Rubble");
-        floor.StompAirHitEffect = Level.Prefab("Smoke");
-        floor.ActivateEffect = Level.Prefab("Rebuilt");
+        floor.DestroyEffect = EnemyLevel.Prefab("Rubble");
+        floor.StompAirHitEffect = EnemyLevel.Prefab("Smoke");
+        floor.ActivateEffect = EnemyLevel.Prefab("Rebuilt");
         floor.gameObject.SetActive(true);
-        Level.ShootCheckpoint(0f);
-        GameObject slash = Level.Melee(player, CDralaviaMeleeWeapon.MeleeType.Normal);
-        GameObject stomp = Level.Melee(player, CDralaviaMeleeWeapon.MeleeType.StompAttack);
+        EnemyLevel.ShootCheckpoint(0f);
+        GameObject slash = EnemyLevel.Melee(player, CDralaviaMeleeWeapon.MeleeType.Normal);
+        GameObject stomp = EnemyLevel.Melee(player, CDralaviaMeleeWeapon.MeleeType.StompAttack);
         slash.transform.localPosition = stomp.transform.localPosition = new Vector3(0f, 0.1f, 0f);
         StandInEngine.Step(10);
 
@@ -382,30 +382,30 @@ public class LevelObjectTests : GameTest
         StandInEngine.Step();
         Assert.False(floor.gameObject.activeSelf);
         Assert.False(floor.GroundCollider.gameObject.activeSelf);
-        Assert.True(Level.Played("sfx_dst_floor_rock_00"));
+        Assert.True(EnemyLevel.Played("sfx_dst_floor_rock_00"));
         Assert.NotNull(GameObject.Find("Rubble(Clone)"));
         Assert.NotNull(GameObject.Find("Smoke(Clone)"));
         StandInEngine.Step(40);
         Assert.Null(GameObject.Find("Smoke(Clone)"));
         Assert.True(player.transform.position.y < -0.5f);
 
-        Level.KillPlayerAndRespawn();
+        EnemyLevel.KillPlayerAndRespawn();
         Assert.True(floor.gameObject.activeSelf);
         Assert.True(floor.GroundCollider.gameObject.activeSelf);
         Assert.NotNull(GameObject.Find("Rebuilt(Clone)"));
-        Level.NoErrors();
+        EnemyLevel.NoErrors();
     }
 
     [Fact]
     public void AStompedWellLosesItsFloorOnceWithTheRockSoundAndGetsItBackOnACheckpointReset()
     {
-        Level.Start();
-        CDralaviaCharacterBehavior player = Level.FoxPlayer(0f, 0.01f);
+        EnemyLevel.Start();
+        CDralaviaCharacterBehavior player = EnemyLevel.FoxPlayer(0f, 0.01f);
         CDralaviaItemWell well = Platform<CDralaviaItemWell>("Well", 0f);
         well.GroundCollider = well.transform.Find("Ground").GetComponent<BoxCollider2D>();
         well.gameObject.SetActive(true);
-        Level.ShootCheckpoint(0f);
-        GameObject stomp = Level.Melee(player, CDralaviaMeleeWeapon.MeleeType.StompAttack);
+        EnemyLevel.ShootCheckpoint(0f);
+        GameObject stomp = EnemyLevel.Melee(player, CDralaviaMeleeWeapon.MeleeType.StompAttack);
         stomp.transform.localPosition = new Vector3(0f, 0.1f, 0f);
         StandInEngine.Step(10);
 
@@ -413,18 +413,18 @@ public class LevelObjectTests : GameTest
         StandInEngine.Step();
         Assert.True(well.gameObject.activeSelf);
         Assert.False(well.GroundCollider.gameObject.activeSelf);
-        Assert.True(Level.Played("sfx_dst_floor_rock_00"));
+        Assert.True(EnemyLevel.Played("sfx_dst_floor_rock_00"));
 
-        Level.KillPlayerAndRespawn();
+        EnemyLevel.KillPlayerAndRespawn();
         Assert.True(well.GroundCollider.gameObject.activeSelf);
-        Level.NoErrors();
+        EnemyLevel.NoErrors();
     }
 
     [Fact]
     public void AnElevatorRunsItsPathInSeasonAAndStandsStillInSeasonB()
     {
         LevelWithPlayer(-10f);
-        GameObject lift = Level.Inactive("Elevator");
+        GameObject lift = EnemyLevel.Inactive("Elevator");
         CDralaviaPathMovement path = lift.AddComponent<CDralaviaPathMovement>();
         path.Path.Add(Vector3.zero);
         path.Path.Add(new Vector3(0f, 4f, 0f));
@@ -440,7 +440,7 @@ public class LevelObjectTests : GameTest
         CDralaviaSeasonManager.Instance.SetSeason(CDralaviaSeasonManager.Season.A);
         StandInEngine.Step(30);
         Assert.Equal(2f, lift.transform.position.y, 1);
-        Level.NoErrors();
+        EnemyLevel.NoErrors();
     }
 
     // Job 8: level items
@@ -448,11 +448,11 @@ public class LevelObjectTests : GameTest
     [Fact]
     public void LeavesFillTheirColumnToTheFloorOnlyCarryThePlayerInAutumnAndRiseWhenItLands()
     {
-        Level.Start();
-        Level.Floor(-12f, -6f);
-        CharacterBehavior player = Level.Player(-8f);
+        EnemyLevel.Start();
+        EnemyLevel.Floor(-12f, -6f);
+        CharacterBehavior player = EnemyLevel.Player(-8f);
         CDralaviaSeasonManager.Instance.SeasonB = CDralaviaSeasonManager.Season.Autumn;
-        GameObject column = Level.Inactive("Leaves");
+        GameObject column = EnemyLevel.Inactive("Leaves");
         column.transform.position = new Vector3(0f, -1f, 0f);
         GameObject template = new GameObject("Leaf") { layer = 20 };
         template.transform.SetParent(column.transform, false);
@@ -485,9 +485,9 @@ public class LevelObjectTests : GameTest
         Assert.True(ridden.transform.position.y > landed + 0.1f);
         Assert.Equal(ridden.transform.position.y + 0.1f, player.transform.position.y, 1);
 
-        Assert.True(Level.StepUntil(() => !ridden, 900));
+        Assert.True(EnemyLevel.StepUntil(() => !ridden, 900));
         Assert.InRange(player.transform.position.y, -9.5f, -7f);
-        Level.NoErrors();
+        EnemyLevel.NoErrors();
     }
 
     [Fact]
@@ -496,7 +496,7 @@ public class LevelObjectTests : GameTest
         CharacterBehavior player = LevelWithPlayer(-10f);
         StandInEngine.Step();
         int health = player.Health;
-        GameObject pole = Level.Inactive("Pole");
+        GameObject pole = EnemyLevel.Inactive("Pole");
         pole.transform.position = new Vector3(3f, 0f, 0f);
         GameObject bladeA = new GameObject("BladeA", typeof(Animator)), bladeB = new GameObject("BladeB", typeof(Animator));
         bladeA.transform.SetParent(pole.transform, false);
@@ -521,7 +521,7 @@ public class LevelObjectTests : GameTest
         player.transform.position = new Vector3(3f, 0f, 0f);
         StandInEngine.Step();
         Assert.Equal(health - 20, player.Health);
-        Level.NoErrors();
+        EnemyLevel.NoErrors();
     }
 
     [Fact]
@@ -530,7 +530,7 @@ public class LevelObjectTests : GameTest
         CharacterBehavior player = LevelWithPlayer(-5f);
         StandInEngine.Step();
         int health = player.Health;
-        GameObject trap = Level.Inactive("SpikeTrap");
+        GameObject trap = EnemyLevel.Inactive("SpikeTrap");
         trap.transform.position = new Vector3(0f, 0f, 0f);
         BoxCollider2D trigger = trap.AddComponent<BoxCollider2D>();
         trigger.isTrigger = true;
@@ -559,7 +559,7 @@ public class LevelObjectTests : GameTest
         StandInEngine.Step(120);
         Assert.True(spikes.TrapFall.GetComponent<PolygonCollider2D>().enabled);
         Assert.Equal(health - 10, player.Health);
-        Level.NoErrors();
+        EnemyLevel.NoErrors();
     }
 
     static Animator Spikes(GameObject trap, string name)
@@ -576,7 +576,7 @@ public class LevelObjectTests : GameTest
     public void ATreadmillPushesThePlayerItsWayInSeasonAAndNotInSeasonB()
     {
         CharacterBehavior player = LevelWithPlayer(0f);
-        GameObject mill = Level.Inactive("Treadmill");
+        GameObject mill = EnemyLevel.Inactive("Treadmill");
         GameObject belt = new GameObject("Belt");
         belt.transform.SetParent(mill.transform, false);
         BoxCollider2D zone = belt.AddComponent<BoxCollider2D>();
@@ -598,7 +598,7 @@ public class LevelObjectTests : GameTest
         CDralaviaSeasonManager.Instance.SetSeason(CDralaviaSeasonManager.Season.A);
         StandInEngine.Step(30);
         Assert.True(player.transform.position.x < x - 0.5f);
-        Level.NoErrors();
+        EnemyLevel.NoErrors();
     }
 
     // Job 9: damage dealers and hazards
@@ -606,7 +606,7 @@ public class LevelObjectTests : GameTest
     /// <summary>A hazard: a trigger box 1 wide at x holding the damage dealer.</summary>
     static T Hazard<T>(string name, float x, bool colliderOn = true) where T : GiveDamageToPlayer
     {
-        GameObject hazard = Level.Inactive(name);
+        GameObject hazard = EnemyLevel.Inactive(name);
         hazard.transform.position = new Vector3(x, 0f, 0f);
         BoxCollider2D box = hazard.AddComponent<BoxCollider2D>();
         box.isTrigger = true;
@@ -635,22 +635,22 @@ public class LevelObjectTests : GameTest
         StandInEngine.Step(10);
         Assert.True(player.transform.position.x < -0.5f);
         Assert.True(player.transform.position.y > 0.3f);
-        Level.NoErrors();
+        EnemyLevel.NoErrors();
     }
 
     [Fact]
     public void AGiveDamageHazardHurtsEnemiesToo()
     {
         LevelWithPlayer(-10f);
-        CDralaviaAIWalk enemy = Level.Enemy<CDralaviaAIWalk>(3f);
+        CDralaviaAIWalk enemy = EnemyLevel.Enemy<CDralaviaAIWalk>(3f);
         enemy.DoSpawn = false;
         enemy.gameObject.SetActive(true);
         Hazard<CDralaviaGiveDamage>("Spikes", 0f).DamageToGive = 20;
 
         enemy.transform.position = Vector3.zero;
         StandInEngine.Step();
-        Assert.Equal(10, Level.Health(enemy).CurrentHealth);
-        Level.NoErrors();
+        Assert.Equal(10, EnemyLevel.Health(enemy).CurrentHealth);
+        EnemyLevel.NoErrors();
     }
 
     [Fact]
@@ -665,9 +665,9 @@ public class LevelObjectTests : GameTest
 
         StandInEngine.Step(2);
         Assert.True(player.GetComponent<CDralaviaCorgiController>().Speed.x < -15f);
-        Assert.True(Level.StepUntil(() => player.transform.position.x < -1f, 20));
+        Assert.True(EnemyLevel.StepUntil(() => player.transform.position.x < -1f, 20));
         Assert.Equal(health, player.Health);
-        Level.NoErrors();
+        EnemyLevel.NoErrors();
     }
 
     [Fact]
@@ -678,7 +678,7 @@ public class LevelObjectTests : GameTest
         int health = player.Health;
         Hazard<CDralaviaFireCollumn>("FireColumn", 0f).DamageToGive = 20;
 
-        SimpleProjectile arrow = Object.Instantiate(Level.Projectile<SimpleProjectile>(10, 10f), new Vector3(-2f, 0.5f, 0f), Quaternion.identity);
+        SimpleProjectile arrow = Object.Instantiate(EnemyLevel.Projectile<SimpleProjectile>(10, 10f), new Vector3(-2f, 0.5f, 0f), Quaternion.identity);
         arrow.Initialize(player.gameObject, Vector2.right, Vector2.zero);
         StandInEngine.Step(10);
         Assert.False(arrow);
@@ -690,12 +690,12 @@ public class LevelObjectTests : GameTest
         player.transform.position = new Vector3(-3f, 0f, 0f);
         StandInEngine.Step(5);
         player.transform.position = Vector3.zero;
-        arrow = Object.Instantiate(Level.Projectile<SimpleProjectile>(10, 10f), new Vector3(-2f, 0.5f, 0f), Quaternion.identity);
+        arrow = Object.Instantiate(EnemyLevel.Projectile<SimpleProjectile>(10, 10f), new Vector3(-2f, 0.5f, 0f), Quaternion.identity);
         arrow.Initialize(player.gameObject, Vector2.right, Vector2.zero);
         StandInEngine.Step(10);
         Assert.True(arrow);
         Assert.Equal(health - 20, player.Health);
-        Level.NoErrors();
+        EnemyLevel.NoErrors();
     }
 
     [Fact]
@@ -713,7 +713,7 @@ public class LevelObjectTests : GameTest
         CDralaviaSeasonManager.Instance.SetSeason(CDralaviaSeasonManager.Season.B);
         StandInEngine.Step();
         Assert.Equal(health - 10, player.Health);
-        Level.NoErrors();
+        EnemyLevel.NoErrors();
     }
 
     // Job 10: path movement
@@ -722,7 +722,7 @@ public class LevelObjectTests : GameTest
     public void APathFollowerGoesBackAndForthAlongItsPathTurningToFaceItsWay()
     {
         LevelWithPlayer(-10f);
-        GameObject mover = Level.Inactive("Platform");
+        GameObject mover = EnemyLevel.Inactive("Platform");
         mover.transform.position = new Vector3(2f, 3f, 0f);
         CDralaviaPathMovement path = mover.AddComponent<CDralaviaPathMovement>();
         path.Path.Add(new Vector3(-1f, 0f, 0f));
@@ -740,14 +740,14 @@ public class LevelObjectTests : GameTest
         Assert.InRange(mover.transform.position.x, 3.3f, 3.7f);
         Assert.True(mover.transform.localScale.x > 0f);
         Assert.Equal(3f, mover.transform.position.y);
-        Level.NoErrors();
+        EnemyLevel.NoErrors();
     }
 
     [Fact]
     public void APathFollowerThatKeepsItsScenePositionStartsFromThereAndHeadsForItsFirstPoint()
     {
         LevelWithPlayer(-10f);
-        GameObject mover = Level.Inactive("Platform");
+        GameObject mover = EnemyLevel.Inactive("Platform");
         mover.transform.position = new Vector3(2f, 3f, 0f);
         CDralaviaPathMovement path = mover.AddComponent<CDralaviaPathMovement>();
         path.Path.Add(new Vector3(-1f, 0f, 0f));
@@ -766,14 +766,14 @@ public class LevelObjectTests : GameTest
         }
         Assert.InRange(nearest, 1f, 1.1f);
         Assert.True(mover.transform.position.x > 1.5f);
-        Level.NoErrors();
+        EnemyLevel.NoErrors();
     }
 
     [Fact]
     public void AFlierOnAPathIsBackAtItsStartAfterACheckpointResetAndFliesTheFirstLegAgain()
     {
         LevelWithPlayer(-10f);
-        CDralaviaAIFlight flier = Level.Enemy<CDralaviaAIFlight>(0f, 3f);
+        CDralaviaAIFlight flier = EnemyLevel.Enemy<CDralaviaAIFlight>(0f, 3f);
         flier.GetComponent<CDralaviaCorgiController>().DefaultParameters.Gravity = 0f;
         flier.DoSpawn = false;
         CDralaviaPathMovement path = flier.gameObject.AddComponent<CDralaviaPathMovement>();
@@ -782,14 +782,14 @@ public class LevelObjectTests : GameTest
         path.Speed = 3f;
         flier.gameObject.SetActive(true);
         StandInEngine.Step(2);
-        Level.ShootCheckpoint(-10f);
+        EnemyLevel.ShootCheckpoint(-10f);
         StandInEngine.Step(40);
         Assert.InRange(flier.transform.position.x, 1.5f, 2.5f);
 
-        Level.KillPlayerAndRespawn();
+        EnemyLevel.KillPlayerAndRespawn();
         Assert.Equal(0f, flier.transform.position.x, 1);
         StandInEngine.Step(30);
         Assert.InRange(flier.transform.position.x, 1.3f, 1.6f);
-        Level.NoErrors();
+        EnemyLevel.NoErrors();
     }
 }
