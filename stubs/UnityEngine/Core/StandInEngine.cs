@@ -28,6 +28,8 @@ namespace UnityEngine
         public static void SetPlatform(RuntimePlatform platform) { Application.s_Platform = platform; }
         public static void SetSystemLanguage(SystemLanguage language) { Application.s_Language = language; }
         public static void SetPersistentDataPath(string path) { Application.s_PersistentDataPath = path; }
+        /// <summary>The game's data folder (the project's Assets unless set), until the next Reset.</summary>
+        public static void SetDataPath(string path) { Application.s_DataPath = path; }
 
         /// <summary>The length of one frame in seconds (before Time.timeScale); one fixed step a frame by default.</summary>
         public static void SetFrameStep(float seconds) { Time.s_FrameStep = seconds; Time.fixedDeltaTime = seconds; }
@@ -37,6 +39,10 @@ namespace UnityEngine
         public static void PressButton(string name) { Input.s_Buttons.Add(name); }
         public static void ReleaseButton(string name) { Input.s_Buttons.Remove(name); }
         public static void SetMousePosition(Vector3 position) { Input.mousePosition = position; }
+        /// <summary>Turns the mouse wheel by that much (the "Mouse ScrollWheel" axis) in the next frame.</summary>
+        public static void ScrollMouse(float delta) { Input.s_Scroll += delta; }
+        /// <summary>Types the text in the next frame (Input.inputString; "\b" is a backspace).</summary>
+        public static void TypeText(string text) { Input.s_Typed += text; }
 
         /// <summary>Presses the key for one frame and releases it for the next: GetKeyDown, then GetKeyUp.</summary>
         public static void TapKey(KeyCode key)
@@ -93,6 +99,7 @@ namespace UnityEngine
             Invokes.Run();
             Coroutines.Resume("update");
             Broadcast("LateUpdate");
+            Camera.RenderFrame();
             Coroutines.Resume("end");
             World.ProcessDestroys(true);
 
@@ -148,6 +155,7 @@ namespace UnityEngine
             Application.s_Platform = RuntimePlatform.LinuxPlayer;
             Application.s_Language = SystemLanguage.English;
             Application.targetFrameRate = -1;
+            Application.s_DataPath = null;
             Time.Reset();
             Input.Reset();
             PlayerPrefs.DeleteAll();
