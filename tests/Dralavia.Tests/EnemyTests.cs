@@ -371,8 +371,6 @@ public class EnemyTests : GameTest
         EnemyLevel.Start();
         EnemyLevel.Floor(-20f, 20f);
         CharacterBehavior player = EnemyLevel.Player(1.6f);
-        StandInEngine.Step();
-        int health = player.Health;
         CDralaviaAIAttackWalk walker = EnemyLevel.Enemy<CDralaviaAIAttackWalk>(0f, 0f, EnemyLevel.Trigger("Attack"), EnemyLevel.Bool("Attacking"));
         walker.Speed = 1f;
         walker.DoSpawn = false;
@@ -388,7 +386,9 @@ public class EnemyTests : GameTest
         walker.gameObject.SetActive(true);
         Assert.False(melee.activeSelf);
 
-        StandInEngine.Step(3);
+        StandInEngine.Step();
+        int health = player.Health;
+        StandInEngine.Step(2);
         Animator animator = EnemyLevel.Animator(walker);
         Assert.True(animator.GetBool("Attacking"));
         Assert.Equal(1f, animator.GetFloat("Attack"));
@@ -413,8 +413,6 @@ public class EnemyTests : GameTest
         EnemyLevel.Start();
         EnemyLevel.Floor(-20f, 20f);
         CharacterBehavior player = EnemyLevel.Player(-3f);
-        StandInEngine.Step();
-        int health = player.Health;
         CDralaviaAIAttackFlight flier = EnemyLevel.Enemy<CDralaviaAIAttackFlight>(2f, 3f, EnemyLevel.Trigger("Attack"));
         flier.GetComponent<CDralaviaCorgiController>().ActiceRaycast = false;
         flier.GetComponent<CDralaviaCorgiController>().DefaultParameters.Gravity = 0f;
@@ -424,7 +422,9 @@ public class EnemyTests : GameTest
         flier.Projectile = EnemyLevel.Projectile<CDralaviaProjectileCaterpillar>(10, 6f);
         flier.gameObject.SetActive(true);
 
-        StandInEngine.Step(2);
+        StandInEngine.Step();
+        int health = player.Health;
+        StandInEngine.Step();
         Assert.Single(UnityEngine.Object.FindObjectsOfType<CDralaviaProjectileCaterpillar>());
         StandInEngine.Step(60);
         Assert.Equal(health - 10, player.Health);

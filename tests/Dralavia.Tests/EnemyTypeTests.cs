@@ -81,8 +81,6 @@ public class EnemyTypeTests : GameTest
     public void CaterpillarStaysInPlaceAttacksThePlayerInRangeAndItsAnimationFiresAProjectileAtIt()
     {
         CharacterBehavior player = LevelWithPlayer(-3f);
-        StandInEngine.Step();
-        int health = player.Health;
         CDralaviaEnemyCaterpillar caterpillar = EnemyLevel.Enemy<CDralaviaEnemyCaterpillar>(3f, 0f, EnemyLevel.Trigger("Attack"));
         caterpillar.Speed = 2f;
         caterpillar.DoSpawn = false;
@@ -91,7 +89,9 @@ public class EnemyTypeTests : GameTest
         caterpillar.ProjectileOffset = new Vector2(-0.5f, 0.5f);
         caterpillar.gameObject.SetActive(true);
 
-        StandInEngine.Step(30);
+        StandInEngine.Step();
+        int health = player.Health;
+        StandInEngine.Step(29);
         Assert.Equal(3f, caterpillar.transform.position.x);
         Assert.Equal(0f, EnemyLevel.Animator(caterpillar).GetFloat("Attack"));
 
@@ -476,8 +476,6 @@ public class EnemyTypeTests : GameTest
     public void GearspiderDropsAFallingGearAmongTheEnemiesWhenItIsKilledAndTheGearHurtsThePlayerThenGoes()
     {
         CharacterBehavior player = LevelWithPlayer(2f);
-        StandInEngine.Step();
-        int health = player.Health;
         GameObject enemies = new GameObject("Enemies");
         CDralaviaEnemyGearspider spider = Flier<CDralaviaEnemyGearspider>(2f, 5f);
         spider.DoSpawn = false;
@@ -487,7 +485,9 @@ public class EnemyTypeTests : GameTest
         spider.GearProjectile = gear;
         spider.ProjectileOffset = new Vector2(0f, -0.5f);
         spider.gameObject.SetActive(true);
-        StandInEngine.Step(10);
+        StandInEngine.Step();
+        int health = player.Health;
+        StandInEngine.Step(9);
         Assert.Empty(EnemyLevel.All<CDralaviaProjectileGear>());
 
         EnemyLevel.Health(spider).TakeDamage(100, player.gameObject, DamageType.Normal);
@@ -530,8 +530,6 @@ public class EnemyTypeTests : GameTest
     public void HornyantAttacksWithItsSoundAndItsAnimationShootsAtThePlayersMiddleWithItsProjectileDamage()
     {
         CharacterBehavior player = LevelWithPlayer(-2f);
-        StandInEngine.Step();
-        int health = player.Health;
         CDralaviaEnemyHornyant ant = EnemyLevel.Enemy<CDralaviaEnemyHornyant>(1f, 0f, EnemyLevel.Trigger("Attack"));
         ant.GoesRightInitially = false;
         ant.DoSpawn = false;
@@ -540,7 +538,9 @@ public class EnemyTypeTests : GameTest
         ant.Projectile = EnemyLevel.Projectile<CDralaviaProjectileCaterpillar>(0, 1f);
         ant.gameObject.SetActive(true);
 
-        StandInEngine.Step(2);
+        StandInEngine.Step();
+        int health = player.Health;
+        StandInEngine.Step();
         Assert.Equal(1f, EnemyLevel.Animator(ant).GetFloat("Attack"));
         Assert.True(EnemyLevel.Played("sfx_eny_ant_attack_00"));
         EnemyLevel.AnimationEvent(ant, "HornyantFireProjectile");

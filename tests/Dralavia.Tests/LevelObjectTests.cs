@@ -124,6 +124,7 @@ public class LevelObjectTests : GameTest
         melee.GetComponent<CDralaviaMeleeWeapon>().CollisionMask = 1;
         DropPrefabs();
         CDralaviaDestructibleUrn[] urns = Enumerable.Range(0, 4).Select(i => Breakable<CDralaviaDestructibleUrn>("Urn", 1.2f, 0.3f)).ToArray();
+        StandInEngine.Step();
         EnemyLevel.ShootCheckpoint(0f);
 
         Hit(melee);
@@ -230,6 +231,7 @@ public class LevelObjectTests : GameTest
         window.DestroyEffect = EnemyLevel.Prefab("Shards");
         house.SetActive(true);
         Assert.False(broken.activeSelf);
+        StandInEngine.Step();
         EnemyLevel.ShootCheckpoint(0f);
 
         Hit(melee);
