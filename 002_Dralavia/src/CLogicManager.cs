@@ -123,6 +123,12 @@ public class CLogicManager : CDralaviaManagerBase
             {
                 logic.m_bDoStart = false;
                 logic.m_bStarted = true;
+                // A game screen's logic (not a GUI overlay) makes its scene the active one, which
+                // the screens read as the current one and where new objects go.
+                if (!(logic is CLogicUGui) && !string.IsNullOrEmpty(logic.Scene))
+                {
+                    SceneManager.SetActiveScene(SceneManager.GetSceneByName(logic.Scene));
+                }
                 CDralaviaDebug.Log("StartLogic: " + logic, CDralaviaLogType.LOGIC);
                 CLogic previous = m_RunningLogic;
                 m_RunningLogic = logic;

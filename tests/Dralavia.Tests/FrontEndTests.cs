@@ -1,0 +1,269 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+using DRALAVIA;
+using MoreMountains.CorgiEngine;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// Issue 7: the front end. The game boots as the host starts it; a scene's objects, which are not
+/// written, are built by the test when the logic loads that scene, as the scene would hold them.
+/// </summary>
+public abstract class FrontEndTest : GameTest
+{
+    readonly Dictionary<string, Action> m_Scenes = new Dictionary<string, Action>();
+
+    protected FrontEndTest()
+    {
+        SceneManager.sceneLoaded += BuildScene;
+        Holds("LoadingScreen", () => new GameObject("LevelLogic").AddComponent<CDralaviaLevelLogic>());
+        Holds("HUD", () => BuildHud());
+    }
+
+    protected static CDralaviaGameManager Game { get { return CDralaviaGameManager.GetInstance(); } }
+    protected static CDralaviaGUIManager Gui { get { return CDralaviaGUIManager.GetInstance(); } }
+    protected static CLogicManager Logics { get { return CLogicManager.Instance; } }
+
+    /// <summary>What the scene holds, built when it loads (into that scene).</summary>
+    protected void Holds(string scene, Action build) { m_Scenes[scene] = build; }
+
+    void BuildScene(Scene scene, LoadSceneMode mode)
+    {
+        Action build;
+        if (!m_Scenes.TryGetValue(scene.name, out build)) return;
+        Scene active = SceneManager.GetActiveScene();
+        SceneManager.SetActiveScene(scene);
+        build();
+        SceneManager.SetActiveScene(active);
+    }
+
+    /// <summary>The start as the host does it, run until the title logic has started.</summary>
+    protected static void Boot()
+    {
+        Program.CreateBootScene();
+        StandInEngine.Step(3);
+        Assert.NotNull(CDralaviaMenuTitleScreen.Instance);
+    }
+
+    protected static void NoErrors() { Assert.True(StandInEngine.Errors.Count == 0, string.Join("\n", StandInEngine.Errors)); }
+
+    protected static void Seconds(float seconds) { StandInEngine.Step((int)Math.Ceiling(seconds * 60f)); }
+
+    protected static void Tap(KeyCode key) { StandInEngine.TapKey(key); }
+
+    protected static void Tap(params KeyCode[] keys) { foreach (KeyCode key in keys) Tap(key); }
+
+    /// <summary>How often a logic of the type was started since the test began.</summary>
+    protected int Started<T>() { return Regex.Matches(Log, "StartLogic: " + typeof(T).FullName + "\\b").Count; }
+
+    /// <summary>From the title, Confirm, until the main menu has started.</summary>
+    protected void ToMainMenu()
+    {
+        Holds("TitleScene", () => new GameObject("TitleNav").AddComponent<CDralaviaTitleNav>());
+        Boot();
+        Tap(KeyCode.Return);
+        Seconds(2f);
+        Assert.NotNull(CDralaviaMainMenu.Instance);
+    }
+
+    /// <summary>The point set, then the loading screen with its router, until the destination has started.</summary>
+    protected static void LoadTo(string point)
+    {
+        Game.m_currentWorldMapPoint = point;
+        Logics.AddLogic<CDralaviaLoadingScene>();
+        Seconds(1.2f);
+    }
+
+    // ---- objects the scenes hold ----
+
+    protected static GameObject Obj(string name, Transform parent, params Type[] components)
+    {
+        var go = new GameObject(name, components);
+        if (parent != null) go.transform.SetParent(parent, false);
+        return go;
+    }
+
+    protected static GameObject Hidden(string name, Transform parent, params Type[] components)
+    {
+        GameObject go = Obj(name, parent, components);
+        go.SetActive(false);
+        return go;
+    }
+
+    /// <summary>A menu entry: its highlight is the child "Select".</summary>
+    protected static GameObject Entry(string name, Transform parent)
+    {
+        GameObject go = Obj(name, parent);
+        Hidden("Select", go.transform);
+        return go;
+    }
+
+    protected static bool Selected(GameObject entry) { return entry.transform.Find("Select").gameObject.activeSelf; }
+
+    protected static T Component<T>(string name, Transform parent, Action<T> serialized) where T : Component
+    {
+        GameObject go = Hidden(name, parent);
+        T component = go.AddComponent<T>();
+        serialized(component);
+        go.SetActive(true);
+        return component;
+    }
+
+    /// <summary>
+    /// The HUD scene: HUD_UI with the HUD and the pause splash under its first child and the four prompt
+    /// buttons (each with its label) as its last children, set in the GUI manager as its inspector holds them (InitHUD finds
+    /// the rest), the yes/no requester, the system info box, the auto-save icon and the overlay's
+    /// loading screen.
+    /// </summary>
+    protected static CDralaviaGUIManager BuildHud()
+    {
+        var ui = new GameObject("HUD_UI");
+        Transform canvas = Obj("Canvas", ui.transform).transform;
+        Transform hud = Obj("HUD", canvas).transform;
+        Transform panel = Obj("Panel", hud).transform;
+        Transform info = Obj("InfoBox", panel).transform;
+        foreach (string icon in new[] { "SeedIcon", "ManaOre", "Grindstone" }) Obj("Text", Obj(icon, info).transform, typeof(Text));
+        Hidden("WhiteFlash", panel, typeof(Image));
+        Obj("CoinsText", Obj("Coins", hud).transform, typeof(Text));
+        CDralaviaUIArrows arrows = Component<CDralaviaUIArrows>("Arrows", hud, a => a.m_arrowSelectVis = Obj("Slots", a.transform).transform);
+        GameObject pause = Hidden("PauseSplash", canvas);
+        Obj("LoadingScreen", canvas, typeof(Image));
+        GameObject[] buttons = new[] { "btn_Info", "btn_Confirm", "btn_Abort", "btn_Skip" }.Select(b => Hidden(b, ui.transform, typeof(Text))).ToArray();
+
+        CDralaviaUIRequester requester = Component<CDralaviaUIRequester>("Requester", canvas, r =>
+        {
+            Transform root = Hidden("root", r.transform).transform;
+            Obj("msg", root, typeof(Text));
+            r.m_frames = new[] { Hidden("Frame", root), Hidden("FrameAutoSave", root) };
+            r.m_backGround = new[] { Hidden("BG", root), Hidden("BGAutoSave", root) };
+            r.m_yesSelection = Obj("Selection", Obj("Yes", root).transform);
+            r.m_noSelection = Obj("Selection", Obj("No", root).transform);
+        });
+        ui.AddComponent<LevelSelector>().m_requestMsgDlg = requester;
+
+        CDralaviaGUIManager gui = Component<CDralaviaGUIManager>("GUIManager", null, g =>
+        {
+            g.m_HUD_UI = ui;
+            g.HUD = hud.gameObject;
+            g.PauseScreen = pause;
+            g.ArrowUI = arrows;
+            g.m_btnInfo = buttons[0];
+            g.m_btnConfirm = buttons[1];
+            g.m_btnAbort = buttons[2];
+            g.m_btnSkip = buttons[3];
+            g.m_requester = requester;
+            g.m_autoSave = Hidden("AutoSave", canvas, typeof(Animator));
+            g.m_systemInfoPanel = Component<CDralaviaSystemInfo>("SystemInfo", canvas, s =>
+            {
+                s.m_root = Hidden("root", s.transform);
+                s.m_msgText = Obj("msg", s.m_root.transform, typeof(Text)).GetComponent<Text>();
+                s.m_massageInfos = new[]
+                {
+                    new CDralaviaSystemInfo.MassageInfo { infoType = CDralaviaSystemInfo.InfoType.TreelingPlant, BtnConfirmID = 22, showBtnAbort = true, BtnAbortID = 20, massageID = 56 },
+                    new CDralaviaSystemInfo.MassageInfo { infoType = CDralaviaSystemInfo.InfoType.BonusLevel, BtnConfirmID = 22, massageID = 59 },
+                };
+            });
+        });
+        return gui;
+    }
+}
+
+/// <summary>Jobs 1 to 3: the loading router, the loading and HUD logics, the title.</summary>
+public class FrontEndTests : FrontEndTest
+{
+    // Job 1
+
+    [Fact]
+    public void TheLoadingScreenSwapsItselfForTheHudAndTheDestinationOnce()
+    {
+        Boot();
+        Logics.RemoveLogic(CDralaviaMenuTitleScreen.Instance);
+        LoadTo("PlayMenu");
+
+        Assert.Null(Logics.GetLogic<CDralaviaLoadingScene>());
+        Assert.NotNull(Logics.GetLogic<CDralaviaHUDLoader>());
+        Assert.Equal(1, Started<CDralaviaPlayMenu>());
+        Assert.True(SceneManager.GetSceneByName("PlayMenu").isLoaded);
+        Assert.False(SceneManager.GetSceneByName("LoadingScreen").isLoaded);
+        NoErrors();
+    }
+
+    [Fact]
+    public void WithoutTheSlotsTheRouterLoadsAfterSevenSecondsAndOnlyOnce()
+    {
+        Boot();
+        Logics.RemoveLogic(CDralaviaMenuTitleScreen.Instance);
+        Game.m_SlotsLoaded = false;
+        LoadTo("PlayMenu");
+        Assert.Equal(0, Started<CDralaviaPlayMenu>());
+
+        Seconds(9f);
+        Assert.Equal(1, Started<CDralaviaPlayMenu>());
+        Assert.Equal(1, Started<CDralaviaHUDLoader>());
+        Assert.Contains("LOADING takes too long", Log);
+    }
+
+    // Job 3
+
+    [Fact]
+    public void ConfirmOnTheTitleLeadsThroughTheLoadingScreenToTheMainMenuWithTheMusicKept()
+    {
+        Holds("TitleScene", () => new GameObject("TitleNav").AddComponent<CDralaviaTitleNav>());
+        Boot();
+        Seconds(0.5f);
+        Tap(KeyCode.Return);
+        Seconds(0.5f);
+        Assert.Null(CDralaviaMenuTitleScreen.Instance);
+        Assert.NotNull(CDralaviaLoadingScene.Instance);
+
+        Seconds(1.2f);
+        Assert.Equal("MainMenu", Game.m_currentWorldMapPoint);
+        Assert.NotNull(CDralaviaMainMenu.Instance);
+        Assert.True(CAudioManager.Instance.IsPlaying("lvl_main_theme"));
+        Assert.False(Gui.HUD.activeSelf);
+        NoErrors();
+    }
+}
+
+/// <summary>Jobs 4 to 6: the main menu, the save-slot menu and the settings.</summary>
+public class FrontEndMenuTests : FrontEndTest
+{
+    CDralaviaMainMenuNav m_Main;
+
+    public FrontEndMenuTests()
+    {
+        Holds("MainMenu", () => m_Main = Component<CDralaviaMainMenuNav>("MenuNav", null, n =>
+        {
+            n.m_btnTextIdConfirm = 22;
+            n.m_menuMain = new CDralaviaMenuNav.GroupObject { m_rootObject = Obj("Main", n.transform) };
+            n.m_menuMain.m_buttons = new[] { "btn_Play", "btn_Settings", "btn_Extras" }.Select(b => Entry(b, n.m_menuMain.m_rootObject.transform)).ToArray();
+            n.m_menuBonus = new CDralaviaMenuNav.GroupObject { m_rootObject = Hidden("Extras", n.transform) };
+            n.m_menuBonus.m_buttons = new[] { "btn_Wedding", "btn_Credits" }.Select(b => Entry(b, n.m_menuBonus.m_rootObject.transform)).ToArray();
+            Obj("txt_Name", n.m_menuBonus.m_buttons[0].transform, typeof(Text));
+            n.m_availableFont = new Font();
+            n.m_notAvailableFont = new Font();
+            n.m_hideObject = Obj("Logo", n.transform);
+        }));
+    }
+
+    // Job 4
+
+    [Fact]
+    public void PlayOnTheMainMenuLeadsToTheSaveSlotMenu()
+    {
+        ToMainMenu();
+        Tap(KeyCode.Return);
+        Seconds(2f);
+        System.IO.File.WriteAllText("/tmp/i7log.txt", Log);
+
+        Assert.Equal("PlayMenu", Game.m_currentWorldMapPoint);
+        Assert.NotNull(CDralaviaPlayMenu.Instance);
+        Assert.Null(CDralaviaMainMenu.Instance);
+        Assert.NotNull(Gui);
+        NoErrors();
+    }
+}
