@@ -22,7 +22,40 @@ public abstract class FrontEndTest : GameTest
         SceneManager.sceneLoaded += BuildScene;
         Holds("LoadingScreen", () => new GameObject("LevelLogic").AddComponent<CDralaviaLevelLogic>());
         Holds("HUD", () => BuildHud());
+        Holds("Credits", BuildCredits);
+        Holds("SettingsMenu", () => Settings = Component<CDralaviaSettingsNav>("SettingsNav", null, n =>
+        {
+            n.m_btnTextIdConfirm = 22;
+            n.m_menuSettings = Group(n.transform, "Settings", true, "btn_Controls", "btn_Sound");
+            n.m_menuControls = Group(n.transform, "Controls", false, "btn_Controller", "btn_Keyboard");
+            n.m_menuSound = Group(n.transform, "Sound", false, "Effects", "Music");
+            foreach (GameObject row in n.m_menuSound.m_buttons) Obj("Indicator", row.transform, typeof(CDralaviaSliderIndicator));
+            n.m_controller = Hidden("ControllerLayout", n.transform);
+            n.m_keyboard = Hidden("KeyboardLayout", n.transform);
+        }));
     }
+
+    /// <summary>
+    /// The credits scene: the canvas "Credits" with its text, the scrolled parent and the four entry
+    /// templates, the sprites the image entries name, and the Skip/Abort navigation.
+    /// </summary>
+    protected static void BuildCredits()
+    {
+        GameObject credits = Obj("Credits", null, typeof(Canvas));
+        Obj("txt_credits", credits.transform, typeof(Text));
+        Transform scrolled = Obj("ScrolledElements", credits.transform).transform;
+        foreach (string template in new[] { "Credits_Title", "Credits_Header", "Credits_Text" }) Obj(template, scrolled, typeof(Text));
+        Obj("Credits_Image", scrolled, typeof(SpriteRenderer), typeof(Image));
+        Component<CDralaviaCreditsSprites>("CreditsSprites", null, c =>
+        {
+            c.Sprites = new[] { new Sprite { name = "team_photo" }, new Sprite { name = "logo_title" } };
+            c.NoPic = new Sprite { name = "nopic" };
+        });
+        Component<CDralaviaCreditsNav>("CreditsNav", null, n => { n.m_btnTextIdSkyp = 20; n.m_btnTextIdAbort = 20; });
+    }
+
+    /// <summary>The settings scene's navigation, once loaded.</summary>
+    protected CDralaviaSettingsNav Settings;
 
     protected static CDralaviaGameManager Game { get { return CDralaviaGameManager.GetInstance(); } }
     protected static CDralaviaGUIManager Gui { get { return CDralaviaGUIManager.GetInstance(); } }
@@ -100,6 +133,13 @@ public abstract class FrontEndTest : GameTest
         GameObject go = Obj(name, parent);
         Hidden("Select", go.transform);
         return go;
+    }
+
+    protected static CDralaviaMenuNav.GroupObject Group(Transform parent, string name, bool shown, params string[] entries)
+    {
+        GameObject root = Obj(name, parent);
+        root.SetActive(shown);
+        return new CDralaviaMenuNav.GroupObject { m_rootObject = root, m_buttons = entries.Select(e => Entry(e, root.transform)).ToArray() };
     }
 
     protected static bool Selected(GameObject entry) { return entry.transform.Find("Select").gameObject.activeSelf; }
@@ -239,10 +279,8 @@ public class FrontEndMenuTests : FrontEndTest
         Holds("MainMenu", () => m_Main = Component<CDralaviaMainMenuNav>("MenuNav", null, n =>
         {
             n.m_btnTextIdConfirm = 22;
-            n.m_menuMain = new CDralaviaMenuNav.GroupObject { m_rootObject = Obj("Main", n.transform) };
-            n.m_menuMain.m_buttons = new[] { "btn_Play", "btn_Settings", "btn_Extras" }.Select(b => Entry(b, n.m_menuMain.m_rootObject.transform)).ToArray();
-            n.m_menuBonus = new CDralaviaMenuNav.GroupObject { m_rootObject = Hidden("Extras", n.transform) };
-            n.m_menuBonus.m_buttons = new[] { "btn_Wedding", "btn_Credits" }.Select(b => Entry(b, n.m_menuBonus.m_rootObject.transform)).ToArray();
+            n.m_menuMain = Group(n.transform, "Main", true, "btn_Play", "btn_Settings", "btn_Extras");
+            n.m_menuBonus = Group(n.transform, "Extras", false, "btn_Wedding", "btn_Credits");
             Obj("txt_Name", n.m_menuBonus.m_buttons[0].transform, typeof(Text));
             n.m_availableFont = new Font();
             n.m_notAvailableFont = new Font();
@@ -258,12 +296,201 @@ public class FrontEndMenuTests : FrontEndTest
         ToMainMenu();
         Tap(KeyCode.Return);
         Seconds(2f);
-        System.IO.File.WriteAllText("/tmp/i7log.txt", Log);
-
         Assert.Equal("PlayMenu", Game.m_currentWorldMapPoint);
         Assert.NotNull(CDralaviaPlayMenu.Instance);
         Assert.Null(CDralaviaMainMenu.Instance);
         Assert.NotNull(Gui);
+        NoErrors();
+    }
+
+    [Fact]
+    public void SettingsOpenOverTheMainMenuWhichWaitsAndTakesTheCursorBackToSettings()
+    {
+        ToMainMenu();
+        Tap(KeyCode.DownArrow, KeyCode.Return);
+        StandInEngine.Step(2);
+        Assert.NotNull(CDralaviaSettingsMenu.Instance);
+        Assert.Same(m_Main.m_hideObject, CDralaviaSettingsMenu.Instance.m_hideObject);
+        Assert.False(m_Main.m_menuMain.m_rootObject.activeSelf);
+        Assert.True(InputManager.Instance.m_dialogOpen);
+
+        Tap(KeyCode.Backspace);
+        StandInEngine.Step(2);
+        Assert.Null(CDralaviaSettingsMenu.Instance);
+        Assert.False(SceneManager.GetSceneByName("SettingsMenu").isLoaded);
+        Assert.True(m_Main.m_menuMain.m_rootObject.activeSelf);
+        Assert.True(Selected(m_Main.m_menuMain.m_buttons[1]));
+        Assert.False(Selected(m_Main.m_menuMain.m_buttons[0]));
+        Assert.False(InputManager.Instance.m_dialogOpen);
+
+        Tap(KeyCode.UpArrow, KeyCode.Return);
+        Seconds(2f);
+        Assert.NotNull(CDralaviaPlayMenu.Instance);
+        NoErrors();
+    }
+
+    [Theory]
+    [InlineData(20, "Wedding")]
+    [InlineData(19, "MainMenu")]
+    public void TheWeddingInTheExtrasOpensOnlyWhenASaveHasFinishedTheStory(int progress, string point)
+    {
+        ToMainMenu();
+        Game.SaveGames[2].StoryProgress = progress;
+        Tap(KeyCode.UpArrow, KeyCode.Return);
+        Assert.True(m_Main.m_menuBonus.m_rootObject.activeSelf);
+        Assert.True(Selected(m_Main.m_menuBonus.m_buttons[0]));
+
+        Tap(KeyCode.Return);
+        Seconds(2f);
+        Assert.Equal(point, Game.m_currentWorldMapPoint);
+        Assert.Equal(point == "Wedding", CDralaviaMarryMe.Instance != null);
+        NoErrors();
+    }
+
+    [Fact]
+    public void CreditsInTheExtrasAreShownAsFromTheMenuAndAbortLeavesTheExtras()
+    {
+        ToMainMenu();
+        Tap(KeyCode.UpArrow, KeyCode.Return, KeyCode.Backspace);
+        Assert.False(m_Main.m_menuBonus.m_rootObject.activeSelf);
+        Assert.True(Selected(m_Main.m_menuMain.m_buttons[2]));
+
+        Tap(KeyCode.Return, KeyCode.DownArrow, KeyCode.Return);
+        Seconds(2f);
+        Assert.True(Game.m_isMenu);
+        Assert.Equal("CreditsOutro", Game.m_currentWorldMapPoint);
+        Assert.NotNull(CDralaviaCredits.Instance);
+        NoErrors();
+    }
+}
+
+/// <summary>Jobs 7 and 8: the credits and the story intro and outro.</summary>
+public class FrontEndStoryTests : FrontEndTest
+{
+    static Transform Scrolled { get { return GameObject.Find("ScrolledElements").transform; } }
+
+    static string[] Texts() { return Scrolled.GetComponentsInChildren<Text>().Select(t => t.text).ToArray(); }
+
+    // Job 7
+
+    [Fact]
+    public void CreditsAreBuiltFromTheDataFileScrollAndAbortReturnsToTheMainMenu()
+    {
+        Boot();
+        Game.m_isMenu = true;
+        LoadTo("CreditsOutro");
+        Assert.NotNull(CDralaviaCredits.Instance);
+        StandInEngine.Step();
+
+        Assert.Equal(new[] { "Dralavia", "Game Design", "The design team", "Programming", "The programming team", "Framework and tools",
+            "Art and Animation", "The art team", "Music and Sound", "The audio team", "Thank you for playing!" }, Texts());
+        Assert.Equal(new[] { "logo_title" }, Scrolled.GetComponentsInChildren<SpriteRenderer>().Select(r => r.sprite.name));
+        Assert.Null(GameObject.Find("Credits_Title"));
+        Text first = Scrolled.GetComponentsInChildren<Text>().First(), last = Scrolled.GetComponentsInChildren<Text>().Last();
+        Assert.Equal(TextAnchor.MiddleCenter, last.alignment);
+        Assert.Equal(5f + 2f + 4 * 2f + 5 * 1f + 4f + 3f + 1f, first.transform.localPosition.y - last.transform.localPosition.y, 3);
+
+        float y = Scrolled.localPosition.y;
+        Seconds(2f);
+        Assert.True(Scrolled.localPosition.y > y);
+
+        Tap(KeyCode.Backspace);
+        Seconds(1.5f);
+        Assert.Null(CDralaviaCredits.Instance);
+        Assert.NotNull(CDralaviaMainMenu.Instance);
+        NoErrors();
+    }
+
+    [Theory]
+    [InlineData("true", -10f)]
+    [InlineData("false", 50f)]
+    public void PastItsEndTheListWrapsToTheStartOrStopsThere(string endless, float expected)
+    {
+        Boot();
+        LoadTo("Credits");
+        var doc = new Dralavia.Xml.XmlDocument();
+        doc.LoadXml("<credits><scrollSettings startScrollPositionY='-320' endScrollPositionY='1600' scrollSpeed='32' endlessScroll='" + endless + "'/></credits>");
+        CDralaviaCredits.Instance.CreateCredits(doc.DocumentElement);
+        Assert.Equal(-10f, Scrolled.localPosition.y);
+
+        Scrolled.localPosition = new Vector3(0f, 49.99f, 0f);
+        StandInEngine.Step(2);
+        Assert.Equal(expected, Scrolled.localPosition.y, 1);
+    }
+
+    [Fact]
+    public void CreditsAfterTheStoryEndSkipToTheWorldMapAtTheHub()
+    {
+        Boot();
+        LoadTo("CreditsOutro");
+        Tap(KeyCode.I);
+        Seconds(1.5f);
+
+        Assert.Null(CDralaviaCredits.Instance);
+        Assert.Equal("HUB_Area", Game.m_currentWorldMapPoint);
+        Assert.NotNull(CDralaviaWorldMap.Instance);
+        NoErrors();
+    }
+
+    // Job 8
+
+    static void BuildStory<T>(int panels) where T : CDralaviaIntro
+    {
+        Component<T>("Story", null, n =>
+        {
+            n.m_btnTextIdConfirm = 22;
+            n.m_btnTextIdSkyp = 20;
+            n.m_animLeaves = Obj("Leaves", n.transform, typeof(Animator)).GetComponent<Animator>();
+            n.m_txtBox = Obj("txt_Story", n.transform, typeof(Text)).GetComponent<Text>();
+            n.m_storyParts = Obj("Parts", n.transform).transform;
+            for (int i = 0; i < panels; i++) Obj("Panel" + i, n.m_storyParts).SetActive(i == 0);
+            n.m_textLocIds = new[] { 19, 24, 3 }.Take(panels).ToArray();
+        });
+    }
+
+    static Transform Panels { get { return GameObject.Find("Parts").transform; } }
+
+    [Fact]
+    public void TheIntroShowsItsPanelsOnConfirmAndAfterTheLastGoesToTheSeasonTree()
+    {
+        Holds("Story_Intro", () => BuildStory<CDralaviaIntro>(2));
+        Boot();
+        LoadTo("Intro");
+        Assert.True(CAudioManager.Instance.IsPlaying("lvl_Intro_theme"));
+        Assert.Equal("Delete this save game?", GameObject.Find("txt_Story").GetComponent<Text>().text);
+        Seconds(1f);
+        Assert.True(Gui.m_btnConfirm.activeSelf);
+
+        Tap(KeyCode.Return);
+        Assert.True(GameObject.Find("Leaves").GetComponent<Animator>().GetBool("close"));
+        Seconds(2f);
+        Assert.False(Panels.GetChild(0).gameObject.activeSelf);
+        Assert.True(Panels.GetChild(1).gameObject.activeSelf);
+        Assert.Equal("Return to the title screen?", GameObject.Find("txt_Story").GetComponent<Text>().text);
+        Seconds(1f);
+
+        Tap(KeyCode.Return);
+        Seconds(3.5f);
+        Assert.Equal("0-2", Game.m_currentWorldMapPoint);
+        Assert.Null(CDralaviaStoryIntro.Instance);
+        Assert.NotNull(CDralaviaSeasonTree.Instance);
+        Assert.False(CAudioManager.Instance.IsPlaying("lvl_Intro_theme"));
+        NoErrors();
+    }
+
+    [Fact]
+    public void SkipOnTheOutroGoesToTheOutroCredits()
+    {
+        Holds("Story_Outro", () => BuildStory<CDralaviaOutro>(3));
+        Boot();
+        LoadTo("Outro");
+        Seconds(1f);
+        Tap(KeyCode.I);
+        Seconds(1.5f);
+
+        Assert.Null(CDralaviaStoryOutro.Instance);
+        Assert.Equal("CreditsOutro", Game.m_currentWorldMapPoint);
+        Assert.NotNull(CDralaviaCredits.Instance);
         NoErrors();
     }
 }
