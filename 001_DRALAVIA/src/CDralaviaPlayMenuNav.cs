@@ -422,6 +422,8 @@ public class CDralaviaPlayMenuNav : CDralaviaMenuNav
 
         for (int i = 0; i < m_savegame.Length; ++i)
         {
+            // A slot not found in storage comes as a fresh save without a difficulty; it is empty.
+            if (m_savegame[i] != null && m_savegame[i].Difficulty == 0) m_savegame[i] = null;
             if (m_savegame[i] != null)
             {
                 float progressFloat = m_savegame[i].Progress;
