@@ -1,0 +1,245 @@
+using System;
+using System.Linq;
+using DRALAVIA;
+using MoreMountains.CorgiEngine;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>Jobs 9 to 11: the world map, the hub, season tree and wedding, the level exit.</summary>
+public class FrontEndMapTests : FrontEndTest
+{
+    CDralaviaWorldMapNav m_Map;
+
+    public FrontEndMapTests()
+    {
+        Holds("WorldMap", BuildWorldMap);
+    }
+
+    static T Point<T>(string name, Transform parent, float x, Action<T> serialized) where T : CDralaviaWorldMapNavPoint
+    {
+        return Component<T>(name, parent, p =>
+        {
+            p.transform.position = new Vector3(x, 0f, 0f);
+            p.m_visibleName = "100" + x;
+            serialized(p);
+        });
+    }
+
+    static Transform[] Way(Transform parent, params float[] xs)
+    {
+        return xs.Select((x, i) => { Transform t = Obj("wp", parent).transform; t.position = new Vector3(x, i < xs.Length - 1 ? 0.5f : 0f, 0f); return t; }).ToArray();
+    }
+
+    /// <summary>
+    /// The map: the hub at x -2 with its four branches, the first season's levels 1-1 to 1-4 at x 0 to 6
+    /// joined by waypoints, the fox, the level name, info box, coins and confirm prompt.
+    /// </summary>
+    void BuildWorldMap()
+    {
+        Transform points = Obj("MapPoints", null).transform;
+        Transform ways = Obj("Ways", null).transform;
+        var p = new CDralaviaWorldMapNavPoint[5];
+        CDralaviaWorldMapNavHubArea hub = Point<CDralaviaWorldMapNavHubArea>("HUB_Area", points, -2f, h =>
+        {
+            h.m_available = true;
+            h.m_direction = h.m_backDirection = CDralaviaWorldMapNavPoint.MoveToNext.HubArea;
+        });
+        for (int i = 1; i <= 4; i++)
+            p[i] = Point<CDralaviaWorldMapNavPoint>("1-" + i, points, 2f * (i - 1), n =>
+            {
+                n.m_direction = CDralaviaWorldMapNavPoint.MoveToNext.Right;
+                n.m_backDirection = CDralaviaWorldMapNavPoint.MoveToNext.Left;
+                n.m_levelName = "Level" + n.name;
+                n.m_isBonusLvl = n.name == "1-4";
+            });
+        var others = new[] { "2-1", "3-1", "4-1" }.Select((n, i) => Point<CDralaviaWorldMapNavPoint>(n, points, -4f - i, q => { })).ToArray();
+        hub.m_firstPoint = p[1].transform;
+        hub.m_firstPointNav = Way(ways, -1f, 0f);
+        hub.m_secondPoint = others[0].transform;
+        hub.m_thirdPoint = others[1].transform;
+        hub.m_fourthPoint = others[2].transform;
+        hub.m_secondPointNav = hub.m_thirdPointNav = hub.m_fourthPointNav = new Transform[0];
+        for (int i = 1; i <= 4; i++)
+        {
+            p[i].m_firstPoint = i == 1 ? hub.transform : p[i - 1].transform;
+            p[i].m_firstPointNav = Way(ways, p[i].m_firstPoint.position.x + 1f, p[i].m_firstPoint.position.x);
+            p[i].m_secondPoint = i == 4 ? null : p[i + 1].transform;
+            p[i].m_secondPointNav = Way(ways, p[i].transform.position.x + 1f, p[i].transform.position.x + 2f);
+        }
+
+        m_Map = Component<CDralaviaWorldMapNav>("MapNav", null, m =>
+        {
+            m.m_startPoint = hub.transform;
+            m.m_mapPoints = points;
+            m.m_player = Obj("Fox", null, typeof(Animator)).transform;
+            m.m_txtLevelName = Obj("txt_LevelName", null, typeof(Text)).GetComponent<Text>();
+            m.m_infoBox = Obj("InfoBox", null).transform;
+            foreach (string icon in new[] { "SeedIcon", "ManaOre", "Grindstone" }) Obj("Text", Obj(icon, m.m_infoBox).transform, typeof(Text));
+            m.m_coinsText = Obj("txt_Coins", null, typeof(Text)).GetComponent<Text>();
+            m.m_btnConfirm = Hidden("btn_Confirm", null).transform;
+        });
+    }
+
+    /// <summary>A slot in play whose story has reached the map and whose completed levels are given.</summary>
+    static void Playing(int story, params string[] completed)
+    {
+        var save = new SaveGameData { Difficulty = 2, StoryProgress = story };
+        for (int i = 0; i < completed.Length; i++)
+        {
+            save.m_LevelInfos[i].LevelName = completed[i];
+            save.m_LevelInfos[i].LevelCompleted = true;
+            save.m_LevelInfos[i].ShowInfoBox = true;
+            save.m_LevelInfos[i].CollectedSeeds[0] = true;
+        }
+        CDralaviaGameDataManager.Instance.SetSaveData(save, 0);
+    }
+
+    static void ToMap(string point)
+    {
+        Game.m_goToMap = true;
+        LoadTo(point);
+        Assert.NotNull(CDralaviaWorldMap.Instance);
+    }
+
+    static void Hold(KeyCode key, float seconds)
+    {
+        StandInEngine.PressKey(key);
+        Seconds(seconds);
+        StandInEngine.ReleaseKey(key);
+        StandInEngine.Step();
+    }
+
+    Vector3 Fox { get { return m_Map.m_player.position; } }
+
+    static float At(string point) { return GameObject.Find(point).transform.position.x; }
+
+    // Job 9
+
+    [Fact]
+    public void TheFoxWalksFromItsPointToTheNextOpenOneAndConfirmLoadsThatLevel()
+    {
+        Boot();
+        Playing(5, "1-1");
+        Game.SetPoints(42);
+        ToMap("1-1");
+        Assert.Equal(At("1-1"), Fox.x);
+        Assert.Equal("42", m_Map.m_coinsText.text);
+        Assert.Equal("1/5", m_Map.m_infoBox.Find("SeedIcon").GetComponentInChildren<Text>().text);
+
+        StandInEngine.PressKey(KeyCode.RightArrow);
+        Seconds(0.3f);
+        Assert.True(m_Map.m_player.GetComponent<Animator>().GetBool("Running"));
+        Assert.True(Fox.x > At("1-1") && Fox.y > 0f);
+        Seconds(2f); // on to 1-2, where the locked 1-3 stops it
+        StandInEngine.ReleaseKey(KeyCode.RightArrow);
+        StandInEngine.Step();
+        Assert.Equal(At("1-2"), Fox.x, 1);
+        Assert.False(m_Map.m_player.GetComponent<Animator>().GetBool("Running"));
+        Assert.True(m_Map.m_btnConfirm.gameObject.activeSelf);
+        Assert.Equal("#1002#", m_Map.m_txtLevelName.text);
+
+        Tap(KeyCode.Return);
+        Seconds(1.5f);
+        Assert.Equal("1-2", Game.m_currentWorldMapPoint);
+        Assert.Equal("1002", Game.m_currentWorldMapPointName);
+        Assert.Null(CDralaviaWorldMap.Instance);
+        Assert.Equal(1, Started<CDralaviaGorgeousGorge>());
+    }
+
+    [Fact]
+    public void ConfirmOnABonusLevelWithoutItsSeedsShowsTheBonusInfoInstead()
+    {
+        Boot();
+        Playing(5, "1-1", "1-2", "1-3");
+        ToMap("1-4");
+        Assert.Equal(At("1-4"), Fox.x);
+        m_Map.m_btnConfirm.gameObject.SetActive(true);
+
+        Tap(KeyCode.Return);
+        Assert.True(Gui.m_systemInfoPanel.m_root.activeSelf);
+        Assert.Equal("New game", Gui.m_systemInfoPanel.m_msgText.text);
+        Assert.False(m_Map.m_btnConfirm.gameObject.activeSelf);
+        Assert.False(m_Map.m_txtLevelName.gameObject.activeSelf);
+        Assert.True(InputManager.Instance.m_dialogOpen);
+
+        Tap(KeyCode.Return);
+        Seconds(0.5f);
+        Assert.False(Gui.m_systemInfoPanel.m_root.activeSelf);
+        Assert.True(m_Map.m_btnConfirm.gameObject.activeSelf);
+        Assert.False(InputManager.Instance.m_dialogOpen);
+        Assert.NotNull(CDralaviaWorldMap.Instance);
+        Assert.Equal("1-4", Game.m_currentWorldMapPoint);
+        NoErrors();
+    }
+
+    [Fact]
+    public void FromTheHubTheStickPicksAnOpenBranchAndLeftLeadsBack()
+    {
+        Boot();
+        Playing(5);
+        ToMap("HUB_Area");
+        Assert.Equal(At("HUB_Area"), Fox.x);
+        Hold(KeyCode.DownArrow, 1f);
+        Assert.Equal(At("HUB_Area"), Fox.x);
+
+        Hold(KeyCode.RightArrow, 1.5f);
+        Assert.Equal(At("1-1"), Fox.x, 1);
+        Hold(KeyCode.RightArrow, 1.5f);
+        Assert.Equal(At("1-1"), Fox.x, 1);
+
+        Hold(KeyCode.LeftArrow, 1.5f);
+        Assert.Equal(At("HUB_Area"), Fox.x, 1);
+        Assert.Equal(-1f, m_Map.m_player.localScale.x);
+        NoErrors();
+    }
+
+    [Fact]
+    public void PauseOnTheMapHidesTheFoxAndThePromptsUntilItIsPressedAgain()
+    {
+        Boot();
+        Playing(5, "1-1");
+        ToMap("1-1");
+        Tap(KeyCode.Escape);
+        Assert.True(Game.Paused);
+        Assert.True(Gui.PauseScreen.activeSelf);
+        Assert.False(m_Map.m_player.gameObject.activeSelf);
+        Assert.False(m_Map.m_infoBox.gameObject.activeSelf);
+        Hold(KeyCode.RightArrow, 0.5f);
+
+        Tap(KeyCode.Escape);
+        Assert.False(Game.Paused);
+        Assert.True(m_Map.m_player.gameObject.activeSelf);
+        Assert.True(m_Map.m_infoBox.gameObject.activeSelf);
+        Assert.Equal(At("1-1"), Fox.x);
+    }
+
+    [Theory]
+    [InlineData("1-1", 0, new string[0], false)]
+    [InlineData("1-1", 5, new string[0], true)]
+    [InlineData("1-3", 5, new[] { "1-1" }, false)]
+    [InlineData("1-3", 5, new[] { "1-2" }, true)]
+    [InlineData("2-1", 20, new[] { "1-1", "1-2", "1-3", "1-4" }, false)]
+    public void APointIsOpenWithTheStoryOrWhenTheLevelBeforeItIsCompleted(string point, int story, string[] completed, bool open)
+    {
+        Boot();
+        Playing(story, completed);
+        ToMap("HUB_Area");
+        Assert.Equal(open, GameObject.Find(point).GetComponent<CDralaviaWorldMapNavPoint>().m_available);
+    }
+
+    [Fact]
+    public void TheSecondTreelingOpensTheThirdSeasonAndTheMapCheatOpensEveryPoint()
+    {
+        Boot();
+        Playing(5);
+        CDralaviaGameDataManager.Instance.PlantTreelings[1] = true;
+        Game.m_mapUnlocked = true;
+        ToMap("HUB_Area");
+        Assert.True(GameObject.Find("3-1").GetComponent<CDralaviaWorldMapNavPoint>().m_available);
+        Assert.True(GameObject.Find("1-4").GetComponent<CDralaviaWorldMapNavPoint>().m_available);
+        Assert.True(Game.m_unlockAllLvl);
+        Assert.False(Game.m_mapUnlocked);
+    }
+}
