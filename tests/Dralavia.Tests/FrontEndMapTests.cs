@@ -242,4 +242,148 @@ public class FrontEndMapTests : FrontEndTest
         Assert.True(Game.m_unlockAllLvl);
         Assert.False(Game.m_mapUnlocked);
     }
+
+    // Job 10
+
+    [Fact]
+    public void TheHubSetsHubInputShowsTheHudAndPlaysItsMusicUntilItEnds()
+    {
+        Boot();
+        Playing(5);
+        LoadTo("HUB_Area");
+        Assert.NotNull(CDralaviaHUBScreen.Instance);
+        Assert.Same(CDralaviaHUBScreen.Instance, Game.m_CurrentLogic);
+        Assert.True(InputManager.Instance.m_isHubArea);
+        Assert.True(Gui.HUD.activeSelf);
+        Assert.Equal("HUB_Area", CDralaviaAudioMixer.Instance.m_CurrentPlaySound);
+        Assert.True(CAudioManager.Instance.IsPlaying("lvl_HA_theme"));
+
+        Logics.RemoveLogic(CDralaviaHUBScreen.Instance);
+        StandInEngine.Step(2);
+        Assert.False(InputManager.Instance.m_isHubArea);
+        Assert.False(CAudioManager.Instance.IsPlaying("lvl_HA_theme"));
+        NoErrors();
+    }
+
+    [Theory]
+    [InlineData(0, false)]
+    [InlineData(5, true)]
+    public void TheSeasonTreeLocksTheDialogAndShowsTheHudOnlyAfterTheIntroAndAppliesTheCheats(int story, bool hud)
+    {
+        Boot();
+        Playing(story);
+        Game.m_goldCheat = true;
+        LoadTo("0-2");
+        Assert.NotNull(CDralaviaSeasonTree.Instance);
+        Assert.True(InputManager.Instance.m_isHubArea);
+        Assert.True(InputManager.Instance.m_dialogOpen);
+        Assert.Equal(hud, Gui.HUD.activeSelf);
+        Assert.True(Gui.m_HUD_UI.transform.GetChild(0).gameObject.activeSelf);
+        Assert.Equal(99999, Game.Points);
+        Assert.False(Game.m_goldCheat);
+        Assert.Equal("0-2", CDralaviaAudioMixer.Instance.m_CurrentPlaySound);
+        NoErrors();
+    }
+
+    CDralaviaMarryMeController m_Wedding;
+    CDralaviaBride m_Bride;
+
+    /// <summary>
+    /// The wedding scene: the controller with its animator, the two-line question (Yes on Confirm, No on
+    /// Abort), the launch pad, Patty, the fader, Rick and the bride, a camera shake and the particles.
+    /// </summary>
+    void BuildWedding()
+    {
+        Obj("Camera", null, typeof(CCameraShakeController));
+        Obj("Hearts", null, typeof(ParticleSystem));
+        CDralaviaMarryMeDialogue dialog = Component<CDralaviaMarryMeDialogue>("MarryDialogue", null, d =>
+        {
+            Transform panel = Obj("txt_Panel", d.transform).transform;
+            Obj("txt_Message", panel, typeof(Text));
+            Obj("txt_Title", panel, typeof(Text));
+            d.m_fontSettings = new CDralaviaDialog.FontSettings();
+            d.m_Dialogs = new[]
+            {
+                new CDralaviaDialog.DialogInfo { titleID = 6, messageID = 19, BtnConfirmID = 22 },
+                new CDralaviaDialog.DialogInfo { titleID = 6, messageID = 24, BtnConfirmID = 22, showBtnAbort = true, BtnAbortID = 20 },
+            };
+        });
+        m_Wedding = Component<CDralaviaMarryMeController>("Wedding", null, w =>
+        {
+            w.gameObject.AddComponent<Animator>();
+            w.m_dialog = dialog;
+            w.m_marryBtn = CDralaviaMarryMeController.ButtonType.A;
+            w.m_launch = Obj("LaunchPad", null, typeof(Animator)).GetComponent<Animator>();
+            w.m_pattyAnim = Obj("Patty", null, typeof(Animator)).GetComponent<Animator>();
+            w.m_fader = Obj("Fader", null, typeof(Image)).GetComponent<Image>();
+        });
+        m_Bride = Component<CDralaviaBride>("Bride", null, b =>
+        {
+            b.m_rickBride = new Sprite { name = "rick_bride" };
+            b.m_rickSpriteRenderer = Obj("Rick", null, typeof(SpriteRenderer), typeof(Animator)).GetComponent<SpriteRenderer>();
+            b.m_marryCntr = m_Wedding;
+        });
+    }
+
+    /// <summary>The wedding up to the answer: the question opens by its animation event and is read on.</summary>
+    void AskTheQuestion()
+    {
+        Holds("Bonus_MarryMe", BuildWedding);
+        Boot();
+        LoadTo("Wedding");
+        Assert.NotNull(CDralaviaMarryMe.Instance);
+        Assert.False(Gui.HUD.activeSelf);
+        Assert.True(CAudioManager.Instance.IsPlaying("BonusMarryMe"));
+        m_Wedding.SendMessage("OpenMarryDialogue");
+        Assert.Equal("Delete this save game?", GameObject.Find("txt_Message").GetComponent<Text>().text);
+        Tap(KeyCode.Return);
+        Assert.Equal("Return to the title screen?", GameObject.Find("txt_Message").GetComponent<Text>().text);
+        Assert.True(Gui.m_btnAbort.activeSelf);
+    }
+
+    [Fact]
+    public void TheRightAnswerLandsTheBrideAndTheWeddingEndsInTheMainMenu()
+    {
+        AskTheQuestion();
+        Tap(KeyCode.Return);
+        Assert.False(m_Wedding.m_dialog.gameObject.activeSelf);
+        Assert.True(m_Wedding.GetComponent<Animator>().GetBool("PlayNext"));
+
+        m_Wedding.SendMessage("StartLaunch");
+        Assert.True(m_Wedding.m_launch.GetBool("start"));
+        Seconds(1.1f);
+        Assert.True(m_Wedding.m_pattyAnim.GetBool("land"));
+        m_Bride.SendMessage("Land");
+        Assert.Equal("rick_bride", m_Bride.m_rickSpriteRenderer.sprite.name);
+        Assert.False(m_Bride.m_rickSpriteRenderer.GetComponent<Animator>().enabled);
+        Assert.True(UnityEngine.Object.FindObjectOfType<ParticleSystem>().isPlaying);
+        Assert.True(CAudioManager.Instance.IsPlaying("lvl_seasonTreeJingle"));
+        Assert.False(CAudioManager.Instance.IsPlaying("BonusMarryMe"));
+
+        Seconds(4.5f);
+        Assert.Equal(Color.white.r, m_Wedding.m_fader.color.r);
+        Assert.True(m_Wedding.m_fader.color.a >= 1f);
+        Assert.NotNull(CDralaviaMarryMe.Instance);
+        Seconds(2.5f);
+        Assert.Equal("MainMenu", Game.m_currentWorldMapPoint);
+        Assert.Null(CDralaviaMarryMe.Instance);
+        Assert.NotNull(CDralaviaMainMenu.Instance);
+        NoErrors();
+    }
+
+    [Fact]
+    public void AnyOtherAnswerFadesToBlackWithoutTheBrideAndAlsoEndsInTheMainMenu()
+    {
+        AskTheQuestion();
+        Tap(KeyCode.Backspace);
+        m_Wedding.SendMessage("StartLaunch");
+        Seconds(2.5f);
+        Assert.False(m_Wedding.m_pattyAnim.GetBool("land"));
+        Assert.Equal(0f, m_Wedding.m_fader.color.r);
+        Assert.True(m_Wedding.m_fader.color.a > 0f);
+
+        Seconds(5f);
+        Assert.Equal("MainMenu", Game.m_currentWorldMapPoint);
+        Assert.NotNull(CDralaviaMainMenu.Instance);
+    }
 }

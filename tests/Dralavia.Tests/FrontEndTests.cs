@@ -249,6 +249,57 @@ public class FrontEndTests : FrontEndTest
         Assert.Contains("LOADING takes too long", Log);
     }
 
+    [Theory]
+    [InlineData("0-2", true, false, "CDralaviaHUBScreen", "HUB_Area")]
+    [InlineData("2-1", true, false, "CDralaviaWorldMap", "2-1")]
+    [InlineData("3-2", false, true, "DRALAVIA.CDralaviaMenuTitleScreen", "3-2")]
+    [InlineData("Title", false, false, "DRALAVIA.CDralaviaMenuTitleScreen", "")]
+    [InlineData("SettingsMenu", false, false, "", "Settings")]
+    [InlineData("Nowhere", false, false, "CDralaviaWorldMap", "Nowhere")]
+    public void TheRouterPicksTheMapHubOrTitleFromTheFlagsAndOtherwiseFromThePoint(string point, bool toMap, bool toTitle, string started, string pointAfter)
+    {
+        Boot();
+        Game.m_goToMap = toMap;
+        Game.m_goToTitle = toTitle;
+        LoadTo(point);
+
+        string after = Log.Substring(Log.IndexOf("StartLogic: CDralaviaLoadingScene"));
+        string[] logics = Regex.Matches(after, "StartLogic: (\\S+)").Cast<Match>().Select(m => m.Groups[1].Value).Where(n => n != "CDralaviaLoadingScene" && n != "CDralaviaHUDLoader").ToArray();
+        Assert.Equal(started == "" ? new string[0] : new[] { started }, logics);
+        Assert.Equal(pointAfter, Game.m_currentWorldMapPoint);
+        Assert.False(Game.m_goToMap);
+    }
+
+    // Job 2
+
+    [Fact]
+    public void TheLoadingLogicFreesTheInputAndTheHudOverlayShowsItsLoadingScreenOnlyWhenAsked()
+    {
+        Holds("LoadingScreen", () => { });
+        Boot();
+        Logics.RemoveLogic(CDralaviaMenuTitleScreen.Instance);
+        CDralaviaHUDLoader hud = Logics.AddLogic<CDralaviaHUDLoader>(new HUDLogicParams { ShowLoadingScreen = true });
+        StandInEngine.Step(2);
+        Assert.Same(hud, CDralaviaHUDLoader.Instance);
+        Assert.True(hud.m_loadingScreen.activeSelf);
+        Assert.True(hud.m_loadingScreen.GetComponent<Image>().enabled);
+
+        Gui.m_autoSave.SetActive(true);
+        InputManager.Instance.m_dialogOpen = true;
+        Logics.AddLogic<CDralaviaLoadingScene>();
+        Assert.False(Gui.m_autoSave.activeSelf);
+        StandInEngine.Step(2);
+        Assert.NotNull(CDralaviaLoadingScene.Instance);
+        Assert.False(InputManager.Instance.m_dialogOpen);
+
+        Logics.RemoveLogic(hud);
+        Logics.AddLogic<CDralaviaHUDLoader>(new HUDLogicParams());
+        StandInEngine.Step(2);
+        Assert.False(CDralaviaHUDLoader.Instance.m_loadingScreen.activeSelf);
+        Assert.False(CDralaviaHUDLoader.Instance.m_loadingScreen.GetComponent<Image>().enabled);
+        NoErrors();
+    }
+
     // Job 3
 
     [Fact]
