@@ -386,4 +386,96 @@ public class FrontEndMapTests : FrontEndTest
         Assert.Equal("MainMenu", Game.m_currentWorldMapPoint);
         Assert.NotNull(CDralaviaMainMenu.Instance);
     }
+
+    // Job 11
+
+    /// <summary>
+    /// Rick as a level holds him (tagged Player, his rigidbody and controller with the jump and duck collider sizes,
+    /// his bounds), spawned standing on the ground.
+    /// </summary>
+    static CDralaviaCharacterBehavior Rick(float x)
+    {
+        GameObject ground = Obj("Ground", null, typeof(BoxCollider2D));
+        ground.layer = 8;
+        ground.transform.position = new Vector3(0f, -1f, 0f);
+        ground.GetComponent<BoxCollider2D>().size = new Vector2(40f, 1f);
+        GameObject rick = Hidden("Rick", null, typeof(BoxCollider2D), typeof(Rigidbody2D), typeof(Animator), typeof(CDralaviaCorgiController), typeof(PlayerBounds));
+        rick.tag = "Player";
+        rick.transform.position = new Vector3(x, 0f, 0f);
+        rick.GetComponent<CDralaviaCorgiController>().PlatformMask = 1 << 8;
+        CDralaviaCharacterBehavior character = rick.AddComponent<CDralaviaCharacterBehavior>();
+        character.JumpCollider = character.DuckCollider = Hidden("Sizes", rick.transform, typeof(BoxCollider2D)).GetComponent<BoxCollider2D>();
+        rick.SetActive(true);
+        Game.Player = character;
+        return character;
+    }
+
+    static CDralaviaGoToWorldMap Exit(string target)
+    {
+        return Component<CDralaviaGoToWorldMap>("Exit", null, e =>
+        {
+            e.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
+            e.transform.position = new Vector3(5f, 0f, 0f);
+            e.m_loadScene = target;
+            e.m_runOutDirection = CDralaviaGoToWorldMap.Direction.Right;
+        });
+    }
+
+    [Fact]
+    public void TheExitSavesAndRunsRickOutThenLeavesTheHubForTheMap()
+    {
+        Boot();
+        Playing(5, "1-1");
+        LoadTo("HUB_Area");
+        CDralaviaSeasonManager season = new GameObject("SeasonManager").AddComponent<CDralaviaSeasonManager>();
+        CDralaviaGoToWorldMap exit = Exit("");
+        CDralaviaCharacterBehavior rick = Rick(0f);
+        StandInEngine.Step(2);
+
+        rick.transform.position = exit.transform.position;
+        StandInEngine.Step(2);
+        Assert.True(Game.Paused);
+        Assert.False(rick.GetComponent<PlayerBounds>().enabled);
+        Assert.True(InputManager.Instance.m_dialogOpen);
+        Assert.Equal(1f, rick.transform.localScale.x);
+        Assert.NotNull(Saved());
+
+        Seconds(1.2f);
+        Assert.Null(CDralaviaHUBScreen.Instance);
+        Assert.True(season == null);
+        Seconds(1.5f);
+        Assert.NotNull(CDralaviaWorldMap.Instance);
+        NoErrors();
+    }
+
+    [Theory]
+    [InlineData("0-2", 11, "0-3", false, false, false)]
+    [InlineData("0-2", 20, "HUB_Area", true, false, true)]
+    [InlineData("HUB_Area", 5, "HUB_Area", false, true, false)]
+    [InlineData("1-1", 5, "1-1", false, false, false)]
+    public void TheExitGoesToItsSceneTheWitchAfterPattyOrTheMapOnceTheStoryIsDone(string target, int story, string point, bool toMap, bool backToHub, bool saved)
+    {
+        Boot();
+        Playing(story);
+        LoadTo("HUB_Area");
+        Game.m_backToHub = true;
+        CDralaviaGoToWorldMap exit = Exit(target);
+        Rick(5f);
+        Seconds(1.2f);
+
+        Assert.Null(CDralaviaHUBScreen.Instance);
+        Assert.NotNull(CDralaviaLoadingScene.Instance);
+        Assert.Equal(point, Game.m_currentWorldMapPoint);
+        Assert.Equal(toMap, Game.m_goToMap);
+        Assert.Equal(backToHub || toMap, Game.m_backToHub);
+        Assert.Equal(saved, Saved() != null);
+    }
+
+    static SaveGameData Saved()
+    {
+        var save = new SaveGameData();
+        LoadDataResult result = LoadDataResult.Failed;
+        CSaveDataManager.Instance.ReadDataFromSlot("User", 0, save, (n, s, r, d) => result = r);
+        return result == LoadDataResult.Ok ? save : null;
+    }
 }
