@@ -158,14 +158,42 @@ public abstract class FrontEndTest : GameTest
     }
 
     /// <summary>
-    /// The HUD scene: HUD_UI with the HUD and the pause splash under its first child and the four prompt
-    /// buttons (each with its label) as its last children, set in the GUI manager as its inspector holds them (InitHUD finds
-    /// the rest), the yes/no requester, the system info box, the auto-save icon and the overlay's
-    /// loading screen.
+    /// The pause splash's menu: Resume (the Corgi pause button), Controls and the switch slot, which
+    /// holds back to the title on the map and back to the map elsewhere; each entry with its
+    /// "Selection" highlight, wired to the level selector.
+    /// </summary>
+    static void BuildPauseMenu(GameObject pause, LevelSelector selector)
+    {
+        Func<string, Button> button = name =>
+        {
+            Button b = Obj(name, pause.transform, typeof(Button), typeof(Text)).GetComponent<Button>();
+            Hidden("Selection", b.transform);
+            return b;
+        };
+        Button resume = button("btn_Resume"), controls = button("btn_Controls"), title = button("btn_BackToTitle"), map = button("btn_BackToMap");
+        resume.onClick.AddListener(resume.gameObject.AddComponent<PauseButton>().PauseButtonAction);
+        controls.onClick.AddListener(controls.gameObject.AddComponent<CDralaviaControlsButton>().ShowControls);
+        title.onClick.AddListener(selector.BackToTitle);
+        map.onClick.AddListener(selector.BackToMap);
+        CDralaviaUIPauseNav nav = pause.AddComponent<CDralaviaUIPauseNav>();
+        nav.m_buttonsPauseMenu = new[] { resume, controls, map };
+        nav.m_switchButtons = new[] { title, map };
+        nav.m_txtBackToWorldMap = map.GetComponent<Text>();
+        nav.m_fontNormal = new Font();
+        nav.m_fontDisable = new Font();
+    }
+
+    /// <summary>
+    /// The HUD scene: HUD_UI with the HUD and the pause splash under its first child and the four
+    /// prompt buttons (each with its label) as its last children, set in the GUI manager as its
+    /// inspector holds them (InitHUD finds the rest), the yes/no requester (updated before the pause
+    /// menu that opens it), the system info box, the auto-save icon, the overlay's loading screen and
+    /// the UI's event system.
     /// </summary>
     protected static CDralaviaGUIManager BuildHud()
     {
         var ui = new GameObject("HUD_UI");
+        Obj("EventSystem", null, typeof(UnityEngine.EventSystems.EventSystem));
         Transform canvas = Obj("Canvas", ui.transform).transform;
         Transform hud = Obj("HUD", canvas).transform;
         Transform panel = Obj("Panel", hud).transform;
@@ -174,10 +202,6 @@ public abstract class FrontEndTest : GameTest
         Hidden("WhiteFlash", panel, typeof(Image));
         Obj("CoinsText", Obj("Coins", hud).transform, typeof(Text));
         CDralaviaUIArrows arrows = Component<CDralaviaUIArrows>("Arrows", hud, a => a.m_arrowSelectVis = Obj("Slots", a.transform).transform);
-        GameObject pause = Hidden("PauseSplash", canvas);
-        Obj("LoadingScreen", canvas, typeof(Image));
-        GameObject[] buttons = new[] { "btn_Info", "btn_Confirm", "btn_Abort", "btn_Skip" }.Select(b => Hidden(b, ui.transform, typeof(Text))).ToArray();
-
         CDralaviaUIRequester requester = Component<CDralaviaUIRequester>("Requester", canvas, r =>
         {
             Transform root = Hidden("root", r.transform).transform;
@@ -187,7 +211,13 @@ public abstract class FrontEndTest : GameTest
             r.m_yesSelection = Obj("Selection", Obj("Yes", root).transform);
             r.m_noSelection = Obj("Selection", Obj("No", root).transform);
         });
-        ui.AddComponent<LevelSelector>().m_requestMsgDlg = requester;
+        GameObject pause = Hidden("PauseSplash", canvas);
+        Obj("LoadingScreen", canvas, typeof(Image));
+        GameObject[] buttons = new[] { "btn_Info", "btn_Confirm", "btn_Abort", "btn_Skip" }.Select(b => Hidden(b, ui.transform, typeof(Text))).ToArray();
+
+        LevelSelector selector = ui.AddComponent<LevelSelector>();
+        selector.m_requestMsgDlg = requester;
+        BuildPauseMenu(pause, selector);
 
         CDralaviaGUIManager gui = Component<CDralaviaGUIManager>("GUIManager", null, g =>
         {
