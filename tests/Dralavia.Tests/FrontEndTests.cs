@@ -158,9 +158,9 @@ public abstract class FrontEndTest : GameTest
     }
 
     /// <summary>
-    /// The pause splash's menu: Resume (the Corgi pause button), Controls and the switch slot, which
-    /// holds back to the title on the map and back to the map elsewhere; each entry with its
-    /// "Selection" highlight, wired to the level selector.
+    /// The pause splash's menu: Resume (the Corgi pause button, closing the menu), Controls and the
+    /// switch slot, which holds back to the title on the map and back to the map elsewhere; each
+    /// entry with its "Selection" highlight, wired to the level selector.
     /// </summary>
     static void BuildPauseMenu(GameObject pause, LevelSelector selector)
     {
@@ -176,6 +176,7 @@ public abstract class FrontEndTest : GameTest
         title.onClick.AddListener(selector.BackToTitle);
         map.onClick.AddListener(selector.BackToMap);
         CDralaviaUIPauseNav nav = pause.AddComponent<CDralaviaUIPauseNav>();
+        resume.onClick.AddListener(nav.ClosePauseMenu);
         nav.m_buttonsPauseMenu = new[] { resume, controls, map };
         nav.m_switchButtons = new[] { title, map };
         nav.m_txtBackToWorldMap = map.GetComponent<Text>();

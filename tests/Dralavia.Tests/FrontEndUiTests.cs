@@ -140,7 +140,7 @@ public class FrontEndUiTests : FrontEndTest
     }
 
     [Fact]
-    public void BackToTheMapIsRefusedInTheHubAndTheMenuStaysOpen()
+    public void BackToTheMapIsRefusedInTheHubAndTheMenuStaysOpenUntilResumed()
     {
         InTheHub();
         PressPause();
@@ -151,9 +151,10 @@ public class FrontEndUiTests : FrontEndTest
         Assert.True(Gui.PauseScreen.activeSelf);
         Assert.NotNull(CDralaviaHUBScreen.Instance);
 
-        Tap(KeyCode.Backspace);
+        Tap(KeyCode.DownArrow, KeyCode.Return);
         Assert.False(Game.Paused);
         Assert.False(Gui.PauseScreen.activeSelf);
+        Assert.Equal(1f, CAudioManager.Instance.GetCategoryVolume(AudioCategory.Music));
     }
 
     [Fact]
@@ -226,5 +227,175 @@ public class FrontEndUiTests : FrontEndTest
         finish.TriggerButtonAction();
         Seconds(2f);
         Assert.Equal("1-1_Revolving_River_Lorin", SceneManager.GetActiveScene().name);
+    }
+
+    // Job 14
+
+    [Fact]
+    public void TheSystemInfoShowsItsMessageHidesTheObjectsAndCallsBackWithTheChoice()
+    {
+        InTheHub();
+        CDralaviaSystemInfo info = Gui.m_systemInfoPanel;
+        GameObject sign = new GameObject("TreelingSign");
+        var answers = new System.Collections.Generic.List<bool>();
+        info.ShowSystemInfo(CDralaviaSystemInfo.InfoType.TreelingPlant, answers.Add, 3, new[] { sign });
+        Assert.True(info.m_root.activeSelf);
+        Assert.Equal("Easy 3%", info.m_msgText.text);
+        Assert.True(Gui.m_btnConfirm.activeSelf && Gui.m_btnAbort.activeSelf && !Gui.m_btnSkip.activeSelf);
+        Assert.Equal("No", Gui.m_btnAbort.GetComponent<Text>().text);
+        Assert.False(sign.activeSelf);
+        Assert.True(InputManager.Instance.m_dialogOpen);
+
+        Tap(KeyCode.I);
+        Assert.True(info.m_root.activeSelf);
+        Tap(KeyCode.Backspace);
+        Assert.Equal(new[] { false }, answers);
+        Assert.True(sign.activeSelf);
+        Assert.False(Gui.m_btnConfirm.activeSelf);
+
+        info.ShowSystemInfo(CDralaviaSystemInfo.InfoType.TreelingPlant, answers.Add, -1, null);
+        Assert.Equal("Easy {0}%", info.m_msgText.text);
+        Tap(KeyCode.Return);
+        Assert.Equal(new[] { false, true }, answers);
+        Assert.False(info.m_root.activeSelf);
+    }
+
+    [Fact]
+    public void TheAutoSaveNoticeOffersNoChoiceAndAnswersNoOnConfirm()
+    {
+        InTheHub();
+        CDralaviaUIRequester requester = Gui.m_requester;
+        var answers = new System.Collections.Generic.List<string>();
+        requester.ShowRequest(CDralaviaUIRequester.RequestType.AutoSave, 22, 20, (yes, type) => answers.Add(yes + " " + type));
+        Assert.True(Game.Paused);
+        Assert.True(requester.m_frames[1].activeSelf && !requester.m_frames[0].activeSelf);
+        Assert.False(requester.m_yesSelection.transform.parent.gameObject.activeSelf);
+
+        Tap(KeyCode.LeftArrow);
+        Assert.False(requester.m_yesSelection.activeSelf);
+        Tap(KeyCode.Return);
+        Assert.Equal(new[] { "False AutoSave" }, answers);
+        Assert.False(Game.Paused);
+        Seconds(0.2f);
+        Assert.False(InputManager.Instance.m_dialogOpen);
+    }
+
+    [Fact]
+    public void ARequestWithoutPlayerActionsClosesAsNo()
+    {
+        InTheHub();
+        var answers = new System.Collections.Generic.List<bool>();
+        Gui.m_requester.ShowRequest(CDralaviaUIRequester.RequestType.DeleteSlot, 22, 20, (yes, type) => answers.Add(yes));
+        InputManager.Instance.m_playerActions = null;
+        StandInEngine.Step();
+        Assert.Equal(new[] { false }, answers);
+        Assert.False(Gui.m_requester.m_root.activeSelf);
+    }
+
+    // Job 15
+
+    static void Type(string code)
+    {
+        foreach (char c in code)
+            Tap(c == 'U' ? KeyCode.UpArrow : c == 'D' ? KeyCode.DownArrow : c == 'L' ? KeyCode.LeftArrow : KeyCode.RightArrow);
+    }
+
+    [Fact]
+    public void CheatCodesTypedOnTheTitleSetTheirFlagsAndTheMapAppliesThemOnce()
+    {
+        Holds("TitleScene", () => new GameObject("Cheats").AddComponent<CDralaviaGameCheats>());
+        Program.CreateBootScene();
+        Game.m_unlockAllLvl = true;
+        StandInEngine.Step(3);
+        Assert.False(Game.m_unlockAllLvl);
+        CDralaviaGameDataManager.Instance.SetSaveData(new SaveGameData { Difficulty = 1, StoryProgress = 5 }, 1);
+
+        Type("UUUURLUDRRLLUDUDUUDD");
+        Assert.True(Game.m_goldCheat);
+        Type("LRLRDUDULLRRDDUU");
+        Type("LLLRDDDURRRLUUUD");
+        Type("UDLRUDLRUDLRUDLR");
+        Assert.True(Game.m_allHearts && Game.m_mapUnlocked && Game.m_potionsUnlocked);
+        Assert.False(Game.m_melodieCheat);
+
+        Game.m_goToMap = true;
+        LoadTo("2-1");
+        Assert.Equal(99999, Game.Points);
+        Assert.Equal(5, CDralaviaGameDataManager.Instance.HeartUpgrade);
+        Assert.True(CDralaviaGameDataManager.Instance.UnlockPotion);
+        Assert.True(Game.m_unlockAllLvl);
+        Assert.False(Game.m_goldCheat || Game.m_allHearts || Game.m_mapUnlocked || Game.m_potionsUnlocked);
+        var saved = new SaveGameData();
+        CSaveDataManager.Instance.ReadDataFromSlot("User", 1, saved, (n, sl, r, d) => Assert.Equal(LoadDataResult.Ok, r));
+        Assert.Equal(5, saved.HeartUpgrade);
+
+        Game.SetPoints(7);
+        Game.CheckCheats();
+        Assert.Equal(7, Game.Points);
+    }
+
+    [Fact]
+    public void TheMelodyCodeSwapsTheTitleMusicForTheFinalBossTheme()
+    {
+        Holds("TitleScene", () => new GameObject("Cheats").AddComponent<CDralaviaGameCheats>());
+        Boot();
+        Seconds(0.2f);
+        Assert.True(CAudioManager.Instance.IsPlaying("lvl_main_theme"));
+        Assert.Null(GameObject.Find("lvl_Boss_Final_theme"));
+        Type("LRDULLRRDDUULRDU");
+        Assert.True(Game.m_melodieCheat);
+        Assert.False(CAudioManager.Instance.IsPlaying("lvl_main_theme"));
+        Assert.NotNull(GameObject.Find("lvl_Boss_Final_theme"));
+    }
+
+    [Fact]
+    public void TheWatermarkCarriesTheLanguageAndTheDemoMarksAlignByDestination()
+    {
+        Boot();
+        Text usk = Hidden("USK", null, typeof(Text)).GetComponent<Text>();
+        Component<CDralaviaCheats>("Watermark", null, c => { c.m_uskText = usk; c.m_waterMarkText = "PREVIEW"; usk.gameObject.SetActive(true); });
+        Assert.Equal("PREVIEW en", usk.text);
+        Assert.False(usk.gameObject.activeSelf);
+
+        Text demo = Obj("Demo", null, typeof(Text)).GetComponent<Text>();
+        DemoWaterMark mark = Component<DemoWaterMark>("DemoMark", null, d => { d.m_Demo = demo; d.m_USK = usk; });
+        Assert.Same(mark, DemoWaterMark.Instance);
+        Game.m_goToMap = true;
+        mark.RefreshMark();
+        Assert.Equal(TextAnchor.LowerCenter, demo.alignment);
+        Assert.Equal(TextAnchor.UpperLeft, usk.alignment);
+        Game.m_goToMap = false;
+        mark.RefreshMark();
+        Assert.Equal(TextAnchor.LowerLeft, demo.alignment);
+    }
+
+    // Job 16
+
+    [Fact]
+    public void LabelsReadTheirTextAndThePromptArtIsTheKeyboardsWithoutAPad()
+    {
+        Boot();
+        Text label = Component<CDralaviaSetXmlText>("txt_Delete", null, t => { t.m_textID = 19; t.gameObject.AddComponent<Text>(); }).GetComponent<Text>();
+        CDralaviaOISwitchObject prompt = Component<CDralaviaOISwitchObject>("PromptArt", null, o =>
+        {
+            o.m_psObj = Obj("PS4", o.transform);
+            o.m_nintendoObj = Obj("Switch", o.transform);
+            o.m_xBoxObj = Hidden("Xbox", o.transform);
+        });
+        var pc = new Sprite { name = "key_enter" };
+        CDralaviaSwitchImage image = Component<CDralaviaSwitchImage>("ConfirmArt", null, i =>
+        {
+            i.m_pcImage = pc;
+            i.m_xBoxImage = new Sprite { name = "pad_a" };
+            i.m_findImageInChild = true;
+            Obj("Icon", i.transform, typeof(Image));
+        });
+        StandInEngine.Step(2);
+
+        Assert.Equal("Delete this save game?", label.text);
+        Assert.True(prompt.m_xBoxObj.activeSelf);
+        Assert.False(prompt.m_psObj.activeSelf || prompt.m_nintendoObj.activeSelf);
+        Assert.Same(pc, image.GetComponentInChildren<Image>().sprite);
+        Assert.Same(image.GetComponentInChildren<Image>(), image.m_image);
     }
 }
