@@ -38,11 +38,10 @@ namespace UnityEngine
                 foreach (Transform d in SelfAndDescendants(c)) yield return d;
         }
 
-        /// <summary>The object asked is searched whatever its state; its children only while active.</summary>
         internal static IEnumerable<Component> InChildren(GameObject go, Type type, bool includeInactive)
         {
             return SelfAndDescendants(go.m_Transform)
-                .Where(t => includeInactive || t == go.m_Transform || t.m_GameObject.activeInHierarchy || go.m_IsAsset)
+                .Where(t => includeInactive || t.m_GameObject.activeInHierarchy || go.m_IsAsset)
                 .SelectMany(t => t.m_GameObject.m_Components)
                 .Where(c => c.IsAlive && type.IsInstanceOfType(c)).ToList();
         }
