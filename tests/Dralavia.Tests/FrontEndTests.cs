@@ -203,6 +203,11 @@ public abstract class FrontEndTest : GameTest
         Hidden("WhiteFlash", panel, typeof(Image));
         Obj("CoinsText", Obj("Coins", hud).transform, typeof(Text));
         CDralaviaUIArrows arrows = Component<CDralaviaUIArrows>("Arrows", hud, a => a.m_arrowSelectVis = Obj("Slots", a.transform).transform);
+        CDralaviaUIPotion potion = Component<CDralaviaUIPotion>("Potion", hud, b =>
+        {
+            b.PotionUI = Obj("Bottle", b.transform, typeof(Image)).GetComponent<Image>();
+            b.m_potionSelectVis = Obj("Slots", b.transform).transform;
+        });
         CDralaviaUIRequester requester = Component<CDralaviaUIRequester>("Requester", canvas, r =>
         {
             Transform root = Hidden("root", r.transform).transform;
@@ -226,6 +231,7 @@ public abstract class FrontEndTest : GameTest
             g.HUD = hud.gameObject;
             g.PauseScreen = pause;
             g.ArrowUI = arrows;
+            g.PotionUI = potion;
             g.m_btnInfo = buttons[0];
             g.m_btnConfirm = buttons[1];
             g.m_btnAbort = buttons[2];
