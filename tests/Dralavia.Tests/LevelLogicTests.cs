@@ -55,14 +55,14 @@ public abstract class LevelTest : GameTest
 
     protected static void Seconds(float seconds) { StandInEngine.Step((int)Math.Ceiling(seconds * 60f)); }
 
+    /// <summary>The player of the level scene last built.</summary>
+    protected CDralaviaCharacterBehavior BuiltPlayer;
+
     /// <summary>
     /// A level scene as the fixture's level holds it (level manager, ground of both seasons, the
     /// player, a start checkpoint, the season manager), with the season cameras (the start camera
     /// showing x -2.7 to 18.7 and y -3 to 9); more is added by fill.
     /// </summary>
-    /// <summary>The player of the level scene last built.</summary>
-    protected CDralaviaCharacterBehavior BuiltPlayer;
-
     protected void HoldsLevel(string scene, Action fill = null, float startX = 0f, float startY = 1f)
     {
         Holds(scene, () => LevelFixture.LoadScene(() =>
