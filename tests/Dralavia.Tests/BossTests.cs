@@ -14,6 +14,15 @@ public class BossTests : LevelTest
 
     static GameObject Child(Transform parent, string name, params Type[] components) { return LevelFixture.Child(parent, name, components); }
 
+    /// <summary>A boss's hit body: the child "Body" on the enemy layer with its sprite, animator and box of this size.</summary>
+    static GameObject Body(Transform boss, float width, float height)
+    {
+        GameObject body = Child(boss, "Body", typeof(SpriteRenderer), typeof(Animator), typeof(BoxCollider2D), typeof(RuntimeAnimatedColliderSwitch));
+        body.layer = LevelFixture.Enemies;
+        body.GetComponent<BoxCollider2D>().size = new Vector2(width, height);
+        return body;
+    }
+
     /// <summary>A child of a prefab, itself part of the prefab (no messages until instantiated).</summary>
     static GameObject PrefabChild(Transform parent, string name, params Type[] components)
     {
@@ -118,9 +127,7 @@ public class BossTests : LevelTest
             m_Frog = LevelFixture.Build("FuriousFrog", new Vector3(16f, 1.5f, 0f), go =>
             {
                 go.layer = LevelFixture.Enemies;
-                GameObject body = Child(go.transform, "Body", typeof(SpriteRenderer), typeof(Animator), typeof(BoxCollider2D), typeof(RuntimeAnimatedColliderSwitch));
-                body.layer = LevelFixture.Enemies;
-                body.GetComponent<BoxCollider2D>().size = new Vector2(2f, 3f);
+                GameObject body = Body(go.transform, 2f, 3f);
                 m_FrogHealth = body.AddComponent<CDralaviaHealthFuriousFrog>();
                 m_FrogHealth.InitialHealth = 10;
                 m_FrogHealth.m_hitsPhase1 = 3;
@@ -443,9 +450,7 @@ public class BossTests : LevelTest
             m_Wasp = LevelFixture.Build("WildWasp", new Vector3(8f, 5f, 0f), go =>
             {
                 go.layer = LevelFixture.Enemies;
-                GameObject body = Child(go.transform, "Body", typeof(SpriteRenderer), typeof(Animator), typeof(BoxCollider2D), typeof(RuntimeAnimatedColliderSwitch));
-                body.layer = LevelFixture.Enemies;
-                body.GetComponent<BoxCollider2D>().size = new Vector2(1.5f, 1.5f);
+                GameObject body = Body(go.transform, 1.5f, 1.5f);
                 m_WaspHealth = body.AddComponent<CDralaviaHealthWildWasp>();
                 m_WaspHealth.InitialHealth = 10;
                 m_WaspHealth.m_hitsToDie = 3;
@@ -569,9 +574,7 @@ public class BossTests : LevelTest
             view.AddComponent<BoxCollider2D>().isTrigger = true;
             m_Spider = LevelFixture.Build("SpitefulSpider", Vector3.zero, go =>
             {
-                GameObject body = Child(go.transform, "Body", typeof(SpriteRenderer), typeof(Animator), typeof(BoxCollider2D), typeof(RuntimeAnimatedColliderSwitch));
-                body.layer = LevelFixture.Enemies;
-                body.GetComponent<BoxCollider2D>().size = new Vector2(2f, 2f);
+                GameObject body = Body(go.transform, 2f, 2f);
                 m_SpiderHealth = body.AddComponent<CDralaviaHealtSpitefulSpider>();
                 m_SpiderHealth.m_hitsToDie = 3;
                 GameObject sound = Child(go.transform, "SoundTrigger", typeof(BoxCollider2D), typeof(CDralaviaSpiderSoundTrigger));
@@ -769,9 +772,7 @@ public class BossTests : LevelTest
 
             m_Hyena = LevelFixture.Build("HystericalHyena", new Vector3(16f, 1.5f, 0f), go =>
             {
-                GameObject body = Child(go.transform, "Body", typeof(SpriteRenderer), typeof(Animator), typeof(BoxCollider2D), typeof(RuntimeAnimatedColliderSwitch));
-                body.layer = LevelFixture.Enemies;
-                body.GetComponent<BoxCollider2D>().size = new Vector2(2f, 3f);
+                GameObject body = Body(go.transform, 2f, 3f);
                 m_HyenaHealth = body.AddComponent<CDralaviaHealthHyena>();
                 m_HyenaHealth.InitialHealth = 10;
                 m_HyenaHealth.m_hitsToDie = 3;

@@ -173,6 +173,15 @@ static class EnemyLevel
         return wall;
     }
 
+    /// <summary>A path movement on the object through the points (relative to its start) at the speed.</summary>
+    public static CDralaviaPathMovement Path(GameObject mover, float speed, params Vector3[] points)
+    {
+        CDralaviaPathMovement path = mover.AddComponent<CDralaviaPathMovement>();
+        path.Path.AddRange(points);
+        path.Speed = speed;
+        return path;
+    }
+
     public static GameObject Inactive(string name)
     {
         GameObject go = new GameObject(name);
@@ -339,10 +348,7 @@ public class EnemyTests : GameTest
         EnemyLevel.Floor(-20f, 20f);
         CharacterBehavior player = EnemyLevel.Player(9f);
         CDralaviaAIFlight flier = EnemyLevel.Enemy<CDralaviaAIFlight>(0f, 2f, EnemyLevel.Bool("Idle"));
-        CDralaviaPathMovement path = flier.gameObject.AddComponent<CDralaviaPathMovement>();
-        path.Path.Add(Vector3.zero);
-        path.Path.Add(new Vector3(0f, -1.5f, 0f));
-        path.Speed = 2f;
+        EnemyLevel.Path(flier.gameObject, 2f, Vector3.zero, new Vector3(0f, -1.5f, 0f));
         flier.GetComponent<CDralaviaCorgiController>().ActiceRaycast = false;
         flier.GetComponent<CDralaviaCorgiController>().DefaultParameters.Gravity = 0f;
         flier.DoSpawn = false;

@@ -400,10 +400,7 @@ public class EnemyTypeTests : GameTest
     {
         CharacterBehavior player = LevelWithPlayer(-10f);
         CDralaviaEnemyDragonfly dragonfly = Flier<CDralaviaEnemyDragonfly>(0f, 3f, EnemyLevel.Bool("Spawn"));
-        CDralaviaPathMovement path = dragonfly.gameObject.AddComponent<CDralaviaPathMovement>();
-        path.Path.Add(Vector3.zero);
-        path.Path.Add(new Vector3(4f, 0f, 0f));
-        path.Speed = 2f;
+        CDralaviaPathMovement path = EnemyLevel.Path(dragonfly.gameObject, 2f, Vector3.zero, new Vector3(4f, 0f, 0f));
         dragonfly.SpawnAnimationName = "Spawn";
         dragonfly.ReSpawnTime = 1f;
         dragonfly.gameObject.SetActive(true);
@@ -581,10 +578,7 @@ public class EnemyTypeTests : GameTest
     static T Bat<T>() where T : CDralaviaEnemyLeavesbat
     {
         T bat = Flier<T>(0f, 3f, EnemyLevel.Trigger("Attack"));
-        CDralaviaPathMovement path = bat.gameObject.AddComponent<CDralaviaPathMovement>();
-        path.Path.Add(Vector3.zero);
-        path.Path.Add(new Vector3(3f, 0f, 0f));
-        path.Speed = 2f;
+        EnemyLevel.Path(bat.gameObject, 2f, Vector3.zero, new Vector3(3f, 0f, 0f));
         bat.DoSpawn = false;
         bat.ShootDistance = 6f;
         bat.FireRate = 1f;

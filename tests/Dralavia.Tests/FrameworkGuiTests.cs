@@ -775,16 +775,14 @@ public class FrameworkGuiTests : GameTest
     sealed class PauseLogic : MenuLogic { public PauseLogic() { Scene = "Pause"; SceneAutoRemove = false; } }
 
     /// <summary>What the named scene holds when it loads: a canvas root with these buttons.</summary>
-    static void SceneHoldsCanvas(string sceneName, params string[] buttons)
+    void SceneHoldsCanvas(string sceneName, params string[] buttons)
     {
-        SceneManager.sceneLoaded += (scene, mode) =>
+        Holds(sceneName, () =>
         {
-            if (scene.name != sceneName) return;
             GameObject canvas = new GameObject("Canvas", typeof(Canvas));
-            SceneManager.MoveGameObjectToScene(canvas, scene);
             foreach (string name in buttons) Picture(name, canvas.transform).gameObject.AddComponent<Button>();
             canvas.AddComponent<CUGuiScreen>();
-        };
+        });
     }
 
     static void Pointer(CLogicUGui logic, string button, EventTriggerType type)

@@ -15,11 +15,8 @@ using Xunit;
 /// </summary>
 public abstract class FrontEndTest : GameTest
 {
-    readonly Dictionary<string, Action> m_Scenes = new Dictionary<string, Action>();
-
     protected FrontEndTest()
     {
-        SceneManager.sceneLoaded += BuildScene;
         Holds("LoadingScreen", () => new GameObject("LevelLogic").AddComponent<CDralaviaLevelLogic>());
         Holds("HUD", () => BuildHud());
         Holds("Credits", BuildCredits);
@@ -60,19 +57,6 @@ public abstract class FrontEndTest : GameTest
     protected static CDralaviaGameManager Game { get { return CDralaviaGameManager.GetInstance(); } }
     protected static CDralaviaGUIManager Gui { get { return CDralaviaGUIManager.GetInstance(); } }
     protected static CLogicManager Logics { get { return CLogicManager.Instance; } }
-
-    /// <summary>What the scene holds, built when it loads (into that scene).</summary>
-    protected void Holds(string scene, Action build) { m_Scenes[scene] = build; }
-
-    void BuildScene(Scene scene, LoadSceneMode mode)
-    {
-        Action build;
-        if (!m_Scenes.TryGetValue(scene.name, out build)) return;
-        Scene active = SceneManager.GetActiveScene();
-        SceneManager.SetActiveScene(scene);
-        build();
-        SceneManager.SetActiveScene(active);
-    }
 
     /// <summary>The start as the host does it, run until the title logic has started.</summary>
     protected static void Boot()

@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Runtime.CompilerServices;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -12,6 +14,7 @@ public abstract class GameTest : IDisposable
     protected static readonly string Root = FindRoot();
     readonly StringWriter m_Log = new StringWriter();
     readonly TextWriter m_Console = Console.Out;
+    readonly Dictionary<string, Action> m_Scenes = new Dictionary<string, Action>();
 
     protected GameTest()
     {
@@ -19,9 +22,23 @@ public abstract class GameTest : IDisposable
         StandInEngine.SetPersistentDataPath(Path.Combine(Path.GetTempPath(), "DralaviaTests", Environment.ProcessId.ToString()));
         Console.SetOut(m_Log);
         StandInEngine.Reset();
+        SceneManager.sceneLoaded += BuildScene;
     }
 
     protected string Log { get { return m_Log.ToString(); } }
+
+    /// <summary>What the scene holds (scenes are not written), built into it when it loads.</summary>
+    protected void Holds(string scene, Action build) { m_Scenes[scene] = build; }
+
+    void BuildScene(Scene scene, LoadSceneMode mode)
+    {
+        Action build;
+        if (!m_Scenes.TryGetValue(scene.name, out build)) return;
+        Scene active = SceneManager.GetActiveScene();
+        SceneManager.SetActiveScene(scene);
+        build();
+        SceneManager.SetActiveScene(active);
+    }
 
     public void Dispose() { Console.SetOut(m_Console); }
 

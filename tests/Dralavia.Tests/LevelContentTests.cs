@@ -156,13 +156,11 @@ public class LevelContentTests : GameTest
     /// What the "DialogCheckpoint" scene holds when it loads: its canvas root with the
     /// "DialogueCheckPoint" dialog (the cost text, then the text panel) asking one question with Info and Abort.
     /// </summary>
-    static void CheckpointDialogScene()
+    void CheckpointDialogScene()
     {
-        UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) =>
+        Holds("DialogCheckpoint", () =>
         {
-            if (scene.name != "DialogCheckpoint") return;
             var canvas = new GameObject("Canvas", typeof(Canvas));
-            UnityEngine.SceneManagement.SceneManager.MoveGameObjectToScene(canvas, scene);
             LevelFixture.Build("DialogueCheckPoint", Vector3.zero, go =>
             {
                 LevelFixture.Child(go.transform, "Cost", typeof(Text));
@@ -170,7 +168,7 @@ public class LevelContentTests : GameTest
                 go.AddComponent<CDralaviaCheckpointDialog>().m_Dialogs = new[] { Line(0, false, true, true) };
             }, canvas.transform);
             canvas.AddComponent<CUGuiScreen>();
-        };
+        });
     }
 
     static CDralaviaCheckPoint ShopCheckpoint(Vector3 position, int order)
@@ -1331,13 +1329,11 @@ public class LevelContentTests : GameTest
     // Job 14: level end by plank
 
     /// <summary>What the "Reward" scene holds when it loads: its canvas root with the reward panel, its four ratings and the shooter's.</summary>
-    static void RewardScene()
+    void RewardScene()
     {
-        UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) =>
+        Holds("Reward", () =>
         {
-            if (scene.name != "Reward") return;
             var canvas = new GameObject("Canvas", typeof(Canvas));
-            UnityEngine.SceneManagement.SceneManager.MoveGameObjectToScene(canvas, scene);
             LevelFixture.Build("Reward", Vector3.zero, go =>
             {
                 var reward = go.AddComponent<CDralaviaReward>();
@@ -1350,7 +1346,7 @@ public class LevelContentTests : GameTest
                 }
             }, canvas.transform);
             canvas.AddComponent<CUGuiScreen>();
-        };
+        });
     }
 
     /// <summary>

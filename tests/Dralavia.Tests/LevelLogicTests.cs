@@ -15,11 +15,8 @@ using Xunit;
 /// </summary>
 public abstract class LevelTest : GameTest
 {
-    readonly Dictionary<string, Action> m_Scenes = new Dictionary<string, Action>();
-
     protected LevelTest()
     {
-        SceneManager.sceneLoaded += BuildScene;
         Holds("LoadingScreen", () => new GameObject("LevelLogic").AddComponent<CDralaviaLevelLogic>());
         Holds("HUD", () =>
         {
@@ -39,19 +36,6 @@ public abstract class LevelTest : GameTest
     protected static CDralaviaGUIManager Gui { get { return CDralaviaGUIManager.GetInstance(); } }
     protected static CLogicManager Logics { get { return CLogicManager.Instance; } }
     protected static CAudioManager Audio { get { return CAudioManager.Instance; } }
-
-    /// <summary>What the scene holds, built into it when it loads.</summary>
-    protected void Holds(string scene, Action build) { m_Scenes[scene] = build; }
-
-    void BuildScene(Scene scene, LoadSceneMode mode)
-    {
-        Action build;
-        if (!m_Scenes.TryGetValue(scene.name, out build)) return;
-        Scene active = SceneManager.GetActiveScene();
-        SceneManager.SetActiveScene(scene);
-        build();
-        SceneManager.SetActiveScene(active);
-    }
 
     protected static void Seconds(float seconds) { StandInEngine.Step((int)Math.Ceiling(seconds * 60f)); }
 

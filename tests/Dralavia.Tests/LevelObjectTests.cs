@@ -427,10 +427,7 @@ public class LevelObjectTests : GameTest
     {
         LevelWithPlayer(-10f);
         GameObject lift = EnemyLevel.Inactive("Elevator");
-        CDralaviaPathMovement path = lift.AddComponent<CDralaviaPathMovement>();
-        path.Path.Add(Vector3.zero);
-        path.Path.Add(new Vector3(0f, 4f, 0f));
-        path.Speed = 2f;
+        EnemyLevel.Path(lift, 2f, Vector3.zero, new Vector3(0f, 4f, 0f));
         lift.AddComponent<CDralaviaItemElevator>();
         lift.SetActive(true);
 
@@ -726,10 +723,7 @@ public class LevelObjectTests : GameTest
         LevelWithPlayer(-10f);
         GameObject mover = EnemyLevel.Inactive("Platform");
         mover.transform.position = new Vector3(2f, 3f, 0f);
-        CDralaviaPathMovement path = mover.AddComponent<CDralaviaPathMovement>();
-        path.Path.Add(new Vector3(-1f, 0f, 0f));
-        path.Path.Add(new Vector3(2f, 0f, 0f));
-        path.Speed = 3f;
+        CDralaviaPathMovement path = EnemyLevel.Path(mover, 3f, new Vector3(-1f, 0f, 0f), new Vector3(2f, 0f, 0f));
         path.CheckOrientation = true;
         mover.SetActive(true);
 
@@ -751,10 +745,7 @@ public class LevelObjectTests : GameTest
         LevelWithPlayer(-10f);
         GameObject mover = EnemyLevel.Inactive("Platform");
         mover.transform.position = new Vector3(2f, 3f, 0f);
-        CDralaviaPathMovement path = mover.AddComponent<CDralaviaPathMovement>();
-        path.Path.Add(new Vector3(-1f, 0f, 0f));
-        path.Path.Add(new Vector3(2f, 0f, 0f));
-        path.Speed = 3f;
+        CDralaviaPathMovement path = EnemyLevel.Path(mover, 3f, new Vector3(-1f, 0f, 0f), new Vector3(2f, 0f, 0f));
         path.DontInitPosition = true;
         mover.SetActive(true);
 
@@ -778,10 +769,7 @@ public class LevelObjectTests : GameTest
         CDralaviaAIFlight flier = EnemyLevel.Enemy<CDralaviaAIFlight>(0f, 3f);
         flier.GetComponent<CDralaviaCorgiController>().DefaultParameters.Gravity = 0f;
         flier.DoSpawn = false;
-        CDralaviaPathMovement path = flier.gameObject.AddComponent<CDralaviaPathMovement>();
-        path.Path.Add(Vector3.zero);
-        path.Path.Add(new Vector3(3f, 0f, 0f));
-        path.Speed = 3f;
+        EnemyLevel.Path(flier.gameObject, 3f, Vector3.zero, new Vector3(3f, 0f, 0f));
         flier.gameObject.SetActive(true);
         StandInEngine.Step(2);
         EnemyLevel.ShootCheckpoint(-10f);

@@ -1,6 +1,7 @@
 // Part of the Camera stand-in: the render pass at the end of each frame. Nothing is drawn; the scripts on a
 // rendering camera's object get the messages the engine sends (OnPreCull, OnPreRender, OnPostRender, then
 // OnRenderImage with a screen-sized source and the camera's target, null for the screen).
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 
@@ -15,12 +16,15 @@ namespace UnityEngine
                 if (c.isActiveAndEnabled) c.RenderInternal();
         }
 
+        static readonly Dictionary<System.Type, MethodInfo> s_RenderImage = new Dictionary<System.Type, MethodInfo>();
+
         void RenderInternal()
         {
+            MonoBehaviour[] behaviours = gameObject.GetComponents<MonoBehaviour>();
             foreach (string message in new[] { "OnPreCull", "OnPreRender", "OnPostRender" })
-                foreach (MonoBehaviour b in gameObject.GetComponents<MonoBehaviour>())
+                foreach (MonoBehaviour b in behaviours)
                     if (b.isActiveAndEnabled) Messages.Call(b, message, null);
-            foreach (MonoBehaviour b in gameObject.GetComponents<MonoBehaviour>())
+            foreach (MonoBehaviour b in behaviours)
             {
                 MethodInfo m = FindRenderImage(b.GetType());
                 if (m == null || !b.isActiveAndEnabled) continue;
@@ -29,15 +33,18 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>OnRenderImage(source, destination) up the class chain, looked up once a type.</summary>
         static MethodInfo FindRenderImage(System.Type type)
         {
-            for (System.Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+            MethodInfo found;
+            if (s_RenderImage.TryGetValue(type, out found)) return found;
+            for (System.Type t = type; t != null && t != typeof(MonoBehaviour) && found == null; t = t.BaseType)
             {
-                MethodInfo m = t.GetMethod("OnRenderImage", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly,
+                found = t.GetMethod("OnRenderImage", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly,
                     null, new[] { typeof(RenderTexture), typeof(RenderTexture) }, null);
-                if (m != null) return m;
             }
-            return null;
+            s_RenderImage[type] = found;
+            return found;
         }
     }
 }
