@@ -77,6 +77,8 @@ public class CClippingSettings
         // The shaders are looked up once and cached in static fields shared by all instances.
         ConfigureShader( ref s_ShaderBlendVertexColor, "dralavia/ScissoredBlendVertexColor" );
         ConfigureShader( ref s_ShaderPremulVertexColor, "dralavia/ScissoredPremulVertexColor" );
+        ConfigureShader( ref s_ShaderTextShader2Colors, "dralavia/ScissoredTextShader2Colors" );
+        ConfigureShader( ref s_ShaderTextShaderRemoveOutline, "dralavia/ScissoredTextShaderRemoveOutline" );
         ConfigureShader(ref s_ShaderPackedTextMeshOutlineRemoved, "dralavia/ScissoredPackedTextMeshOutlineRemoved" );
         ConfigureShader(ref s_ShaderPackedTextMeshOutlined, "dralavia/ScissoredPackedTextMeshOutlined" );
     }

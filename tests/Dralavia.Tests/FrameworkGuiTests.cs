@@ -532,10 +532,14 @@ public class FrameworkGuiTests : GameTest
         StandInEngine.Step();
         AddItems(list, 2, "tk2d/BlendVertexColor");
         AddItems(list, 1, "Sprites/Default");
+        AddItems(list, 1, "dralavia/BlendShader2Colors");
+        AddItems(list, 1, "dralavia/TextShaderRemoveOutline");
         Renderer clipped = list.Elements.First().GetComponent<Renderer>();
-        Renderer plain = list.Elements.Last().GetComponent<Renderer>();
+        Renderer plain = list.Elements.ElementAt(2).GetComponent<Renderer>();
 
         Assert.Equal("dralavia/ScissoredBlendVertexColor", clipped.material.shader.name);
+        Assert.Equal("dralavia/ScissoredTextShader2Colors", list.Elements.ElementAt(3).GetComponent<Renderer>().material.shader?.name);
+        Assert.Equal("dralavia/ScissoredTextShaderRemoveOutline", list.Elements.ElementAt(4).GetComponent<Renderer>().material.shader?.name);
         Assert.Equal(F(new Vector4(-110f / 640f, 120f / 640f, -140f / 360f, 130f / 360f)), F(clipped.material.GetVector("_ScissorRect")));
         Assert.Equal("Sprites/Default", plain.sharedMaterial.shader.name);
 
