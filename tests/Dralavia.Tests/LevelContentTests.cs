@@ -1532,6 +1532,7 @@ public class LevelContentTests : GameTest
         StandInEngine.Step();
         Assert.True(treeling.m_ArrowObj.activeSelf);
         Assert.True(treeling.GetComponentInChildren<ParticleSystem>().isPlaying);
+        Game.AddPoints(10);
 
         LevelContentTests.Press(KeyCode.UpArrow);
         Assert.True(info.m_root.activeSelf);
@@ -1545,6 +1546,7 @@ public class LevelContentTests : GameTest
         Assert.False(info.m_root.activeSelf);
         Assert.True(Data.PlantTreelings[1]);
         Assert.True(ReadSlot(0).m_Treelings[1]);
+        Assert.Equal(10, ReadSlot(0).Coins);
         Assert.Equal("3-1", Game.m_openNewLvl);
         Assert.True(treeling.m_anim.GetBool("plant"));
         Assert.False(treeling.GetComponentInChildren<ParticleSystem>().isPlaying);

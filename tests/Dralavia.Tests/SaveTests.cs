@@ -210,9 +210,9 @@ public class SaveTests : GameTest
     public void ProgressSetThroughTheFacadeIsReadBackFromTheChosenSlot()
     {
         AddManagers();
-        AddGameManager();
+        CDralaviaGameManager game = AddGameManager();
         StartSlot(2);
-        Data.Coins = 250;
+        game.SetPoints(250);
         Data.ManaUpgrade = 2;
         Data.HeartUpgrade = 1;
         Data.BayonetUpgrade = 3;

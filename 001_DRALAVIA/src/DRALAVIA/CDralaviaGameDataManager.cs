@@ -50,6 +50,7 @@ namespace DRALAVIA
             {
                 if (CDralaviaGUIManager.GetInstance())
                     CDralaviaGUIManager.GetInstance().ShowAutoSave(1.0f);
+                Coins = CDralaviaGameManager.GetInstance().Points;
                 // Writing runs through a completion callback that currently ignores the result.
                 CSaveDataManager.Instance.WriteDataToSlot("User", m_Slot, m_SaveData, OnWriteCompleted);
             }

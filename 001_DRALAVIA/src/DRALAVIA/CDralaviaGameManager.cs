@@ -356,7 +356,6 @@ namespace DRALAVIA
             }
             // The slot is saved even when there is no level info, so upgrades and coins are still
             // written.
-            CDralaviaGameDataManager.Instance.Coins = Points;
             CDralaviaGameDataManager.Instance.SaveDataToCurrentSlot();
         }
 
