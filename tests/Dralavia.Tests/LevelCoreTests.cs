@@ -159,6 +159,11 @@ public class LevelCoreTests : GameTest
         var told = new System.Collections.Generic.List<bool>();
         CDralaviaSeasonManager.Instance.AddListener(told.Add);
         var controller = player.GetComponent<CorgiController>();
+        // A thorn of each season's enemy layer (A 28, B 29); in season A the B thorn does no harm.
+        Thorn(28, -10f);
+        Thorn(29, 10f);
+        Touch(player, 10f);
+        Assert.Equal(100, player.HealthFox);
 
         StandInEngine.TapKey(KeyCode.L);
         Assert.True(CDralaviaSeasonManager.Instance.IsCurrentSeason(CDralaviaSeasonManager.Season.B));
@@ -193,6 +198,38 @@ public class LevelCoreTests : GameTest
         Assert.Same(cameras.CameraStart, cameras.PostProcessor.ActiveCamera);
         Assert.True(seasons.SeasonContainers[0].SeasonObjects.activeSelf);
         Assert.Empty(StandInEngine.Errors);
+
+        // A switch made while the fox flickers from a hit: once the flicker ends, the new season's
+        // thorn hurts and the other season's does not.
+        player.TakeDamage(10, new GameObject("Enemy"), DamageType.Normal);
+        StandInEngine.TapKey(KeyCode.L);
+        StandInEngine.Step(90);
+        Touch(player, -10f);
+        Assert.Equal(90, player.HealthFox);
+        Touch(player, 10f);
+        Assert.Equal(80, player.HealthFox);
+        StandInEngine.TapKey(KeyCode.L);
+        StandInEngine.Step(90);
+        Touch(player, 10f);
+        Assert.Equal(80, player.HealthFox);
+        Touch(player, -10f);
+        Assert.Equal(70, player.HealthFox);
+    }
+
+    static void Thorn(int layer, float x)
+    {
+        BoxCollider2D thorn = LevelFixture.Ground(new Vector3(x, 1f, 0f), new Vector2(1f, 1f), layer);
+        thorn.isTrigger = true;
+        thorn.gameObject.AddComponent<CDralaviaGiveDamageToPlayer>().DamageToGive = 10;
+    }
+
+    /// <summary>Puts the fox on the thorn at x for a frame, then back at the start.</summary>
+    static void Touch(CDralaviaCharacterBehavior player, float x)
+    {
+        player.transform.position = new Vector3(x, 1f, 0f);
+        StandInEngine.Step();
+        player.transform.position = new Vector3(0f, 1f, 0f);
+        StandInEngine.Step();
     }
 
     [Fact]

@@ -72,6 +72,13 @@ namespace DRALAVIA
 
         protected void Update()
         {
+            // The current season's enemy layer follows the player's invulnerability every frame.
+            CDralaviaCharacterBehavior player = GetPlayer();
+            if (player)
+            {
+                player.SetSeasonIgnoreLayerCollision();
+            }
+
             if (IsCurrentSeason(SeasonB))
             {
                 ChargeMana();
