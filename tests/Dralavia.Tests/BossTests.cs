@@ -373,6 +373,9 @@ public class BossTests : LevelTest
         Assert.Null(Logics.GetLogicBySceneName("HUD"));
         Assert.True(Game.m_goToMap || CDralaviaWorldMap.Instance != null);
         Assert.NotNull(Logics.GetLogic<CDralaviaLoadingScene>());
+        Until(() => CDralaviaWorldMap.Instance != null, 5f);
+        StandInEngine.Step();
+        Assert.True(Audio.IsPlaying("lvl_WorldMap_theme"));
         Assert.Empty(StandInEngine.Errors);
     }
 

@@ -218,6 +218,7 @@ public class FrontEndUiTests : FrontEndTest
         InTheHub();
         PressPause();
         Gui.m_HUD_UI.GetComponent<LevelSelector>().RestartLevel();
+        StandInEngine.Step();
         Assert.False(Game.Paused);
         Assert.Equal("Hub_Area", SceneManager.GetActiveScene().name);
         Assert.Equal(1, SceneManager.sceneCount - 1);

@@ -135,7 +135,7 @@ public class LevelContentTests : GameTest
             Game.m_currentWorldMapPoint = point;
             if (beforeLoad != null) beforeLoad();
             CLogicManager.Instance.AddLogic<CDralaviaHUDLoader>(new HUDLogicParams());
-            StandInEngine.Step();
+            StandInEngine.Step(2);
         }, inScene);
     }
 
@@ -1223,7 +1223,7 @@ public class LevelContentTests : GameTest
         CDralaviaCharacterBehavior player = Level(() =>
         {
             new CDralaviaPlayMenu().StartGame(0, 1);
-            StandInEngine.Step();
+            StandInEngine.Step(2);
         }, () => coin = Coin("Coin", new Vector3(2f, 1f, 0f), false));
         int start = Game.Points;
 

@@ -54,8 +54,9 @@ namespace UnityEngine.SceneManagement
         }
 
         public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
-        public static void LoadScene(string sceneName, LoadSceneMode mode) { Load(sceneName, mode); }
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) { Load("Scene" + sceneBuildIndex, mode); }
+        // As in the engine, a scene that LoadScene asks for loads in the next frame.
+        public static void LoadScene(string sceneName, LoadSceneMode mode) { StandInEngine.Later(() => Load(sceneName, mode)); }
+        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) { LoadScene("Scene" + sceneBuildIndex, mode); }
 
         public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)

@@ -6,7 +6,7 @@ namespace MoreMountains.CorgiEngine
 	public static partial class LoadingSceneManager
 	{
 		/// <summary>
-		/// Loads the scene. The asset went through a loading screen scene; here it is loaded at once.
+		/// Loads the scene. The asset went through a loading screen scene; here it is loaded without one.
 		/// </summary>
 		public static void LoadScene(string sceneToLoad)
 		{
