@@ -218,8 +218,8 @@ public class LevelCoreTests : GameTest
 
     static void Thorn(int layer, float x)
     {
-        BoxCollider2D thorn = LevelFixture.Ground(new Vector3(x, 1f, 0f), new Vector2(1f, 1f), layer);
-        thorn.isTrigger = true;
+        BoxCollider2D thorn = Zone("Thorn", new Vector3(x, 1f, 0f), new Vector2(1f, 1f));
+        thorn.gameObject.layer = layer;
         thorn.gameObject.AddComponent<CDralaviaGiveDamageToPlayer>().DamageToGive = 10;
     }
 
