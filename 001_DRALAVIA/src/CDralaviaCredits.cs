@@ -472,7 +472,7 @@ public class CDralaviaCredits : CLogic
             {
                 // A cast to an enum does not throw for out-of-range values, so the catch only logs
                 // other errors.
-                TextAnchor textanchor = (TextAnchor)_anchorValue;
+                TextAnchor textanchor = (TextAnchor)(_anchorValue - 1);
                 textGUIElement.alignment = textanchor;
             }
             catch (System.Exception e)
@@ -561,7 +561,7 @@ public class CDralaviaCredits : CLogic
     // extract a float value from a given attribute of a given node
     private float GetFloatFromAttribute(XmlNode node, string attributeName)
     {
-        string value = (string)node.Attributes[attributeName].InnerText;
+        string value = node.Attributes[attributeName] != null ? node.Attributes[attributeName].InnerText : null;
 
         if (value != null)
         {
