@@ -110,11 +110,25 @@ public class CDralaviaDialog : MonoBehaviour
     /// </summary>
     private float m_btnDisableTime = 1.1f;
 
+    /// <summary>
+    /// True from CloseDialog until Close has released the input block.
+    /// </summary>
+    private bool m_releaseInput;
+
     protected virtual void OnDisable()
     {
+        // A disable stops the Close coroutine; only a dialog that holds the input block frees it.
+        bool heldInput = m_DialogOpen || m_releaseInput;
         m_DialogOpen = false;
+        m_end = false;
+        m_stopShopNav = false;
+        m_releaseInput = false;
         m_nextMessageID = 0;
         m_currentMessageID = 0;
+        if (heldInput && InputManager.Instance != null)
+        {
+            InputManager.Instance.m_dialogOpen = false;
+        }
     }
 
     protected virtual void Start()
@@ -185,8 +199,8 @@ public class CDralaviaDialog : MonoBehaviour
         {
             m_timer += Time.deltaTime;
             // waitTime is in seconds, counted from the moment ShowMsg reset m_timer; a value of 0
-            // advances on the first frame after it.
-            if (m_timer > m_Dialogs[m_currentMessageID].waitTime)
+            // advances on the first frame after it. A delayed dialog's line waits while it is hidden.
+            if (Panel_txt.activeSelf && m_timer > m_Dialogs[m_currentMessageID].waitTime)
             {
                 if (CAudioManager.Instance != null && m_Dialogs[0].messageID != 100)
                 {
@@ -503,6 +517,7 @@ public class CDralaviaDialog : MonoBehaviour
         m_currentMessageID = 0;
         if (doClose)
         {
+            m_releaseInput = true;
             StartCoroutine(Close());
         }
     }
@@ -514,6 +529,7 @@ public class CDralaviaDialog : MonoBehaviour
     IEnumerator Close()
     {
         yield return new WaitForSeconds(0.2f);
+        m_releaseInput = false;
         InputManager.Instance.m_dialogOpen = false;
     }
 

@@ -352,6 +352,7 @@ public class FrontEndMapTests : FrontEndTest
         m_Wedding.SendMessage("StartLaunch");
         Assert.True(m_Wedding.m_launch.GetBool("start"));
         Seconds(1.1f);
+        Assert.False(InputManager.Instance.m_dialogOpen);
         Assert.True(m_Wedding.m_pattyAnim.GetBool("land"));
         m_Bride.SendMessage("Land");
         Assert.Equal("rick_bride", m_Bride.m_rickSpriteRenderer.sprite.name);
