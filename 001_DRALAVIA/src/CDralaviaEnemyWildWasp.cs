@@ -44,6 +44,7 @@ public class CDralaviaEnemyWildWasp : CDralaviaEnemyBoss
 
 	private float m_waitSec = 0;
 	private bool m_dizzySoundStopped = false;
+	private bool m_windRestored = false;
 
 	private float m_waitAfterAttack;
 	private float m_waitBeforAttack;
@@ -153,7 +154,7 @@ public class CDralaviaEnemyWildWasp : CDralaviaEnemyBoss
 			GoToCircleShotPosition();
 
 		}
-		else if (m_die && m_windZone.transform.parent.gameObject.activeSelf)
+		else if (m_die && !m_windRestored && m_windZone.transform.parent.gameObject.activeSelf)
 		{
 			m_windZone.transform.parent.gameObject.SetActive(false);
 		}
@@ -481,6 +482,7 @@ public class CDralaviaEnemyWildWasp : CDralaviaEnemyBoss
 		}
 
 		StopPlayer(false);
+		m_windRestored = true;
 		m_windZone.transform.parent.gameObject.SetActive(true);
 
 		yield return new WaitForSeconds(0.2f);

@@ -476,7 +476,7 @@ public class BossTests : LevelTest
                 wasp.m_hitTargetPoint = thorns;
                 wasp.m_ItemSpawnPoints = new[] { new Vector3(2f, 1f, 0f), new Vector3(6f, 1f, 0f) }.Select(v => LevelFixture.Build("ItemPoint", v, p => { }).transform).ToArray();
                 wasp.m_spawnItems = new[] { item, item };
-                wasp.m_windZone = wind.GetComponentInChildren<CDralaviaWind>();
+                wasp.m_windZone = wind.GetComponentInChildren<CDralaviaWind>(true);
                 BossParts(wasp, 6);
                 if (set != null) set(wasp);
             }).GetComponent<CDralaviaEnemyWildWasp>();
@@ -551,6 +551,25 @@ public class BossTests : LevelTest
         Assert.Equal(2, m_WaspHealth.m_hitsToDie);
         StandInEngine.Step();
         Assert.True(wasp.GetBool("GetHit"));
+    }
+
+    [Fact]
+    public void TheDefeatedWaspTurnsTheWindZoneBackOnAndItStaysOnOnceTheWaspIsGone()
+    {
+        HoldsWasp(wasp => m_WaspHealth.m_hitsToDie = 1);
+        Enter("2-3", Potions(EPotionType.Fire, EPotionType.Ice));
+        ArenaPotions();
+        WaspIntro();
+        GameObject wind = m_Wasp.m_windZone.transform.parent.gameObject;
+        StandInEngine.TapKey(KeyCode.O);
+        Seconds(3f);
+        StandInEngine.TapKey(KeyCode.E);
+        StandInEngine.TapKey(KeyCode.O);
+        StandInEngine.Step();
+        Assert.True(m_Wasp.IsDead());
+        Assert.False(wind.activeSelf);
+        Until(() => m_Wasp == null, 10f);
+        Assert.True(wind.activeSelf);
     }
 
     // ---- Spider (3-3) ----
