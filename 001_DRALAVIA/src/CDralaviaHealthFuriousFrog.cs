@@ -43,6 +43,7 @@ public class CDralaviaHealthFuriousFrog : CDralaviaHealthBoss
             StartCoroutine(GetDamage(instigator));
 
             FlickerAll(1);
+            return;
         }
 
         if (m_canFlicker)

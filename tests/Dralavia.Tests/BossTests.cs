@@ -319,6 +319,7 @@ public class BossTests : LevelTest
         StandInEngine.TapKey(KeyCode.K);
         Until(() => egg.IsActive(), 1f);
         Until(() => m_FrogHealth.m_hitsToDie == 3, 2f);
+        Assert.False(Audio.IsPlaying("sfx_eny_hit_invul_00"));
         Seconds(0.4f);
         Assert.True(egg == null);
         Assert.True(player.transform.position.x < 0f);
