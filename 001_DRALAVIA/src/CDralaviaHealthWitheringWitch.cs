@@ -65,7 +65,10 @@ public class CDralaviaHealthWitheringWitch : CDralaviaHealthBoss
 
         // Hits are ignored until NextPhase clears the phase-change flag.
         if (m_chagePhase)
+        {
+            m_nose = false;
             return;
+        }
 
         if (potion)
         {

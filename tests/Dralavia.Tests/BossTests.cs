@@ -968,10 +968,10 @@ public class BossTests : LevelTest
 
     /// <summary>
     /// The witch's scene: the player at x 4; the witch resting at height 5 above x 6 with her body
-    /// (sprite, animator, health of one hit a phase, collider shape) as child 0 and her nose under
-    /// it at the player's height; her attack effects, the beams of the five phases, the wind zone of
-    /// phase 3, her five spawn columns, two item points and the mana item; the second dialog of
-    /// phase 4, the death and outro dialogs.
+    /// (sprite, animator, health of one hit a phase, a 3 by 3 collider shape on the enemy layer) as
+    /// child 0 and her nose under it at the player's height; her attack effects, the beams of the
+    /// five phases, the wind zone of phase 3, her five spawn columns, two item points and the mana
+    /// item; the second dialog of phase 4, the death and outro dialogs.
     /// </summary>
     void HoldsWitch()
     {
@@ -993,7 +993,9 @@ public class BossTests : LevelTest
 
             m_Witch = LevelFixture.Build("WitheringWitch", new Vector3(6f, 5f, 0f), go =>
             {
-                GameObject body = Child(go.transform, "Body", typeof(SpriteRenderer), typeof(Animator), typeof(RuntimeAnimatedColliderSwitch));
+                GameObject body = Child(go.transform, "Body", typeof(SpriteRenderer), typeof(Animator), typeof(PolygonCollider2D), typeof(RuntimeAnimatedColliderSwitch));
+                body.layer = LevelFixture.Enemies;
+                body.GetComponent<PolygonCollider2D>().points = new[] { new Vector2(-1.5f, -1.5f), new Vector2(1.5f, 1.5f) };
                 m_WitchHealth = body.AddComponent<CDralaviaHealthWitheringWitch>();
                 m_WitchHealth.InitialHealth = 1;
                 m_WitchHealth.m_phases = new CDralaviaHealthWitheringWitch.CPhases { HitsPhase1 = 1, HitsPhase2 = 1, HitsPhase3 = 1, HitsPhase4 = 1, HitsPhase5 = 1 };
@@ -1069,8 +1071,19 @@ public class BossTests : LevelTest
         Until(() => UnityEngine.Object.FindObjectsOfType<CDralaviaWitchBeam>().Length == 1, 3f);
         Assert.Equal(CDralaviaWitchBeam.Direction.Horizontal, UnityEngine.Object.FindObjectOfType<CDralaviaWitchBeam>().m_direction);
         HitTheNose(2);
+        StandInEngine.TapKey(KeyCode.O);
         Until(() => UnityEngine.Object.FindObjectsOfType<CDralaviaMoveItemToPosition>().Length == 1, 1f);
         Until(() => seasons.IsCurrentSeason(CDralaviaSeasonManager.Season.B), 2f);
+        Until(() => !m_WitchHealth.GoToNextPhase() && LevelManager.Instance.EnabledInputs, 2f);
+        StandInEngine.TapKey(KeyCode.Space);
+        StandInEngine.TapKey(KeyCode.Space);
+        Seconds(0.2f);
+        Assert.False(Audio.IsPlaying("sfx_eny_hit_invul_00"));
+        StandInEngine.TapKey(KeyCode.K);
+        Until(() => UnityEngine.Object.FindObjectsOfType<SimpleProjectile>().Length == 0, 1f);
+        Assert.Equal(2, m_WitchHealth.CurrentPhase());
+        Assert.True(Audio.IsPlaying("sfx_eny_hit_invul_00"));
+        Until(() => player.GetComponent<CorgiController>().State.IsGrounded, 2f);
 
         Until(() => UnityEngine.Object.FindObjectsOfType<CDralaviaWitchBeam>().Count(b => b.m_direction == CDralaviaWitchBeam.Direction.VerticalUp) == 3, 4f);
         HitTheNose(3);
