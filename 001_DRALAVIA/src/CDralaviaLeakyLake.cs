@@ -50,7 +50,7 @@ public class CDralaviaLeakyLake : CLogic
         {
             CDralaviaGUIManager.GetInstance().m_HUD_UI.transform.GetChild(0).gameObject.SetActive(true);
         }
-        else
+        else if (CDralaviaGUIManager.GetInstance() != null)
         {
             // Creates the HUD when absent so its first child can be shown.
             CDralaviaGUIManager.GetInstance().InitHUD();
