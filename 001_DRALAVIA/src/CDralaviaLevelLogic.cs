@@ -68,15 +68,14 @@ public class CDralaviaLevelLogic : MonoBehaviour
             CDralaviaGameManager.GetInstance().UnPause();
 
         // Start loading only once audio and save slots are ready and loading has not already
-        // begun; the timeout path fires regardless, so the next screen still opens if slots never
+        // begun; the timeout path also starts it, so the next screen still opens if slots never
         // load.
-        if ( (m_audioLoaded && !m_startLoadLvl && CDralaviaGameManager.GetInstance().m_SlotsLoaded ) || m_waiting > m_maxWaitTime)
+        if ( !m_startLoadLvl && ( (m_audioLoaded && CDralaviaGameManager.GetInstance().m_SlotsLoaded ) || m_waiting > m_maxWaitTime))
         {
-            // After the timeout this branch is taken on every frame and does not check
-            // m_startLoadLvl, so LoadScene may be started more than once.
+            // Both paths check m_startLoadLvl, so LoadScene is started only once.
             StartCoroutine( LoadScene() );
         }
-        else
+        else if (!m_startLoadLvl)
         {
             // Time only accumulates while waiting; once loading starts the counter stops.
             m_waiting += Time.deltaTime;
