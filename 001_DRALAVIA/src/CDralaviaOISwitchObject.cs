@@ -50,7 +50,7 @@ public class CDralaviaOISwitchObject : MonoBehaviour
         // stops after one pass.
         if (MoreMountains.CorgiEngine.InputManager.Instance)
         {
-            m_xBoxObj.SetActive(true);
+            m_xBoxObj.SetActive(m_device == null);
             m_deviceSet = true;
         }
     }
