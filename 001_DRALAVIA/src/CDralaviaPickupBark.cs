@@ -60,7 +60,11 @@ public class CDralaviaPickupBark : CDralaviaPickup
 	{
 		// The outro waits for the player to be grounded and fires once, because the flag is
 		// cleared first.
-		if (m_showOutro && m_playerAnim.GetComponent<CorgiController>().State.IsGrounded)
+		if (m_showOutro && !m_playerAnim && CDralaviaGameManager.GetInstance().Player)
+		{
+			m_playerAnim = CDralaviaGameManager.GetInstance().Player.GetComponent<Animator>();
+		}
+		if (m_showOutro && m_playerAnim && m_playerAnim.GetComponent<CorgiController>().State.IsGrounded)
 		{
 			m_showOutro = false;
 			m_outroDialog.OpenDialogAfterSec(0.6f);
