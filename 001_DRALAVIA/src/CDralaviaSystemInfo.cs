@@ -123,9 +123,11 @@ public class CDralaviaSystemInfo : MonoBehaviour
                 obj.SetActive(true);
             }
         }
-        if (m_callBackAction != null)
+        System.Action<bool> callBack = m_callBackAction;
+        m_callBackAction = null;
+        if (callBack != null)
         {
-            m_callBackAction(_closeResult);
+            callBack(_closeResult);
         }
         else
         {
@@ -133,7 +135,6 @@ public class CDralaviaSystemInfo : MonoBehaviour
             // the prompt is not used by gameplay.
             StartCoroutine(ResetMove());
         }
-        m_callBackAction = null;
     }
 
     private IEnumerator ResetMove()
