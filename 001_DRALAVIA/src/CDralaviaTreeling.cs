@@ -268,7 +268,9 @@ public class CDralaviaTreeling : MonoBehaviour
         // again, but never while a panel is open.
         if (m_completed || !m_available) { return; }
 
-        if (col.tag == "Player" && !m_ArrowObj.activeSelf && !m_dialogueOpen)
+        if (col.tag != "Player") { return; }
+
+        if (!m_ArrowObj.activeSelf && !m_dialogueOpen)
         {
             m_ArrowObj.SetActive(true);
         }

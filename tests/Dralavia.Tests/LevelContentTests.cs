@@ -1527,7 +1527,7 @@ public class LevelContentTests : GameTest
             Data.StoryProgress = 5;
             Data.CollectedBarks[0] = Data.CollectedBarks[1] = true;
             Seeds(10);
-        }, () => treeling = Treeling(1, new Vector3(1f, 1f, 0f)));
+        }, () => { treeling = Treeling(1, new Vector3(1f, 1f, 0f)); Treeling(0, new Vector3(12f, 1f, 0f)); });
         CDralaviaSystemInfo info = SystemInfo();
         StandInEngine.Step();
         Assert.True(treeling.m_ArrowObj.activeSelf);
@@ -1562,6 +1562,11 @@ public class LevelContentTests : GameTest
         Assert.False(treeling.m_whiteFlash.gameObject.activeSelf);
 
         StandInEngine.TapKey(KeyCode.Return);
+        StandInEngine.TapKey(KeyCode.UpArrow);
+        Assert.False(info.m_root.activeSelf);
+
+        LevelFixture.Build("Enemy", new Vector3(12f, 1f, 0f), go => { go.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic; go.AddComponent<BoxCollider2D>(); });
+        StandInEngine.Step(2);
         StandInEngine.TapKey(KeyCode.UpArrow);
         Assert.False(info.m_root.activeSelf);
     }
