@@ -47,8 +47,8 @@ public class CDralaviaWildWaspPathMovement : DRALAVIA.CDralaviaPathMovement
 		}
 		if (this.CheckOrientationType == DRALAVIA.CDralaviaPathMovement.ECheckOrientationType.x || this.CheckOrientationType == DRALAVIA.CDralaviaPathMovement.ECheckOrientationType.xy)
 		{
-			// Equal x counts as facing right, so x is made positive. Otherwise the sign of x is
-			// flipped, not forced negative.
+			// Equal x counts as facing right, so x is made positive. Otherwise x is made
+			// negative.
 			if (this.Path[currentIndex].x >= this.Path[this._currentIndex].x)
 			{
 				if (x < 0f)
@@ -56,7 +56,7 @@ public class CDralaviaWildWaspPathMovement : DRALAVIA.CDralaviaPathMovement
 					x *= -1f;
 				}
 			}
-			else if (this.Path[currentIndex].x < this.Path[this._currentIndex].x)
+			else if (this.Path[currentIndex].x < this.Path[this._currentIndex].x && x > 0f)
 			{
 				x *= -1f;
 			}
