@@ -611,10 +611,12 @@ public class CDralaviaWorldMapNav : MonoBehaviour
     {
         m_currentPos = m_currentPoint.transform.position;
         m_wayPointIdx = 0;
-        m_isMoving = true;
         m_wayPoints = m_currentPoint.m_firstPointNav;
+        m_isMoving = m_wayPoints.Length > 0;
         if (m_wayPoints.Length > 0)
             SetLookDir(m_wayPoints[0].position);
+        else
+            m_player.position = m_currentPoint.m_firstPoint.position;
 
         // Going back to a point named "HUB_Area" switches to hub navigation, loading the hub
         // component if it is missing.

@@ -192,6 +192,13 @@ public class FrontEndMapTests : FrontEndTest
         Hold(KeyCode.LeftArrow, 1.5f);
         Assert.Equal(At("HUB_Area"), Fox.x, 1);
         Assert.Equal(-1f, m_Map.m_player.localScale.x);
+
+        GameObject.Find("1-1").GetComponent<CDralaviaWorldMapNavPoint>().m_firstPointNav = new Transform[0];
+        Hold(KeyCode.RightArrow, 1.5f);
+        Hold(KeyCode.LeftArrow, 0.5f); // no way back: the fox is set on the hub at once
+        Assert.Equal(At("HUB_Area"), Fox.x);
+        Hold(KeyCode.RightArrow, 0.3f);
+        Assert.InRange(Fox.x, At("HUB_Area") + 0.1f, At("1-1") - 0.1f);
         NoErrors();
     }
 
