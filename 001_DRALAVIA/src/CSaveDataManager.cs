@@ -260,9 +260,9 @@ public class CSaveDataManager : CDralaviaManagerBase {
 			Directory.CreateDirectory(directoryname);
 		}
 
-		// OpenOrCreate does not truncate, so if the new data is shorter than an existing file, the
+		// Create truncates an existing file, so if the new data is shorter than an existing file, no
 		// old trailing bytes remain.
-		System.IO.Stream Stream = new FileStream(Path, FileMode.OpenOrCreate, FileAccess.ReadWrite);
+		System.IO.Stream Stream = new FileStream(Path, FileMode.Create, FileAccess.ReadWrite);
 		Stream.Seek(0, SeekOrigin.Begin);
 		try
 		{
