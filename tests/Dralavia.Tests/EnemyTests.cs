@@ -326,6 +326,10 @@ public class EnemyTests : GameTest
         walker.Speed = 3f;
         walker.DoSpawn = false;
         walker.gameObject.SetActive(true);
+        EnemyLevel.Floor(8f, 48f);
+        CDralaviaAIWalk spawned = EnemyLevel.Enemy<CDralaviaAIWalk>(28f);
+        spawned.Speed = 3f;
+        spawned.gameObject.SetActive(true);
 
         float min = 0f, max = 0f;
         for (int i = 0; i < 240; i++)
@@ -338,6 +342,7 @@ public class EnemyTests : GameTest
         Assert.InRange(max, 2.5f, 4f);
         Assert.InRange(min, -2.5f, -1.9f);
         Assert.Equal(0f, walker.transform.position.y, 2);
+        Assert.InRange(Mathf.Abs(spawned.transform.position.x - 28f), 10f, 13f);
         EnemyLevel.NoErrors();
     }
 

@@ -173,7 +173,7 @@ namespace DRALAVIA
 			HasParameterActiveWalk = _animator.HasParameterOfType("ActiveWalk",AnimatorControllerParameterType.Bool);
 
 			// pause walking here
-			if (IdleMode || DoSpawn )
+			if (IdleMode || (DoSpawn && !string.IsNullOrEmpty(SpawnAnimationName)))
 			{
 				WalkPause();
 			}
@@ -576,9 +576,8 @@ namespace DRALAVIA
 				return false;
 			}
 
-			// ReferenceEquals skips Unity's destroyed-object check, so a destroyed target still
-			// counts as set here.
-			if (ReferenceEquals(m_HomingObject, null))
+			// Unity's null check also treats a destroyed target as not set.
+			if (m_HomingObject == null)
 			{
 				return false;
 			}
