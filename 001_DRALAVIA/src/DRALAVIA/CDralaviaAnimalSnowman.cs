@@ -30,6 +30,7 @@ namespace DRALAVIA
 		public  void OnSeaonChange(bool _seasonChange)
 		{
 			// The flag is passed straight to the animator's SeasonChange bool.
+			if (this == null || _animator == null) return;
 			_animator.SetBool ("SeasonChange", _seasonChange);	
 		}
 	}
