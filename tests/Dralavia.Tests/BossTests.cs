@@ -590,7 +590,7 @@ public class BossTests : LevelTest
         {
             LevelFixture.Ground(new Vector3(4f, 19.5f, 0f), new Vector2(4f, 1f));
             BuiltPlayer.LadderDown = true;
-            GameObject view = CDralaviaCameraManager.Instance.CameraStart.gameObject;
+            GameObject view = BuiltCameras.CameraStart.gameObject;
             view.tag = "MainCamera";
             view.AddComponent<CameraController>().CameraOffset = new Vector3(0f, 1f, 0f);
             view.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;

@@ -42,6 +42,9 @@ public abstract class LevelTest : GameTest
     /// <summary>The player of the level scene last built.</summary>
     protected CDralaviaCharacterBehavior BuiltPlayer;
 
+    /// <summary>The season cameras of the level scene last built.</summary>
+    protected CDralaviaCameraManager BuiltCameras;
+
     /// <summary>
     /// A level scene as the fixture's level holds it (level manager, ground of both seasons, the
     /// player, a start checkpoint, the season manager), with the season cameras (the start camera
@@ -57,7 +60,8 @@ public abstract class LevelTest : GameTest
             BuiltPlayer = LevelFixture.Player(new Vector3(startX, startY, 0f));
             LevelFixture.CheckPoint<CDralaviaCheckPoint>("Start", new Vector3(startX, startY, 0f), 0);
             LevelFixture.Seasons();
-            Camera view = LevelFixture.Cameras().CameraStart;
+            BuiltCameras = LevelFixture.Cameras();
+            Camera view = BuiltCameras.CameraStart;
             view.orthographic = true;
             view.orthographicSize = 6f;
             view.transform.position = new Vector3(8f, 3f, -10f);

@@ -27,10 +27,13 @@ namespace DRALAVIA
         private bool toStart = false;
 
         /// <summary>
-        /// Singleton set in the constructor; a second instance destroys itself, so only the first
+        /// Singleton set in Awake; a second instance destroys itself, so only the first
         /// keeps Instance.
         /// </summary>
         public CDralaviaCameraManager()
+        {
+        }
+        protected void Awake()
         {
             if (Instance == null)
             {
@@ -39,11 +42,9 @@ namespace DRALAVIA
             else
             {
                 DestroyImmediate(this);
-
+                return;
             }
-        }
-        protected void Awake()
-        {
+
             m_CameraTransition = FindObjectOfType<CameraTransition>();
             if (m_CameraTransition == null)
                 Debug.LogWarning("CameraTransition not found.");
@@ -132,7 +133,7 @@ namespace DRALAVIA
                 float duration = SwitchEffectDuration;
                 m_CameraTransition.transitionEndEvent += M_CameraTransition_transitionEndEvent;
                 m_CameraTransition.DoTransition(CameraTransitionEffects.SmoothLine, camStart, camEnd, duration, 135.0f, 0.0f);
-                toStart = _season == _seasonStart;
+                toStart = camEnd == CameraStart;
             }
         }
 
