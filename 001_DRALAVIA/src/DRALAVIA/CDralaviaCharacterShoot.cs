@@ -148,6 +148,9 @@ public class CDralaviaCharacterShoot : CharacterShoot {
 						if(objCount == 3){
 								int i=0;
 								foreach(var boomerang in CDralaviaBow.ProjectilesBoomerang){
+										if(boomerang == null){
+												continue;
+										}
 										if(i == 2){
 												boomerang.IsSpecial = true;
 										}
