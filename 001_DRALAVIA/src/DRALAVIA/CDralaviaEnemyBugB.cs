@@ -47,14 +47,13 @@ namespace DRALAVIA
         }
 
         /// <summary>
-        /// Gives a short burst to speed 3 for 0.6 seconds, then restores the unscaled prefab speed,
-        /// not the difficulty-scaled one.
+        /// Gives a short burst to speed 3 for 0.6 seconds, then restores the difficulty-scaled speed.
         /// </summary>
         protected virtual IEnumerator SpeedUp()
         {
             Speed = 3f;
             yield return new WaitForSeconds(0.6f);
-            Speed = m_originalSpeed;
+            Speed = m_originalSpeed * CDralaviaGameDataManager.Instance.DifficultySpeed();
         }
         protected override void AttackSound() =>
             CAudioManager.Instance.PlayAndFadeIn("sfx_eny_spider_jump_00", PlayType.PreInGame);
