@@ -195,6 +195,11 @@ namespace DRALAVIA
                 if (diffX < 6f)
                     diffX = 6f;
 
+                if (!m_Player)
+                    SetPlayer();
+                if (!m_Player)
+                    return;
+
                 // Each climb reverses horizontal direction relative to the last target, so the
                 // crow zig-zags. The target height is 5 above the player's height relative to the
                 // reference height.
