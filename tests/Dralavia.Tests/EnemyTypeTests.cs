@@ -383,6 +383,10 @@ public class EnemyTypeTests : GameTest
         Assert.True(scout.gameObject.activeSelf);
         Assert.False(scout.IdleMode);
         Assert.Equal(2f, caller.transform.position.x);
+
+        EnemyLevel.ShootCheckpoint(-10f);
+        EnemyLevel.KillPlayerAndRespawn();
+        Assert.False(scout.gameObject.activeSelf);
         EnemyLevel.NoErrors();
     }
 

@@ -57,6 +57,7 @@ namespace DRALAVIA
 		public override void Reinit(bool _reset)
 		{
 			base.Reinit (_reset);
+			bool _active = false;
 			if(CalledEnemies != null && CalledEnemies.Length > 0)
 			{
 				for(int i=0; i < CalledEnemies.Length; i++)
