@@ -75,7 +75,10 @@ namespace DRALAVIA
 			base.Reinit(_reset);
 			foreach(var temp in m_SpawnedList)
 			{
-				Destroy(temp.gameObject);
+				if(temp != null)
+				{
+					Destroy(temp.gameObject);
+				}
 			}
 			m_SpawnedList.Clear();
 		}
@@ -150,7 +153,11 @@ namespace DRALAVIA
 			{
 				return;
 			}
-			// Called every frame; each call sets a new upward force and restarts the MoveUp state.
+			// Called every frame; a new upward move only starts once the shaman hovers again.
+			if(m_State != MoveState.Hover)
+			{
+				return;
+			}
 			MoveUp();
 		}
 		protected override void Attack (Vector2 _target, Vector2 _start)
