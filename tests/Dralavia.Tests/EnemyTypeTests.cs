@@ -870,6 +870,19 @@ public class EnemyTypeTests : GameTest
     }
 
     [Fact]
+    public void TreestumpBShootsWithItsOwnProjectileDamageUnscaledByTheDifficulty()
+    {
+        LevelWithPlayer(0f, difficulty: 3);
+        CDralaviaEnemyTreestumpB stump = Stump<CDralaviaEnemyTreestumpB>(3f);
+        stump.gameObject.SetActive(true);
+        StandInEngine.Step(2);
+
+        EnemyLevel.AnimationEvent(stump, "TreestumpFireProjectile");
+        Assert.Equal(10, EnemyLevel.All<CDralaviaProjectileCaterpillar>().Single().Damage);
+        EnemyLevel.NoErrors();
+    }
+
+    [Fact]
     public void VinemanRedRisesWithItsCallWhenStartedWalksAtItsSpeedAndItsAttackSoundFollowsTheAnimation()
     {
         CharacterBehavior player = LevelWithPlayer(-8f);

@@ -41,7 +41,7 @@ namespace DRALAVIA
 	            m_AttackMode = value;
 
                 // let's update the animator's state
-                m_animator.SetBool( "AttackMode", m_AttackMode );
+                if ( m_animator != null ) m_animator.SetBool( "AttackMode", m_AttackMode );
 
 	            // vulnerable always mirrors AttackMode.
 	            if ( m_AttackMode ) vulnerable = true;
@@ -176,7 +176,7 @@ namespace DRALAVIA
 
             var mySimpleProjectile = currentProjectile as SimpleProjectile;
             // The cast expects Projectile to be a SimpleProjectile.
-            mySimpleProjectile.Damage = GetBalancingDataProjectile( "APEnemyTreestumpAProjectile" );
+            mySimpleProjectile.Damage = GetProjectileAP();
 
         }
 
