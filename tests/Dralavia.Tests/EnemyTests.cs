@@ -496,6 +496,13 @@ public class EnemyTests : GameTest
         StandInEngine.Step(35);
         Assert.False(enemy.gameObject.activeSelf);
         Assert.True(enemy.Died);
+
+        GameObject bare = new GameObject("Enemy", typeof(BoxCollider2D)) { layer = EnemyLevel.EnemyLayer };
+        bare.transform.position = new Vector3(1.2f, 0.5f, 0f);
+        bare.AddComponent<CDralaviaHealthEnemy>();
+        melee.SetActive(true);
+        StandInEngine.Step(3);
+        Assert.False(bare.activeSelf);
         EnemyLevel.NoErrors();
     }
 

@@ -255,12 +255,12 @@ namespace DRALAVIA
                 return;
 
             // With no death animation, or a hidden optimized AI, the enemy is destroyed at once.
-            // Control still falls through to the animator check below.
+            // The animator check below is then skipped.
             if (DieAnimationName == null || DieAnimationName == string.Empty
             || this.m_AIScript != null && this.m_AIScript.OptimizedState == OptimizedState.Hide)
             {
                 this.DieEnd();
-
+                return;
             }
             if (!this.m_DyingAnimation)
             {
