@@ -597,6 +597,14 @@ public class LevelObjectTests : GameTest
         CDralaviaSeasonManager.Instance.SetSeason(CDralaviaSeasonManager.Season.A);
         StandInEngine.Step(30);
         Assert.True(player.transform.position.x < x - 0.5f);
+
+        mill.SetActive(false);
+        mill.SetActive(true);
+        CDralaviaSeasonManager.Instance.SetSeason(CDralaviaSeasonManager.Season.B);
+        StandInEngine.Step(10);
+        x = player.transform.position.x;
+        StandInEngine.Step(30);
+        Assert.Equal(x, player.transform.position.x, 2);
         EnemyLevel.NoErrors();
     }
 

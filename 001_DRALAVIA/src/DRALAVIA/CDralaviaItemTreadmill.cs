@@ -39,12 +39,12 @@ namespace DRALAVIA
         protected void Start()
         {
             // Subscribing here rather than in Awake means the season manager must exist by Start;
-            // OnDisable removes the listener again.
+            // OnDestroy removes the listener again.
             CDralaviaSeasonManager.Instance.AddListener(OnSeaonChange);
 
         }
 
-        protected void OnDisable()
+        protected void OnDestroy()
         {
             if (CDralaviaSeasonManager.Instance != null)
             {
