@@ -134,7 +134,7 @@ namespace DRALAVIA
             int currIdx = _currentIndex;
             int currIdx_fix = _currentIndex;
             
-            if (InitialMovementDirection == MovementDirections.Forward)
+            if (_direction > 0)
             {                
                 currIdx_fix--;
                 if (currIdx_fix < 0)
