@@ -160,6 +160,13 @@ namespace DRALAVIA
                 return;
             }
 
+            int cells = (_tilemap.MaxGridX - _tilemap.MinGridX + 1) * (_tilemap.MaxGridY - _tilemap.MinGridY + 1);
+            if (m_TilemapData == null || m_TilemapData.Count < cells)
+            {
+                CDralaviaDebug.LogError("Tilemap Größe stimmt nicht mit kopierten Daten überein!");
+                return;
+            }
+
             int index = 0;
             for (int Y = _tilemap.MinGridY; Y <= _tilemap.MaxGridY; ++Y)
             {
