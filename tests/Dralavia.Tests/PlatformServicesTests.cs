@@ -105,6 +105,12 @@ public class PlatformServicesTests : GameTest, IDisposable
         Assert.True(File.Exists(Path.Combine(SaveDir(3), "sce_sys", "icon0.png")));
         Assert.False(File.Exists(Mounting.WriteMark(SaveDir(3))));
         Assert.Equal(Archive(save), File.ReadAllBytes(backup + "/Save.dat"));
+
+        CSaveDataManager.Instance.WriteDataToSlot("User", 1, save, (n, s, r, d) => { });
+        CSaveDataManager.Instance.WriteDataToSlot("User", 2, save, (n, s, r, d) => { });
+        Master.OnApplicationQuit();
+        Assert.True(File.Exists(SaveDir(1) + "/Save.dat"));
+        Assert.True(File.Exists(SaveDir(2) + "/Save.dat"));
     }
 
     // Job 2: PS4 load

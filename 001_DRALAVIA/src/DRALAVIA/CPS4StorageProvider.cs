@@ -86,11 +86,17 @@ namespace DRALAVIA
 
         private void Shutdown()
         {
-            // Read by the worker between tasks, so Join waits for any running task, including one
-            // blocked on a system dialog, to finish.
+            // Read by the worker between tasks; it stops once the queue is empty, so Join waits for
+            // every queued task, including one blocked on a system dialog, to run once more.
             ShutdownThread = true;
 
             AsyncThread.Join();
+
+            // The update loop no longer runs after removal, so deliver the remaining callbacks here.
+            while (CompletedTasks.Count > 0)
+            {
+                CompletedTasks.Dequeue().TriggerCallbacks();
+            }
 
             try
             {
@@ -127,9 +133,17 @@ namespace DRALAVIA
             }
         }
 
+        private bool HasPendingTasks()
+        {
+            lock (Tasks)
+            {
+                return Tasks.Count > 0;
+            }
+        }
+
         private void WorkerMethod()
         {
-            while (!ShutdownThread)
+            while (!ShutdownThread || HasPendingTasks())
             {
                 CPS4SaveGameTask RunningTask = null; ;
                 lock (Tasks)
@@ -162,9 +176,14 @@ namespace DRALAVIA
                         ExceptionEncountered = true;
                     }
 
-                    // Re-Add tasks that haven't completed yet and didn't trigger an exception
+                    // Re-Add tasks that haven't completed yet and didn't trigger an exception;
+                    // after Shutdown a task gets one last run, so Join cannot wait on it forever.
                     if (!RunningTask.Completed && !ExceptionEncountered)
                     {
+                        if (ShutdownThread)
+                        {
+                            continue;
+                        }
                         lock (Tasks)
                         {
                             Tasks.Enqueue(RunningTask);
