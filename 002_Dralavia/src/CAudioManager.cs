@@ -307,7 +307,10 @@ public class CAudioManager : CDralaviaManagerBase
             CCategorizedAudio l_CategorizedAudio = l_GameObject.GetComponent<CCategorizedAudio>();
             if (l_CategorizedAudio != null)
             {
-                l_CategorizedAudio.IsPlaying();
+                if (l_CategorizedAudio.IsPlaying())
+                {
+                    return l_CategorizedAudio;
+                }
             }
             return Play(_Name, _PlayType);
         }
