@@ -14,11 +14,11 @@ public class CAutoDestructTK2D : MonoBehaviour
 		{
 			LifeTime = CUnityUtils.ParticleGetTotaLifeTime(gameObject);
 		}
-		if(spriteAnimations == null)
+		if(spriteAnimations == null || spriteAnimations.Length == 0)
 		{
 			spriteAnimations = GetComponentsInChildren<tk2dAnimatedSprite>();
 		}
-		if( Animations == null )
+		if( Animations == null || Animations.Length == 0 )
 		{
 			Animations = GetComponentsInChildren<Animation>();
 		}
