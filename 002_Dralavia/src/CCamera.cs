@@ -825,6 +825,9 @@ public class CCamera : MonoBehaviour {
 		// Solves for the distance along the normalized ground direction that reaches the given x.
 		// If both fix positions share the same x, direction.x is zero and the division yields
 		// infinity or NaN.
+		if(m_vCameraFixDirection == Vector2.zero) {
+			return m_fCameraYFixPos;
+		}
 		float xdist = (_cameraXPos - m_vCameraFixLeftPosition.x) / m_vCameraFixDirection.x;
 		float ypos = m_vCameraFixLeftPosition.y + xdist * m_vCameraFixDirection.y;
 		
