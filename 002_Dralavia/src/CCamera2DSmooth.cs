@@ -101,9 +101,9 @@ public class CCamera2DSmooth : CCamera2D
 
 	public virtual void Activate(Vector2 _leftBottomBorderPos, Vector2 _rightTopRightPos, float _borderTolerance, float _borderToleranceSmoothFactor, float _orthoSizeSmoothFactor, float _positionSmoothFactor, float _initOrthoSize, bool _cameraFlipped, int _cullingmask)
 	{
-		// This overload drops the tolerance and smooth-factor arguments and always passes
-		// CameraType.Vertical to the base Activate.
-		Activate(_leftBottomBorderPos, _rightTopRightPos, _initOrthoSize, _cameraFlipped, _cullingmask, CameraType.Vertical);
+		// This overload forwards the tolerance and smooth-factor arguments and always passes
+		// CameraType.Vertical.
+		Activate(_leftBottomBorderPos, _rightTopRightPos, _borderTolerance, _borderToleranceSmoothFactor, _orthoSizeSmoothFactor, _positionSmoothFactor, _initOrthoSize, _cameraFlipped, _cullingmask, CameraType.Vertical);
 	}
 
 	public virtual void Activate(Vector2 _leftBottomBorderPos, Vector2 _rightTopRightPos, float _borderTolerance, float _borderToleranceSmoothFactor, float _orthoSizeSmoothFactor, float _positionSmoothFactor, float _initOrthoSize, bool _cameraFlipped, int _cullingmask, CameraType _cameraType)
