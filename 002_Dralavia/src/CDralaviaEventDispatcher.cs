@@ -73,6 +73,7 @@ public class CDralaviaEventDispatcher
 	
 	public void DispatchDralaviaEvent(object aSource, int aEventId, object aEventData)
 	{
+		bool bWasLocked = m_bLockedForModification;
 		m_bLockedForModification = true;
 		
 		foreach (IDralaviaEventListener EventListener in m_Listeners)
@@ -80,7 +81,12 @@ public class CDralaviaEventDispatcher
 			EventListener.OnDralaviaEvent(aSource, aEventId, aEventData);
 		}
 			
-		m_bLockedForModification = false;
+		// A nested dispatch leaves the lock held and the queued changes to the outermost dispatch.
+		m_bLockedForModification = bWasLocked;
+		if( bWasLocked )
+		{
+			return;
+		}
 		
 		// Queued additions are applied before queued removals, so a listener both added and
 		// removed in one dispatch ends up removed.

@@ -924,6 +924,17 @@ public class FrameworkTests : GameTest
         new CDralaviaEventDispatcher().DispatchDralaviaEvent(3);
         dispatcher.DispatchDralaviaEvent(3);
         Assert.Equal(2, first.Heard.Count);
+
+        var nesting = new Listener();
+        var next = new Listener();
+        nesting.OnEvent = () => { nesting.OnEvent = null; dispatcher.AddDralaviaEventListener(late); dispatcher.DispatchDralaviaEvent(5); };
+        dispatcher.AddDralaviaEventListener(nesting);
+        dispatcher.AddDralaviaEventListener(next);
+        dispatcher.DispatchDralaviaEvent(4);
+        Assert.Equal(new[] { "5  from Shop", "4  from Shop" }, next.Heard);
+        Assert.Single(late.Heard);
+        dispatcher.DispatchDralaviaEvent(6);
+        Assert.Equal("6  from Shop", late.Heard.Last());
     }
 
     [Fact]
