@@ -692,7 +692,12 @@ public class CFixedDragAndDropList<T> : CGuiElement where T : CGuiElement
                     // the gap.
                     if (element == m_DraggingElement)
                     {
-                        currentElementPos += delta;
+                        currentElementPos += elementDelta;
+                        if (curpos % m_iNumElementsHorizontal == (m_iNumElementsHorizontal - 1))
+                        {
+                            currentElementPos.x = 0;
+                            currentElementPos += delta;
+                        }
                         ++curpos;
                         if (curpos % m_NumElementsPerPage == 0)
                         {
@@ -1239,6 +1244,7 @@ public class CFixedDragAndDropList<T> : CGuiElement where T : CGuiElement
             {
                 GameObject.Destroy(obj);
             }
+            m_CurPages.Clear();
 
             for (int i = 0; i < NumPages; i++)
             {

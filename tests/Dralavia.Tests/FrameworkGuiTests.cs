@@ -430,6 +430,12 @@ public class FrameworkGuiTests : GameTest
 
         Click(root, new Vector3(-200f, 0f, 10f));
         Assert.Equal(0, list.CurrentPage);
+
+        AddItems(list, 3, "tk2d/BlendVertexColor");
+        StandInEngine.Step(70);
+        Click(root, new Vector3(200f, 0f, 10f));
+        StandInEngine.Step(70);
+        Assert.Equal(new[] { "-30 0.5", "-10 1", "10 0.5" }, dots.Cast<Transform>().Select(d => d.localPosition.x + " " + d.GetComponent<tk2dSprite>().color.a));
     }
 
     [Fact]
