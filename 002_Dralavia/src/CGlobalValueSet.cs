@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -53,13 +54,13 @@ public class CGlobalValueSet
 			if (valueType == "int")
 			{
 				cGlobalValue.type = typeof(int);
-				// int.Parse and float.Parse throw on malformed text and use the current culture.
+				// int.Parse and float.Parse throw on malformed text; int.Parse uses the current culture, float.Parse the invariant culture.
 				cGlobalValue.m_Value = int.Parse(childNode.GetAttribute("value"));
 			}
 			else if (valueType == "float")
 			{
 				cGlobalValue.type = typeof(float);
-				cGlobalValue.m_Value = float.Parse(childNode.GetAttribute("value"));
+				cGlobalValue.m_Value = float.Parse(childNode.GetAttribute("value"), CultureInfo.InvariantCulture);
 			}
 			else if (valueType == "group")
 			{

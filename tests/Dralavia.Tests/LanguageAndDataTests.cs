@@ -115,6 +115,18 @@ public class LanguageAndDataTests : GameTest
         Assert.Equal(60, data.GetValue("TargetFrameRate").ValueInt);
         Assert.True(data.HasValue("FoxHit"));
         Assert.False(data.HasValue("foxhit"));
+
+        System.Globalization.CultureInfo before = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try
+        {
+            CStaticDataManager german = CDralaviaMasterManager.Instance.AddManager<CStaticDataManager>("StaticDataManager");
+            Assert.Equal(0.8f, german.GetFloat("SpeedEasy"));
+        }
+        finally
+        {
+            System.Globalization.CultureInfo.CurrentCulture = before;
+        }
     }
 
     [Fact]
