@@ -98,6 +98,7 @@ public class CLogicUGui : CLogic, IGuiCallbackReceiver
     public override void OnStart()
     {
         // May reuse previously cached data
+        bool bRestoredFromCache = false;
         if (!SceneAutoRemove && ms_CachedScenes.ContainsKey(GuiScene))
         {
             foreach (CUGuiScreen screen in ms_CachedScenes[GuiScene].GuiScreens)
@@ -106,10 +107,11 @@ public class CLogicUGui : CLogic, IGuiCallbackReceiver
                 screen.gameObject.SetActive(true);
             }
             ms_CachedScenes.Remove(GuiScene);
+            bRestoredFromCache = true;
         }
 
-        // Checked on every start, after any cached screens are restored.
-        if (s_CheckSmallScreenFunc != null && s_CheckSmallScreenFunc())
+        // Skipped when cached screens were restored, as those are already scaled.
+        if (!bRestoredFromCache && s_CheckSmallScreenFunc != null && s_CheckSmallScreenFunc())
         {
             OnSmallScreenDevice();
         }

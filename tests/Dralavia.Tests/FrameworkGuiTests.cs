@@ -879,5 +879,16 @@ public class FrameworkGuiTests : GameTest
         StandInEngine.Step();
         CLogicUGui.DestroyCachedScenes();
         Assert.False(SceneManager.GetSceneByName("Pause").IsValid());
+
+        CLogicUGui.CheckSmallScreenFunc = () => true;
+        Holds("Pause", () => Fields(new GameObject("Canvas", typeof(Canvas)).AddComponent<CUGuiScreen>(), "m_SmallScreenAdjustFactor", 0.5f));
+        PauseLogic third = CLogicManager.Instance.AddLogic<PauseLogic>();
+        StandInEngine.Step(2);
+        Assert.Equal(0.5f, third.GuiScreens.Single().Canvas.scaleFactor);
+        CLogicManager.Instance.RemoveLogic(third);
+        StandInEngine.Step();
+        PauseLogic fourth = CLogicManager.Instance.AddLogic<PauseLogic>();
+        StandInEngine.Step(2);
+        Assert.Equal(0.5f, fourth.GuiScreens.Single().Canvas.scaleFactor);
     }
 }
