@@ -127,6 +127,8 @@ public class CMeshCombiner : MonoBehaviour
         foreach(int Key in m_CombineInfoGroups.Keys)
         {
             CCombineInfo CurrentCombineInfo = m_CombineInfoGroups[Key];
+            if(CurrentCombineInfo.m_CombinerList.Count == 0)
+                continue;
 
             SRenderInfo RenderInfo = new SRenderInfo();
             Mesh _mesh = new Mesh();
