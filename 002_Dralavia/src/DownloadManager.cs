@@ -562,7 +562,7 @@ public class DownloadManager : MonoBehaviour
 						{
 							WriteLogError("FileCopy Error: "+e2.Message);
 							ActState = DownloadState.Finish;
-							break;
+							return;
 						}
 					}
 				}

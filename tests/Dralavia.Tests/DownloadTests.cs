@@ -110,6 +110,19 @@ public class DownloadTests : GameTest, IDisposable
         Assert.Contains("../outside.bytes is not inside the data folder", Assert.Single(StandInEngine.Errors));
     }
 
+    [Fact]
+    public void AFailedCopyOfTheBundleIntoTheCacheWritesNoMarkerAndLeavesTheDownloadUnfinished()
+    {
+        m_Server.List = "tex/hd1.bytes~9~3421780262";
+        Directory.CreateDirectory(Data + "level0.assets");
+
+        RunDownload(AddDownloadManager());
+
+        Assert.Contains(StandInEngine.Errors, e => e.Contains("FileCopy Error"));
+        Assert.False(File.Exists(Data + "hdon"));
+        Assert.False(DownloadManager.HDDownloadFinished);
+    }
+
     [Theory]
     [InlineData(true, 5, "404 Not Found")]
     [InlineData(false, 6, "Unpacking error: ERROR")]
