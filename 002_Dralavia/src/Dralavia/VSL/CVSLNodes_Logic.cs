@@ -157,13 +157,18 @@ namespace Dralavia.VSL
                 {
                     var exec = inputContact as CExecContact;
                     
-                    // A new lambda is created each call, so the -= removes nothing; repeated
-                    // refreshes stack extra handlers.
+                    // A new lambda is created each call, so the handler previously stored for
+                    // this contact is removed before the new one is added.
                     Action l = () =>
                     {
                         ExecutedInputLinks.Add(exec);
                         OnUpdate();
                     };
+
+                    Action previous;
+                    if (m_InputExecHandlers.TryGetValue(exec, out previous))
+                        exec.OnExec -= previous;
+                    m_InputExecHandlers[exec] = l;
 
                     exec.OnExec -= l;
                     exec.OnExec += l;
@@ -232,6 +237,7 @@ namespace Dralavia.VSL
         private List<KeyValuePair<CTypedNodeContact, CTypedNodeContact>> LinkedOutputContacts = new List<KeyValuePair<CTypedNodeContact, CTypedNodeContact>>();
         private List<CTypedNodeContact> ExecutedOutputLinks = new List<CTypedNodeContact>();
         private List<CTypedNodeContact> ExecutedInputLinks = new List<CTypedNodeContact>();
+        private Dictionary<CExecContact, Action> m_InputExecHandlers = new Dictionary<CExecContact, Action>();
 
         /// <summary>
         /// Updates this instance.
