@@ -25,7 +25,7 @@ namespace DRALAVIA {
             CDralaviaSeasonManager.Instance.AddListener(OnSeaonChange);
 		}
 
-		protected void OnDisable() {
+		protected void OnDestroy() {
             if (CDralaviaSeasonManager.Instance != null) {
                 CDralaviaSeasonManager.Instance.RemoveListener(OnSeaonChange);
 			}
