@@ -46,10 +46,10 @@ public class CDralaviaBonusLevelFall : CLogic
         {
             CDralaviaGUIManager.GetInstance().m_HUD_UI.transform.GetChild(0).gameObject.SetActive(true);
         }
-        else
+        else if (CDralaviaGUIManager.GetInstance() != null)
         {
             // This branch runs when the GUI manager has no HUD yet, and InitHUD must create it
-            // before child 0 is enabled. If the GUI manager itself is null, this branch throws.
+            // before child 0 is enabled.
             CDralaviaGUIManager.GetInstance().InitHUD();
             CDralaviaGUIManager.GetInstance().m_HUD_UI.transform.GetChild(0).gameObject.SetActive(true);
         }

@@ -44,7 +44,7 @@ public class CDralaviaBonusLevelSpring : CLogic
         {
             CDralaviaGUIManager.GetInstance().m_HUD_UI.transform.GetChild(0).gameObject.SetActive(true);
         }
-        else
+        else if (CDralaviaGUIManager.GetInstance() != null)
         {
             // This assumes a GUI manager exists; InitHUD has to create m_HUD_UI before child 0 can
             // be enabled.

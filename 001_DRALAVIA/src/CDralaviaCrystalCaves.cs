@@ -47,9 +47,8 @@ public class CDralaviaCrystalCaves : CLogic
         {
             DRALAVIA.CDralaviaGUIManager.GetInstance().m_HUD_UI.transform.GetChild(0).gameObject.SetActive(true);
         }
-        else
+        else if (DRALAVIA.CDralaviaGUIManager.GetInstance() != null)
         {
-            // This branch also runs when the GUI manager is null and would throw there.
             DRALAVIA.CDralaviaGUIManager.GetInstance().InitHUD();
             DRALAVIA.CDralaviaGUIManager.GetInstance().m_HUD_UI.transform.GetChild(0).gameObject.SetActive(true);
         }

@@ -47,9 +47,9 @@ public class CDralaviaFuriousFrog : CLogic
         {
             DRALAVIA.CDralaviaGUIManager.GetInstance().m_HUD_UI.transform.GetChild(0).gameObject.SetActive(true);
         }
-        else
+        else if (DRALAVIA.CDralaviaGUIManager.GetInstance() != null)
         {
-            // Also reached when the GUI manager itself is null, which would throw.
+            // Reached when the GUI manager exists but its HUD has not been created yet.
             DRALAVIA.CDralaviaGUIManager.GetInstance().InitHUD();
             DRALAVIA.CDralaviaGUIManager.GetInstance().m_HUD_UI.transform.GetChild(0).gameObject.SetActive(true);
         }

@@ -56,7 +56,7 @@ public class CDralaviaHystericalHyena : CLogic
         {
             CDralaviaGUIManager.GetInstance().m_HUD_UI.transform.GetChild(0).gameObject.SetActive(true);
         }
-        else
+        else if (CDralaviaGUIManager.GetInstance() != null)
         {
             // Builds the HUD when it is missing; m_HUD_UI must exist after this for the next line.
             CDralaviaGUIManager.GetInstance().InitHUD();

@@ -49,7 +49,7 @@ public class CDralaviaMarryMe : CLogic
         {
             CDralaviaGUIManager.GetInstance().HUD.SetActive(false);
         }
-        else
+        else if (CDralaviaGUIManager.GetInstance() != null)
         {
             CDralaviaGUIManager.GetInstance().InitHUD();
             CDralaviaGUIManager.GetInstance().HUD.SetActive(false);

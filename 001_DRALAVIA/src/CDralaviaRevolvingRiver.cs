@@ -48,7 +48,7 @@ public class CDralaviaRevolvingRiver : CLogic
         {
             CDralaviaGUIManager.GetInstance().m_HUD_UI.transform.GetChild(0).gameObject.SetActive(true);
         }
-        else
+        else if (CDralaviaGUIManager.GetInstance() != null)
         {
             CDralaviaGUIManager.GetInstance().InitHUD();
             CDralaviaGUIManager.GetInstance().m_HUD_UI.transform.GetChild(0).gameObject.SetActive(true);

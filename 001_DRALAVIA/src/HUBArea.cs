@@ -49,7 +49,7 @@ class CDralaviaHUBScreen : CLogic
         {
             DRALAVIA.CDralaviaGUIManager.GetInstance().HUD.gameObject.SetActive(true);
         }
-        else
+        else if (DRALAVIA.CDralaviaGUIManager.GetInstance() != null)
         {
             DRALAVIA.CDralaviaGUIManager.GetInstance().InitHUD();
             DRALAVIA.CDralaviaGUIManager.GetInstance().HUD.gameObject.SetActive(true);
