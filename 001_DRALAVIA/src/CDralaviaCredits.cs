@@ -568,7 +568,7 @@ public class CDralaviaCredits : CLogic
             try
             {
                 // All floats come back divided by PPU, e.g. "64" gives 2.
-                return float.Parse(value) / m_PPU;
+                return float.Parse(value, System.Globalization.CultureInfo.InvariantCulture) / m_PPU;
             }
             catch (System.Exception)
             {
