@@ -27,9 +27,9 @@ public class CDralaviaWildWaspPathMovement : DRALAVIA.CDralaviaPathMovement
 		float x = base.transform.localScale.x;
 		float y = base.transform.localScale.y;
 		int currentIndex = this._currentIndex;
-		// The next waypoint wraps around the path. With Up it is index+1 (the last index goes to
-		// 0), otherwise index-1 (0 goes to Count-1).
-		if (this.InitialMovementDirection == MovementDirections.Forward)
+		// The next waypoint wraps around the path. Moving forward it is index+1 (the last index
+		// goes to 0), otherwise index-1 (0 goes to Count-1).
+		if (this._direction > 0)
 		{
 			currentIndex = this._currentIndex + 1;
 			if (currentIndex > this.Path.Count - 1)
