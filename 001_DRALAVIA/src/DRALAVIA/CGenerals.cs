@@ -55,7 +55,7 @@ namespace DRALAVIA
 
         /// <summary>
         /// Filled by CopyTilesetCollider and read by PasteSavedTilesetCollider; null until a
-        /// tileset has been copied, so pasting first throws.
+        /// tileset has been copied, so a paste before it is refused.
         /// </summary>
         private static List<CreativeSpore.SuperTilemapEditor.TileColliderData> m_TileColliderData = null;
         private static string m_TileColliderDataName = null;
@@ -97,7 +97,7 @@ namespace DRALAVIA
 
             // Collider data is matched to tiles only by index, so a tileset with a different tile
             // count is rejected instead of being partly overwritten.
-            if (_tileset.GetTilesetSize() != m_TileColliderData.Count)
+            if (m_TileColliderData == null || _tileset.GetTilesetSize() != m_TileColliderData.Count)
             {
                 CDralaviaDebug.LogError("Tileset Größe stimmt nicht mit kopierten Daten überein!");
                 return;
