@@ -94,7 +94,7 @@ namespace DRALAVIA
 
             //set visual selection of potion
             //disable previous selection
-            m_potionSelectVis.GetChild(preID).GetChild(0).gameObject.SetActive(false); ;
+            m_potionSelectVis.GetChild(preID).GetChild(0).gameObject.SetActive(false);
             //enable selection of new potion
             m_potionSelectVis.GetChild(m_currentPotionID).GetChild(0).gameObject.SetActive(true);
         }

@@ -145,7 +145,7 @@ namespace DRALAVIA
         {
             while (!ShutdownThread || HasPendingTasks())
             {
-                CPS4SaveGameTask RunningTask = null; ;
+                CPS4SaveGameTask RunningTask = null;
                 lock (Tasks)
                 {
                     if (Tasks.Count > 0)
