@@ -540,7 +540,7 @@ public class CDralaviaCredits : CLogic
     {
         // A missing attribute throws here instead of returning 0; GetTextAnchor relies on this to
         // catch a missing anchor.
-        string value = (string)node.Attributes[attributeName].InnerText;
+        string value = node.Attributes[attributeName].InnerText;
 
         if (value != null)
         {
