@@ -8,7 +8,7 @@ using UnityEngine.Audio;
 using Xunit;
 using Ach = CDralaviaAchievementManager.Achievements;
 
-/// <summary>Issue 3, jobs 9, 13 and 14: achievements and Steam, scene music and mixer snapshots, animation-event sounds.</summary>
+/// <summary>Achievements and Steam, scene music and mixer snapshots, animation-event sounds.</summary>
 public class AchievementAndMusicTests : GameTest
 {
     const int Slot = 2;

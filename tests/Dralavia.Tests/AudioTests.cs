@@ -5,7 +5,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 3, jobs 10, 11 and 12: audio play, fades and stops, and the mix, through CAudioManager.</summary>
+/// <summary>Audio play, fades and stops, and the mix, through CAudioManager.</summary>
 public class AudioTests : GameTest
 {
     const string Jump = "sfx_ply_jump_00", Zipline = "sfx_ply_zipline_loop_00", Bird = "sfx_animal_bird_sing_0";
@@ -33,7 +33,7 @@ public class AudioTests : GameTest
         return sound;
     }
 
-    // ---- Job 10: play ----
+    // ---- Play ----
 
     [Theory]
     [InlineData(PlayType.OneShot, false)]
@@ -143,7 +143,7 @@ public class AudioTests : GameTest
             Assert.Contains(warning + "sfx_nothing", Log);
     }
 
-    // ---- Job 11: fades and stops ----
+    // ---- Fades and stops ----
 
     [Theory]
     [InlineData(0.5f, 15, 0.5f)]
@@ -248,7 +248,7 @@ public class AudioTests : GameTest
         Assert.False(audio.Play(Win, PlayType.Loop).IsPlaying());
     }
 
-    // ---- Job 12: the mix ----
+    // ---- The mix ----
 
     [Fact]
     public void CategoryVolumeAndMuteReachEveryLiveSoundOfThatCategoryAndLaterOnes()

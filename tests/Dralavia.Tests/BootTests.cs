@@ -5,7 +5,7 @@ using DRALAVIA;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 2: the start boots the managers, reaches the title logic and quits on Escape.</summary>
+/// <summary>The start boots the managers, reaches the title logic and quits on Escape.</summary>
 public class BootTests : GameTest
 {
     static readonly string[] ManagerOrder =

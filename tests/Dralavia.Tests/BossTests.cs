@@ -7,7 +7,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Issue 10, jobs 5 to 10: the boss flow and the five boss fights, in their levels.</summary>
+/// <summary>The boss flow and the five boss fights, in their levels.</summary>
 public class BossTests : LevelTest
 {
     const int EnemyProjectiles = 14;
@@ -343,7 +343,7 @@ public class BossTests : LevelTest
         Assert.InRange(Time.time - hatched, 10.2f, 10.4f);
     }
 
-    // Job 5: the boss flow
+    // The boss flow
 
     [Fact]
     public void APlayerKilledByABossCountsATryGetsTheHintAtTheThresholdAndGoesBackToTheMap()

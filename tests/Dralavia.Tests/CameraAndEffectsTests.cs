@@ -9,7 +9,7 @@ using Xunit;
 using Object = UnityEngine.Object;
 using Season = DRALAVIA.CDralaviaSeasonManager.Season;
 
-/// <summary>Issue 11, jobs 1 to 4: season camera switch, screen shake, distance fog and haze, pixel snap.</summary>
+/// <summary>Season camera switch, screen shake, distance fog and haze, pixel snap.</summary>
 public class CameraAndEffectsTests : GameTest
 {
     CDralaviaCameraManager m_Cameras;
@@ -101,7 +101,7 @@ public class CameraAndEffectsTests : GameTest
         Assert.Empty(StandInEngine.Errors);
     }
 
-    // ---- Job 1: season camera switch ----
+    // ---- Season camera switch ----
 
     [Fact]
     public void ASeasonSwitchRunsTheOneSecondTransitionAndTheWayBackIsInstant()
@@ -159,7 +159,7 @@ public class CameraAndEffectsTests : GameTest
         Assert.Equal(!optimized, m_Switch.enabled);
     }
 
-    // ---- Job 2: screen shake ----
+    // ---- Screen shake ----
 
     static float Vibration()
     {
@@ -200,7 +200,7 @@ public class CameraAndEffectsTests : GameTest
         Assert.Equal(new Vector3(1f, 2f, -10f), m_Post.transform.localPosition);
     }
 
-    // ---- Job 3: distance fog and haze ----
+    // ---- Distance fog and haze ----
 
     static CDralaviaFogPoint AddFogPoint(float x, CDralaviaFogPoint.FogFadeType fade, float distance, float intensity)
     {
@@ -266,7 +266,7 @@ public class CameraAndEffectsTests : GameTest
         Assert.Empty(StandInEngine.Errors);
     }
 
-    // ---- Job 4: pixel snap ----
+    // ---- Pixel snap ----
 
     [Theory]
     [InlineData(true)]
@@ -302,7 +302,7 @@ public class CameraAndEffectsTests : GameTest
         Assert.Equal(new Vector3(0.7f, 0.51f, 0f), sprite.transform.position);
     }
 
-    // ---- Job 6: ambient pollen and snow ----
+    // ---- Ambient pollen and snow ----
 
     /// <summary>A spawner as a level holds it: its particle prefab (a small sprite) and the two spawn-range markers.</summary>
     static T AddSpawner<T>(string name, Type effect, int cap) where T : MonoBehaviour

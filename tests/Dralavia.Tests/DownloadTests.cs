@@ -14,7 +14,7 @@ using SharpCompress.Compressors.BZip2;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 14, jobs 5 and 6: the HD download from a server on this machine, and its progress text.</summary>
+/// <summary>The HD download from a server on this machine, and its progress text.</summary>
 public class DownloadTests : GameTest, IDisposable
 {
     static readonly byte[] Hd1 = Encoding.ASCII.GetBytes("123456789");
@@ -89,7 +89,7 @@ public class DownloadTests : GameTest, IDisposable
         if (status != null) m_Shown.Add(status.Text);
     }
 
-    // Job 5: HD download
+    // HD download
 
     [Fact]
     public void ForcedDownloadFetchesMissingAndWrongFilesUnpacksThemAndWritesTheMarker()
@@ -158,7 +158,7 @@ public class DownloadTests : GameTest, IDisposable
         Assert.Equal("[ger] HD mode on, download not finished.", m_Shown.Last());
     }
 
-    // Job 6: progress text
+    // Progress text
 
     [Fact]
     public void DisplayShowsTheLocalisedStatusOfEachState()

@@ -274,10 +274,10 @@ static class EnemyLevel
     public static bool Played(string sound) { return GameObject.Find(sound) != null; }
 }
 
-/// <summary>Issue 9, jobs 1 to 3: enemy set-up and checkpoint state, the walking AIs, enemy damage and death.</summary>
+/// <summary>Enemy set-up and checkpoint state, the walking AIs, enemy damage and death.</summary>
 public class EnemyTests : GameTest
 {
-    // Job 1: enemy set-up
+    // Enemy set-up
 
     [Fact]
     public void InitAppliesTheBalancingDataAndACheckpointResetBringsADeadEnemyBack()
@@ -313,7 +313,7 @@ public class EnemyTests : GameTest
         EnemyLevel.NoErrors();
     }
 
-    // Job 2: walking AI
+    // Walking AI
 
     [Fact]
     public void AWalkerPatrolsTurningAtTheHoleAheadAndAtAWall()
@@ -449,7 +449,7 @@ public class EnemyTests : GameTest
         EnemyLevel.NoErrors();
     }
 
-    // Job 3: enemy damage and death
+    // Enemy damage and death
 
     [Fact]
     public void MeleeHitsFlickerTheEnemyAndTheLastOneKillsItWithItsAnimationSoundAndCoins()

@@ -4,7 +4,7 @@ using MoreMountains.CorgiEngine;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 9, job 4: what each enemy type does of its own, and its projectiles.</summary>
+/// <summary>What each enemy type does of its own, and its projectiles.</summary>
 public class EnemyTypeTests : GameTest
 {
     static CharacterBehavior LevelWithPlayer(float x, int difficulty = 2)

@@ -6,7 +6,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Issue 12, jobs 1 to 5: the framework's GUI as a caller of the library starts it.</summary>
+/// <summary>The framework's GUI as a caller of the library starts it.</summary>
 public class FrameworkGuiTests : GameTest
 {
     /// <summary>The GUI manager as CDralaviaGameInit adds it.</summary>
@@ -37,7 +37,7 @@ public class FrameworkGuiTests : GameTest
         return element;
     }
 
-    // ---- Job 1: fit to screen ----
+    // ---- Fit to screen ----
 
     [Fact]
     public void AfterAScreenSizeChangeTheGuiKeepsEdgeDistancesTellsListenersAndDoesItAgainLater()
@@ -68,7 +68,7 @@ public class FrameworkGuiTests : GameTest
         Assert.Equal(1240f, corner.transform.position.x, 3);
     }
 
-    // ---- Job 2: element tree and buttons ----
+    // ---- Element tree and buttons ----
 
     /// <summary>Gets the GUI events that bubble up to the object it is set on.</summary>
     sealed class Receiver : IGuiCallbackReceiver
@@ -347,7 +347,7 @@ public class FrameworkGuiTests : GameTest
         Assert.All(parent.transform.Cast<Transform>(), t => Assert.Same(root, t.GetComponent<CGuiElement>().GetParent()));
     }
 
-    // ---- Job 3: paged drag-and-drop list ----
+    // ---- Paged drag-and-drop list ----
 
     /// <summary>The caller's list, closing the generic type as a component must be.</summary>
     sealed class ItemList : CFixedDragAndDropList<CGuiElement> { }
@@ -557,7 +557,7 @@ public class FrameworkGuiTests : GameTest
         Assert.Equal(130f / 540f, rect.w, 5);
     }
 
-    // ---- Job 4: uGUI helpers ----
+    // ---- uGUI helpers ----
 
     /// <summary>A uGUI object under the parent with a RectTransform, as a canvas holds it.</summary>
     static GameObject Ui(string name, Transform parent, Vector3 position)
@@ -768,7 +768,7 @@ public class FrameworkGuiTests : GameTest
         Assert.Equal(-1040f, banner.transform.position.x, 2);
     }
 
-    // ---- Job 5: uGUI events to a logic ----
+    // ---- uGUI events to a logic ----
 
     /// <summary>A caller's screen logic: it notes what its hooks hear.</summary>
     class MenuLogic : CLogicUGui

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Issue 12, jobs 6 to 12: the framework's input, quality, screens, cameras, meshes, effects and utilities.</summary>
+/// <summary>The framework's input, quality, screens, cameras, meshes, effects and utilities.</summary>
 public class FrameworkTests : GameTest
 {
     static T Manager<T>(string name) where T : CDralaviaManagerBase, new()
@@ -27,7 +27,7 @@ public class FrameworkTests : GameTest
         StandInEngine.Step(frames);
     }
 
-    // ---- Job 6: pointer input ----
+    // ---- Pointer input ----
 
     [Fact]
     public void ClickFlagsFollowFire1ButAreHeldBackWhileTheGuiHasAButtonUnderThePointer()
@@ -192,7 +192,7 @@ public class FrameworkTests : GameTest
         Assert.False(input.CheckGameObjectClicked(chest, CCamera.MainCamera));
     }
 
-    // ---- Job 7: device quality ----
+    // ---- Device quality ----
 
     /// <summary>A scene's SceneControl with one particle effect of emission 100 in each priority group.</summary>
     static CSceneControl SceneControl(string name)
@@ -267,7 +267,7 @@ public class FrameworkTests : GameTest
         Assert.Contains("Quality Setting: " + shown, Log);
     }
 
-    // ---- Job 8: screens, timers, dev overlay ----
+    // ---- Screens, timers, dev overlay ----
 
     [Fact]
     public void TheScreenManagerRunsItsScreensThroughOneGuiLogicOnceAFrame()
@@ -361,7 +361,7 @@ public class FrameworkTests : GameTest
         Assert.Equal(0.5f, scenes.CustomPerformanceIndex, 3);
     }
 
-    // ---- Job 9: cameras ----
+    // ---- Cameras ----
 
     static CSceneControl.CSceneLayer Layer(string name, float relation)
     {
@@ -551,7 +551,7 @@ public class FrameworkTests : GameTest
         Assert.InRange(camera.Position.x, limit - 10f, limit - 9f);
     }
 
-    // ---- Job 10: meshes and textures ----
+    // ---- Meshes and textures ----
 
     /// <summary>The caller's per-object combiner settings, handed to CMeshCombiner.UpdateMeshes by type.</summary>
     sealed class RockGroup : MonoBehaviour, IMeshCombinerParams
@@ -671,7 +671,7 @@ public class FrameworkTests : GameTest
         Assert.Empty(new Triangulator(new[] { Vector2.zero, Vector2.one }).Triangulate());
     }
 
-    // ---- Job 11: effects ----
+    // ---- Effects ----
 
     static ParticleSystem Particles(GameObject go, float duration, float lifetime)
     {
@@ -841,7 +841,7 @@ public class FrameworkTests : GameTest
         Assert.Equal("DontDestroyOnLoad", child.scene.name);
     }
 
-    // ---- Job 12: utilities ----
+    // ---- Utilities ----
 
     [Fact]
     public void ACachedValueIsBuiltOnceOnFirstReadAndARefCountedSpriteSignsOffAtItsLastReference()

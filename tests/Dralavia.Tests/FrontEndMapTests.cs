@@ -7,7 +7,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 9 to 11: the world map, the hub, season tree and wedding, the level exit.</summary>
+/// <summary>The world map, the hub, season tree and wedding, the level exit.</summary>
 public class FrontEndMapTests : FrontEndTest
 {
     CDralaviaWorldMapNav m_Map;
@@ -114,8 +114,6 @@ public class FrontEndMapTests : FrontEndTest
     Vector3 Fox { get { return m_Map.m_player.position; } }
 
     static float At(string point) { return GameObject.Find(point).transform.position.x; }
-
-    // Job 9
 
     [Fact]
     public void TheFoxWalksFromItsPointToTheNextOpenOneAndConfirmLoadsThatLevel()
@@ -249,8 +247,6 @@ public class FrontEndMapTests : FrontEndTest
         Assert.True(Game.m_unlockAllLvl);
         Assert.False(Game.m_mapUnlocked);
     }
-
-    // Job 10
 
     [Fact]
     public void TheHubSetsHubInputShowsTheHudAndPlaysItsMusicUntilItEnds()
@@ -394,8 +390,6 @@ public class FrontEndMapTests : FrontEndTest
         Assert.Equal("MainMenu", Game.m_currentWorldMapPoint);
         Assert.NotNull(CDralaviaMainMenu.Instance);
     }
-
-    // Job 11
 
     /// <summary>
     /// Rick as a level holds him (tagged Player, his rigidbody and controller with the jump and duck collider sizes,

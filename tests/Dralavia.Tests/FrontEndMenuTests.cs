@@ -10,7 +10,7 @@ using UnityEngine.UI;
 using Xunit;
 
 
-/// <summary>Jobs 4 to 6: the main menu, the save-slot menu and the settings.</summary>
+/// <summary>The main menu, the save-slot menu and the settings.</summary>
 public class FrontEndMenuTests : FrontEndTest
 {
     CDralaviaMainMenuNav m_Main;
@@ -87,8 +87,6 @@ public class FrontEndMenuTests : FrontEndTest
         Seconds(2f);
         Assert.NotNull(CDralaviaPlayMenu.Instance);
     }
-
-    // Job 5
 
     [Fact]
     public void AnEmptySlotStartsANewGameFromTheDefaultSaveWithTheChosenDifficulty()
@@ -175,8 +173,6 @@ public class FrontEndMenuTests : FrontEndTest
         NoErrors();
     }
 
-    // Job 4
-
     [Fact]
     public void PlayOnTheMainMenuLeadsToTheSaveSlotMenu()
     {
@@ -249,8 +245,6 @@ public class FrontEndMenuTests : FrontEndTest
         Assert.NotNull(CDralaviaCredits.Instance);
         NoErrors();
     }
-
-    // Job 6
 
     [Fact]
     public void TheSoundSlidersSetTheVolumesLiveAndAreSavedOnLeaving()

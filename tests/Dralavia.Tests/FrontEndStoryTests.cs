@@ -10,14 +10,12 @@ using UnityEngine.UI;
 using Xunit;
 
 
-/// <summary>Jobs 7 and 8: the credits and the story intro and outro.</summary>
+/// <summary>The credits and the story intro and outro.</summary>
 public class FrontEndStoryTests : FrontEndTest
 {
     static Transform Scrolled { get { return GameObject.Find("ScrolledElements").transform; } }
 
     static string[] Texts() { return Scrolled.GetComponentsInChildren<Text>().Select(t => t.text).ToArray(); }
-
-    // Job 7
 
     [Fact]
     public void CreditsAreBuiltFromTheDataFileScrollAndAbortReturnsToTheMainMenu()
@@ -77,8 +75,6 @@ public class FrontEndStoryTests : FrontEndTest
         Assert.NotNull(CDralaviaWorldMap.Instance);
         NoErrors();
     }
-
-    // Job 8
 
     static void BuildStory<T>(int panels) where T : CDralaviaIntro
     {

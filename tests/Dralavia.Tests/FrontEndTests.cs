@@ -10,7 +10,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Issue 7: the front end. The game boots as the host starts it; a scene's objects, which are not
+/// The front end. The game boots as the host starts it; a scene's objects, which are not
 /// written, are built by the test when the logic loads that scene, as the scene would hold them.
 /// </summary>
 public abstract class FrontEndTest : GameTest
@@ -237,11 +237,9 @@ public abstract class FrontEndTest : GameTest
     }
 }
 
-/// <summary>Jobs 1 to 3: the loading router, the loading and HUD logics, the title.</summary>
+/// <summary>The loading router, the loading and HUD logics, the title.</summary>
 public class FrontEndTests : FrontEndTest
 {
-    // Job 1
-
     [Fact]
     public void TheLoadingScreenSwapsItselfForTheHudAndTheDestinationOnce()
     {
@@ -291,8 +289,6 @@ public class FrontEndTests : FrontEndTest
         Assert.False(Game.m_goToMap);
     }
 
-    // Job 2
-
     [Fact]
     public void TheLoadingLogicFreesTheInputAndTheHudOverlayShowsItsLoadingScreenOnlyWhenAsked()
     {
@@ -320,8 +316,6 @@ public class FrontEndTests : FrontEndTest
         Assert.False(CDralaviaHUDLoader.Instance.m_loadingScreen.GetComponent<Image>().enabled);
         NoErrors();
     }
-
-    // Job 3
 
     [Fact]
     public void ConfirmOnTheTitleLeadsThroughTheLoadingScreenToTheMainMenuWithTheMusicKept()

@@ -7,7 +7,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 12 to 16: the reward panel, the pause menu, the prompts, the cheats and watermark, the labels and prompt art.</summary>
+/// <summary>The reward panel, the pause menu, the prompts, the cheats and watermark, the labels and prompt art.</summary>
 public class FrontEndUiTests : FrontEndTest
 {
     CDralaviaReward m_Reward;
@@ -39,8 +39,6 @@ public class FrontEndUiTests : FrontEndTest
     }
 
     string Shown(RectTransform zone) { return string.Join(",", Enumerable.Range(0, 4).Select(i => zone.GetChild(i)).Where(c => c.gameObject.activeSelf).Select(c => c.name)); }
-
-    // Job 12
 
     [Fact]
     public void TheRewardCountsTheCoinsUpShowsTheRatingAddsThemAndConfirmClosesIt()
@@ -87,8 +85,6 @@ public class FrontEndUiTests : FrontEndTest
         Assert.Equal(rating, Shown(m_Reward.m_RewardZone));
         Assert.Equal(shooterRating, Shown(m_Reward.m_RewardZoneShooter));
     }
-
-    // Job 13
 
     static CDralaviaUIPauseNav Pause { get { return Gui.PauseScreen.GetComponent<CDralaviaUIPauseNav>(); } }
 
@@ -230,8 +226,6 @@ public class FrontEndUiTests : FrontEndTest
         Assert.Equal("1-1_Revolving_River_Lorin", SceneManager.GetActiveScene().name);
     }
 
-    // Job 14
-
     [Fact]
     public void TheSystemInfoShowsItsMessageHidesTheObjectsAndCallsBackWithTheChoice()
     {
@@ -292,8 +286,6 @@ public class FrontEndUiTests : FrontEndTest
         Assert.Equal(new[] { false }, answers);
         Assert.False(Gui.m_requester.m_root.activeSelf);
     }
-
-    // Job 15
 
     static void Type(string code)
     {
@@ -369,8 +361,6 @@ public class FrontEndUiTests : FrontEndTest
         mark.RefreshMark();
         Assert.Equal(TextAnchor.LowerLeft, demo.alignment);
     }
-
-    // Job 16
 
     [Fact]
     public void LabelsReadTheirTextAndThePromptArtIsTheKeyboardsWithoutAPad()

@@ -5,7 +5,7 @@ using Facepunch.Steamworks;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 3: the game language (system, codes, Steam), its texts, and the static game data.</summary>
+/// <summary>The game language (system, codes, Steam), its texts, and the static game data.</summary>
 public class LanguageAndDataTests : GameTest
 {
     static CDralaviaLocaManager Loca { get { return CDralaviaLocaManager.GetInstance(); } }

@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Issue 8: what a level holds beside the player and the enemies.</summary>
+/// <summary>What a level holds beside the player and the enemies.</summary>
 public class LevelContentTests : GameTest
 {
     static CDralaviaGUIManager Gui { get { return CDralaviaGUIManager.GetInstance(); } }
@@ -65,7 +65,7 @@ public class LevelContentTests : GameTest
         StandInEngine.Step(125);
     }
 
-    // Job 1: shootable checkpoint
+    // Shootable checkpoint
 
     static CDralaviaCheckPointShooter BubbleCheckpoint(Vector3 position, int order)
     {
@@ -122,7 +122,7 @@ public class LevelContentTests : GameTest
         Assert.Equal(0, Game.Points);
     }
 
-    // Job 2: checkpoint purchase
+    // Checkpoint purchase
 
     /// <summary>
     /// Map point 1-1 as the loading step leaves it: the HUD logic runs beside the level, so that a
@@ -263,7 +263,7 @@ public class LevelContentTests : GameTest
     }
 
 
-    // Job 3: treasure chest
+    // Treasure chest
 
     /// <summary>
     /// A coin as the level holds it or the level manager drops it: a body with its circle (the
@@ -421,7 +421,7 @@ public class LevelContentTests : GameTest
     }
 
 
-    // Job 4: pickups
+    // Pickups
 
     /// <summary>A pickup placed in the level: its sprite, animator and trigger box.</summary>
     static T Placed<T>(string name, Vector3 position, Action<T> fill = null) where T : Component
@@ -550,7 +550,7 @@ public class LevelContentTests : GameTest
     }
 
 
-    // Job 5: coins and the Corgi helpers
+    // Coins and the Corgi helpers
 
     [Fact]
     public void AnArrowPopsTheCoinBubbleTheCoinFallsAndThePlayerCollectsItsPointsWhileADroppedCoinFlickersAndExpires()
@@ -723,7 +723,7 @@ public class LevelContentTests : GameTest
     }
 
 
-    // Job 6: dialog box
+    // Dialog box
 
     /// <summary>A dialog object: its text panel, the fonts of its speakers and its lines.</summary>
     public static T DialogBox<T>(string name, Vector3 position, params CDralaviaDialog.DialogInfo[] lines) where T : CDralaviaDialog
@@ -916,7 +916,7 @@ public class LevelContentTests : GameTest
     }
 
 
-    // Job 7: tutorial signs
+    // Tutorial signs
 
     static CDralaviaTutorial TutorialSign(Vector3 position, out CDralaviaTutorialOpen sign, out GameObject[] pictures)
     {
@@ -1009,7 +1009,7 @@ public class LevelContentTests : GameTest
     }
 
 
-    // Job 8: NPCs
+    // NPCs
 
     [Fact]
     public void AtStoryProgress10PattyTurnsTheFoxTalksAfterASecondAndOnClosingAdvancesTheStoryAndFadesAway()
@@ -1239,7 +1239,7 @@ public class LevelContentTests : GameTest
     }
 
 
-    // Job 13: level end by bark
+    // Level end by bark
 
     static CDralaviaPickupBark Bark(Vector3 position, int id, out Image flash)
     {
@@ -1326,7 +1326,7 @@ public class LevelContentTests : GameTest
     }
 
 
-    // Job 14: level end by plank
+    // Level end by plank
 
     /// <summary>What the "Reward" scene holds when it loads: its canvas root with the reward panel, its four ratings and the shooter's.</summary>
     void RewardScene()
@@ -1458,7 +1458,7 @@ public class LevelContentTests : GameTest
     }
 
 
-    // Job 15: treeling
+    // Treeling
 
     /// <summary>The HUD's system info panel: its message text, a hidden root and the treeling prompts (plant: Confirm or Abort; too few seeds: Confirm).</summary>
     static CDralaviaSystemInfo SystemInfo()

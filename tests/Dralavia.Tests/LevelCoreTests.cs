@@ -5,13 +5,13 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Issue 6: the level core, the player, the seasons, the HUD, the level manager and checkpoint state.</summary>
+/// <summary>The level core, the player, the seasons, the HUD, the level manager and checkpoint state.</summary>
 public class LevelCoreTests : GameTest
 {
     static CDralaviaGUIManager Gui { get { return CDralaviaGUIManager.GetInstance(); } }
     static CDralaviaGameDataManager Data { get { return CDralaviaGameDataManager.Instance; } }
 
-    // Job 1: player start and mana refill
+    // Player start and mana refill
 
     [Fact]
     public void ThePlayerStartsWithHeartUpgradeHealthFullManaAndTheHudShowsIt()
@@ -47,7 +47,7 @@ public class LevelCoreTests : GameTest
         Assert.Equal(150f, player.ManaFox);
     }
 
-    // Job 2: hit, death, respawn
+    // Hit, death, respawn
 
     [Fact]
     public void AHitCostsHealthHurtsAndLeavesTheFoxInvulnerableForTheFlickerTime()
@@ -126,7 +126,7 @@ public class LevelCoreTests : GameTest
         Assert.Equal("ingame", CDralaviaAudioMixer.Instance.m_audioSnapshots[0].audioMixer.m_CurrentSnapshot.name);
     }
 
-    // Job 3: season switch
+    // Season switch
 
     static CDralaviaSeasonObject SeasonObject(Vector3 position)
     {
@@ -258,7 +258,7 @@ public class LevelCoreTests : GameTest
         Assert.Equal(1 << 8, player.GetComponent<CorgiController>().PlatformMask.value & ((1 << 8) | (1 << 25)));
     }
 
-    // Job 4: melee
+    // Melee
 
     [Fact]
     public void TheMeleeKeyTurnsTheHitZoneOnBrieflyAndItHitsOnceWithTheBayonetDamage()
@@ -357,7 +357,7 @@ public class LevelCoreTests : GameTest
         Assert.Equal(-25f, controller.Parameters.Gravity);
     }
 
-    // Job 5: bow
+    // Bow
 
     static int Arrows { get { return Object.FindObjectsOfType<SimpleProjectile>().Length; } }
 
@@ -461,7 +461,7 @@ public class LevelCoreTests : GameTest
         Assert.Equal(CDralaviaBow.ArrowType.Standard, Bow(player).SwitchArrowType());
     }
 
-    // Job 6: potions
+    // Potions
 
     static void TwoFirePotions()
     {
@@ -511,7 +511,7 @@ public class LevelCoreTests : GameTest
         Assert.Single(Object.FindObjectsOfType<CDralaviaPotionFire>());
     }
 
-    // Job 7: zipline
+    // Zipline
 
     /// <summary>A zipline wire at height 3 from x -1 to 9 riding right, with its end at x 6.</summary>
     static void Zipline()
@@ -568,7 +568,7 @@ public class LevelCoreTests : GameTest
         Assert.True(player.GetComponent<CorgiController>().State.IsGrounded);
     }
 
-    // Job 8: shooter levels
+    // Shooter levels
 
     static BoxCollider2D Zone(string name, Vector3 center, Vector2 size)
     {
@@ -632,7 +632,7 @@ public class LevelCoreTests : GameTest
         Assert.Equal(new Vector3(-4f, 1f, 10f), shooter.transform.localPosition);
     }
 
-    // Job 9: input map
+    // Input map
 
     [Fact]
     public void TheDefaultBindingsPressEachActionFromItsKeysOncePerPress()
@@ -680,7 +680,7 @@ public class LevelCoreTests : GameTest
         Assert.Equal(4u, actions.ListenOptions.MaxAllowedBindings);
     }
 
-    // Job 10: HUD
+    // HUD
 
     [Fact]
     public void TheHudShowsHeartsPer20HealthAndTheManaBarWithItsAlarmBelowTheSwitchMinimum()
@@ -841,7 +841,7 @@ public class LevelCoreTests : GameTest
         Assert.False(Gui.m_btnInfo.activeSelf || Gui.m_btnAbort.activeSelf || Gui.m_btnSkip.activeSelf);
     }
 
-    // Job 11: level start
+    // Level start
 
     static CDralaviaLevelManager LevelWithCheckpoints(out CDralaviaCharacterBehavior player, out CheckPoint[] checkpoints, bool withHubSpawn = false)
     {
@@ -904,7 +904,7 @@ public class LevelCoreTests : GameTest
         Assert.False(CDralaviaGameManager.GetInstance().m_backToHub);
     }
 
-    // Job 12: checkpoint state
+    // Checkpoint state
 
     [Fact]
     public void ARespawnRestoresWhatTheCheckpointCapturedGameManagerValuesFirst()

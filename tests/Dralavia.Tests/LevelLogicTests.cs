@@ -9,7 +9,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Issue 10's scenes: a level is entered as the game enters it, through the loading screen's router,
+/// The level scenes: a level is entered as the game enters it, through the loading screen's router,
 /// which adds the HUD logic and the level's logic; each scene's objects (not written) are built into
 /// it when it loads, as the scene holds them.
 /// </summary>
@@ -91,11 +91,9 @@ public abstract class LevelTest : GameTest
     }
 }
 
-/// <summary>Issue 10, jobs 1 to 4: the level logics.</summary>
+/// <summary>The level logics.</summary>
 public class LevelLogicTests : LevelTest
 {
-    // Job 1
-
     [Fact]
     public void ANormalLevelStartsAsTheCurrentLogicWithPlatformInputTheHudAndItsMusicAndEndsWithItsScene()
     {
@@ -143,8 +141,6 @@ public class LevelLogicTests : LevelTest
         Assert.False(Game.Player.LadderDown);
     }
 
-    // Job 2
-
     [Fact]
     public void AShooterLevelTurnsShooterInputOnAndTrickyTreetopsHidesTheLoadingScreenASecondAfterItsStart()
     {
@@ -162,8 +158,6 @@ public class LevelLogicTests : LevelTest
         Assert.False(loading.activeSelf);
         Assert.False(loading.GetComponent<Image>().enabled);
     }
-
-    // Job 3
 
     [Fact]
     public void ABonusLevelIsFlaggedWithoutManaBarArrowAndPotionUiUntilItEnds()
@@ -184,8 +178,6 @@ public class LevelLogicTests : LevelTest
         Assert.False(Game.m_isBolusLvl);
         Assert.False(Audio.IsPlaying("lvl_Bonus_theme"));
     }
-
-    // Job 4
 
     [Fact]
     public void ABossLevelHoldsThePlayerForItsIntroAndTheWitchLevelFlagsTheWitchFightWhileItRuns()

@@ -4,7 +4,7 @@ using MoreMountains.CorgiEngine;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 9, jobs 5 to 10: animals, destructibles, platforms, level items, damage dealers and path movement.</summary>
+/// <summary>Animals, destructibles, platforms, level items, damage dealers and path movement.</summary>
 public class LevelObjectTests : GameTest
 {
     static CharacterBehavior LevelWithPlayer(float x)
@@ -23,7 +23,7 @@ public class LevelObjectTests : GameTest
         StandInEngine.Step();
     }
 
-    // Job 5: animals
+    // Animals
 
     [Fact]
     public void MeleeHitsOnTheBeehiveReleaseUpToThreeSwarmsThatGoWhenTheyReachThePlayerAndOnARespawn()
@@ -80,7 +80,7 @@ public class LevelObjectTests : GameTest
         EnemyLevel.NoErrors();
     }
 
-    // Job 6: destructibles
+    // Destructibles
 
     /// <summary>The level's drop prefabs: small and big mana and hearts.</summary>
     static void DropPrefabs()
@@ -306,7 +306,7 @@ public class LevelObjectTests : GameTest
         EnemyLevel.NoErrors();
     }
 
-    // Job 7: platforms
+    // Platforms
 
     /// <summary>A platform whose ground (layer 8, 2 wide) has its top at y = 0, with its trigger box over it.</summary>
     static T Platform<T>(string name, float x) where T : MonoBehaviour
@@ -442,7 +442,7 @@ public class LevelObjectTests : GameTest
         EnemyLevel.NoErrors();
     }
 
-    // Job 8: level items
+    // Level items
 
     [Fact]
     public void LeavesFillTheirColumnToTheFloorOnlyCarryThePlayerInAutumnAndRiseWhenItLands()
@@ -608,7 +608,7 @@ public class LevelObjectTests : GameTest
         EnemyLevel.NoErrors();
     }
 
-    // Job 9: damage dealers and hazards
+    // Damage dealers and hazards
 
     /// <summary>A hazard: a trigger box 1 wide at x holding the damage dealer.</summary>
     static T Hazard<T>(string name, float x, bool colliderOn = true) where T : GiveDamageToPlayer
@@ -723,7 +723,7 @@ public class LevelObjectTests : GameTest
         EnemyLevel.NoErrors();
     }
 
-    // Job 10: path movement
+    // Path movement
 
     [Fact]
     public void APathFollowerGoesBackAndForthAlongItsPathTurningToFaceItsWay()

@@ -9,7 +9,7 @@ using UnityEngine;
 using Xunit;
 using Ach = CDralaviaAchievementManager.Achievements;
 
-/// <summary>Issue 14, jobs 1 to 4: PS4 save, load and delete through the storage provider's worker, and trophies.</summary>
+/// <summary>PS4 save, load and delete through the storage provider's worker, and trophies.</summary>
 public class PlatformServicesTests : GameTest, IDisposable
 {
     static CDralaviaMasterManager Master { get { return CDralaviaMasterManager.Instance; } }
@@ -83,7 +83,7 @@ public class PlatformServicesTests : GameTest, IDisposable
         return result.Value;
     }
 
-    // Job 1: PS4 save
+    // PS4 save
 
     [Fact]
     public void PS4SaveWritesTheSlotWithItsTitlesAndIconUnmountsAndCallsBackOnALaterUpdate()
@@ -113,7 +113,7 @@ public class PlatformServicesTests : GameTest, IDisposable
         Assert.True(File.Exists(SaveDir(2) + "/Save.dat"));
     }
 
-    // Job 2: PS4 load
+    // PS4 load
 
     [Fact]
     public void PS4LoadAnswersTheSlotAsWritten()
@@ -197,7 +197,7 @@ public class PlatformServicesTests : GameTest, IDisposable
         Assert.Equal(Archive(fresh), File.ReadAllBytes(SaveDir(2) + "/Save.dat"));
     }
 
-    // Job 3: PS4 delete
+    // PS4 delete
 
     [Fact]
     public void PS4DeleteRemovesTheSaveAndCallsBack()
@@ -214,7 +214,7 @@ public class PlatformServicesTests : GameTest, IDisposable
         Assert.Equal(LoadDataResult.NoSavedData, Read(4, new SaveGameData()));
     }
 
-    // Job 4: PS4 trophies
+    // PS4 trophies
 
     [Fact]
     public void PS4TrophyManagerRegistersThePackAndUnlocksTheTrophyOfAnUnlockedAchievement()

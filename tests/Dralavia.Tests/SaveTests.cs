@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Issue 3: settings, save slots on the desktop, the slot list, the progress facade and a level's working copy.</summary>
+/// <summary>Settings, save slots on the desktop, the slot list, the progress facade and a level's working copy.</summary>
 public class SaveTests : GameTest
 {
     static string GamePath { get { return CSaveDataManager.DesktopGameSavePath; } }
@@ -71,7 +71,7 @@ public class SaveTests : GameTest
         return result;
     }
 
-    // Job 4: settings
+    // Settings
 
     [Fact]
     public void SettingsSetAreWrittenAndAppliedToTheAudioAgainAfterARestart()
@@ -116,7 +116,7 @@ public class SaveTests : GameTest
         Assert.Equal(0.5f, CSettingsManager.Instance.MusicVolume);
     }
 
-    // Job 5: save slots on the desktop
+    // Save slots on the desktop
 
     [Fact]
     public void ASlotIsWrittenReadAndDeletedAsAFileUnderThePersistentDataPath()
@@ -168,7 +168,7 @@ public class SaveTests : GameTest
         Assert.Equal(File.ReadAllBytes(CSaveDataManager.GetDefaultDataPath("User", 0)), archive.GetAllData());
     }
 
-    // Job 6: slot list
+    // Slot list
 
     [Fact]
     public void TheSlotListHoldsTheSavedSlotsAndAFreshSaveForEachEmptyOne()
@@ -204,7 +204,7 @@ public class SaveTests : GameTest
         Assert.Null(game.SaveGames[3]);
     }
 
-    // Job 7: progress facade
+    // Progress facade
 
     [Fact]
     public void ProgressSetThroughTheFacadeIsReadBackFromTheChosenSlot()
@@ -296,7 +296,7 @@ public class SaveTests : GameTest
         Assert.Equal(factor("Boss"), Data.DifficultyBoss());
     }
 
-    // Job 8: a level's working copy
+    // A level's working copy
 
     [Fact]
     public void ALevelsPickupsReachTheSlotOnlyWhenTheLevelIsSaved()

@@ -10,7 +10,7 @@ using Xunit;
 using Object = UnityEngine.Object;
 using Season = DRALAVIA.CDralaviaSeasonManager.Season;
 
-/// <summary>Issue 11, jobs 5 to 8: season tilemaps and sprites, ambient pollen and snow, animation helpers, level segments.</summary>
+/// <summary>Season tilemaps and sprites, ambient pollen and snow, animation helpers, level segments.</summary>
 public class SeasonVisualsAndHelpersTests : GameTest
 {
 
@@ -46,7 +46,7 @@ public class SeasonVisualsAndHelpersTests : GameTest
         return cameras;
     }
 
-    // ---- Job 5: season tilemaps and sprites ----
+    // ---- Season tilemaps and sprites ----
 
     [Fact]
     public void SeasonTilemapsListTheirGroupsAndTilesetsOnceAndPairSeasonAWithB()
@@ -162,7 +162,7 @@ public class SeasonVisualsAndHelpersTests : GameTest
         Assert.False(groupA.gameObject.activeSelf);
     }
 
-    // ---- Job 7: flicker and animation helpers ----
+    // ---- Flicker and animation helpers ----
 
     /// <summary>The material's flicker amount, or whether it shows the flicker colour, frame by frame.</summary>
     static List<float> Record(Material material, bool flickerShader, int frames)
@@ -403,7 +403,7 @@ public class SeasonVisualsAndHelpersTests : GameTest
         Assert.All(shifts, d => Assert.True(Mathf.Abs(d.x) <= 2f && Mathf.Abs(d.y) <= 2f && d != Vector3.zero && (d.x == 0f || Mathf.Abs(d.x) == 2f)));
     }
 
-    // ---- Job 8: level segment tool ----
+    // ---- Level segment tool ----
 
     /// <summary>A segment prefab: a tilemap group whose "Main" tilemap (on the given sorting layer) is 40 x 10 cells of one unit.</summary>
     static GameObject SegmentPrefab(string name, string sortingLayer = "Level_Middle")

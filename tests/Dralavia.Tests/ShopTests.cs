@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Issue 8: the shops, their items and the collection panel.</summary>
+/// <summary>The shops, their items and the collection panel.</summary>
 public class ShopTests : GameTest
 {
     static CDralaviaGUIManager Gui { get { return CDralaviaGUIManager.GetInstance(); } }
@@ -78,7 +78,7 @@ public class ShopTests : GameTest
         }
     }
 
-    // Job 9: magic shop
+    // Magic shop
 
     static readonly EPotionType[] Grid =
     {
@@ -258,7 +258,7 @@ public class ShopTests : GameTest
     }
 
 
-    // Job 10: tool shop
+    // Tool shop
 
     /// <summary>The tool shop: the heart and the mana bar under element_Items, their grey and upgrade icons, the ore price text.</summary>
     static CDralaviaToolShop ToolShop()
@@ -379,7 +379,7 @@ public class ShopTests : GameTest
     }
 
 
-    // Job 11: armory
+    // Armory
 
     static Sprite[] Sprites(string name) { return new[] { new Sprite { name = name + "1" }, new Sprite { name = name + "2" }, new Sprite { name = name + "3" } }; }
 
@@ -516,7 +516,7 @@ public class ShopTests : GameTest
     }
 
 
-    // Job 12: shop area, items, collection panel, season bar
+    // Shop area, items, collection panel, season bar
 
     [Fact]
     public void TheShopAreaGreetsThePlayerShowsThePanelAfterItsDelayKeepsItsTitleOffWhilePausedAndClosesTheShopOnLeaving()

@@ -7,7 +7,7 @@ using Game;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 13: visual scripts run by CGraph from the graph XML of their CVslBehaviour.</summary>
+/// <summary>Visual scripts run by CGraph from the graph XML of their CVslBehaviour.</summary>
 public class VslTests : GameTest
 {
     // ---- graph XML as the editor writes it ----
@@ -65,7 +65,7 @@ public class VslTests : GameTest
         return Log.Split('\n').Select(l => l.TrimEnd('\r')).Where(l => l.Contains("VSL LOG")).ToList();
     }
 
-    // ---- Job 1: run a graph ----
+    // ---- Run a graph ----
 
     [Fact]
     public void AGraphRunsItsQueuedNodesOnePerFrameUntilItsEndNodeHasUpdated()
@@ -152,7 +152,7 @@ public class VslTests : GameTest
         Assert.All(VslLines(), l => Assert.Equal("[Vsl] VSL LOG (ID:004): 4", l));
     }
 
-    // ---- Job 2: execution flow ----
+    // ---- Execution flow ----
 
     [Fact]
     public void ExecContactsRunTheChainThroughLogFlipFlopAndRandomInt()
@@ -173,7 +173,7 @@ public class VslTests : GameTest
         Assert.InRange(OutputOf<CIntContact>(graph, 6, "RandomValue").Value, 3, 5);
     }
 
-    // ---- Job 3: values ----
+    // ---- Values ----
 
     [Fact]
     public void ValuesPassFromOutputsToInputsAndAreClamped()
@@ -270,7 +270,7 @@ public class VslTests : GameTest
         return element;
     }
 
-    // ---- Job 4: variables ----
+    // ---- Variables ----
 
     /// <summary>The savegame store the game hands to the nodes: values kept as text, read back typed.</summary>
     class CSavedValues : IVSLSerializable
@@ -335,7 +335,7 @@ public class VslTests : GameTest
         Assert.Equal(4, OutputOf<CIntContact>(loaded, 2, "Count").Value);
     }
 
-    // ---- Job 5: function nodes ----
+    // ---- Function nodes ----
 
     /// <summary>A graph user's function node: its sub-graphs are the function assets it knows by name.</summary>
     public class CTestFunctionNode : CFunctionNode
