@@ -57,24 +57,7 @@ namespace DRALAVIA
 		public override void Reinit(bool _reset)
 		{
 			base.Reinit (_reset);
-			bool _active = false;
-			if(CalledEnemies != null && CalledEnemies.Length > 0)
-			{
-				for(int i=0; i < CalledEnemies.Length; i++)
-				{
-					CalledEnemies[i].gameObject.SetActive(_active);
-					CDralaviaAnimationStart temp = CalledEnemies[i].GetComponentInChildren<CDralaviaAnimationStart>();
-					if(temp && temp.gameObject.activeSelf)
-					{
-						temp.gameObject.SetActive(false);
-					}
-					if(_active)
-					{
-						CalledEnemies[i].DeactivateIdleMode();
-						CalledEnemies[i].ActivateHoming(CDralaviaGameManager.GetInstance().Player.gameObject);
-					}
-				}
-			}
+			SetActiveScoutEnemies(false);
 			m_SpawningFinished = false;
 		}
 
