@@ -30,9 +30,6 @@ namespace DRALAVIA
         /// Singleton set in Awake; a second instance destroys itself, so only the first
         /// keeps Instance.
         /// </summary>
-        public CDralaviaCameraManager()
-        {
-        }
         protected void Awake()
         {
             if (Instance == null)
