@@ -19,7 +19,7 @@ public class CDralaviaAudioMixer : MonoBehaviour
 
     /// <summary>
     /// The first Start keeps the instance. A later one destroys only this component, not its
-    /// GameObject, and then still overwrites Instance with itself.
+    /// GameObject, and leaves Instance as it is.
     /// </summary>
     private void Start()
     {
@@ -27,6 +27,7 @@ public class CDralaviaAudioMixer : MonoBehaviour
         {
             //Singleton instance exists! Destroy us...
             DestroyImmediate(this);
+            return;
         }
         //Mark instance as us...
         Instance = this;
@@ -285,8 +286,8 @@ public class CDralaviaAudioMixer : MonoBehaviour
                 m_CurrentPlaySound = "Map";
 
                 break;
-            // PattyLounch and Wedding do not set m_CurrentPlaySound. The value from the previous
-            // scene is kept and will be what the no-argument stop acts on.
+            // PattyLounch does not set m_CurrentPlaySound: the world map theme it plays is stopped
+            // by every StopLvlSound.
             case "PattyLounch":
                 CAudioManager.Instance.PlayAndFadeIn("lvl_WorldMap_theme", PlayType.Looped, 0.0f);
 
@@ -294,6 +295,7 @@ public class CDralaviaAudioMixer : MonoBehaviour
             case "Wedding":
                 CAudioManager.Instance.PlayAndFadeIn("BonusMarryMe", PlayType.Looped, 0.0f);
                 CAudioManager.Instance.PlayAndFadeIn("sfx_char_patty_whistle_01", PlayType.Once, 0.0f);
+                m_CurrentPlaySound = "Wedding";
 
                 break;
             default:

@@ -36,6 +36,7 @@ public class CDralaviaUpgradeSeasonbar : MonoBehaviour
       {
         //Destroys this instance if there is already an existing one
         DestroyImmediate(this);
+        return;
       }
       //set this instance as the persistent instance
       Instance = this;

@@ -223,12 +223,20 @@ public class AchievementAndMusicTests : GameTest
         mixer.StopLvlSound();
 
         Assert.False(Playing("lvl_WorldMap_theme") || Playing("lvl_FuF_theme") || Playing("lvl_FuF_ambience"));
+
+        mixer.PlayLvlSound("Wedding");
+        mixer.StopLvlSound();
+        Assert.False(Playing("BonusMarryMe"));
     }
 
     [Fact]
     public void SwitchSnapshotLooksOneEntryAFrameAndIgnoresUnknownNames()
     {
         CDralaviaAudioMixer mixer = AddAudio();
+        // A second mixer that starts later removes itself and leaves the first one in charge.
+        new GameObject("AudioMixer").AddComponent<CDralaviaAudioMixer>();
+        StandInEngine.Step();
+        Assert.Same(mixer, CDralaviaAudioMixer.Instance);
         mixer.SwitchSnapshot("no_such_mix", 0.5f);
         mixer.SwitchSnapshot("patty_whistle", 0.5f);
 

@@ -170,6 +170,8 @@ public class LevelLogicTests : LevelTest
         Assert.True(Audio.IsPlaying("lvl_Bonus_theme"));
         RectTransform bar = CDralaviaUpgradeSeasonbar.Instance.GetComponent<RectTransform>();
         Assert.Equal(new Vector2(2.344f, 0.25f), bar.sizeDelta);
+        new GameObject("SecondUpgradeBar").AddComponent<CDralaviaUpgradeSeasonbar>();
+        Assert.Same(bar, CDralaviaUpgradeSeasonbar.Instance.GetComponent<RectTransform>());
         Assert.False(Gui.ArrowUI.ArrowUI.enabled);
         Assert.False(Gui.PotionUI.PotionUI.enabled);
 
