@@ -966,7 +966,7 @@ public class CDralaviaEnemyWitheringWitch : CDralaviaEnemyBoss
                     InputManager.Instance.StartVibra(0.4f);
                 }
 
-                CAudioManager.Instance.PlayAndFadeIn("sfx_boss_die", PlayType.Loop);
+                CAudioManager.Instance.PlayAndFadeIn("sfx_boss_die_00", PlayType.Loop);
                 CAudioManager.Instance.Stop("lvl_Boss_Final_theme");
                 CAudioManager.Instance.Stop("lvl_Boss_Final_theme2");
                 CAudioManager.Instance.Stop("sfx_boss_witch_anticipate_00");

@@ -1114,6 +1114,7 @@ public class BossTests : LevelTest
         Assert.Equal(20, Data.StoryProgress);
         Assert.True(Data.Achievements[(int)CDralaviaAchievementManager.Achievements.Victory - 1]);
         Until(() => Shown(m_Witch.m_bossDieDialog), 1f);
+        Assert.True(Audio.IsPlaying("sfx_boss_die_00"));
         Confirm();
         Until(() => Shown(m_Witch.m_outroDialog), 1f);
         Material body = m_WitchHealth.GetComponent<Renderer>().material;
@@ -1123,6 +1124,8 @@ public class BossTests : LevelTest
         Confirm();
         Seconds(2.5f);
         Assert.True(player.GetComponent<Animator>().GetBool("StartOutro"));
+        Seconds(4f);
+        Assert.False(Audio.IsPlaying("sfx_boss_die_00"));
         Until(() => CDralaviaWitheringWitch.Instance == null, 20f);
         Assert.Equal("Outro", Game.m_currentWorldMapPoint);
         Assert.False(InputManager.Instance.m_witchFigth);
