@@ -195,6 +195,10 @@ public class PlatformServicesTests : GameTest, IDisposable
         Write(2, PlayedSave());
         Assert.Equal(SaveDataResult.Success, Write(2, fresh));
         Assert.Equal(Archive(fresh), File.ReadAllBytes(SaveDir(2) + "/Save.dat"));
+
+        // A file write that throws is not reported as saved.
+        Directory.CreateDirectory(SaveDir(3) + "/Save.dat");
+        Assert.Equal(SaveDataResult.Failed, Write(3, fresh));
     }
 
     // PS4 delete

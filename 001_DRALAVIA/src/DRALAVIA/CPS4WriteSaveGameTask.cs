@@ -193,6 +193,7 @@ namespace DRALAVIA
                 return;
             }
             var MountPoint = MResponse.MountPoint;
+            bool bWriteFailed = false;
 
             try
             {
@@ -226,8 +227,9 @@ namespace DRALAVIA
             }
             catch (Exception E)
             {
-                // The unmount still runs and can set Success even though the file write threw.
+                // The unmount still runs, but the task keeps Result at Failed.
                 LogError("Failed to write file: {0}", E.ToString());
+                bWriteFailed = true;
                 // Don't stop
 
             }
@@ -249,9 +251,9 @@ namespace DRALAVIA
 
                 Sony.PS4.SaveData.Mounting.Unmount(Request, UnmountResult);
                 LogIfReturnCodeIsError("Unmount after save", UnmountResult, FunctionTypes.Mounting_Unmount);
-                if (!UnmountResult.IsErrorCode)
+                if (!UnmountResult.IsErrorCode && !bWriteFailed)
                 {
-                    // Success depends only on the unmount; errors from the title parameters or
+                    // Success needs the write and the unmount; errors from the title parameters or
                     // icon steps are logged but do not change it.
                     Result = SaveDataResult.Success;
                     Log("Unmount completed {0} with UserId {1}.", SaveName, UserIndex);
