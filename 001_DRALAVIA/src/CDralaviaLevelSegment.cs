@@ -63,7 +63,7 @@ public class CDralaviaLevelSegment : MonoBehaviour {
             Vector3 LevelSegmentPos = Vector3.zero;
 
             /// If LevelSegment generation is only one directional and there is only one level Prefab for this direction.
-            if ((LevelManager.Instance.m_BuildingTyp == ELevelBuilding.HORZ_Building) && (m_LevelSegmentSecPrefab == null))
+            if (m_LevelSegmentSecPrefab == null)
             {
                 // A single prefab counts one child per step. Children without a TilemapGroup are
                 // skipped and don't advance the index.
@@ -203,10 +203,9 @@ public class CDralaviaLevelSegment : MonoBehaviour {
             TilemapGroup orgTileSet = m_LevelSegmentPrefab.GetComponent<TilemapGroup>();
             Tilemap orgTileMap = orgTileSet.FindTilemapByName("Main");
 
-            // Cell sizes are rounded to whole units, so a cell size of 0.5 rounds to 0 and gives
-            // zero width.
-            int CT_Width = orgTileMap.GridWidth * Mathf.RoundToInt(orgTileMap.CellSize.x);
-            int CT_Height = orgTileMap.GridHeight * Mathf.RoundToInt(orgTileMap.CellSize.y);
+            // Segment size in world units, as the segments are placed.
+            float CT_Width = orgTileMap.GridWidth * orgTileMap.CellSize.x;
+            float CT_Height = orgTileMap.GridHeight * orgTileMap.CellSize.y;
 
             float Bounds_CenterPos_X = 0;
             float Bounds_CenterPos_Y = 0;

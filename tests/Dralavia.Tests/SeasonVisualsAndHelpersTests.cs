@@ -454,6 +454,13 @@ public class SeasonVisualsAndHelpersTests : GameTest
 
         Assert.Equal(new[] { 0f, 10f }, tool.m_LevelSegments.Select(s => s.transform.position.y));
         Assert.Equal(new Bounds(new Vector3(20f, 10f, 0f), new Vector3(40f, 21f, 5f)), LevelManager.Instance.LevelBounds);
+
+        // A refresh re-places single segments one by one, also an odd count, and bounds follow half-unit cells.
+        tool.AddLevelSegmentVertical();
+        tool.m_LevelSegmentPrefab.transform.Find("Main").GetComponent<Tilemap>().CellSize = new Vector2(0.5f, 0.5f);
+        tool.Refresh();
+        Assert.Equal(new[] { 0f, 5f, 10f }, tool.m_LevelSegments.Select(s => s.transform.position.y));
+        Assert.Equal(new Bounds(new Vector3(10f, 7.5f, 0f), new Vector3(20f, 16f, 5f)), LevelManager.Instance.LevelBounds);
     }
 
     [Fact]
