@@ -125,6 +125,9 @@ public class FrontEndMapTests : FrontEndTest
         Assert.Equal(At("1-1"), Fox.x);
         Assert.Equal("42", m_Map.m_coinsText.text);
         Assert.Equal("1/5", m_Map.m_infoBox.Find("SeedIcon").GetComponentInChildren<Text>().text);
+        Game.SetInfoBox(m_Map.m_infoBox);
+        Assert.False(m_Map.m_infoBox.gameObject.activeSelf);
+        Assert.DoesNotContain(CDralaviaGameDataManager.Instance.LevelInfos, info => info.LevelName == "-1");
 
         StandInEngine.PressKey(KeyCode.RightArrow);
         Seconds(0.3f);

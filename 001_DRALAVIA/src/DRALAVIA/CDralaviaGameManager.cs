@@ -402,13 +402,13 @@ namespace DRALAVIA
 
         public void SetInfoBox(Transform _infoBox, string LvlName = "-1")
         {
-            CDralaviaLevelInfo _cinfo = CDralaviaGameManager.GetInstance().GetLevelInfo(LvlName);
             // "-1" is the default and hides the info box entirely.
             if (LvlName == "-1")
             {
                 _infoBox.gameObject.SetActive(false);
                 return;
             }
+            CDralaviaLevelInfo _cinfo = CDralaviaGameManager.GetInstance().GetLevelInfo(LvlName);
 
             _infoBox.gameObject.SetActive(true);
 
