@@ -52,7 +52,7 @@ public class CClippedList<T> : CFixedDragAndDropList<T> where T : CGuiElement
         pos.x -= 0.5f * (Size.x) * gameObject.transform.lossyScale.x;
         pos.y -= 0.5f * (Size.y) * gameObject.transform.lossyScale.y;
 
-        Rect absClipRect = new Rect(pos.x - m_VisiblePaddingLeft, pos.y - m_VisiblePaddingBottom, 
+        Rect absClipRect = new Rect(pos.x - m_VisiblePaddingLeft * gameObject.transform.lossyScale.x, pos.y - m_VisiblePaddingBottom * gameObject.transform.lossyScale.y, 
                                                         (Size.x + m_VisiblePaddingLeft + m_VisiblePaddingright) * gameObject.transform.lossyScale.x, 
                                                         (Size.y + m_VisiblePaddingBottom + m_VisiblePaddingTop) * gameObject.transform.lossyScale.y);
         // Settings are created once and then updated, so elements already clipped keep the same

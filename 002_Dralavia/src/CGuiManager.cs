@@ -229,7 +229,9 @@ public class CGuiManager : CDralaviaManagerBase
 	
 	/// <summary>
 	/// Inverse of GetTranslatedPosition: shifts an edge-anchored offset back from the virtual half
-	/// size to the reference half size. A coordinate of exactly 0 stays centred.
+	/// size to the reference half size. A coordinate of exactly 0 stays centred. The edge is taken
+	/// from the side of the unadjusted position where there is one, since on a screen narrower than
+	/// the reference an element near the centre is translated across it.
 	/// </summary>
 	public Vector3 RestoreTranslatedPosition( Vector3 _vPos, Vector3 _vGuiResHalf, Vector3 _vGuiResHalfVirt, CGuiPositionAdjComponent _posAdjComponent )
 	{
@@ -238,15 +240,17 @@ public class CGuiManager : CDralaviaManagerBase
 		vTranslated.x = _vPos.x;
 		vTranslated.y = _vPos.y;
 		vTranslated.z = _vPos.z;
+		float fSideX = ( _posAdjComponent.OrigPos.x != 0 ) ? _posAdjComponent.OrigPos.x : _vPos.x;
+		float fSideY = ( _posAdjComponent.OrigPos.y != 0 ) ? _posAdjComponent.OrigPos.y : _vPos.y;
 		
 		if ( _posAdjComponent.m_bAdjustHorizontally )
 		{
-			if ( _vPos.x > 0 )
+			if ( fSideX > 0 )
 			{
 				vTranslated.x = _vPos.x - _vGuiResHalfVirt.x;
 				vTranslated.x += _vGuiResHalf.x;
 			}
-			else if ( _vPos.x < 0 )
+			else if ( fSideX < 0 )
 			{
 				vTranslated.x = _vPos.x + _vGuiResHalfVirt.x;
 				vTranslated.x -= _vGuiResHalf.x;	
@@ -255,12 +259,12 @@ public class CGuiManager : CDralaviaManagerBase
 		
 		if ( _posAdjComponent.m_bAdjustVertically )
 		{
-			if ( _vPos.y > 0 )
+			if ( fSideY > 0 )
 			{
 				vTranslated.y = _vPos.y - _vGuiResHalfVirt.y;
 				vTranslated.y += _vGuiResHalf.y;
 			}
-			else if ( _vPos.y < 0 )
+			else if ( fSideY < 0 )
 			{
 				vTranslated.y = _vPos.y + _vGuiResHalfVirt.y;
 				vTranslated.y -= _vGuiResHalf.y;	

@@ -12,6 +12,11 @@ public class CGuiPositionAdjComponent : MonoBehaviour
 
 	private Vector3 m_vOrigPos;
 
+	public Vector3 OrigPos
+	{
+		get { return m_vOrigPos; }
+	}
+
 	/// <summary>
 	/// Keeps the unadjusted position so that each later adjustment starts from it instead of
 	/// compounding.

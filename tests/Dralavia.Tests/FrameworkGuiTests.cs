@@ -66,6 +66,18 @@ public class FrameworkGuiTests : GameTest
         StandInEngine.Step(1);
         Assert.Equal(2, changes);
         Assert.Equal(1240f, corner.transform.position.x, 3);
+
+        // On a screen narrower than 16:9 an element just right of the centre keeps its edge distance left of it, and comes back.
+        CGuiElement nearCentre = Element<CGuiElement>(root, "NearCentre", new Vector3(100f, 0f, 0f), new Vector2(40f, 40f));
+        nearCentre.gameObject.AddComponent<CGuiPositionAdjComponent>();
+        StandInEngine.Step();
+        float wide = nearCentre.transform.position.x;
+        Screen.SetResolution(960, 720, true);
+        StandInEngine.Step(2);
+        Assert.Equal(-60f, nearCentre.transform.position.x, 3);
+        Screen.SetResolution(2560, 1080, true);
+        StandInEngine.Step(2);
+        Assert.Equal(wide, nearCentre.transform.position.x, 3);
     }
 
     // ---- Element tree and buttons ----
@@ -555,6 +567,12 @@ public class FrameworkGuiTests : GameTest
         Vector4 rect = clipped.material.GetVector("_ScissorRect");
         Assert.Equal(-110f / 640f * 0.75f, rect.x, 5);
         Assert.Equal(130f / 540f, rect.w, 5);
+
+        // A list drawn at twice its size has its padding doubled on every side.
+        list.transform.localScale = new Vector3(2f, 2f, 1f);
+        Screen.SetResolution(1280, 720, true);
+        StandInEngine.Step(3);
+        Assert.Equal(F(new Vector4(-220f / 640f, 240f / 640f, -280f / 360f, 260f / 360f)), F(clipped.material.GetVector("_ScissorRect")));
     }
 
     // ---- uGUI helpers ----
