@@ -437,7 +437,7 @@ public class DownloadManager : MonoBehaviour
 			
 			break;
 		case DownloadState.WaitForCheckFiles:
-			if (m_Mutex.WaitOne(1))
+			if ((null == m_CheckThread || !m_CheckThread.IsAlive) && m_Mutex.WaitOne(1))
 			{
 				WriteLog("CRC-Check done");
 				WriteLog("Need to download "+m_Filelist.Count+" files");
@@ -549,9 +549,9 @@ public class DownloadManager : MonoBehaviour
 				string[] allFilesInBundle = Directory.GetFiles(Application.dataPath, "*.*", SearchOption.AllDirectories);
 				for (int i=0; i<allFilesInBundle.Length; i++)
 				{
-					allFilesInBundle[i].Replace('\\', '/');
+					allFilesInBundle[i] = allFilesInBundle[i].Replace('\\', '/');
 					string cachePath = this.m_Datapath + allFilesInBundle[i].Substring(Application.dataPath.Length+1).Replace('\\', '/');
-					if (!File.Exists(cachePath))
+					if (!File.Exists(cachePath) && !allFilesInBundle[i].StartsWith(m_Datapath))
 					{
 						try
 						{

@@ -104,6 +104,7 @@ public class DownloadTests : GameTest, IDisposable
         Assert.Equal(FileList, File.ReadAllText(Data + "hdon"));
         Assert.True(DownloadManager.HDDownloadFinished);
         Assert.Equal("bundled", File.ReadAllText(Data + "level0.assets"));
+        Assert.False(Directory.Exists(Data + "Data"));
         Assert.False(File.Exists(m_DataPath + "/outside.bytes"));
         Assert.Equal(new[] { "", "&file=tex/hd1.bytes", "&file=tex/hd2.bytes" }, m_Server.Requests.Select(r => r.Substring(r.IndexOf("&buildid=7_1") + 12)));
         Assert.Null(DownloadManager.instance);
