@@ -141,7 +141,7 @@ public class CDralaviaEnemyWitheringWitch : CDralaviaEnemyBoss
             m_attackSetting.state2.m_delayBetweenAttack += m_attackSetting.state2.m_delayBetweenAttack * DifficultyFactor("BossWitchEasyPause");
             // The wind force is raised by changing AddedForce.x in place on the wind component, so
             // the bonus stays for as long as that object exists.
-            m_attackSetting.state3.m_windZone.GetComponentInChildren<CDralaviaWind>().AddedForce.x += m_attackSetting.state3.m_windZone.GetComponentInChildren<CDralaviaWind>().AddedForce.x * DifficultyFactor("BossWitchEasyWind");
+            m_attackSetting.state3.m_windZone.GetComponentInChildren<CDralaviaWind>(true).AddedForce.x += m_attackSetting.state3.m_windZone.GetComponentInChildren<CDralaviaWind>(true).AddedForce.x * DifficultyFactor("BossWitchEasyWind");
             // The easy-mode pause for phase 4 is scaled from phase 2's delay, which SetConfigData
             // has already raised in the line above, so phase 4 gains the increased phase 2 delay
             // times the factor.

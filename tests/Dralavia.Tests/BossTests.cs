@@ -1133,6 +1133,17 @@ public class BossTests : LevelTest
     }
 
     [Fact]
+    public void OnEasyTheWitchFightsWithHerWindZoneSwitchedOffUntilPhaseThree()
+    {
+        HoldsWitch();
+        Enter("0-3", () => Data.Difficulty = 1);
+        Until(() => Shown(m_Witch.m_introDialog));
+        Confirm();
+        Until(() => UnityEngine.Object.FindObjectsOfType<CDralaviaWitchBeam>().Length == 1, 3f);
+        EnemyLevel.NoErrors();
+    }
+
+    [Fact]
     public void APlayerKilledByTheWitchCountsATryAndIsSentBackToTheHubThroughTheMap()
     {
         HoldsWitch();
