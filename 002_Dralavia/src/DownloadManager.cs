@@ -482,7 +482,7 @@ public class DownloadManager : MonoBehaviour
 			}
 			if (!String.IsNullOrEmpty(m_WWWObject.error))
 			{
-				makeError(DownloadState.DownloadFile);
+				makeError(DownloadState.DownloadInit);
 				break;
 			}
 			if (m_WWWObject.isDone)
@@ -687,6 +687,7 @@ public class DownloadManager : MonoBehaviour
 		try
 		{
 			inputStream = new CBZip2InputStream(new MemoryStream(packedData), false, false);
+			createDir(m_Datapath + m_Filelist[0]);
 			outputStream = File.Create(m_Datapath + m_Filelist[0]);
 			byte[] buffer = new byte[4096];
 			copyStream(inputStream, outputStream, buffer);

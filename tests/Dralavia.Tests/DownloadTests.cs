@@ -31,7 +31,7 @@ public class DownloadTests : GameTest, IDisposable
     public DownloadTests()
     {
         if (Directory.Exists(m_DataPath)) Directory.Delete(m_DataPath, true);
-        Directory.CreateDirectory(Data + "tex");
+        Directory.CreateDirectory(Data);
         File.WriteAllText(m_DataPath + "/level0.assets", "bundled");
         StandInEngine.SetDataPath(m_DataPath);
         StandInEngine.SetFrameStep(0.1f);
@@ -94,6 +94,7 @@ public class DownloadTests : GameTest, IDisposable
     [Fact]
     public void ForcedDownloadFetchesMissingAndWrongFilesUnpacksThemAndWritesTheMarker()
     {
+        Directory.CreateDirectory(Data + "tex");
         File.WriteAllText(Data + "tex/hd1.bytes", "987654321");
         File.WriteAllBytes(Data + "tex/big.bytes", new byte[8000000]);
 
@@ -125,12 +126,13 @@ public class DownloadTests : GameTest, IDisposable
     }
 
     [Theory]
-    [InlineData(true, 5, "404 Not Found")]
-    [InlineData(false, 6, "Unpacking error: ERROR")]
-    public void AFailedRequestOrUnpackCountsAsAnErrorAndTheFifthEndsTheDownload(bool failList, int requests, string error)
+    [InlineData(true, null, 5, "404 Not Found")]
+    [InlineData(false, null, 6, "404 Not Found")]
+    [InlineData(false, "not bzip2", 6, "Unpacking error: ERROR")]
+    public void AFailedRequestOrUnpackCountsAsAnErrorAndTheFifthEndsTheDownload(bool failList, string packed, int requests, string error)
     {
         m_Server.Fail = failList;
-        m_Server.Packed["tex/hd1.bytes"] = Encoding.ASCII.GetBytes("not bzip2");
+        m_Server.Packed["tex/hd1.bytes"] = packed == null ? null : Encoding.ASCII.GetBytes(packed);
         CGuiTextComponent status = AddDisplay();
 
         RunDownload(AddDownloadManager(), status);
@@ -145,6 +147,7 @@ public class DownloadTests : GameTest, IDisposable
     public void AnExistingMarkerTurnsHDModeOnWhichKeepsFilesOfTheWrongSizeAndWritesNoNewMarker()
     {
         File.WriteAllText(Data + "hdon", FileList);
+        Directory.CreateDirectory(Data + "tex");
         File.WriteAllText(Data + "tex/hd1.bytes", "12345");
         m_Server.List = "tex/hd1.bytes~9~3421780262";
         CGuiTextComponent status = AddDisplay();
